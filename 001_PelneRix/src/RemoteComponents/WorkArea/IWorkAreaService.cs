@@ -1,0 +1,16 @@
+using System.Threading.Tasks;
+
+namespace PelneRix.RemoteComponents.WorkArea  
+{
+  public interface IWorkAreaService: IRemoteBaseComponentService
+  {
+    PelneRix.WorkArea.WorkArea workArea { get; }
+    int interfaceWebId { get; set; }
+
+
+    /// <summary>
+    /// Passing true resets the object lists before they are loaded again.
+    /// </summary>
+    Task<(bool Success, string resultMessage)> getObjects(bool pResetObjectsLists = false);
+  }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaLor.Pages.EmployeeDependents
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DependentMaintenance : ContentPageBase
+    {
+        public DependentMaintenance(string pServerContext) : base(pServerContext)
+        {
+            // Builds the XAML layout; must run before touching its elements.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using BeldaLor.Entities.Costumer;
+using BeldaLor.Entities.Payslip;
+using BeldaLor.Helpers;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaLor.Pages.Payslip
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PayslipValues : ContentPageBase
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using BeldaLor.Classes;
+using BeldaLor.Models;
+using BeldaLor.Strings;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BeldaLor.Pages.Payslip {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PayslipValues : ContentPageBase {
+    }
+}

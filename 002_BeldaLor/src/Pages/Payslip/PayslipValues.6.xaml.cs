@@ -1,0 +1,19 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using ObvobexWrapper;
+using Syncfusion.SfChart.XForms;
+
+using BeldaLor.Classes;
+using BeldaLor.Models.Payslip;
+using ObvobexApplicationObjects;
+using ResxLocalizer;
+
+
+namespace BeldaLor.Pages.Payslip
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PayslipValues : ContentPageBase
+    {
+    }
+}

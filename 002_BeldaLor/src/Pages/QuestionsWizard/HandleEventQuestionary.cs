@@ -1,0 +1,7 @@
+namespace BeldaLor.Pages.QuestionsWizard
+{
+    /// <summary>
+    /// Callback with no arguments and no result, for questionnaire events.
+    /// </summary>
+    public delegate void HandleEventQuestionary();
+}

@@ -1,0 +1,10 @@
+namespace BeldaLor.PlatformServices
+{
+    public interface IBaseUrlService
+    {
+        /// <summary>
+        /// Returns the platform-specific base URL as a plain string.
+        /// </summary>
+        string getBaseUrl();
+    }
+}
