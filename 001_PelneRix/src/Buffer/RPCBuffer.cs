@@ -709,7 +709,7 @@ public class RPCBuffer : IEnumerable<RPCRecord>, IDisposable, IEquatable<RPCBuff
     /// <param name="pName">Nome do campo.</param>
     /// <param name="pType">Tipo do campo.</param>
     /// <param name="pExtraInfo">Informação extra do campo.</param>
-    public void setFieldNameAndType(int pIndex, string pName, RPCFieldType pType, in RPCFieldExtraInfo? pExtraInfo)
+    public void setFieldNameAndType(int pIndex, string pName, RPCFieldType pType, in RPCFieldExtraInfo? pExtraInfo = null)
     {
         if (pName == null)
         {
@@ -2053,7 +2053,7 @@ public class RPCBuffer : IEnumerable<RPCRecord>, IDisposable, IEquatable<RPCBuff
     /// </summary>
     /// <param name="pSortName">Nome da opção de sort.</param>
     /// <param name="pKeys">Lista de chaves a ser comparada em forma de inteiros.</param>
-    public bool intFindKey(string pSortName, int[] pKeys)
+    public bool intFindKey(string pSortName, params int[] pKeys)
     {
         var sort = _sortList[pSortName];
         if (sort == null)

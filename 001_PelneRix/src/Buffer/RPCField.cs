@@ -1,4 +1,3 @@
-using PelneRix.Buffer.TDataSet.Helper;
 using System;
 
 namespace PelneRix.Buffer {
@@ -705,7 +704,7 @@ namespace PelneRix.Buffer {
 				switch (this.fieldType) {
 				case RPCFieldType.dtNotTyped:
 				case RPCFieldType.dtString:
-					return RPCBuffer.tryRPCStrToDateTime(this.asString);
+					return RPCBuffer.tryRPCStrToDateTime(this.asString, DateTime.MinValue);
 				case RPCFieldType.dtBlob:
 				case RPCFieldType.dtInteger:
 				case RPCFieldType.dtBoolean:

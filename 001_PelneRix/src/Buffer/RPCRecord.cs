@@ -595,7 +595,7 @@ namespace PelneRix.Buffer
             while (pCount > 0)
             {
                 int n = (int)Math.Min(pCount, chunk.Length);
-                pReader.readBytes(n, chunk);
+                pReader.readBytes(n, chunk, 0);
                 pTarget.Write(chunk, 0, n);
                 pCount -= n;
             }

@@ -19,7 +19,7 @@ namespace PelneRix.BufferRecord
 
         public static implicit operator DictionaryWrapper(BindableRecord pValue) => pValue._dictionaryWrapper;
 
-        public static explicit operator BindableRecord(DictionaryWrapper pValue) => pValue.recordOwner;
+        public static implicit operator BindableRecord(DictionaryWrapper pValue) => pValue.recordOwner;
 
         /// <summary>
         /// Raises a change notification for every field so bound views re-read all values.

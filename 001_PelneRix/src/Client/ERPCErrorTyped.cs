@@ -1,4 +1,4 @@
-using PelneRix.Utils.EnumUtils;
+using static PelneRix.Utils.EnumUtils;
 using System;
 
 namespace PelneRix.Client

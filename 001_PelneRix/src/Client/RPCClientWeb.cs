@@ -1496,6 +1496,30 @@ namespace PelneRix.Client
             }
         }
 
+        public async Task<object> transactionExecuteWebAction(string pWebAction, Dictionary<string, string> pInputJsonData, int pCustomTimeoutSecs = -1)
+        {
+            HttpStatusCode responseCode = 0;
+            Http http = _pool.requestHttp();
+            try
+            {
+                http.setTimeout(pCustomTimeoutSecs);
+                using StringContent content = new StringContent(JsonConvert.SerializeObject(pInputJsonData), System.Text.Encoding.UTF8, "application/json");
+                using (HttpResponseMessage response = await http.post(".net/index.ashx/" + pWebAction, content).ConfigureAwait(false))
+                {
+                    responseCode = response.StatusCode;
+                    response.EnsureSuccessStatusCode();
+                    // A JSON answer is read by its names (success, files, file...); any other answer is the file itself.
+                    if (response.Content.Headers.ContentType?.MediaType == "application/json")
+                        return Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync().ConfigureAwait(false));
+                    return new MemoryStream(await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false));
+                }
+            }
+            finally
+            {
+                _pool.returnHttp(http, responseCode);
+            }
+        }
+
         public async Task<RPCBuffer> MobileLockPassword(RPCBuffer pBuf)
         {
             try

@@ -65,7 +65,7 @@ namespace PelneRix.Utils
                     return 0;
                 buffOffset = bytesLeft;
                 //move pos..pos+bytesleft to 0..bytesLeft
-                Buffer.BlockCopy(_buffer, _buffPosition, _buffer, 0, bytesLeft);
+                System.Buffer.BlockCopy(_buffer, _buffPosition, _buffer, 0, bytesLeft);
             }
             var bytesToRead = bufferSize - buffOffset;
             var rb = await baseStream.ReadAsync(_buffer, buffOffset, bytesToRead).ConfigureAwait(false);
@@ -98,7 +98,7 @@ namespace PelneRix.Utils
                 if (bytesLeft > 0)
                 {
                     Int32 cBytes = pSize > bytesLeft ? bytesLeft : pSize;
-                    Buffer.BlockCopy(_buffer, _buffPosition, pBuffer, pOffset, cBytes);
+                    System.Buffer.BlockCopy(_buffer, _buffPosition, pBuffer, pOffset, cBytes);
                     position += cBytes;
                     pOffset += cBytes;
                     _buffPosition += cBytes;

@@ -8,6 +8,10 @@ namespace PelneRix.Utils
 {
     public static class Translation
     {
+        // Provider descriptions follow the logged-in user's language, or mobileLanguage when this is off.
+        public static bool useCydaNia { get; set; } = true;
+        public static CydaNia mobileLanguage { get; set; }
+
         private static readonly String RESOURCE_ID = typeof(TextTranslationResources).FullName;
         /// <summary>
         /// Created on first use so the resource lookup cost is paid only when a translation is

@@ -862,7 +862,7 @@ namespace PelneRix.RemoteComponents.ApProvider
                 return (null, null);
             }
             // Without a select transaction, nothing can be fetched and no request is built.
-            if (!transactionsByType.TryGetValue(TransactionType.ttSelect, out TransactionItem transaction)) {
+            if (!transactionsByType.TryGetValue(TransactionType.ttLocate, out TransactionItem transaction)) {
                 return (null, null);
             }
 
@@ -1049,6 +1049,11 @@ namespace PelneRix.RemoteComponents.ApProvider
 
         protected override Task<(bool, string)> getRefreshTask(bool pContinueOnCapturedContext) {
             return fetchRecord(RecordDirection.RefreshAll, pContinueOnCapturedContext);
+        }
+
+        // A provider holds one record at a time, found by its keys (locateRecord); it has no filter.
+        public override Task<(bool, string)> filter(RPCBuffer pFilterInfo, bool pContinueOnCapturedContext = false) {
+            throw new NotSupportedException();
         }
 
         #endregion
@@ -1332,7 +1337,7 @@ namespace PelneRix.RemoteComponents.ApProvider
             return _keys;
         }
 
-        public async Task<(bool, string)> postRecord(bool pPreConsist, object[] pAdditionalHeaders = null) {
+        public async Task<(bool, string)> postRecord(bool pPreConsist = false, object[] pAdditionalHeaders = null) {
             try {
                 if (state != ProviderState.dsInsert && state != ProviderState.dsUpdate) {
                     return (false, Translation.getValueFromResource("ProviderErrorInvalidState"));
@@ -1464,7 +1469,7 @@ namespace PelneRix.RemoteComponents.ApProvider
                 uint[] expectedMessages = { MSG_INSERT_FAILED, MSG_INSERTED, MSG_FORM_RETURN, MSG_RETURN_ERROR, MSG_RETURN, MSG_ACCESS_DENIED, MSG_WORKFLOW_CANCEL, MSG_PRE_CONSISTENCY, MSG_GET_OBSERVATION };
 
                 (var execResult, var responses, var msg) = await client.simpleTransactionExecute(remoteHandle, request, expectedMessages);
-                if (execResult != ExecutionResult.erOK) {
+                if (execResult != ExecutionResult.reOK) {
                     return (false, msg);
                 }
 
@@ -1666,7 +1671,7 @@ namespace PelneRix.RemoteComponents.ApProvider
                 };
                 uint[] expectedMessages = { MSG_UPDATE_FAILED, MSG_UPDATED, MSG_NOT_FOUND, MSG_RETURN_ERROR, MSG_RETURN, MSG_ACCESS_DENIED, MSG_WORKFLOW_CANCEL, MSG_PRE_CONSISTENCY, MSG_GET_OBSERVATION };
                 (var execResult, var responses, var msg) = await client.simpleTransactionExecute(remoteHandle, request, expectedMessages);
-                if (execResult != ExecutionResult.erOK) {
+                if (execResult != ExecutionResult.reOK) {
                     return (false, msg);
                 }
 

@@ -40,7 +40,7 @@ namespace PelneRix.RemoteComponents.ApProvider
         /// </summary>
         DateTime effectiveHistoryDate { get; set; }
         bool canChangeData { get; }
-        (int id, string lookupName) getFieldGroup(string pFieldName);
+        ( int fieldGroupId, string fieldGroupName ) getFieldGroup(string pFieldName);
         string getFieldLookupName(string pFieldName);
         int getFieldIdxByFieldName(string pFieldName);
         bool fieldIsLookup(string pFieldName);
@@ -58,7 +58,7 @@ namespace PelneRix.RemoteComponents.ApProvider
         /// pPreConsist requests a consistency check run before the post. pAdditionalHeaders may be
         /// null.
         /// </summary>
-        Task<(bool success, string message)> postRecord(bool pPreConsist, object[] pAdditionalHeaders = null);
+        Task<(bool success, string message)> postRecord(bool pPreConsist = false, object[] pAdditionalHeaders = null);
         /// <summary>
         /// Returns whether an edit was actually discarded.
         /// </summary>

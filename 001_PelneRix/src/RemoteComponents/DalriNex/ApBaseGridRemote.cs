@@ -58,16 +58,16 @@ namespace PelneRix.RemoteComponents.DalriNex
 
             // Fixed layout of one header record as returned by the server; buildHeaders copies
             // fields by position, so these indexes must match the reply's field order.
-            headersData.setFieldNameAndType(0, "gridHeaderCaption", RPCFieldType.ftString, null);
-            headersData.setFieldNameAndType(1, "gridHeaderSize", RPCFieldType.ftInteger, null);
-            headersData.setFieldNameAndType(2, "gridHeaderDataType", RPCFieldType.ftInteger, null);
-            headersData.setFieldNameAndType(3, "gridHeaderDecimals", RPCFieldType.ftInteger, null);
-            headersData.setFieldNameAndType(4, "gridHeaderMask", RPCFieldType.ftString, null);
-            headersData.setFieldNameAndType(5, "gridHeaderKeyIndex", RPCFieldType.ftInteger, null);
-            headersData.setFieldNameAndType(6, "gridHeaderBackgroundColor", RPCFieldType.ftInteger, null);
-            headersData.setFieldNameAndType(7, "gridHeaderForegroundColor", RPCFieldType.ftInteger, null);
-            headersData.setFieldNameAndType(8, "gridHeaderShortCaption", RPCFieldType.ftString, null);
-            headersData.setFieldNameAndType(9, "gridHeaderFieldName", RPCFieldType.ftString, null);
+            headersData.setFieldNameAndType(0, "gridHeaderCaption", RPCFieldType.dtString, null);
+            headersData.setFieldNameAndType(1, "gridHeaderSize", RPCFieldType.dtInteger, null);
+            headersData.setFieldNameAndType(2, "gridHeaderDataType", RPCFieldType.dtInteger, null);
+            headersData.setFieldNameAndType(3, "gridHeaderDecimals", RPCFieldType.dtInteger, null);
+            headersData.setFieldNameAndType(4, "gridHeaderMask", RPCFieldType.dtString, null);
+            headersData.setFieldNameAndType(5, "gridHeaderKeyIndex", RPCFieldType.dtInteger, null);
+            headersData.setFieldNameAndType(6, "gridHeaderBackgroundColor", RPCFieldType.dtInteger, null);
+            headersData.setFieldNameAndType(7, "gridHeaderForegroundColor", RPCFieldType.dtInteger, null);
+            headersData.setFieldNameAndType(8, "gridHeaderShortCaption", RPCFieldType.dtString, null);
+            headersData.setFieldNameAndType(9, "gridHeaderFieldName", RPCFieldType.dtString, null);
         }
 
         public ApBaseGridRemote(IRPCClientService pClient, uint pRemoteHandle, string pContext, bool pControlPaging = false) : this(pClient, string.Empty, pContext, pControlPaging)
@@ -233,6 +233,22 @@ namespace PelneRix.RemoteComponents.DalriNex
                 };
 
             return (lRequestPairs, responseMessagesForFetch);
+        }
+
+        protected override (bool, string, bool) handleFetchRecordReturn(RequestPair[] pRequestPairs, RecordDirection pDirection)
+        {
+            // The page reply is the last pair; a requery reply may come before it.
+            _sendRefresh = false;
+            var lPage = pRequestPairs[pRequestPairs.Length - 1];
+            if (lPage.message == 1879056402u)
+                return (true, "", true);
+            // End of data is a success that adds no records, as in handleInitializeReturn.
+            if (lPage.message == 1879056413u)
+            {
+                eof = true;
+                return (true, "", false);
+            }
+            return (false, lPage.buffer.fieldAsString[0], false);
         }
          
         /// <summary>

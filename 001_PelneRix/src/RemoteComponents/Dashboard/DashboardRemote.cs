@@ -1,4 +1,3 @@
-using PelneRix.DataComponents;
 using PelneRix.Buffer;
 using PelneRix.Client;
 using PelneRix.Models;
@@ -23,7 +22,7 @@ namespace PelneRix.RemoteComponents.Dashboard
         //-------------------------------------------------------
         public List<Models.Dashboard> dashboards { get; private set; }
         //-------------------------------------------------------
-        public async override Task<(bool pSuccess, string pMessage)> initialize()
+        public async override Task<(bool, string)> initialize()
         {
             if (initialized)
                 return (false, "Already initialized.");
@@ -46,7 +45,7 @@ namespace PelneRix.RemoteComponents.Dashboard
                 var (lResult, lHandle, lResponses, lErrorMessage) = await client.simpleTransactionExecute(serverClass, serverContext, lRequests, lMessageTipes).ConfigureAwait(true);
                 remoteHandle = lHandle;
                 // Unlike the other remotes, a failure returns only the client error text.
-                if (lResult != ExecutionResult.reSuccess)
+                if (lResult != ExecutionResult.reOK)
                 {
                     return (false, lErrorMessage);
                 }

@@ -34,7 +34,7 @@ namespace PelneRix.RemoteComponents.DigitalDocument
             pInitBuffer.writeIntField(true,employeeId);
         }
         //--------------------------------------------------------
-        public async override Task<(bool pSuccess, string pMessage)> initialize()
+        public async override Task<(bool, string)> initialize()
         {
             if (initialized)
                 return (false, "Already initialized.");
@@ -49,7 +49,7 @@ namespace PelneRix.RemoteComponents.DigitalDocument
                 //RPC Connection
                 var (lResult, lHandle, lResponses, lErrorMessage) = await client.simpleTransactionExecute(serverClass, serverContext, lRequests, lMessageTipes).ConfigureAwait(true);
                 remoteHandle = lHandle;
-                if (lResult != ExecutionResult.reSuccess)
+                if (lResult != ExecutionResult.reOK)
                 {
                     // Unlike DigitalSignatureRemote this also guards against a null response
                     // array.
@@ -81,7 +81,7 @@ namespace PelneRix.RemoteComponents.DigitalDocument
             try
             {
                 (lTransactionResult, lResponses, lError) = await client.simpleTransactionExecute(remoteHandle, lRequests, lMessageTipes);
-                if (lTransactionResult != ExecutionResult.reSuccess)
+                if (lTransactionResult != ExecutionResult.reOK)
                 {
                     return (false, lError);
                 }
@@ -227,7 +227,7 @@ namespace PelneRix.RemoteComponents.DigitalDocument
             try
             {
                 (lTransactionResult, lResponses, lError) = await client.simpleTransactionExecute(remoteHandle, lRequests, lMessageTipes);
-                if (lTransactionResult != ExecutionResult.reSuccess)
+                if (lTransactionResult != ExecutionResult.reOK)
                 {
                     return (false, lError);
                 }
@@ -259,7 +259,7 @@ namespace PelneRix.RemoteComponents.DigitalDocument
             try
             {
                 (lTransactionResult, lResponses, lError) = await client.simpleTransactionExecute(remoteHandle, lRequests, lMessageTipes);
-                if (lTransactionResult != ExecutionResult.reSuccess)
+                if (lTransactionResult != ExecutionResult.reOK)
                 {
                     return (false, lError);
                 }

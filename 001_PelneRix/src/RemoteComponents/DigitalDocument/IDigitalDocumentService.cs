@@ -12,8 +12,8 @@ namespace PelneRix.RemoteComponents.DigitalDocument
         /// <summary>
         /// Each method fills or sends the given model.
         /// </summary>
-        Task<(bool success, string message)> getDigitalDocument(DigitalDocumentModel pDocumentModel);
-        Task<(bool success, string message)> saveDigitalDocument(DigitalDocumentModel pDocumentModel);
-        Task<(bool success, string message)> getEmployeeInformation(DigitalDocumentModel pDocumentModel);
+        Task<(bool pSuccess, string pMessage)> getDigitalDocument(DigitalDocumentModel pDocumentModel);
+        Task<(bool pSuccess, string pMessage)> saveDigitalDocument(DigitalDocumentModel pDocumentModel);
+        Task<(bool pSuccess, string pMessage)> getEmployeeInformation(DigitalDocumentModel pDocumentModel);
     }
 }

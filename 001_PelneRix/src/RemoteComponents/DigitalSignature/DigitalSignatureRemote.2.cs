@@ -32,7 +32,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
         //--------------------------------------------------------
      
         //--------------------------------------------------------
-        public async override Task<(bool pSuccess, string pMessage)> initialize()
+        public async override Task<(bool, string)> initialize()
         {
             // A second call reports failure rather than success, so callers must not treat false
             // here as a broken connection.
@@ -50,7 +50,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
                 var (lResult, lHandle, lResponses, lErrorMessage) = await client.simpleTransactionExecute(serverClass, serverContext, lRequests, lMessageTipes).ConfigureAwait(true);
                 // The handle is kept even when the result is not success.
                 remoteHandle = lHandle;
-                if (lResult != ExecutionResult.reSuccess)
+                if (lResult != ExecutionResult.reOK)
                 {
                     // The first response's first string field is used as the server's message when
                     // present, otherwise the client error text.
@@ -83,7 +83,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
             try
             {
                 (lTransactionResult, lResponses, lError) = await client.simpleTransactionExecute(remoteHandle, lRequests, lMessageTipes);
-                if (lTransactionResult != ExecutionResult.reSuccess)
+                if (lTransactionResult != ExecutionResult.reOK)
                 {
                     return (false, lError);
                 }
@@ -118,7 +118,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
             try
             {
                 (lTransactionResult, lResponses, lError) = await client.simpleTransactionExecute(remoteHandle, lRequests, lMessageTipes);
-                if (lTransactionResult != ExecutionResult.reSuccess)
+                if (lTransactionResult != ExecutionResult.reOK)
                 {
                     return (false, lError);
                 }
@@ -173,7 +173,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
             try
             {
                 (lTransactionResult, lResponses, lError) = await client.simpleTransactionExecute(remoteHandle, lRequests, lMessageTipes);
-                if (lTransactionResult != ExecutionResult.reSuccess)
+                if (lTransactionResult != ExecutionResult.reOK)
                 {
                     return (false, lError);
                 }

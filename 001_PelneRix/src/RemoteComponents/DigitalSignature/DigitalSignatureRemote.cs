@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using PelneRix.Buffer;
 using PelneRix.Client;
-using PelneRix.Diagnostics;
 using PelneRix.RemoteComponents.ApProvider;
 using PelneRix.RemoteComponents.DigitalSignature;
 using System;

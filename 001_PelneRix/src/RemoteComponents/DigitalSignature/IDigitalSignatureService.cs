@@ -7,8 +7,8 @@ namespace PelneRix.RemoteComponents.DigitalSignature
     /// </summary>
     public interface IDigitalSignatureService : IRemoteBaseComponentService
     {
-        Task<(bool success, string message)> deleteStoredSignature(DigitalSignatureModel pSignatureModel);
-        Task<(bool success, string message)> getStoredSignature(DigitalSignatureModel pSignatureModel);
-        Task<(bool success, string message)> saveStoredSignature(DigitalSignatureModel pSignatureModel);
+        Task<(bool pSuccess, string pMessage)> deleteStoredSignature(DigitalSignatureModel pSignatureModel);
+        Task<(bool pSuccess, string pMessage)> getStoredSignature(DigitalSignatureModel pSignatureModel);
+        Task<(bool pSuccess, string pMessage)> saveStoredSignature(DigitalSignatureModel pSignatureModel);
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PelneRix.Buffer;
 using PelneRix.Client;
-using PelneRix.Diagnostics;
 using System.Threading.Tasks;
 using PelneRix.Utils;
 using Xamarin.Forms;
@@ -98,7 +97,7 @@ namespace PelneRix.RemoteComponents.EmployeeSchedule
                 remoteHandle = transaction.Item2;
                 var responses = transaction.Item3;
                 var exceptMess = transaction.Item4;
-                if (execRes == ExecutionResult.reOk)
+                if (execRes == ExecutionResult.reOK)
                 {
                     var rec_infosListMySchedule = responses[1].buffer;
                     rec_infosListMySchedule.first();

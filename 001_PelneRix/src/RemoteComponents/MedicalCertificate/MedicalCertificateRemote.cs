@@ -1,6 +1,5 @@
 using PelneRix.Buffer;
 using PelneRix.Client;
-using PelneRix.Diagnostics;
 using PelneRix.RemoteComponents.ApProvider;
 using System;
 using System.Collections.Generic;
@@ -101,7 +100,7 @@ namespace PelneRix.RemoteComponents.MedicalCertificate
         {
             // Each call replaces the provider and its beforeInitialize subscription, so this runs
             // only while not yet initialized.
-            _provider = new ApProviderRemote(client, "AtestadosMobileProvider");
+            _provider = new ApProviderRemote(client, "AtestadosMobileProvider", serverContext);
             // The handler must be attached before initialize so the employee id and current key go
             // into the init buffer.
             _provider.beforeInitialize += provider_beforeInitialize;
@@ -192,7 +191,7 @@ namespace PelneRix.RemoteComponents.MedicalCertificate
             {
                 (lExecRes, _, lExceptMess) = await client.simpleTransactionExecute(_provider.remoteHandle, lRequests, lTrxInds).ConfigureAwait(true);
 
-                if (lExecRes != ExecutionResult.reOk)
+                if (lExecRes != ExecutionResult.reOK)
                 {
                     lResult = (false, lExceptMess);
                 }
@@ -229,7 +228,7 @@ namespace PelneRix.RemoteComponents.MedicalCertificate
             {
                 (var lExecRes, var lResponses, var lExceptMess) = await client.simpleTransactionExecute(_provider.remoteHandle, lRequests, lTrxInds).ConfigureAwait(true);
 
-                if (lExecRes != ExecutionResult.reOk)
+                if (lExecRes != ExecutionResult.reOK)
                 {
                     return (false, lExceptMess);
                 }

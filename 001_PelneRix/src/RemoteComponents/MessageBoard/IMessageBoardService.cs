@@ -13,13 +13,13 @@ namespace PelneRix.RemoteComponents.MessageBoard
         /// <summary>
         /// Marks message pIdMessage as read on the server.
         /// </summary>
-        Task<(bool success, string message)> sendMessageReadingReceipt(int pIdMessage, bool pContinueOnCapturedContext = false);
+        Task<(bool success, string errorMessage)> sendMessageReadingReceipt(int pIdMessage, bool pContinueOnCapturedContext = false);
         BindableBuffer timesheetPortletSummary { get; }
         BindableBuffer dashboardList { get; }
         int onboardingQty { get; }
         /// <summary>
         /// Refreshes onboardingQty.
         /// </summary>
-        Task<(bool success, string message)> getOnboardingQty();
+        Task<(bool success, string errorMessage)> getOnboardingQty();
     }
 }

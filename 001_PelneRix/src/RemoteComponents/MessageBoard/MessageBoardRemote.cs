@@ -39,12 +39,12 @@ namespace PelneRix.RemoteComponents.MessageBoard
 
             // Indices must match the names used in initialize when the timesheet values are copied
             // in.
-            timesheetPortletSummary.setFieldNameAndType(0, "sinal", RPCFieldType.fchar);
-            timesheetPortletSummary.setFieldNameAndType(1, "value", RPCFieldType.fchar);
-            timesheetPortletSummary.setFieldNameAndType(2, "isVisible", RPCFieldType.fbool);
-            timesheetPortletSummary.setFieldNameAndType(3, "idMonth", RPCFieldType.fint);
-            timesheetPortletSummary.setFieldNameAndType(4, "month", RPCFieldType.fchar);
-            timesheetPortletSummary.setFieldNameAndType(5, "year", RPCFieldType.fint);
+            timesheetPortletSummary.setFieldNameAndType(0, "sinal", RPCFieldType.dtString);
+            timesheetPortletSummary.setFieldNameAndType(1, "value", RPCFieldType.dtString);
+            timesheetPortletSummary.setFieldNameAndType(2, "isVisible", RPCFieldType.dtBoolean);
+            timesheetPortletSummary.setFieldNameAndType(3, "idMonth", RPCFieldType.dtInteger);
+            timesheetPortletSummary.setFieldNameAndType(4, "month", RPCFieldType.dtString);
+            timesheetPortletSummary.setFieldNameAndType(5, "year", RPCFieldType.dtInteger);
 
             _workArea = pWorkArea;
         }
@@ -55,25 +55,25 @@ namespace PelneRix.RemoteComponents.MessageBoard
         // records buffer field definitions.
         private void initializeRecordsBuffer()
         {
-            recordsBuffer.setFieldNameAndType(0,  "cdiMural",               RPCFieldType.finteger);
-            recordsBuffer.setFieldNameAndType(1,  "dsbFoto",                RPCFieldType.flongChar);
-            recordsBuffer.setFieldNameAndType(2,  "dtdExibicaoInicio",      RPCFieldType.fdtime);
-            recordsBuffer.setFieldNameAndType(3,  "oplReciboLeitura",       RPCFieldType.flogical);
-            recordsBuffer.setFieldNameAndType(4,  "cdiNivelEstrutura",      RPCFieldType.finteger);
-            recordsBuffer.setFieldNameAndType(5,  "dssMuralAviso",          RPCFieldType.fchar);
-            recordsBuffer.setFieldNameAndType(6,  "dssTextoMural",          RPCFieldType.fchar);
-            recordsBuffer.setFieldNameAndType(7,  "cdiObjetoLinkado",       RPCFieldType.finteger);
-            recordsBuffer.setFieldNameAndType(8,  "cosParametroGenerico",   RPCFieldType.fchar);
-            recordsBuffer.setFieldNameAndType(9,  "dssObjeto",              RPCFieldType.fchar);
-            recordsBuffer.setFieldNameAndType(10, "oplWTF",                 RPCFieldType.flogical);
-            recordsBuffer.setFieldNameAndType(11, "cdiTipoMuralAviso",      RPCFieldType.fint);
-            recordsBuffer.setFieldNameAndType(12, "dssLink",                RPCFieldType.fchar);
-            recordsBuffer.setFieldNameAndType(13, "dssNomeClasse",          RPCFieldType.fchar);
-            recordsBuffer.setFieldNameAndType(14, "nuiChave",               RPCFieldType.fint);
-            recordsBuffer.setFieldNameAndType(15, "dssHtmlTextMural",       RPCFieldType.fchar);
+            recordsBuffer.setFieldNameAndType(0,  "cdiMural",               RPCFieldType.dtInteger);
+            recordsBuffer.setFieldNameAndType(1,  "dsbFoto",                RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(2,  "dtdExibicaoInicio",      RPCFieldType.dtDateTime);
+            recordsBuffer.setFieldNameAndType(3,  "oplReciboLeitura",       RPCFieldType.dtBoolean);
+            recordsBuffer.setFieldNameAndType(4,  "cdiNivelEstrutura",      RPCFieldType.dtInteger);
+            recordsBuffer.setFieldNameAndType(5,  "dssMuralAviso",          RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(6,  "dssTextoMural",          RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(7,  "cdiObjetoLinkado",       RPCFieldType.dtInteger);
+            recordsBuffer.setFieldNameAndType(8,  "cosParametroGenerico",   RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(9,  "dssObjeto",              RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(10, "oplWTF",                 RPCFieldType.dtBoolean);
+            recordsBuffer.setFieldNameAndType(11, "cdiTipoMuralAviso",      RPCFieldType.dtInteger);
+            recordsBuffer.setFieldNameAndType(12, "dssLink",                RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(13, "dssNomeClasse",          RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(14, "nuiChave",               RPCFieldType.dtInteger);
+            recordsBuffer.setFieldNameAndType(15, "dssHtmlTextMural",       RPCFieldType.dtString);
             // Not filled from the server row; it is set from the icon table after each record is
             // copied.
-            recordsBuffer.setFieldNameAndType(16, "cosIconeMural",          RPCFieldType.fchar);
+            recordsBuffer.setFieldNameAndType(16, "cosIconeMural",          RPCFieldType.dtString);
         }
 
         // icons codes buffer field definition.
@@ -127,14 +127,14 @@ namespace PelneRix.RemoteComponents.MessageBoard
             // Field names are applied after the copy, so the first two columns are always read as
             // id and descr.
             dashboardList.copyFromBuffer(pData, true);
-            dashboardList.setFieldNameAndType(0, "id", RPCFieldType.finteger);
-            dashboardList.setFieldNameAndType(1, "descr", RPCFieldType.fchar);
+            dashboardList.setFieldNameAndType(0, "id", RPCFieldType.dtInteger);
+            dashboardList.setFieldNameAndType(1, "descr", RPCFieldType.dtString);
         }
         #endregion
 
         #region Public Functions
 
-        public override async Task<(bool success, string errorMessage)> initialize()
+        public override async Task<(bool, string)> initialize()
         {
             if (initialized)
                 return (false, "Already initialized.");
@@ -166,7 +166,7 @@ namespace PelneRix.RemoteComponents.MessageBoard
 
                 remoteHandle = handle;
 
-                if (result == ExecutionResult.OK)
+                if (result == ExecutionResult.reOK)
                 {
                     // Length checks keep a shorter reply from throwing; missing parts are left
                     // empty, and a missing onboarding count becomes 0.
@@ -334,7 +334,7 @@ namespace PelneRix.RemoteComponents.MessageBoard
                 requests_ = requests__;
                 resultString = resultString_;
 
-                if (result == ExecutionResult.OK)
+                if (result == ExecutionResult.reOK)
                 {
                     // The returned buffer belongs to the terminated transaction, and callers read
                     // it only by field position.

@@ -12,11 +12,11 @@ namespace PelneRix.RemoteComponents.MyPendingElections
         /// <summary>
         /// pGridHandle identifies the grid row set the vote belongs to.
         /// </summary>
-        Task<(bool success, string message)> setConfirmVoteAsync(MyPendingElectionsModel pMyPendingElections, uint pGridHandle);
-        Task<(bool success, string message)> setUndoVoteAsync(uint pGridHandle);
+        Task<(bool success, string errorMessage)> setConfirmVoteAsync(MyPendingElectionsModel pMyPendingElections, uint pGridHandle);
+        Task<(bool success, string errorMessage)> setUndoVoteAsync(uint pGridHandle);
         /// <summary>
         /// The dates are passed as strings and in the form the server expects.
         /// </summary>
-        Task<(bool success, string message)> getListElectionsPendingVotingAsync(string pStartDateForVoting, string pDeadlineForVoting);
+        Task<(bool success, string errorMessage)> getListElectionsPendingVotingAsync(string pStartDateForVoting, string pDeadlineForVoting);
     }
 }

@@ -28,7 +28,7 @@ namespace PelneRix.RemoteComponents.MyPendingElections
             EmployeeId = pClient.employeeId;
         }
 
-        public override async Task<(bool success, string errorMessage)> initialize()
+        public override async Task<(bool, string)> initialize()
         {
             if (initialized)
                 return (false, "Already initialized.");
@@ -113,7 +113,7 @@ namespace PelneRix.RemoteComponents.MyPendingElections
 
                 remoteHandle = handle;
 
-                if (result == ExecutionResult.OK)
+                if (result == ExecutionResult.reOK)
                 {
                     // Results for getCandidatasVotacao come back at the same index as in the
                     // request array, here 1.

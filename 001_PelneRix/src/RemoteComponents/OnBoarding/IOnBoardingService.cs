@@ -47,14 +47,12 @@ namespace PelneRix.RemoteComponents.OnBoarding
     {
         List<InformationGroup> informationGroupsList { get; }
         List<Information> informationList { get; }
-        List<InformationFile> informationFileList { get; }
         List<InformationDetail> informationDetailsList { get; }
         List<InformationTeamMember> informationTeamMembersList { get; }
         /// <summary>
         /// Only items of group pIdInformationGroup are loaded.
         /// </summary>
         Task<(bool success, string message)> getInformationsList(int pIdInformationGroup);
-        Task<(bool success, string message)> getinformationFilesList();
         Task<(bool success, string message)> getInformationDetailsList(int pIdInformation);
         Task<(bool success, string message)> getInformationTeamMembersList();
         /// <summary>

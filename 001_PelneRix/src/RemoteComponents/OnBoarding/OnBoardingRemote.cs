@@ -68,7 +68,7 @@ namespace PelneRix.RemoteComponents.OnBoarding
                 RequestPair[] responses = result.Item3;
                 string message = result.Item4;
 
-                if (execResult == ExecutionResult.Ok)
+                if (execResult == ExecutionResult.reOK)
                 {
                     RPCBuffer buffer = responses[1].buffer;
                     buffer.first();

@@ -19,17 +19,17 @@ namespace PelneRix.RemoteComponents.Payslip
         /// <summary>
         /// pLpcProcess selects the payroll process. The lpcOption returned goes with the dates.
         /// </summary>
-        Task<(int lpcOption, List<PayslipAvailableDate> availableDatesList)> getAvailableDates(int pLpcProcess, int pYear);
-        Task<(bool success, string message, PayslipInfo payslipInfo)> getPayslipValues(int pPaymentId);
-        Task<(bool success, string message, PayslipInfoSpecial payslipInfo)> getPayslipSpecialValues(int pPaymentId);
-        Task<(bool success, string message, List<string> companyInfo)> getCompanyInfo();
+        Task<(int firstDateId, List<PayslipAvailableDate> availableDates)> getAvailableDates(int pLpcProcess, int pYear);
+        Task<(bool result, string message, PayslipInfo payslipInfo)> getPayslipValues(int pPaymentId);
+        Task<(bool result, string message, PayslipInfoSpecial payslipInfo)> getPayslipSpecialValues(int pPaymentId);
+        Task<(bool result, string message, List<string> companyInfo)> getCompanyInfo();
         /// <summary>
         /// Range of years for the process, used to bound getAvailableDates.
         /// </summary>
-        Task<(int minYear, int maxYear)> getYearInterval(int pLpcProcess);
+        Task<(int first, int last)> getYearInterval(int pLpcProcess);
         /// <summary>
         /// Returns the payslip as PDF bytes.
         /// </summary>
-        Task<(bool success, string message, byte[] pdf)> getPdfStream(int pLpcProcess, int pPaymentId);
+        Task<(bool result, string message, byte[] Value)> getPdfStream(int pLpcProcess, int pPaymentId);
     }
 }

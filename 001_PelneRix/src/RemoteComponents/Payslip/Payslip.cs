@@ -389,7 +389,7 @@ namespace PelneRix.RemoteComponents.Payslip
       };
     }
 
-    public async override Task<(bool result, string message)> initialize()
+    public async override Task<(bool, string)> initialize()
     {
       if (initialized)
         return (false, "Already initialized.");
@@ -403,7 +403,7 @@ namespace PelneRix.RemoteComponents.Payslip
           = await client.simpleTransactionExecute(serverClass, serverContext, lRequest, lValidOp);
 
         this.remoteHandle = remoteHandle;
-        if (executionResult == ExecutionResult.Success)
+        if (executionResult == ExecutionResult.reOK)
         {
           // The second request's buffer holds the LPC process list returned by opQueryLpcProcess.
           availableLpcProcess = requests[1].buffer;

@@ -22,17 +22,17 @@ namespace PelneRix.RemoteComponents.PersonalData
         int workflowFormId { get; set; }
 
 
-        Task<(bool success, string message)> initialize();
+        Task<(bool result, string message)> initialize();
         /// <summary>
         /// Puts the provider into insert mode before the fields are filled in.
         /// </summary>
         void startInsertState();
         RPCBuffer getHeaderInfo();
         RPCRecord getCurrentRecord();
-        Task<(bool success, string message)> terminate();
+        Task<(bool result, string message)> terminate();
         /// <summary>
         /// Posts the record currently being inserted.
         /// </summary>
-        Task<(bool success, string message)> sendRequest();
+        Task<(bool result, string message)> sendRequest();
     }
 }

@@ -102,7 +102,7 @@ namespace PelneRix.RemoteComponents.PersonalData
 
       // The result of the first record fetch becomes the result of the whole initialization.
       var result = await _provider.getFirstRecord();
-      loadResult = result.result;
+      loadResult = result.success;
       loadMessage = result.message;
       return (loadResult, loadMessage);
 

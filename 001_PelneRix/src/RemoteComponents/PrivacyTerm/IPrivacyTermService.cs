@@ -7,6 +7,6 @@ namespace PelneRix.RemoteComponents.PrivacyTerm
     /// </summary>
     public interface IPrivacyTermService : IRemoteBaseComponentService
     {
-        Task<(bool success, string message)> setAcceptPrivacyTermsAsync(uint pHandle);
+        Task<(bool result, string message)> setAcceptPrivacyTermsAsync(uint pHandle);
     }
 }

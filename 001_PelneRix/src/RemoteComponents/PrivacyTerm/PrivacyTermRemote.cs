@@ -22,7 +22,7 @@ namespace PelneRix.RemoteComponents.PrivacyTerm
     /// Opens the remote session with one insert request; a second call returns false without
     /// contacting the server.
     /// </summary>
-    public async override Task<(bool result, string message)> initialize()
+    public async override Task<(bool, string)> initialize()
     {
       if (initialized)
         return (false, "Already initialized.");
@@ -40,7 +40,7 @@ namespace PelneRix.RemoteComponents.PrivacyTerm
         // The handle is stored even when execution fails, so a later terminate can still release
         // it.
         this.remoteHandle = remoteHandle;
-        if (executionResult == ExecutionResult.Success)
+        if (executionResult == ExecutionResult.reOK)
         {
           initialized = true;
           return (true, "");

@@ -37,7 +37,7 @@ namespace PelneRix.RemoteComponents.Process
             fetchInterval = pFetchInterval;
         }
 
-        public override async Task<(bool result, string message)> initialize()
+        public override async Task<(bool, string)> initialize()
         {
             if (initialized) return (false, "Already initialized.");
             try

@@ -53,7 +53,7 @@ namespace PelneRix.RemoteComponents.Report
         }
 
 
-        public override async Task<(bool result, string message)> initialize()
+        public override async Task<(bool, string)> initialize()
         {
             if (initialized) return (false, "Already initialized");
             try
@@ -72,7 +72,7 @@ namespace PelneRix.RemoteComponents.Report
                 var result = await client.simpleTransactionExecute(serverClass, serverContext, requests, responses);
                 var (executionResult, pRef, responsePairs, execError) = result;
                 remoteHandle = pRef;
-                if (executionResult == ExecutionResult.success)
+                if (executionResult == ExecutionResult.reOK)
                 {
                     fillParametersBuffer(responsePairs[1].buffer);
                     initialized = true;

@@ -30,13 +30,13 @@ namespace PelneRix.RemoteComponents.SpoolManager
         /// <summary>
         /// Fills reportsAvailable.
         /// </summary>
-        Task<(bool success, string message)> getReportList();
+        Task<(bool result, string message)> getReportList();
         /// <summary>
         /// Writes into pOutput, which the caller owns and disposes. pProgress receives the current
         /// task and its position.
         /// </summary>
-        Task<(bool success, string message)> downloadReport(PrintFileInfo pReport, TargetConversion pTargetConversion,
-                                                            Stream pOutput,  IProgress<(string task, double pos)> pProgress);
-        Task<(bool success, string message)> deleteReport(string pReportId);
+        Task<(bool result, string message)> downloadReport(PrintFileInfo pReport, TargetConversion pTargetConversion,
+                                                            Stream pOutput,  IProgress<(string, double)> pProgress);
+        Task<(bool result, string message)> deleteReport(string pReportId);
     }
 }

@@ -66,7 +66,7 @@ namespace PelneRix.RemoteComponents.SpoolManager
         /// Creates the remote instance and performs the first request in a single round trip. A
         /// second call returns false and does not reconnect.
         /// </summary>
-        public override async Task<(bool result, string message)> initialize()
+        public override async Task<(bool, string)> initialize()
         {
             if (initialized) return (false, "Already initialized.");
             try
@@ -81,7 +81,7 @@ namespace PelneRix.RemoteComponents.SpoolManager
                 // The handle is stored even when execution fails, so later calls on this object
                 // reuse whatever reference the server returned.
                 remoteHandle = pRef;
-                if (executionResult == ExecutionResult.success)
+                if (executionResult == ExecutionResult.reOK)
                 {
                     initialized = true;
                     return (true, "");
@@ -156,7 +156,7 @@ namespace PelneRix.RemoteComponents.SpoolManager
             var (exec, downloaderHandle, response, error) = await client.simpleTransactionExecute("MobileReportDownloader", serverContext, request, responses);
             // A zero handle counts as failure even when execution reports success, because the
             // download step needs a live downloader instance.
-            if (exec == ExecutionResult.success && downloaderHandle > 0)
+            if (exec == ExecutionResult.reOK && downloaderHandle > 0)
             {
                 if (response[0].message != responses[0])
                     return (false, "Invalid message.", 0);

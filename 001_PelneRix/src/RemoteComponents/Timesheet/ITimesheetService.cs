@@ -18,20 +18,20 @@ namespace PelneRix.RemoteComponents.Timesheet
         /// <summary>
         /// Also returns the first year and month that have data.
         /// </summary>
-        Task<(int firstYear, int firstMonth, List<DateTime>availableDates)> getAvailableDates();
+        Task<(int initYear, int initMonth, List<DateTime> availableDates)> getAvailableDates();
         /// <summary>
         /// Pass true to load availableDates during initialization.
         /// </summary>
-        Task<(bool success, string message)> initialize(bool pGetAvailableDates);
+        Task<(bool success, string errorMessage)> initialize(bool pGetAvailableDates);
         /// <summary>
         /// pMonth and pYear select the month to load.
         /// </summary>
-        Task<(bool success, string message, TimesheetValues values)> getAppointmentValues(int pYear, int pMonth);
+        Task<(bool success, string errorMessage, TimesheetValues appointmentValues)> getAppointmentValues(int pYear, int pMonth);
         /// <summary>
         /// pPunchId identifies one day's punch.
         /// </summary>
-        Task<(bool success, string message, RPCBuffer details)> getDayDetails(int pPunchId);
-        Task<(bool success, string message, RPCBuffer events)> getCustomEvents(int pYear, int pMonth);
-        Task<(bool success, string message, RPCBuffer justification)> getJustificationId(int pPunchId);
+        Task<(bool success, string errorMessage, RPCBuffer details)> getDayDetails(int pPunchId);
+        Task<(bool success, string errorMessage, RPCBuffer customMarklings)> getCustomEvents(int pYear, int pMonth);
+        Task<(bool success, string errorMessage, RPCBuffer justificationId)> getJustificationId(int pPunchId);
     }
 }

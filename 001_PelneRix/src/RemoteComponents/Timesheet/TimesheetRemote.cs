@@ -76,7 +76,7 @@ namespace PelneRix.RemoteComponents.Timesheet
             return (availableDates[0].Year, availableDates[0].Month, availableDates);
         }
 
-        public override Task<(bool success, string errorMessage)> initialize()
+        public override Task<(bool, string)> initialize()
         {
             return initialize(true);
         }
@@ -135,7 +135,7 @@ namespace PelneRix.RemoteComponents.Timesheet
                 // attempt.
                 remoteHandle = handle;
 
-                if (result != ExecutionResult.STATE_CONTINUE)
+                if (result != ExecutionResult.reOK)
                 {
                     // A failure reply carries its text in field 0 of the first returned message;
                     // with no messages, the platform error is used.

@@ -44,15 +44,15 @@ namespace PelneRix.RemoteComponents.VacationRequest
     List<StatusPeriod> statusPeriods { get; }
     List<BalanceItemDetail> balanceDaysInfo { get; }
     int workflowFormId { get; set; }
-    Task<(bool Success, string resultMessage)> initialize();
-    Task<(bool Success, string resultMessage)> setRestPeriod(int pRestPeriodId);
+    Task<(bool success, string errorMessage)> initialize();
+    Task<(bool success, string errorMessage)> setRestPeriod(int pRestPeriodId);
     /// <summary>
     /// The balance depends on how many periods are passed in, so it is asked for again whenever a
     /// period is added or removed.
     /// </summary>
-    Task<(bool Success, string resultMessage, double Balance)> getBalance(int pPeriodsAdded);
-    Task<(bool Success, string resultMessage)> loadBalanceDetailsList();
-    Task<(bool Success, string resultMessage)> getCurrentPeriodInfo();
+    Task<(bool success, string errorMessage, double dias)> getBalance(int pPeriodsAdded);
+    Task<(bool success, string errorMessage)> loadBalanceDetailsList();
+    Task<(bool success, string errorMessage)> getCurrentPeriodInfo();
     double getInitialBalance();
     string getInitialRestPeriod();
     /// <summary>
@@ -61,7 +61,7 @@ namespace PelneRix.RemoteComponents.VacationRequest
     void startInsertState();
     RPCBuffer getHeaderInfo();
     RPCRecord getCurrentRecord();
-    Task<(bool Success, string resultMessage)> terminate();
-    Task<(bool Success, string resultMessage)> sendRequest();
+    Task<(bool success, string errorMessage)> terminate();
+    Task<(bool success, string errorMessage)> sendRequest();
   }
 }

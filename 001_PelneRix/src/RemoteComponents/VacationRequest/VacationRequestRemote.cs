@@ -1,7 +1,6 @@
 using PelneRix.Buffer;
 using PelneRix.Client;
 using PelneRix.Models;
-using PelneRix.Models.Authentication;
 using PelneRix.RemoteComponents.ApProvider;
 using PelneRix.Utils;
 using System;
@@ -241,7 +240,7 @@ namespace PelneRix.RemoteComponents.VacationRequest
                 uint[] responses = { evGetStatusPeriods, evCurrentPeriodInfo };
                 var (result, mpRequests, platformSpecificError) = await client.simpleTransactionExecute(
                     _provider.remoteHandle, requests, responses);
-                if (result != ExecutionResult.STATE_CONTINUE)
+                if (result != ExecutionResult.reOK)
                 {
                     return (false, platformSpecificError);
                 }
@@ -327,7 +326,7 @@ namespace PelneRix.RemoteComponents.VacationRequest
         /// </summary>
         private async Task<(bool success, string errorMessage)> initializeInspector()
         {
-            _provider = new ApProviderRemote(client, "SolicitacaoFeriasProvider");
+            _provider = new ApProviderRemote(client, "SolicitacaoFeriasProvider", "");
             _provider.beforeInitialize += provider_beforeInitialize;
             var (success, errorMessage) = await _provider.initialize();
             if (!success)

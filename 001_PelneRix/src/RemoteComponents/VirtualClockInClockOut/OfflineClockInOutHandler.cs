@@ -124,7 +124,7 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
                                                                                                 new uint[] { 1896050954u },
                                                                                                 -1);
 
-                        if (execResult == ExecutionResult.reSuccess)
+                        if (execResult == ExecutionResult.reOK)
                             await _entryStorage.deleteList(LstEntry);
                     }
                 }
@@ -132,7 +132,7 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
                 {
                     // The transaction is closed only when it was opened successfully; on the
                     // remote path execResult stays unsuccessful, so nothing is terminated.
-                    if (execResult == ExecutionResult.reSuccess)
+                    if (execResult == ExecutionResult.reOK)
                         await _client.transactionTerminate(handle);
                 }
 

@@ -141,7 +141,7 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
 
                 var (result, receivedRemote, receivedRequests, message) = await client.simpleTransactionExecute(serverClass, serverContext, requests, DEFAULT_EXPECTED_MSG);
                 // A zero handle is treated as failure even when the result reports success.
-                if (result == ExecutionResult.reSuccess && receivedRemote > 0)
+                if (result == ExecutionResult.reOK && receivedRemote > 0)
                 {
                     remoteHandle = receivedRemote;
 
@@ -187,7 +187,7 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
                 var (result, receivedRequests, message) = await client.simpleTransactionExecute(remoteHandle,
                                                                                              new RequestPair[] { getClockTimeRequest() },
                                                                                              DEFAULT_EXPECTED_MSG);
-                if (result == ExecutionResult.reSuccess)
+                if (result == ExecutionResult.reOK)
                 {
                     receivedRequests[0].buffer.first();
                     lastClockTime = receivedRequests[0].buffer.fieldAsDateTime[0];

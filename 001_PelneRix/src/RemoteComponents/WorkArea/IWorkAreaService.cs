@@ -4,7 +4,7 @@ namespace PelneRix.RemoteComponents.WorkArea
 {
   public interface IWorkAreaService: IRemoteBaseComponentService
   {
-    PelneRix.WorkArea.WorkArea workArea { get; }
+    WorkArea workArea { get; }
     int interfaceWebId { get; set; }
 
 

@@ -56,7 +56,7 @@ namespace PelneRix.RemoteComponents.WorkArea
             try
             {
                 var (result, resRequests, message) = await client.simpleTransactionExecute(remoteHandle, requests.ToArray(), getExpectedMessages());
-                if (result == ExecutionResult.reSuccess)
+                if (result == ExecutionResult.reOK)
                 {
                     // Replies are matched to children by index, so children must not change
                     // between building the requests and reading the results.
@@ -115,7 +115,7 @@ namespace PelneRix.RemoteComponents.WorkArea
                 // The handle is stored even on failure, before the result is checked.
                 remoteHandle = remote;
                 receivedRequests = resRequests;
-                if (result == ExecutionResult.reSuccess)
+                if (result == ExecutionResult.reOK)
                 {
                     initialized = true;
                     // One record would be only the root, which WorkArea refuses, so at least two

@@ -17,6 +17,10 @@ namespace PelneRix.RemoteComponents.Workflow
     /// The returned buffer may be shared from a cache, so the caller must not dispose it.
     /// </summary>
     Task<(bool isOk, string err, RPCBuffer? transactions)> getWorkflowTransactions(int pWorkflowEntryId);
+    /// <summary>
+    /// A null transaction means the entry has no approval transaction.
+    /// </summary>
+    Task<(bool isOk, string error, WorkflowTransactionInfo? approvalTransaction)> getApprovalTransaction(int pWorkflowEntryId);
 
   }
 

@@ -22,7 +22,7 @@ namespace PelneRix.RemoteComponents.Workflow
     bool checkConsistencyOnInsert { get; }
     int BaseFieldIndex { get; }
 
-    Task<(bool Success, string resultMessage, RPCBuffer transactions)> getWorkflowTransactions();
+    Task<(bool success, string error, RPCBuffer buffer)> getWorkflowTransactions();
     /// <summary>
     /// This re-evaluates the fields that depend on fieldIdx when its value changes at stepId, and
     /// returns the buffer of changed fields.
@@ -31,13 +31,13 @@ namespace PelneRix.RemoteComponents.Workflow
     /// <summary>
     /// The attachment list comes back together with the success flag.
     /// </summary>
-    Task<(bool Success, List<FileItem> attachments)> GetCountAttachments();
-    Task<(bool Success, string resultMessage, RPCBuffer result)> GetScope();
-    Task<(bool Success, string resultMessage)> executeWorkflowTransaction(int pTransactionId, string pRemarks, string pSignature);
-    Task<(bool Success, MemoryStream result)> DownloadAttachment(FileItem file);
+    Task<(bool ok, List<FileItem> attachments)> GetCountAttachments();
+    Task<(bool success, string error, RPCBuffer buffer)> GetScope();
+    Task<(bool success, string error)> executeWorkflowTransaction(int pTransactionId, string pRemarks, string pSignature);
+    Task<(bool ok, MemoryStream mem)> DownloadAttachment(FileItem file);
     Task<bool> DeleteAttachment(FileItem file);
-    Task<(bool Success, RPCBuffer originalValues)> loadOriginalValues();
-    Task<(bool Success, string resultMessage)> showPriorValues(int etapaWF);
+    Task<(bool success, RPCBuffer buffer)> loadOriginalValues();
+    Task<(bool success, string error)> showPriorValues(int etapaWF);
     Task<(bool Success, string resultMessage)> GetWorkFlowViewFields(RPCBuffer buffer);
   }
 }

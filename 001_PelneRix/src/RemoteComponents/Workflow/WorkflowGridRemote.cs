@@ -86,7 +86,7 @@ namespace PelneRix.RemoteComponents.Workflow
                     new RequestPair(1896050693U, transactionBuffer)
             };
             var (exec, successMsg, errorMsg) = await client.simpleTransactionExecute(remoteHandle, requestBuffers, RPC_RESPONSE_MESSAGES, -1);
-            result = exec != ExecutionResult.ExecutionOk
+            result = exec != ExecutionResult.reOK
               ? (false, errorMsg)
               : successMsg[1].message == 1896050693U ? (true, "") : (false, "Invalid message returned while executing transaction.");
           }

@@ -1,7 +1,7 @@
 using PelneRix.Buffer;
 using PelneRix.Client;
 using PelneRix.Models;
-using PelneRix.RemoteComponents.BrimeRia;
+using PelneRix.RemoteComponents.ApProvider;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +16,7 @@ namespace PelneRix.RemoteComponents.Workflow
     /// vacation settings, child forms and extra flags during initialize. It also fetches original
     /// values and scope, runs transactions through the owning grid, and handles attachments.
     /// </summary>
-    public class WorkflowInspectorRemote : BrimeRiaRemote, IWorkflowInspectorService
+    public class WorkflowInspectorRemote : ApProviderRemote, IWorkflowInspectorService
     {
         /// <summary>
         /// Some replies come back under the same id as the request, others under a different one.
@@ -179,7 +179,7 @@ namespace PelneRix.RemoteComponents.Workflow
 
             // The reply is parsed only when the call succeeded and a handle now exists. Otherwise
             // the failure text from the transport is returned.
-            if (result == ExecutionResult.erOk && remoteHandle.isValidRemoteHandle())
+            if (result == ExecutionResult.reOK && remoteHandle.isValidRemoteHandle())
             {
                 var (ok, msg) = handleWorkflowFieldPermissionReturn(reqs[0]);
                 return (ok, msg);
@@ -222,7 +222,7 @@ namespace PelneRix.RemoteComponents.Workflow
         /// Handles replies in the same order the requests were queued and stops at the first
         /// failure. Child forms are handled last, so their result is the final outcome.
         /// </summary>
-        protected override (bool success, string error) handleInitializeReturn(RequestPair[] pRequestPairs)
+        protected override (bool, string) handleInitializeReturn(RequestPair[] pRequestPairs)
         {
             var (ok, error) = base.handleInitializeReturn(pRequestPairs);
 

@@ -20,6 +20,21 @@ namespace PelneRix.RemoteComponents.Workflow
 		wttCancellationWithProcess = 11,
 		wttResponsibilityTransfer = 12,
 		wttResponsibilityTransferAutomatic = 13,
-		wttTransferWithProfileAccess = 14
+		wttTransferWithProfileAccess = 14,
+		// The names the icon table (WorkflowConsts) gives the same codes, in the same order.
+		wttDraftSave = 0,
+		wttReprove = 2,
+		wttReproveSilent = 3,
+		wttQuery = 4,
+		wttSuspend = 5,
+		wttSuspendForever = 6,
+		wttSendTo = 7,
+		wttSuspendFlow = 8,
+		wttSubTransaction = 9,
+		wttRestart = 10,
+		wttRestore = 11,
+		wttIncludeUser = 12,
+		wttRemoveUser = 13,
+		wttUnknown = 14
 	}
 }

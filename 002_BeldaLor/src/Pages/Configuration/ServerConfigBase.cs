@@ -48,8 +48,8 @@ namespace BeldaLor.Pages.Configuration
 
 					var (mResult, mMsg) = await App.client.serverConnect();
 
-					if (mResult == ExecutionResult.Success || 
-					    (mResult != ExecutionResult.Success && checkCanTryLoginByMesage(mMsg)) )
+					if (mResult == ExecutionResult.reOK || 
+					    (mResult != ExecutionResult.reOK && checkCanTryLoginByMesage(mMsg)) )
 					{
 						if (await SenhaAtivacao(true, "") && _viewModel.firstConnect)
 						{
@@ -100,7 +100,7 @@ namespace BeldaLor.Pages.Configuration
 					}
 					else
 					{
-						if( mResult == ExecutionResult.ConnError && await App.client.isOldMobile() )
+						if( mResult == ExecutionResult.reCommError && await App.client.isOldMobile() )
 						{
 							App.client.serverAddress = App.webDispatcherBaseUrl;
 
@@ -217,20 +217,20 @@ namespace BeldaLor.Pages.Configuration
 
 					var (mResult, _) = await App.client.serverConnect();
 
-					if( mResult == ExecutionResult.ProtocolError )
+					if( mResult == ExecutionResult.reCommError )
 					{
 						App.client.serverAddress = "http://" + _viewModel.serverAddress;
 
 						(mResult, _) = await App.client.serverConnect();
 
-						if( mResult == ExecutionResult.Success )
+						if( mResult == ExecutionResult.reOK )
 						{
 							await App.client.serverDisconnect();
 
 							_viewModel.serverAddress = "http://" + _viewModel.serverAddress;
 						}
 					}
-					else if( mResult == ExecutionResult.Success )
+					else if( mResult == ExecutionResult.reOK )
 					{
 						await App.client.serverDisconnect();
 

@@ -93,10 +93,10 @@ namespace BeldaLor.Pages.Configuration {
                 return new LockByPassword(ConfigSenha, async (Senha) => {
                     // Invalid is only a placeholder. The check below passes when the client was
                     // already connected or when this reconnect attempt succeeds.
-                    ExecutionResult connection = ExecutionResult.Invalid;
+                    ExecutionResult connection = ExecutionResult.reError;
                     if (!App.client.connected)
                         connection = (await App.client.serverConnect("")).Item1;
-                    if (App.client.connected || connection.Equals(ExecutionResult.Success)) {
+                    if (App.client.connected || connection.Equals(ExecutionResult.reOK)) {
                         _appProps.TryGetValue("KioskModeLogin", out var KioskUser);
                         _appProps.TryGetValue("tenantName", out var tenantName);
                         try {

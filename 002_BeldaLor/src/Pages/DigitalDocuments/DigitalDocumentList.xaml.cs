@@ -139,7 +139,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                                                                                         new RequestPair[] { new RequestPair(1896153611u, buffer) },
                                                                                         new uint[] { 1896153611u },
                                                                                         -1);
-            if (result == ExecutionResult.execSuccessful)
+            if (result == ExecutionResult.reOK)
             {
                 // The three booleans of the reply are read by position: 0 image, 1 text, 2 app.
                 // They are only assigned on success; otherwise the defaults remain.

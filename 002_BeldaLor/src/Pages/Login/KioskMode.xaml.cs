@@ -362,7 +362,7 @@ namespace BeldaLor.Pages.Login
 			{
 				var (ExecRes, _, _) = await App.client.serverConnect("");
 
-				if (!_KioskOnline && ExecRes == ExecutionResult.erOK)
+				if (!_KioskOnline && ExecRes == ExecutionResult.reOK)
 					DoLogin();
 			}
 			catch
@@ -385,7 +385,7 @@ namespace BeldaLor.Pages.Login
 
 					(ExecutionResult ExecRes, RequestPair[] Responses, _) =
 						await App.client.simpleTransactionExecute(_HwdKiosk, Requests, new uint[] { 1895936001u }, -1);
-					if (ExecRes != ExecutionResult.erOK)
+					if (ExecRes != ExecutionResult.reOK)
 					{
 						this._KioskOnline = false;
 						return;
@@ -510,7 +510,7 @@ namespace BeldaLor.Pages.Login
 								(ExecutionResult ExecRes, RequestPair[] Responses, string RetErrorString) =
 									await App.client.simpleTransactionExecute(_HwdKiosk, Requests, new uint[] { (uint)ApCommands.vc1p_VirtualClockPunch }, -1);
 
-								if (ExecRes != ExecutionResult.erOK)
+								if (ExecRes != ExecutionResult.reOK)
 								{
 									PunchOk = false;
 									PunchMessage = RetErrorString;

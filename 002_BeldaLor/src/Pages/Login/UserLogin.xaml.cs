@@ -182,7 +182,7 @@ namespace BeldaLor.Pages.Login
 				if (_viewModel.hasInternet)
 				{
 					ExecutionResult serverResult = (await App.client.serverConnect(_appProps["tenantName"].ToString())).Item1;					
-					serverAvailable = (serverResult == ExecutionResult.Success);
+					serverAvailable = (serverResult == ExecutionResult.reOK);
 					serverStatus = serverAvailable ?
 						string.Format(getDisplayString("ServerOnline"), App.client.serverVersion).Trim() :
 						getDisplayString("ServerOffline");

@@ -77,7 +77,7 @@ namespace BeldaLor.Pages.Ombudsman
                 // text kept.
                 var (ret, cnt, pairs, zError) = await App.client.simpleTransactionExecute("OuvidoriaScreenServer", "", arr, arrfuncs);
 
-                if (ret == ExecutionResult.Success)
+                if (ret == ExecutionResult.reOK)
                 {
                     ScreenUtils.showOkToast("Mensagem enviada com sucesso");
                     // Yields once so the toast is shown before the popup is dismissed.

@@ -99,7 +99,7 @@ namespace BeldaLor.Pages.Password
                     };
 
                     (ExecutionResult VRes, RequestPair[] RetSrv, String Msg) = await App.client.simpleTransactionExecute(_HwdAuthentcation, RetCli, Ids, -1);
-                    if (VRes != ExecutionResult.Success)
+                    if (VRes != ExecutionResult.reOK)
                     {
                         Mask.IsVisible = false;
                         ScreenUtils.showException(Msg);

@@ -40,7 +40,7 @@ namespace BeldaLor.Pages.Password
                 Buf.writeIntField(false, (int)pFatorSelecionado);
                 var request = new[] { new RequestPair(1896153556, Buf) };
                 var (result, received, message) = await App.client.simpleTransactionExecute(_HwdAuthentcation, request, new uint[] { 1896153556 }, -1);
-                if (result != ExecutionResult.execOk)
+                if (result != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(message);
                     // An empty UID is returned on failure, and But_Clicked still closes the popup
@@ -63,7 +63,7 @@ namespace BeldaLor.Pages.Password
             {
                 var request = new[] { new RequestPair(1896153558, Buf) };
                 var (result, received, message) = await App.client.simpleTransactionExecute(_HwdAuthentcation, request, new uint[] { 1896153558 }, -1);
-                if (result != ExecutionResult.execOk)
+                if (result != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(message);
                     return;

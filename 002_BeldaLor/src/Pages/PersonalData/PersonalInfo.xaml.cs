@@ -390,7 +390,7 @@ namespace BeldaLor.Pages.PersonalData {
 
 			(ExecutionResult execResult, uint execId, RequestPair[] pairs, string errorMessage) = await App.client.simpleTransactionExecute(
 				"ExecuteQueriesGrid", "", new RequestPair[] { new RequestPair(1896153609u, parameters) }, new uint[] { 1896153609u });
-			if (execResult == ExecutionResult.Ok) {
+			if (execResult == ExecutionResult.reOK) {
 				// The update form is offered only when the page shows the logged-in employee. The
 				// id is the first integer of the first returned buffer.
 				if(_employeeId == App.client.employeeId)

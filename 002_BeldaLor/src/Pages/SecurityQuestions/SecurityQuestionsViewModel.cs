@@ -38,7 +38,7 @@ namespace BeldaLor.Pages.SecurityQuestions
             // same server transaction instead of opening a new one.
             _Handle = handle;
 
-            if (executionResult == ExecutionResult.success)
+            if (executionResult == ExecutionResult.reOK)
             {
                 // Both lists are cleared only on success, so a failed reload leaves the previous
                 // contents on screen.
@@ -129,7 +129,7 @@ namespace BeldaLor.Pages.SecurityQuestions
             ExecutionResult executionResult = p0.Result;
             string item = p0.ErrorString;
 
-            if (executionResult == ExecutionResult.success)
+            if (executionResult == ExecutionResult.reOK)
             {
                 ScreenUtils.showOkToast(LocalizationExtension.getDisplayString("SecurityQuestionOk"), 3000);
             }

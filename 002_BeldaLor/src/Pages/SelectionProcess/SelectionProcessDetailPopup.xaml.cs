@@ -107,7 +107,7 @@ namespace BeldaLor.Pages.SelectionProcess {
                 string exceptionRequested = null;
 
                 (resultCode, _, _, exceptionRequested) = await App.client.simpleTransactionExecute("ProcessosSelecoesNewWebCon", "", rqp, listOfReplies, -1);
-                if (resultCode == ExecutionResult.OK) {
+                if (resultCode == ExecutionResult.reOK) {
                     Helpers.ScreenUtils.showOkToast("Inscrição realizada com sucesso", 5000);
                     await Navigation.PopModalAsync();
                 } else {

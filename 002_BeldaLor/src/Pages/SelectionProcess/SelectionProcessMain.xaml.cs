@@ -64,7 +64,7 @@ namespace BeldaLor.Pages.SelectionProcess
             pairsReturns[0].buffer.next();
             // Rows are only read when the transaction finished as Done and returned at least one
             // record; otherwise the list stays empty.
-            if (pairsReturns[0].buffer?.recordCount > 0 && result == ExecutionResult.Done)
+            if (pairsReturns[0].buffer?.recordCount > 0 && result == ExecutionResult.reOK)
             {
                 while (!pairsReturns[0].buffer.eof)
                 {

@@ -112,7 +112,7 @@ namespace BeldaLor.Pages.SelectionProcess
             // two lists. A failed call or an empty result leaves the list empty.
             lstJobsResume.Clear();
             //Verifica se é EOF
-            if (requestsSaida[0].buffer?.recordCount > 0 && status == ExecutionResult.Success)
+            if (requestsSaida[0].buffer?.recordCount > 0 && status == ExecutionResult.reOK)
             {
                 //Percorre todos eles
                 while (!requestsSaida[0].buffer.eof)
@@ -197,7 +197,7 @@ namespace BeldaLor.Pages.SelectionProcess
             // two lists. A failed call or an empty result leaves the list empty.
             lstJobsResume.Clear();
             //Verifica se é EOF
-            if (requestsSaida[0].buffer?.recordCount > 0 && status == ExecutionResult.Success)
+            if (requestsSaida[0].buffer?.recordCount > 0 && status == ExecutionResult.reOK)
             {
                 //Percorre todos eles
                 while (!requestsSaida[0].buffer.eof)

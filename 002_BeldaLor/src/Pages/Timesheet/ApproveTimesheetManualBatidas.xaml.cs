@@ -271,7 +271,7 @@ namespace BeldaLor.Pages.Timesheet
             // The same request id goes in the request pair and in the list of expected responses.
             var (whyFail, serverErrorNumber, _, errorMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", "", new RequestPair[] { new RequestPair(1896153353u, buf) }, new uint[] { 1896153353u });
 
-            if (whyFail == ExecutionResult.ok)
+            if (whyFail == ExecutionResult.reOK)
             {
                 if(tipo == 0)
                 {
@@ -396,7 +396,7 @@ namespace BeldaLor.Pages.Timesheet
             // The response record count and the result are both checked before reading punches. A
             // failed call or an empty day falls through to the fixed message instead of leaving
             // the previous text in place.
-            if (responsePairs[0].buffer?.recordCount > 0 && success == PelneRix.Client.ExecutionResult.ok)
+            if (responsePairs[0].buffer?.recordCount > 0 && success == PelneRix.Client.ExecutionResult.reOK)
             {
 
                 // j counts punches from 1. Only the first six are joined into HoraBatidaReal1 and

@@ -157,7 +157,7 @@ namespace BeldaLor.Pages.Timesheet
             (ExecutionResult result, uint _, RequestPair[] _, string exceptionMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", "", requestBufs, new uint[] { 1896153353u });
             // Only SUCCESS closes the modal. On any other result the popup stays open with the
             // error shown, so the manager can retry.
-            if (result == ExecutionResult.SUCCESS)
+            if (result == ExecutionResult.reOK)
             {
                 // Type 0 comes from the approve handler and any other value from the reject
                 // handler; only the toast text depends on it.

@@ -215,7 +215,7 @@ namespace BeldaLor.Pages.Timesheet
             {
                 var requests = new RequestPair[] { new RequestPair(1_896_153_353u, buf) };
                 var (success, _, _, errMsg) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", "", requests, new uint[] { 1_896_153_353u }, -1).ConfigureAwait(true);
-                if (success == ExecutionResult.Success)
+                if (success == ExecutionResult.reOK)
                 {
                     if (tipo == 0)
                     {

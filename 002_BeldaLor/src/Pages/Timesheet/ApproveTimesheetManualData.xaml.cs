@@ -245,7 +245,7 @@ namespace BeldaLor.Pages.Timesheet
             };
 
             (lResult, _, _, lMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", "", __reqBuffers, new uint[] { 1896153353 });
-            if (lResult == ExecutionResult.ER_SUCCESS)
+            if (lResult == ExecutionResult.reOK)
             {
                 if (tipo == 0)
                 {

@@ -216,7 +216,7 @@ namespace BeldaLor.Pages.Timesheet
 
                 // On failure the activity indicator is hidden here. On success it stays up through
                 // both calculations and is only hidden at the end of Atualiza.
-                if (result != ExecutionResult.EXEC_OK)
+                if (result != ExecutionResult.reOK)
                 {
                     showOrHideFullPageActivityIndicator(false);
                     ScreenUtils.showException(exceptionString);
@@ -258,7 +258,7 @@ namespace BeldaLor.Pages.Timesheet
 
                 (ExecutionResult result, RequestPair[] responses, string exceptionString) = await App.client.simpleTransactionExecute(_viewModel.Handle, req, attr, -1);
 
-                if (result != ExecutionResult.EXEC_OK)
+                if (result != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(exceptionString);
                 }
@@ -285,7 +285,7 @@ namespace BeldaLor.Pages.Timesheet
 
                 (ExecutionResult result, RequestPair[] responses, string exceptionString) = await App.client.simpleTransactionExecute(_viewModel.Handle, req, attr, -1);
 
-                if (result != ExecutionResult.EXEC_OK)
+                if (result != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(exceptionString);
                 }

@@ -125,7 +125,7 @@ namespace BeldaLor.Pages.Timesheet
             (exr, pops, errorMsg) = await App.client.simpleTransactionExecute(_viewModel.Handle, pops, popOperationIndex, -1);
             
             // On failure the screen stays open and nothing is reloaded.
-            if (exr != Client.ExecutionResult.noError)
+            if (exr != Client.ExecutionResult.reOK)
             {                
                 ScreenUtils.showException(errorMsg);
                 return;

@@ -431,7 +431,7 @@ namespace BeldaLor.Pages.Timesheet
 
                 // On failure the error is shown and the page stays open with its data intact. The
                 // finally block still hides the activity indicator.
-                if (transactionResult.executionResult != ExecutionResult.ERT_NO_ERROR)
+                if (transactionResult.executionResult != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(transactionResult.exceptionErrorMessage);
                     return;
@@ -478,7 +478,7 @@ namespace BeldaLor.Pages.Timesheet
 
                 var transactionResult = await App.client.simpleTransactionExecute(_viewModel.Handle, parRequest, handlesExecutar);
 
-                if (transactionResult.executionResult != ExecutionResult.ERT_NO_ERROR)
+                if (transactionResult.executionResult != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(transactionResult.exceptionErrorMessage);
                     return;

@@ -61,7 +61,7 @@ namespace BeldaLor.Pages.Timesheet
             reqs[0] = new RequestPair(1896153774, reqData);
             var (result, responses, error) = await App.client.simpleTransactionExecute(_viewModel.Handle, reqs, reqCodes);
 
-            if (result != ExecutionResult.Ok)
+            if (result != ExecutionResult.reOK)
             {
                 ScreenUtils.showException(error);
             }

@@ -242,7 +242,7 @@ namespace BeldaLor.Pages.Timesheet
 
             // On failure the error is shown and the lists are left as they were, because they are
             // cleared only after a successful reply.
-            if (resultado != ExecutionResult.RESULT_OK)
+            if (resultado != ExecutionResult.reOK)
             {
                 ScreenUtils.showException(ResultErrorText);
                 return;
@@ -363,7 +363,7 @@ namespace BeldaLor.Pages.Timesheet
             RequestPair[] call_requests = txnExec.Item2;
             string ResultErrorText = txnExec.Item3;
 
-            if (resultado != ExecutionResult.RESULT_OK)
+            if (resultado != ExecutionResult.reOK)
             {
                 ScreenUtils.showException(ResultErrorText);
                 return;
@@ -427,7 +427,7 @@ namespace BeldaLor.Pages.Timesheet
             RequestPair[] call_requests = txnExec.Item2;
             string ResultErrorText = txnExec.Item3;
 
-            if (resultado != ExecutionResult.RESULT_OK)
+            if (resultado != ExecutionResult.reOK)
             {
                 ScreenUtils.showException(ResultErrorText);
                 return;

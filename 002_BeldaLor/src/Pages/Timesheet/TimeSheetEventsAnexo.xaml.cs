@@ -347,7 +347,7 @@ namespace BeldaLor.Pages.Timesheet
 
                 // On failure the page stays open with the user's input intact. The finally block
                 // still hides the indicator.
-                if (result != ExecutionResult.SUCCESS)
+                if (result != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(exceptionMessage);
 

@@ -331,7 +331,7 @@ namespace BeldaLor.Pages.WizardBase
                 string pErrorMessage = result.Item4;
                 _wizardHandle = pWizardhandle;
 
-                if (pTransactionResult == ExecutionResult.rpcFail)
+                if (pTransactionResult == ExecutionResult.reError)
                 {
                     throw new Exception(pErrorMessage);
                 }

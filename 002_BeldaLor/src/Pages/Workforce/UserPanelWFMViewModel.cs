@@ -75,7 +75,7 @@ namespace BeldaLor.Pages.Workforce
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
                 // On failure the message is shown and the existing list is left untouched. The
                 // clear below only runs after a successful reply.
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -95,7 +95,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x710500FF, Buf) };
                 uint[] ids = { 0x710500FF };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -132,7 +132,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x710500E3, Buf) };
                 uint[] ids = { 0x710500E3 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -169,7 +169,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x710500E1, Buf) };
                 uint[] ids = { 0x710500E1 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -284,7 +284,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x7105019B, Buf) };
                 uint[] ids = { 0x7105019B };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -315,7 +315,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x71050103, Buf) };
                 uint[] ids = { 0x71050103 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -359,7 +359,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x710501B2, Buf) };
                 uint[] ids = { 0x710501B2 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -380,7 +380,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x71050102, Buf) };
                 uint[] ids = { 0x71050102 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return;
@@ -403,7 +403,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x70050020, Buf) };
                 uint[] ids = { 0x70050020 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return -1;
@@ -426,7 +426,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x710501BA, Buf) };
                 uint[] ids = { 0x710501BA };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return false;
@@ -450,7 +450,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x710501C4, Buf) };
                 uint[] ids = { 0x710501C4 };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {
                     ScreenUtils.showException(res.errMsg);
                     return false;
@@ -473,7 +473,7 @@ namespace BeldaLor.Pages.Workforce
                 RequestPair[] req = { new RequestPair(0x7105019C, Buf) };
                 uint[] ids = { 0x7105019C };
                 (ExecutionResult exr, RequestPair[] rp, string errMsg) res = await App.client.simpleTransactionExecute(Geral.Hwd, req, ids);
-                if (res.exr != ExecutionResult.erNoError)
+                if (res.exr != ExecutionResult.reOK)
                 {                    
                     return (false, res.errMsg);
                 }

@@ -21,6 +21,9 @@ namespace PelneRix.RemoteComponents.OnBoarding.MarkPresence
             _pContext = pContext;
         }
 
+        // The server class is never opened: presence is marked on the training grid's session.
+        public override Task<(bool, string)> initialize() => Task.FromResult((true, string.Empty));
+
         /// <summary>
         /// Each call creates a new TrainingRemote and initializes its grid to borrow that grid's
         /// handle, because presence is marked against the training grid session.

@@ -38,6 +38,8 @@ namespace PelneRix.RemoteComponents.OnBoarding.Training
             _grid = new DalriNexRemote(this.client, "AutoInscricaoEventosOnBoardingGrid", this.serverContext) { maxPage = 0 };
         }
 
+        public override Task<(bool, string)> initialize() => initializeGrid();
+
         /// <summary>
         /// Remote method used to initialize the grid.
         /// </summary>
