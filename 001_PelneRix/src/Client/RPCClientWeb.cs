@@ -97,6 +97,7 @@ namespace PelneRix.Client
         public int DigitalDocumentQty { get; set; }
         public bool ShowForgetPassword { get; private set; }
         public bool EnableUserLoginChange { get; private set; }
+        public string webServicesBaseUrl { get; set; } = "https://webservices.example:5000/api/";
         #endregion
 
         #region Monta HttpContent da requisição.
@@ -1482,7 +1483,7 @@ namespace PelneRix.Client
             ClientHttp.DefaultRequestHeaders.Add("TenantName", "SampleTenant");
             ClientHttp.DefaultRequestHeaders.Add("GroupID", "");
             ClientHttp.DefaultRequestHeaders.Add("Signature", "self_signed");
-            var RequestMsg = new HttpRequestMessage() { Method = HttpMethod.Post, Content = StrContent, RequestUri = new Uri("https://webservices.example:5000/api/" + pApiName) };
+            var RequestMsg = new HttpRequestMessage() { Method = HttpMethod.Post, Content = StrContent, RequestUri = new Uri(webServicesBaseUrl + pApiName) };
 
             try
             {

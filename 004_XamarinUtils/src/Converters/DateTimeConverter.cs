@@ -20,7 +20,7 @@ namespace XamarinUtils.Converters
         /// </summary>
         public object Convert(object pValue, Type pTargetType, object pParameter, CultureInfo pCulture)
         {
-            var format = System.Convert.ToString(pParameter) ?? "date";
+            var format = System.Convert.ToString(pParameter ?? "date");
 
             if (pValue is DateTime)
             {

@@ -21,7 +21,7 @@ namespace XamarinUtils.Converters
 
             // With no parameter the mode is "u". A leading "t" followed by more letters means trim
             // first; "tf", for example, trims and then applies "f".
-            string parameterValue = (System.Convert.ToString(pParameter) ?? "u").ToLower();
+            string parameterValue = System.Convert.ToString(pParameter ?? "u").ToLower();
 
             var valueToConvert = System.Convert.ToString(pValue);
 

@@ -1,0 +1,51 @@
+// Stand-in for the HR server's database (not to be had): what data.json holds, kept in memory.
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace BeldaLor.Server
+{
+    public class ServerUser
+    {
+        public string User { get; set; }
+        public string Password { get; set; }
+        public int IdUser { get; set; }
+        public string FullName { get; set; }
+        public string Alias { get; set; }
+        public int Gender { get; set; }
+        public string Email { get; set; }
+        public int IdCountry { get; set; }
+        public string JobTitle { get; set; }
+        public int EmployeeId { get; set; }
+        public bool IsManager { get; set; }
+        public int PersonalDataQuery { get; set; }
+        public int UserProfileId { get; set; }
+        public int WebWorkareaId { get; set; }
+        public int ManagerProfileId { get; set; }
+        public int ManagerWorkareaId { get; set; }
+        public bool CanPunch { get; set; }
+        public bool PrivacyTermAccepted { get; set; }
+        public bool DeviceAccess { get; set; }
+        public bool Perimeter { get; set; }
+        public bool GpsTimezone { get; set; }
+        public int PunchMessageMs { get; set; }
+        // The server asks for a new password before it lets this user in.
+        public bool MustChangePassword { get; set; }
+        public List<string> PushIds { get; set; } = new List<string>();
+    }
+
+    public class ServerData
+    {
+        public string ServerVersion { get; set; }
+        public string DispatcherVersion { get; set; }
+        public List<byte> Languages { get; set; } = new List<byte>();
+        public string PrivacyTermTitle { get; set; }
+        public string PrivacyTermText { get; set; }
+        public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+
+        public static ServerData Load(string pPath)
+        {
+            return JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+        }
+    }
+}
