@@ -1,0 +1,3 @@
+// Stand-in for a namespace of Syncfusion's image editor package that the app imports without using a
+// type from it; a namespace exists only with a type in it.
+namespace Syncfusion.XForms.ImageEditor { internal static class NamespaceHolder { } }
