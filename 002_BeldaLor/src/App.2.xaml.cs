@@ -14,6 +14,11 @@ namespace BeldaLor
     /// Runtime XAML loading takes precedence; otherwise resources are built in code,
     /// order-dependent on earlier keys.
     /// </summary>
+    private void __InitComponentRuntime()
+    {
+      Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(App));
+    }
+
     private void InitializeComponent()
     {
       var resourceLoader = Xamarin.Forms.Internals.ResourceLoader.CanProvideContentFor(new Xamarin.Forms.Internals.ResourceLoader.ResourceLoadingQuery { AssemblyName = typeof(App).GetTypeInfo().Assembly.GetName(), ResourcePath = "App.xaml", Instance = this });
@@ -107,6 +112,8 @@ namespace BeldaLor
       resources.Add("dangerButtonColor", new Color(0.71764705882352942, 0.23137254901960785, 0.23137254901960785, 1));
       resources.Add("switchOnColor", new Color(0.35686274509803922, 0.92156862745098034, 0.35686274509803922, 1));
 
+      resources.Add("DashboardBarHeight", new GridLength(80d));
+      resources.Add("IOsPaddingDashboardBar", new Thickness(0d));
       resources.Add("dashboardLogoHeight", 60.0);
       resources.Add("dashboardLogoWidth", 100.0);
       resources.Add("mainMenuLogoWidth", 120.0);

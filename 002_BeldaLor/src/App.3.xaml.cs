@@ -1,29 +1,19 @@
 using PelneRix.Client;
 using PelneRix.RemoteComponents.Process;
 using Xamarin.Forms;
-using BeldaLor.Tools;
+using Xamarin.Forms.Xaml;
 using System.Globalization;
-using BeldaLor.PagesDetails.BodyPages;
 using Xamarin.Essentials;
-using BeldaLor.PagesDetails;
-using BeldaLor.Utils;
 using System.Net.Http;
 using BeldaLor.PlatformServices;
 using BeldaLor.Pages.MainAppPage;
 using Newtonsoft.Json;
-using BeldaLor.Controls.Popup;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;
 using XamarinUtils;
-using BeldaLor.DataEntities;
 using System.Net.Http.Headers;
 using BeldaLor.A11YTools;
-using BeldaLor.PagesDetails.BodyPages.ArtificalObjectPage;
-using BeldaLor.MagnesAPI.DataEntities;
-using BeldaLor.PagesDetails.BodyPages.NewFilter;
-using BeldaLor.MagnesAPI;
-using BeldaLor.PagesDetails.Auth;
 
 [assembly: XamlCompilation (XamlCompilationOptions.Compile)]
 namespace BeldaLor
@@ -59,6 +49,7 @@ namespace BeldaLor
 		{
 			// Loads this class's XAML.
 			InitializeComponent();
+			start();
 		}
   	}
 }

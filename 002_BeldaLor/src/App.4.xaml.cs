@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using BeldaLor.Api;
-using BeldaLor.Api.Entities;
 using BeldaLor.CustomUIComponents.Inputs;
 using BeldaLor.Helpers;
 using BeldaLor.Pages;
@@ -15,8 +13,11 @@ namespace BeldaLor
 	{
 		#region Local Controls
 
-		private sealed partial class z
+		private sealed partial class DashBoardTemplateLoader
 		{
+			internal object[] parentValues;
+			internal App root;
+
 			/// <summary>
 			/// Builds the main frame as a template: bar, hidden search, then page content. Returns
 			/// the outer grid; the caller hosts it.

@@ -29,7 +29,7 @@ namespace PelneRix.Utils
             return value ?? ("****" + pStringId + "****");
         }
 
-        public static string getValueFromResource(String pStringId)
+        public static string getValueFromResource(this String pStringId)
         {
             return getValueFromResource(pStringId, CultureInfo.CurrentCulture);
         }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Services;
-using BeldaLor.CustomUIComponents.ZoomImage;
 
 namespace BeldaLor.Helpers
 {

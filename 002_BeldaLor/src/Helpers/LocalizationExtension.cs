@@ -8,6 +8,11 @@ using Plugin.Multilingual;
 
 namespace BeldaLor.Helpers
 {
+    public static class LocalizationStringExtension
+    {
+        public static string getDisplayString(this string pStringId) => LocalizationExtension.getDisplayString(pStringId);
+    }
+
     /// <summary>
     /// Lets XAML put the resource id directly inside the markup, without naming the text property.
     /// </summary>

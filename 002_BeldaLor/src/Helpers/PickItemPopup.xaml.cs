@@ -7,6 +7,7 @@ using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Effects;
 using BeldaLor.CustomUIComponents.Inputs;
 using PelneRix.Utils;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace BeldaLor.Helpers
 {

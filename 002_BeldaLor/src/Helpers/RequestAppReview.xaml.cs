@@ -4,7 +4,6 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PelneRix.Managers;
 using PelneRix.Utils;
 using Syncfusion.XForms.Buttons;
 using BeldaLor.Pages.PopUp;

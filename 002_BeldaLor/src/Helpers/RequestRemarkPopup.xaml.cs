@@ -1,5 +1,3 @@
-using BeldaLor.Cache;
-using BeldaLor.Pages.Base;
 using BeldaLor.Pages.PopUp;
 using System;
 using System.Threading.Tasks;

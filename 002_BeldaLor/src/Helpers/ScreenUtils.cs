@@ -1,14 +1,10 @@
 using System;
 using System.Threading.Tasks;
-using PelneRix.Ports;
-using PelneRix.Ports.Fingerprint;
 using PelneRix.Utils;
-using PelneRix.Utils.DisplayMessages;
 using FFImageLoading.Forms;
 using BeldaLor.Pages;
 using BeldaLor.Pages.Configuration;
 using BeldaLor.Pages.PopUp;
-using BeldaLor.Pages.TreatmentOrders;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 

@@ -6,7 +6,6 @@ using PelneRix.Utils;
 
 using Xamarin.Forms;
 
-using BeldaLor.CustomUIComponents.Buttons;
 using PelneRix.Models;
 using BeldaLor.Helpers;
 using BeldaLor.CustomUIComponents.Loading;

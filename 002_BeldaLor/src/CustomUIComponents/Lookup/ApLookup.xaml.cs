@@ -1,7 +1,5 @@
 using PelneRix.Buffer;
-using PelneRix.Data;
 using PelneRix.Utils;
-using PelneRix.Services;
 using PelneRix.BufferRecord;
 using BeldaLor.Pages.PopUp;
 using System;

@@ -7,12 +7,12 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using PelneRix.Buffer;
-using BeldaLor.Auth;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using device = Xamarin.Forms.Device;
 using XamarinUtils.BindableBuffer;
 using BeldaLor.Pages.PopUp;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace BeldaLor.CustomUIComponents.Lookup
 {

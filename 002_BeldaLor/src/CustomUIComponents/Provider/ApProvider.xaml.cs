@@ -9,7 +9,6 @@ using PelneRix.Buffer;
 using PelneRix.RemoteComponents;
 using PelneRix.RemoteComponents.ApProvider;
 using BeldaLor.CustomUIComponents.Lookup;
-using BeldaLor.CustomUIComponents.Pickers;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.PopUp;
 using Syncfusion.DataSource;

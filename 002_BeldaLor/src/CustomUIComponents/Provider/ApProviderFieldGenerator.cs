@@ -1,6 +1,5 @@
 using System;
 using PelneRix.Buffer;
-using PelneRix.DataProvider;
 using PelneRix.RemoteComponents.ApProvider;
 using BeldaLor.Helpers;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using PelneRix.Buffer;
 using PelneRix.BufferRecord;
-using PelneRix.Support;
 using PelneRix.Utils;
 using BeldaLor.Helpers;
 using Newtonsoft.Json.Serialization;

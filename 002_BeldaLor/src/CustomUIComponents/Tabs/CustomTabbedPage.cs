@@ -1,4 +1,3 @@
-using BeldaLor.Model;
 using Xamarin.Forms;
 
 namespace BeldaLor.CustomUIComponents.Tabs

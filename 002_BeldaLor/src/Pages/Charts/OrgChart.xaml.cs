@@ -12,7 +12,6 @@ using PelneRix.Buffer;
 using BeldaLor.Helpers;
 using Syncfusion.SfDiagram.XForms;
 using BeldaLor.CustomUIComponents.Charts;
-using PelneRix.Wat;
 
 namespace BeldaLor.Pages.Charts
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using PelneRix.Client;
 using PelneRix.Utils;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.BasePages;
 using BeldaLor.Pages.Login;
 using Newtonsoft.Json;
 using Xamarin.Essentials;

@@ -5,7 +5,6 @@ using PelneRix.Client;
 using PelneRix.RemoteComponents.DalriNex;
 using PelneRix.Buffer;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.Base;
 
 namespace BeldaLor.Pages.Configuration
 {

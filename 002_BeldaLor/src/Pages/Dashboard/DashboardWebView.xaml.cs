@@ -1,6 +1,5 @@
 using PelneRix;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.Common;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;

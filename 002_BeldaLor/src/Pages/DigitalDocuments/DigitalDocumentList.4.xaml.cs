@@ -1,6 +1,4 @@
 using BeldaLor.Helpers;
-using BeldaLor.Shared.BR;
-using BeldaLor.Shared.Services;
 using Syncfusion.XForms.Expander;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

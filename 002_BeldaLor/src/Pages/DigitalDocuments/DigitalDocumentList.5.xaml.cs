@@ -9,7 +9,6 @@ using PelneRix;
 using PelneRix.Buffer;
 using PelneRix.RemoteComponents;
 using PelneRix.RemoteComponents.DigitalDocument;
-using PelneRix.Client.Services;
 
 using BeldaLor.Helpers;
 

@@ -16,6 +16,7 @@ using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Expander;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace BeldaLor.Pages.DigitalDocuments
 {

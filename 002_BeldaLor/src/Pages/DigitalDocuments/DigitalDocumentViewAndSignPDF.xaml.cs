@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BeldaLor.Controllers;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.DigitalSignature;
 

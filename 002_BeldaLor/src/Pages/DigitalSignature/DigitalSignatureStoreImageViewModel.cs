@@ -3,7 +3,6 @@ using PelneRix.RemoteComponents.DigitalSignature;
 using BeldaLor.Helpers;
 using System;
 using System.Threading.Tasks;
-using static BeldaLor.Resx.AppResources;
 
 namespace BeldaLor.Pages.DigitalSignature
 {

@@ -4,14 +4,9 @@ using Xamarin.Forms.Internals;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
 using Newtonsoft.Json;
-using PelneRix.RemoteComponents.LoginService;
-using PelneRix.RemoteComponents.RemoteApInvocationHandler;
 using PelneRix.RemoteComponents.EmployeeSchedule;
 using Xamarin.Essentials;
 using Plugin.Multilingual;
-using PelneRix.RemoteComponents.CalendarAppointment;
-using PelneRix.RemoteComponents.Profile;
-using PelneRix.RemoteComponents.CardConcierge;
 using Syncfusion.SfCalendar.XForms;
 using System.Windows.Input;
 

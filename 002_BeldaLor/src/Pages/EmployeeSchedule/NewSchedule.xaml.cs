@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 using BeldaLor.Helpers;
 using System.Collections.Generic;
 
-using PelneRix.Helpers;
 using Syncfusion.ListView.XForms;
 using PelneRix.RemoteComponents.EmployeeSchedule;
 

@@ -3,7 +3,6 @@ using System;
 using PelneRix.RemoteComponents.EmployeeSchedule;
 
 using BeldaLor.Helpers;
-using BeldaLor.Services.GeneralAPI;
 using BeldaLor.Pages.PopUp;
 
 using Syncfusion.ListView.XForms;

@@ -1,4 +1,3 @@
-using BeldaLor.Cells.Login;
 using Rg.Plugins.Popup.Contracts;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;

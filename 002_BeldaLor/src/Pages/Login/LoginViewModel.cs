@@ -1,10 +1,7 @@
 using PelneRix.Client;
-using PelneRix.Client.ServerEvents;
 
 namespace BeldaLor.Pages.Login
 {
-    using PelneRix.DataAccessEntities;
-    using PelneRix.User;
     using PelneRix.Utils;
     using System;
     using System.Collections.Generic;

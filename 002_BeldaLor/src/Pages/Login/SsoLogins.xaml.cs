@@ -1,15 +1,8 @@
-using PelneRix.Client.Models;
-using PelneRix.Client.Models.CustomerPortal;
-using PelneRix.Control;
-using PelneRix.GDR;
-using PelneRix.Tool;
-using PelneRix.Types;
 using PelneRix.Utils;
 using BeldaLor.CustomUIComponents.WebView;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.MainAppPage;
 using BeldaLor.PlatformServices;
-using BeldaLor.ViewModel;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;

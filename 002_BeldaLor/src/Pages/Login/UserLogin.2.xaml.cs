@@ -1,7 +1,5 @@
-using PelneRix.ApLogin;
 using PelneRix.Utils;
 using BeldaLor.Helpers;
-using BeldaLor.ViewModels.Login;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -9,6 +9,8 @@ using Xamarin.Forms.Xaml;
 using PelneRix.BufferRecord;
 using Syncfusion.SfPullToRefresh.XForms;
 using BeldaLor.Helpers;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SwipeEndedEventArgs = Syncfusion.ListView.XForms.SwipeEndedEventArgs;
 
 namespace BeldaLor.Pages.MedicalCertificate
 {

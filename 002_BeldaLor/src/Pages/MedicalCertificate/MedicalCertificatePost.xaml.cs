@@ -1,5 +1,4 @@
 using PelneRix.Buffer;
-using PelneRix.RPCSource;
 using PelneRix.RemoteComponents.MedicalCertificate;
 using BeldaLor.CustomUIComponents.Provider;
 using BeldaLor.Helpers;

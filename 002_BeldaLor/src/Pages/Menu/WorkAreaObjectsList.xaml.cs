@@ -1,5 +1,3 @@
-using PelneRix.Dto;
-using PelneRix.Navigation;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.VirtualPunchInPunchOut;
 using System;

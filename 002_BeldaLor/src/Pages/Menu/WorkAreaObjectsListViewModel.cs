@@ -5,10 +5,8 @@ using System.Collections.ObjectModel;
 using System.Data.Common;
 using PelneRix.Utils;
 
-using BeldaLor.Classes;
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using PelneRix.Models.Classes;
 using BeldaLor.Helpers;
 
 namespace BeldaLor.Pages.Menu

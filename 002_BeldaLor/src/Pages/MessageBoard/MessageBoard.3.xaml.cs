@@ -1,10 +1,4 @@
-using PelneRix.Helpers;
-using BeldaLor.Data;
-using BeldaLor.Data.DataProviders;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.MessageBoard.Helpers.Extensions;
-using BeldaLor.Pages.MessageBoard.LunarCalendarHandler;
-using BeldaLor.Services.Language;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.Windows.Controls.Calendar;
 using Xamarin.Forms;

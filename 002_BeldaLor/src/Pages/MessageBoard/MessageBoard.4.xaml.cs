@@ -1,14 +1,9 @@
 using System;
 using ApLib.DataContracts;
-using BeldaLor.Constants;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ApLib.Interfaces;
-using BeldaLor.ViewModels;
 using BeldaLor.Helpers;
-using BeldaLor.Utils;
-using XamarinUtils.DataContracts;
-using BeldaLor.CustomUIComponents.AssistiveTech;
 using BeldaLor.CustomUIComponents.Inputs;
 using BeldaLor.CustomUIComponents.Shadow;
 

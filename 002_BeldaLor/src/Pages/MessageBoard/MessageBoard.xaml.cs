@@ -14,6 +14,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SwipeStartedEventArgs = Syncfusion.ListView.XForms.SwipeStartedEventArgs;
 
 namespace BeldaLor.Pages.MessageBoard {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,5 +1,4 @@
 using PelneRix.RemoteComponents.WorkArea;
-using BeldaLor.Pages.Historicos;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 

@@ -7,15 +7,9 @@ using Xamarin.Forms.Xaml;
 using PelneRix.Buffer;
 using PelneRix.BufferRecord;
 using PelneRix.Client;
-using PelneRix.DataAccess;
-using BeldaLor.Interfaces;
-using BeldaLor.Models;
 using System.Collections.Generic;
-using BeldaLor.MovieFormCustomControlView;
-using BeldaLor.Templates;
 using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
-using BeldaLor.CustomUIComponents.Buttons;
 using BeldaLor.CustomUIComponents.Inputs;
 using static PelneRix.RemoteComponents.IRemoteBaseComponentService;
 

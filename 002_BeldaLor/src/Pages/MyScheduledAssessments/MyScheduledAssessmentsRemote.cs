@@ -1,7 +1,6 @@
 using System;
 using PelneRix.Buffer;
 using PelneRix.Client;
-using PelneRix.Locale;
 using PelneRix.RemoteComponents.DalriNex;
 using PelneRix.RemoteComponents.QuestionsWizard.Model;
 using BeldaLor.Pages.WizardBase;

@@ -5,14 +5,9 @@ using Xamarin.Forms;
 using PelneRix.RemoteComponents;
 using PelneRix.RemoteComponents.OnBoarding;
 
-using PelneRix.LocalComponents;
 
 using BeldaLor.Pages;
-using BeldaLor.ResDictionary;
 using Xamarin.Essentials;
-using BeldaLor.Libraries;
-using BeldaLor.LocalComponents.Criteria;
-using BeldaLor.Globals.Criterias;
 namespace BeldaLor.Pages.OnBoarding
 {
     public class InformationsGroupsViewModel : BaseViewModel

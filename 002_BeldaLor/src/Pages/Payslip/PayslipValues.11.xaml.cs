@@ -1,5 +1,3 @@
-using BeldaLor.Entities.Costumer;
-using BeldaLor.Entities.Payslip;
 using BeldaLor.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,10 +1,6 @@
 using System.Linq;
 using System.Runtime.CompilerServices;
-using PelneRix.Data.Model;
-using PelneRix.Setup;
-using BeldaLor.Data;
 using BeldaLor.Helpers;
-using BeldaLor.Interface;
 using Syncfusion.ListView.XForms;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;

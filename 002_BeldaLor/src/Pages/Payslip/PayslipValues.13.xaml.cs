@@ -1,6 +1,3 @@
-using BeldaLor.Classes;
-using BeldaLor.Models;
-using BeldaLor.Strings;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,14 +1,9 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BeldaLor.Models;
-using BeldaLor.ServicesInterfaces;
 using CarouselView.FormsPlugin.Abstractions;
-using BeldaLor.UsefulFunctions;
 using BeldaLor.Helpers;
 using BeldaLor.CustomUIComponents;
-using BeldaLor.Resources;
 using BeldaLor.CustomUIComponents.Lookup;
-using BeldaLor.Pages.LAST;
 using Xamarin.Essentials;
 using Label = Xamarin.Forms.Label;
 using ApLibrary.Mobile.Interfaces;

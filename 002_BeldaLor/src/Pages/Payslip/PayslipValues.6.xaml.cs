@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 using ObvobexWrapper;
 using Syncfusion.SfChart.XForms;
 
-using BeldaLor.Classes;
-using BeldaLor.Models.Payslip;
 using ObvobexApplicationObjects;
 using ResxLocalizer;
 

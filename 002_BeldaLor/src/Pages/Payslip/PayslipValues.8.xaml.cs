@@ -2,15 +2,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
 using BeldaLor.Helpers;
-using BeldaLor.Interfaces;
-using BeldaLor.DataFormat;
-using BeldaLor.WebClient.Requests;
-using BeldaLor.CustomUIComponents.MultiLookup;
-using BeldaLor.Logic;
-using BeldaLor.Models;
 using ImageCircle.Forms.Plugin.Abstractions;
 using BeldaLor.Pages;
-using BeldaLor.CustomUIComponents.Pdf;
 using FFImageLoading.Forms;
 
 

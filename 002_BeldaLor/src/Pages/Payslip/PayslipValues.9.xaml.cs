@@ -1,10 +1,3 @@
-using BeldaLor.API.Request;
-using BeldaLor.API.Response;
-using BeldaLor.Class;
-using BeldaLor.Extension;
-using BeldaLor.Model;
-using BeldaLor.Pages.Basic;
-using BeldaLor.Resources.Language;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

@@ -1,13 +1,5 @@
-using PelneRix.Classes;
-using BeldaLor.CustomUIComponents.BaseForms;
-using BeldaLor.CustomUIComponents.BaseForms.RequestAndApprovalForms;
 using BeldaLor.CustomUIComponents.Provider.FieldsView;
-using BeldaLor.Pages.FastReport.FastReportListDetail;
-using BeldaLor.Pages.FastReport.FastReportRequest;
-using BeldaLor.Pages.InvoicesModule;
 using BeldaLor.Pages.PendingRequests;
-using BeldaLor.Pages.ProductionModule;
-using BeldaLor.Providers.Services.ProviderWorkflowRequest;
 using BeldaLor_StandardLibrary.Database.ModelWorkflow;
 using Lottie.Forms;
 using MobileSystemsBack.DTOClasse;
@@ -24,7 +16,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinUtils.Color;
-using XamarinUtils.Http;
 
 namespace BeldaLor.Pages.PendingRequests {
     public class TransactionButton {

@@ -4,6 +4,7 @@ using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 
 namespace BeldaLor.Pages.PendingRequests
 {

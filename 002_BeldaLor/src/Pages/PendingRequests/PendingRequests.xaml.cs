@@ -16,6 +16,8 @@ using PelneRix.Buffer;
 using BeldaLor.CustomUIComponents.Inputs;
 using PelneRix.BufferRecord;
 using Xamarin.CommunityToolkit.UI.Views;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
+using SwipeStartedEventArgs = Syncfusion.ListView.XForms.SwipeStartedEventArgs;
 
 namespace BeldaLor.Pages.PendingRequests
 {

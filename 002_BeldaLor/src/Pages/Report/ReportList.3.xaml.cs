@@ -4,9 +4,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaLor.Services;
-using BeldaLor.Chart;
 using BeldaLor.Pages.Report;
-using BeldaLor.Data;
 
 [assembly: InternalsVisibleTo("Tests")]
 namespace BeldaLor.Pages.Report

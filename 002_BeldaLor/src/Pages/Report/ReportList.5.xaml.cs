@@ -1,4 +1,3 @@
-using BeldaLor.Model;
 using LeoJHarris.FormsPlugin.Abstractions;
 using Syncfusion.SfListView.XForms;
 using Syncfusion.XForms.Buttons;

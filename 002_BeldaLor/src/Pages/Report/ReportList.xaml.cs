@@ -4,7 +4,6 @@ using PelneRix.RemoteComponents.Report;
 using PelneRix.RemoteComponents.SpoolManager;
 using PelneRix.RemoteComponents.WorkArea;
 using PelneRix.Utils;
-using BeldaLor.ProjectEnvironment;
 using Syncfusion.ListView.XForms.Control.Helpers;
 using Xamarin.Forms.Xaml;
 using Syncfusion.XForms.Buttons;

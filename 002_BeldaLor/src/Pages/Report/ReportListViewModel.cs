@@ -8,9 +8,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using XamarinUtils.Permissions;
 
-using BeldaLor.Client;
 using BeldaLor.Helpers;
-using BeldaLor.Model;
 using BeldaLor.PlatformServices;
 
 using PelneRix.RemoteComponents.Process;

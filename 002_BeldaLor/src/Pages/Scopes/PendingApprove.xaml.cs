@@ -10,6 +10,7 @@ using BeldaLor.Pages.Timesheet;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace BeldaLor.Pages.Scopes
 {

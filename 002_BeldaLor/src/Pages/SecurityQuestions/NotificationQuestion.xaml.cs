@@ -1,4 +1,3 @@
-using BeldaLor.Models;
 using BeldaLor.Pages.Login;
 using BeldaLor.Pages.PopUp;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using PelneRix.Buffer;
 using PelneRix.Client;
 using BeldaLor.Helpers;
-using BeldaLor.Interfaces;
 using BeldaLor.Services;
 using System;
 using System.Collections.ObjectModel;

@@ -1,7 +1,6 @@
 using PelneRix.Buffer;
 using PelneRix.Client;
 using BeldaLor.Pages.PopUp;
-using BeldaLor.Pages.User;
 using Syncfusion.ListView.XForms;
 using System;
 using System.Collections.Generic;

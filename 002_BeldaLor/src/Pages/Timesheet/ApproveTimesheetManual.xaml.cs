@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaLor.Helpers;
-using BeldaLor.Enums;
 using System.Collections.ObjectModel;
 using BeldaLor.CustomUIComponents.Lookup;
 using BeldaLor.CustomUIComponents.Inputs;

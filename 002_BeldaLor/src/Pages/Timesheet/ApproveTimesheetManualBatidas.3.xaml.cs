@@ -1,13 +1,9 @@
 using BeldaLor.Helpers;
-using BeldaLor.Models;
 using System.Collections.Generic;
 using Syncfusion.ListView.XForms;
 using System;
-using BeldaLor.Pages.Menu.Principal;
 using Xamarin.Essentials;
-using BeldaLor.Pages.ControlesGenericos;
 using Rg.Plugins.Popup.Services;
-using BeldaLor.Pages.Aprovacao;
 using Xamarin.Forms;
 
 namespace BeldaLor.Pages.Timesheet

@@ -1,5 +1,3 @@
-using BeldaLor.Models;
-using BeldaLor.Services.Timesheet;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

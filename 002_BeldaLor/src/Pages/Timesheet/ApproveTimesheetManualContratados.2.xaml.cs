@@ -1,10 +1,6 @@
 using BeldaLor.CustomUIComponents.Inputs;
 using BeldaLor.CustomUIComponents.Lookup;
-using BeldaLor.Entities;
 using BeldaLor.Helpers;
-using BeldaLor.Helpers.Converters;
-using BeldaLor.Pages.Operations;
-using BeldaLor.State;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;

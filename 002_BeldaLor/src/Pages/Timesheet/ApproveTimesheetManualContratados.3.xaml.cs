@@ -1,7 +1,4 @@
-using BeldaLor.Classes;
 using BeldaLor.Helpers;
-using BeldaLor.Models;
-using BeldaLor.ViewModels.Timesheet;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

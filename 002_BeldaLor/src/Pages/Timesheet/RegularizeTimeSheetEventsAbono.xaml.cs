@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using BeldaLor.Controls;
 using BeldaLor.Helpers;
 using Syncfusion.ListView.XForms;
 using Client = PelneRix.Client;

@@ -1,7 +1,5 @@
 using BeldaLor.Helpers;
-using BeldaLor.Models;
 using BeldaLor.Pages.PopUp;
-using BeldaLor.ViewModels;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,8 +11,6 @@ using Xamarin.Forms.Xaml;
 using static BeldaLor.Pages.PopUp.Popup;
 using Xamarin.CommunityToolkit.Extensions;
 using ZXing;
-using BeldaLor.CalendarEF;
-using BeldaLor.Enums;
 
 namespace BeldaLor.Pages.Timesheet
 {

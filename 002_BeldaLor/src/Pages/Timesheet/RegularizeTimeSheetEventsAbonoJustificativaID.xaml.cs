@@ -7,6 +7,7 @@ using BeldaLor.Pages.PopUp;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace BeldaLor.Pages.Timesheet
 {

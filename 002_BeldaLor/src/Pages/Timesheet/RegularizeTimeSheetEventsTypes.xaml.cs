@@ -1,6 +1,5 @@
 using BeldaLor.Helpers;
 using BeldaLor.Pages.PopUp;
-using BeldaLor.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,12 +1,8 @@
 using PelneRix.RemoteComponents.VacationRequest;
-using BeldaLor.Components.Vacation;
 using BeldaLor.Helpers;
-using BeldaLor.Models.Vacation;
-using BeldaLor.Models;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static PelneRix.Helpers.Models;
 using static BeldaLor.Helpers.ScreenUtils;
 
 namespace BeldaLor.Pages.Vacations

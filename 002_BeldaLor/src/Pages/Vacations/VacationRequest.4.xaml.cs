@@ -1,12 +1,7 @@
 using FFImageLoading.Forms;
 using BeldaLor.CustomUIComponents;
-using BeldaLor.CustomUIComponents.Buttons;
 using BeldaLor.CustomUIComponents.Inputs;
-using BeldaLor.CustomUIComponents.Pickers;
 using BeldaLor.Helpers;
-using BeldaLor.Models;
-using BeldaLor.Models.Employee;
-using BeldaLor.Validations;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfNumericTextBox.XForms;

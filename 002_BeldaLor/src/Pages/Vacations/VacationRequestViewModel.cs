@@ -1,5 +1,4 @@
 using PelneRix.RemoteComponents.VacationRequest;
-using BeldaLor.ViewModels;
 using System.Collections.ObjectModel;
 
 namespace BeldaLor.Pages.Vacations

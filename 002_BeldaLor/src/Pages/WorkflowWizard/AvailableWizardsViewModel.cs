@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PelneRix.Client;
-using PelneRix.LiveTab.CommonComponent;
 using PelneRix.RemoteComponents.WorkArea;
 using Xamarin.Forms;
 

@@ -3,10 +3,8 @@ using ObvobexMVVM.Android.WorkforceNew;
 using ObvobexMVVM.iOS.WorkforceNew;
 using ObvobexMVVM.Workforce;
 using ObvobexMVVM.Workforce.BP;
-using BeldaLor.CustomViews;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.Workforce;
-using BeldaLor.Resources;
 using Plugin.Fingerprint.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
@@ -15,6 +13,7 @@ using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ZXing.Net.Mobile.Forms;
+using LineBreakMode = Xamarin.Forms.LineBreakMode;
 
 namespace BeldaLor.Pages.Workforce
 {

@@ -3,6 +3,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
 using BeldaLor.Helpers;
+using SelectionMode = Syncfusion.ListView.XForms.SelectionMode;
 
 namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 {

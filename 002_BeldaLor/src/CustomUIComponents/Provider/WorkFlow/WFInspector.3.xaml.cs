@@ -1,6 +1,4 @@
-using BeldaLor.CustomUIComponents.T365;
 using BeldaLor.Helpers;
-using BeldaLor.Models;
 using Syncfusion.ListView.XForms;
 using Syncfusion.ListView.XForms.Control;
 using Syncfusion.XForms.BadgeView;

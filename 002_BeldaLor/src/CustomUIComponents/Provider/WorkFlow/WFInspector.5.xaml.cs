@@ -1,7 +1,4 @@
-using BeldaLor.CustomUIComponents.ViewModels.Providers.WorkFlow;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.ServiceProvision;
-using PelneRix.Models.WorkFlow;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfListView.XForms;

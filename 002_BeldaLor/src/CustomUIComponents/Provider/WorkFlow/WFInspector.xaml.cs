@@ -11,12 +11,12 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelneRix.RemoteComponents.Workflow;
-using BeldaLor.Pages.AppProvider;
 using BeldaLor.Pages.PopUp;
 using PelneRix.Models;
 using PelneRix.Utils;
 using PelneRix.Buffer;
 using PelneRix.RemoteComponents;
+using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 {

@@ -1,9 +1,6 @@
 using PelneRix;
 using PelneRix.RemoteComponents.OnBoarding.Training;
-using BeldaLor.Components;
 using BeldaLor.Helpers;
-using BeldaLor.Models;
-using BeldaLor.Responses;
 using BeldaLor.Services;
 using Rg.Plugins.Popup.Animations;
 using Rg.Plugins.Popup.Events;
@@ -13,7 +10,6 @@ using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static BeldaLor.MainPage;
 
 namespace BeldaLor.Pages.OnBoarding.Training
 {

@@ -1,10 +1,6 @@
 using System;
 using BeldaLor.Helpers;
-using BeldaLor.Model;
 using BeldaLor.Services;
-using BeldaLor.ViewModels;
-using BeldaLor.ViewModels.OnBoarding.Training;
-using BeldaLor.ViewModels.OnBoarding.Training.OnlineCourse;
 using Newtonsoft.Json;
 using Syncfusion.ListView.XForms;
 using Syncfusion.ListView.XForms.Control.Helpers;

@@ -10,8 +10,6 @@ using Xamarin.Forms;
 using CommonTypes = PelneRix.RemoteComponents.OnBoarding;
 using Syncfusion.ListView.XForms;
 using BeldaLor.Pages.PopUp;
-using BeldaLor.Pages.Profile;
-using PelneRix.RemoteComponents.Profile;
 
 namespace BeldaLor.Pages.OnBoarding.Training
 {
