@@ -53,7 +53,7 @@ namespace BeldaLor.Pages.MyPendingElections
             }
             catch (Exception ex)
             {
-                ex.showException();
+                ScreenUtils.showException(ex);
                 return false;
             }
             finally
@@ -78,7 +78,7 @@ namespace BeldaLor.Pages.MyPendingElections
             }
             catch (Exception ex)
             {
-                ex.showException();
+                ScreenUtils.showException(ex);
             }
 
 
@@ -96,7 +96,7 @@ namespace BeldaLor.Pages.MyPendingElections
             }
             catch (Exception ex)
             {
-                ex.showException();
+                ScreenUtils.showException(ex);
             }
         }
 

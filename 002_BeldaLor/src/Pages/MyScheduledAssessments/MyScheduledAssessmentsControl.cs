@@ -1,6 +1,4 @@
-using ApObjectsMobileDevice;
 using Xamarin.Forms;
-using DevicePlatformMobileService;
 using PelneRix;
 using BeldaLor.Pages.WizardBase;
 

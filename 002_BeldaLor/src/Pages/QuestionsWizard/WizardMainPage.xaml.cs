@@ -85,25 +85,25 @@ namespace BeldaLor.Pages.QuestionsWizard
         {
             switch (question.mdEvaluation)
             {
-                case mdEvaluation.check:
+                case mdEvaluation.Qualitative_Check:
                     return new SfTabItem() { Content = new Check(question) };
-                case mdEvaluation.dissertative:
+                case mdEvaluation.Dissertative:
                     return new SfTabItem() { Content = new Dissertation(question) };
-                case mdEvaluation.quantitative:
+                case mdEvaluation.Quantitative:
                     return new SfTabItem() { Content = new Quantitative(question) };
-                case mdEvaluation.radio:
+                case mdEvaluation.Qualitative_Radio:
                     return new SfTabItem() { Content = new Radio(question) };
-                case mdEvaluation.rating:
+                case mdEvaluation.Rule:
                     return new SfTabItem() { Content = new RangeSlider(question) };
-                case mdEvaluation.satisfaction:
+                case mdEvaluation.Rule_Rating:
                     return new SfTabItem() { Content = new Rating(question) };
-                case mdEvaluation.satisfactionQualitative:
+                case mdEvaluation.Rule_Satisfaction:
                     return new SfTabItem() { Content = new Satisfaction(question) };
-                case mdEvaluation.selection:
+                case mdEvaluation.Combo:
                     return new SfTabItem() { Content = new Combo(question) };
-                case mdEvaluation.numeric:
+                case mdEvaluation.Slider:
                     return new SfTabItem() { Content = new RangeSlider(question) };
-                case mdEvaluation.tabulate:
+                case mdEvaluation.Qualitative_Tabulated:
                     return new SfTabItem() { Content = new QualitativeTabuled(question) };
                 default:
                     throw new NotImplementedException("Evaluation mode not defined");
@@ -186,36 +186,36 @@ namespace BeldaLor.Pages.QuestionsWizard
             var padding = new Thickness(15);
             switch (pQuestion.mdEvaluation)
             {
-                case mdEvaluation.check:
+                case mdEvaluation.Qualitative_Check:
                     var check = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Check(pQuestion) { Padding = padding };
                     return check;
-                case mdEvaluation.dissertative:
+                case mdEvaluation.Dissertative:
                     var dissertation = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Dissertation(pQuestion) { Padding = padding };
                     return dissertation;
-                case mdEvaluation.quantitative:
+                case mdEvaluation.Quantitative:
                     var quantitative = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Quantitative(pQuestion) { Padding = padding };
                     return quantitative;
-                case mdEvaluation.radio:
+                case mdEvaluation.Qualitative_Radio:
                     var radio = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Radio(pQuestion) { Padding = padding };
                     return radio;
-                case mdEvaluation.rating:
+                case mdEvaluation.Rule:
                     // In pop-ups a rating question uses Rule, while on the main tabs it uses
                     // RangeSlider.
                     var QuestionTypesRange = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Rule(pQuestion) { Padding = padding };
                     return QuestionTypesRange;
-                case mdEvaluation.satisfaction:
+                case mdEvaluation.Rule_Rating:
                     var QuestionTypesRating = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Rating(pQuestion) { Padding = padding };
                     return QuestionTypesRating;
-                case mdEvaluation.satisfactionQualitative:
+                case mdEvaluation.Rule_Satisfaction:
                     var QuestionTypesSatisfaction = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Satisfaction(pQuestion) { Padding = padding };
                     return QuestionTypesSatisfaction;
-                case mdEvaluation.selection:
+                case mdEvaluation.Combo:
                     var QuestionTypesCombo = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.Combo(pQuestion) { Padding = padding };
                     return QuestionTypesCombo;
-                case mdEvaluation.numeric:
+                case mdEvaluation.Slider:
                     var QuestionTypesNumeric = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.RangeSlider(pQuestion) { Padding = padding };
                     return QuestionTypesNumeric;
-                case mdEvaluation.tabulate:
+                case mdEvaluation.Qualitative_Tabulated:
                     var QuestionTypesTabulate = new BeldaLor.Pages.QuestionsWizard.QuestionTypes.QualitativeTabuled(pQuestion) { Padding = padding };
                     return QuestionTypesTabulate;
                 default:
@@ -270,7 +270,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                 {
                     // Closes any open follow-up pop-ups before the final save.
                     CloseAllPopUp();
-                    saveQuestionary(_questionary, QuestionaryUserActions.Finalize);
+                    saveQuestionary(_questionary, QuestionaryUserActions.quaFinalize);
                 }
             }
             else
@@ -288,7 +288,7 @@ namespace BeldaLor.Pages.QuestionsWizard
         {
             Popup _conditionalQuestion = null;
             var popUpContent = getDataTemplate(pQuestion[idxQuestion]);
-            _conditionalQuestion = new Popup()
+            _conditionalQuestion = new Popup(null)
             {
                 HeightRequest = ((VisualElement)Application.Current.MainPage).Height * 0.95,
                 WidthRequest = ((VisualElement)Application.Current.MainPage).Width * 0.95,
@@ -467,7 +467,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                     // closeQuestionary is async void and not awaited, so the page pop and the
                     // confirmation below run concurrently.
                     closeQuestionary();
-                    if (pQuestionaryUserActions == QuestionaryUserActions.Finalize)
+                    if (pQuestionaryUserActions == QuestionaryUserActions.quaFinalize)
                         callPopupFinalizationOrOkToast();
                 }
                 else
@@ -501,7 +501,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                 }
                 else if (action.Equals(saveAndExitActionString))
                 {
-                    saveQuestionary(_questionary, QuestionaryUserActions.Draft);
+                    saveQuestionary(_questionary, QuestionaryUserActions.quaSaveAndExit);
                 }
                 else if (action.Equals(exitActionString))
                 {
@@ -526,7 +526,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                 // Built once and reused on later finalizations.
                 if (_confirmationPopup == null)
                 {
-                    _confirmationPopup = new Popup()
+                    _confirmationPopup = new Popup(null)
                     {
                         HeightRequest = ((VisualElement)Application.Current.MainPage).Height * 0.5,
                         WidthRequest = ((VisualElement)Application.Current.MainPage).Width * 0.95,

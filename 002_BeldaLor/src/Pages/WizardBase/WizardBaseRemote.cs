@@ -36,11 +36,11 @@ namespace BeldaLor.Pages.WizardBase
         {
             switch (pCdiStatus)
             {
-                case 1: return statusEval.Current;
-                case 2: return statusEval.Pending;
-                case 3: return statusEval.Current;
+                case 1: return statusEval.seInProgress;
+                case 2: return statusEval.seOpen;
+                case 3: return statusEval.seInProgress;
                 default:
-                    return statusEval.Current;
+                    return statusEval.seInProgress;
             }
         }
 
@@ -53,18 +53,18 @@ namespace BeldaLor.Pages.WizardBase
             switch (pCdiMode)
             {
                 case 1:
-                    return pIsMultipleSelection ? mdEvaluation.MultipleSelection : mdEvaluation.RadioButton;
+                    return pIsMultipleSelection ? mdEvaluation.Qualitative_Check : mdEvaluation.Qualitative_Radio;
                 case 2:
-                    return mdEvaluation.Interval;
+                    return mdEvaluation.Quantitative;
                 case 3:
                 case 4:
-                    return mdEvaluation.TextBox;
+                    return mdEvaluation.Dissertative;
                 case 5:
-                    return mdEvaluation.Quantitative;
+                    return mdEvaluation.Qualitative_Tabulated;
                 case 6:
-                    return mdEvaluation.IntervalTextBox;
+                    return mdEvaluation.Rule;
                 case 7:
-                    return mdEvaluation.MultipleSelectionWithCheckbox;
+                    return mdEvaluation.Combo;
                 default:
                     throw new NotSupportedException("Evaluation mode not defined");
             }
@@ -162,7 +162,7 @@ namespace BeldaLor.Pages.WizardBase
 
                 switch (pQuestion.mdEvaluation)
                 {
-                    case mdEvaluation.IntervalTextBox:
+                    case mdEvaluation.Rule:
                         // Fields 10 and 9 are the interval bounds (from, until), field 7 the
                         // selected value, field 2 the group name and field 0 the id.
                         setAlternativesforRule(pQuestion.alternatives, 
@@ -175,7 +175,7 @@ namespace BeldaLor.Pages.WizardBase
                         // must therefore be numeric.
                         orderRuleAlternatives(pQuestion.alternatives);
                         break;
-                    case mdEvaluation.MultipleSelectionWithCheckbox:
+                    case mdEvaluation.Combo:
                         pQuestion.alternatives.Add(new Alternative()
                         {
                             text = pBuffer.fieldAsString[2],
@@ -184,7 +184,7 @@ namespace BeldaLor.Pages.WizardBase
                             isCommentsObrigatory = pBuffer.fieldAsBool[5] && pQuestion.isUseComments
                         });
                         break;
-                    case mdEvaluation.MultipleSelection:
+                    case mdEvaluation.Qualitative_Check:
                         pQuestion.alternatives.Add(new Alternative()
                         {
                             text = pBuffer.fieldAsString[2],
@@ -193,7 +193,7 @@ namespace BeldaLor.Pages.WizardBase
                             isCommentsObrigatory = pBuffer.fieldAsBool[5] && pQuestion.isUseComments
                         });
                         break;
-                    case mdEvaluation.RadioButton:
+                    case mdEvaluation.Qualitative_Radio:
                         pQuestion.alternatives.Add(new Alternative()
                             {
                                 text = pBuffer.fieldAsString[2],
@@ -203,22 +203,22 @@ namespace BeldaLor.Pages.WizardBase
                             }
                         );
                         break;
-                    case mdEvaluation.Quantitative:
+                    case mdEvaluation.Qualitative_Tabulated:
                         pQuestion.alternatives.Add(new Alternative()
                         {
                             text = pBuffer.fieldAsString[2],
                             id = (int)pBuffer.fieldAsInt[0],
                             isSelected = pBuffer.fieldAsBool[3],
                             isCommentsObrigatory = pBuffer.fieldAsBool[5] && pQuestion.isUseComments,
-                            quantitativeValue = pBuffer.fieldAsFloat[8]
+                            quantitativeValue = (decimal)pBuffer.fieldAsFloat[8]
                         });
                         break;
-                    case mdEvaluation.Interval:
+                    case mdEvaluation.Quantitative:
                         // Interval and TextBox keep only the first row of the question. Later rows
                         // are read past and ignored.
                         if (vFirstTime)
                         {
-                            decimal value = pBuffer.fieldAsFloat[7];
+                            decimal value = (decimal)pBuffer.fieldAsFloat[7];
                             pQuestion.alternatives.Add(new Alternative()
                             {
                                 text = pBuffer.fieldAsString[2],
@@ -228,7 +228,7 @@ namespace BeldaLor.Pages.WizardBase
                             });
                         }
                         break;
-                    case mdEvaluation.TextBox:
+                    case mdEvaluation.Dissertative:
                         if (vFirstTime)
                         {
                             pQuestion.alternatives.Add(new Alternative()
@@ -338,7 +338,7 @@ namespace BeldaLor.Pages.WizardBase
 
                 // Response 2 holds the total, and response 3 holds one record per question.
                 // Response 4 holds every alternative row.
-                uint vResultQuestWTotal = outBuffers[2].buffer.fieldAsInt[0];
+                uint vResultQuestWTotal = (uint)outBuffers[2].buffer.fieldAsInt[0];
 
                 RPCBuffer vQuestionsBuffer = outBuffers[3].buffer;
                 vQuestionsBuffer.first();
@@ -349,13 +349,13 @@ namespace BeldaLor.Pages.WizardBase
                     // fields whose length is not fixed. The indexes from there on are found by
                     // walking field types, not hardcoded.
                     int vFieldIndex = 22;
-                    if (vQuestionsBuffer.fieldType[21] == RPCFieldType.rpcBlob && vQuestionsBuffer.fieldAsInt[21] == 1)
+                    if (vQuestionsBuffer.fieldType[21] == RPCFieldType.dtBlob && vQuestionsBuffer.fieldAsInt[21] == 1)
                     {
                         vQuestionHead = vQuestionsBuffer.fieldAsString[14];
                         int vWhileIndex = 0;
                         while (vFieldIndex < vQuestionsBuffer.fieldCount)
                         {
-                            if (vQuestionsBuffer.fieldType[vFieldIndex] == RPCFieldType.rpcBlob)
+                            if (vQuestionsBuffer.fieldType[vFieldIndex] == RPCFieldType.dtBlob)
                                 break;
                             vFieldIndex++;
                             vWhileIndex++;
@@ -367,7 +367,7 @@ namespace BeldaLor.Pages.WizardBase
                     // Steps past the blob that was found to check for the optional help blob.
                     vFieldIndex = vFieldIndex + 1; //Pula de onde está o numero 22 para pegar o conteudo que está no next blob
                     if (vFieldIndex < vQuestionsBuffer.fieldCount &&
-                        vQuestionsBuffer.fieldType[vFieldIndex] == RPCFieldType.rpcBlob &&
+                        vQuestionsBuffer.fieldType[vFieldIndex] == RPCFieldType.dtBlob &&
                         vQuestionsBuffer.fieldAsInt[vFieldIndex] == 22)
                     {
                         vQuestionHelp = vQuestionsBuffer.fieldAsString[6];
@@ -375,7 +375,7 @@ namespace BeldaLor.Pages.WizardBase
                         var vBlankSpace = 0;
                         while (vFieldIndex < vQuestionsBuffer.fieldCount)
                         {
-                            if (vQuestionsBuffer.fieldType[vFieldIndex] == RPCFieldType.rpcBlob)
+                            if (vQuestionsBuffer.fieldType[vFieldIndex] == RPCFieldType.dtBlob)
                                 break;
                             vFieldIndex++;
                             vBlankSpace++;
@@ -449,14 +449,14 @@ namespace BeldaLor.Pages.WizardBase
         {
             List<mdEvaluation> vMultipleEvalMode = new List<mdEvaluation>
             {
-                mdEvaluation.Interval,
-                mdEvaluation.IntervalTextBox
+                mdEvaluation.Quantitative,
+                mdEvaluation.Rule
             };
 
             List<mdEvaluation> vMultiSelectionMode = new List<mdEvaluation>
             {
-                mdEvaluation.MultipleSelection,
-                mdEvaluation.Quantitative
+                mdEvaluation.Qualitative_Check,
+                mdEvaluation.Qualitative_Tabulated
             };
 
             Alternative selecteddAlternative = getAlternativeSelected(pQuestion.alternatives);
@@ -469,7 +469,7 @@ namespace BeldaLor.Pages.WizardBase
                 pBuffer.writeBoolField(false, vMultiSelectionMode.Contains(pQuestion.mdEvaluation));
 
                 // TextBox sends the typed answer. Every other mode sends the question comment.
-                if (pQuestion.mdEvaluation != mdEvaluation.TextBox)
+                if (pQuestion.mdEvaluation != mdEvaluation.Dissertative)
                 {
                     pBuffer.writeStringField(false, pQuestion.userComment);
                 }
@@ -496,7 +496,7 @@ namespace BeldaLor.Pages.WizardBase
                         {
                             pBuffer.writeIntField(false, pAlternative.id);
 
-                            if (pQuestion.mdEvaluation == mdEvaluation.Quantitative)
+                            if (pQuestion.mdEvaluation == mdEvaluation.Qualitative_Tabulated)
                             {
                                 pBuffer.writeFloatField(false, (double)pAlternative.quantitativeValue);
                             }
@@ -546,7 +546,7 @@ namespace BeldaLor.Pages.WizardBase
             catch (Exception) { }
         }
 
-        public async Task<(bool opSuccess, string message)> saveQuestionary(Questionary pQuestionary, 
+        public async Task<(bool success, string message)> saveQuestionary(Questionary pQuestionary, 
             QuestionaryUserActions pQuestionaryUserActions)
         {
             try
@@ -557,7 +557,7 @@ namespace BeldaLor.Pages.WizardBase
                 // finalizeQuestionary and once right after.
                 await client.transactionExecute(_wizardHandle, 1895854161, vAnswersBuffer, new uint[] { 1895854162 });
 
-                if (pQuestionaryUserActions.Equals(QuestionaryUserActions.Finalize))
+                if (pQuestionaryUserActions.Equals(QuestionaryUserActions.quaFinalize))
                 {
                     await finalizeQuestionary();
                 }
@@ -571,7 +571,7 @@ namespace BeldaLor.Pages.WizardBase
             }
         }
 
-        public async Task<(bool opSuccess, string message)> cancelQuestionary(Questionary pQuestionary)
+        public async Task<(bool success, string message)> cancelQuestionary(Questionary pQuestionary)
         {
             try
             {
@@ -585,7 +585,7 @@ namespace BeldaLor.Pages.WizardBase
             }
         }
 
-        public override Task<(bool opSuccess, string message)> initialize()
+        public override Task<(bool, string)> initialize()
         {
             throw new NotSupportedException();
         }

@@ -13,6 +13,8 @@ using XamarinUtils.Permissions;
 
 namespace BeldaLor.Pages.OnBoarding.MarkPresence
 {
+    using Training = PelneRix.RemoteComponents.OnBoarding.Training.Training;
+
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MarkPresence : ContentPageBase
     {
@@ -131,7 +133,7 @@ namespace BeldaLor.Pages.OnBoarding.MarkPresence
                                     {
                                         // When the class does not match, the presence is not sent
                                         // to the server.
-                                        _ = ScreenUtils.showOkToast(getDisplayString("InvalidGAQrCode"), 5000);
+                                        ScreenUtils.showOkToast(getDisplayString("InvalidGAQrCode"), 5000);
                                         doBackPage();
                                         return;
                                     }
@@ -140,18 +142,18 @@ namespace BeldaLor.Pages.OnBoarding.MarkPresence
 
                                     if (retcode)
                                     {
-                                        _ = ScreenUtils.showOkToast(string.Format(getDisplayString("PresenceConfirmed"), this._config.trainingName), 5000);
+                                        ScreenUtils.showOkToast(string.Format(getDisplayString("PresenceConfirmed"), this._config.trainingName), 5000);
                                         // The event is raised only for a new confirmation and
                                         // fires before the page is popped.
                                         afterPresenceConfirmed?.Invoke();
                                     }
                                     else if(reasoncode == "AlreadySigned")
                                     {
-                                        _ = ScreenUtils.showOkToast(string.Format(getDisplayString("AlreadySigned"), this._config.trainingName), 5000);
+                                        ScreenUtils.showOkToast(string.Format(getDisplayString("AlreadySigned"), this._config.trainingName), 5000);
                                     }
                                     else
                                     {
-                                        _ = ScreenUtils.showOkToast(getDisplayString("TrainingClassNotFound"), 5000);
+                                        ScreenUtils.showOkToast(getDisplayString("TrainingClassNotFound"), 5000);
                                     }
                                     // Every server outcome, whether success, already signed or any
                                     // other reason, returns to the previous page.
@@ -161,7 +163,7 @@ namespace BeldaLor.Pages.OnBoarding.MarkPresence
                         }
                         catch (Exception)
                         {
-                            _ = ScreenUtils.showException(getDisplayString("InvalidGAQrCode"));
+                            ScreenUtils.showException(getDisplayString("InvalidGAQrCode"));
                         }
 
                     };
@@ -177,7 +179,7 @@ namespace BeldaLor.Pages.OnBoarding.MarkPresence
                 {
                     // Without camera permission only the message is shown, and the page stays
                     // open.
-                    _ = ScreenUtils.showException(getDisplayString("ToUseQrCodeMustAllowCamera"));
+                    ScreenUtils.showException(getDisplayString("ToUseQrCodeMustAllowCamera"));
 
                 }
             }

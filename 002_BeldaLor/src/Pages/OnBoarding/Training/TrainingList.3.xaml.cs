@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.OnBoarding.Training
 {
-	using Models;
 
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TrainingList : ContentPageBase

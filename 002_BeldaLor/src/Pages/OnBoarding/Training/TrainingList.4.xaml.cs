@@ -13,6 +13,8 @@ namespace BeldaLor.Pages.OnBoarding.Training
     {
         private sealed partial class pz
         {
+            internal object[] parentValues;
+
             /// <summary>
             /// Builds the item view for one training entry in code. The bindings resolve against
             /// the entry's binding context, so every path here must match a property name on the

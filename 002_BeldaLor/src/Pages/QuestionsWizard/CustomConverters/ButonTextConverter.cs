@@ -14,7 +14,7 @@ namespace BeldaLor.Pages.QuestionsWizard.CustomConverters
     public class ButonTextConverter : Xamarin.Forms.IValueConverter
     {
         /// <summary>
-        /// Only statusEval.Started yields the "ContinueEvaluation" text; every other status shows
+        /// Only statusEval.seInProgress yields the "ContinueEvaluation" text; every other status shows
         /// "Start".
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -23,7 +23,7 @@ namespace BeldaLor.Pages.QuestionsWizard.CustomConverters
             // label.
             if (value is statusEval)
             {
-                return (value is statusEval && (statusEval)value == statusEval.Started) ? LocalizationExtension.getDisplayString("ContinueEvaluation") : LocalizationExtension.getDisplayString("Start");
+                return (value is statusEval && (statusEval)value == statusEval.seInProgress) ? LocalizationExtension.getDisplayString("ContinueEvaluation") : LocalizationExtension.getDisplayString("Start");
             }
             else
             {

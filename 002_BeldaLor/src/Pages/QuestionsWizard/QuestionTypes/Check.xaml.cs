@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages\\QuestionsWizard\\QuestionTypes\\Check.xaml")]
     public partial class Check : ContentView, IWizardValidade
     {
         private Question _question;
@@ -18,7 +17,7 @@ namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes
             InitializeComponent();
         }
 
-        public (bool retorno, string message) IsValid()
+        public (bool ok, string msg) IsValid()
         {
             bool retorno = true;
 

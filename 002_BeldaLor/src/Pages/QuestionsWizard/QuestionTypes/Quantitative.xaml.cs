@@ -22,7 +22,7 @@ namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes
             InitializeComponent();
         }
 
-        public (bool isValid, string message) IsValid()
+        public (bool ok, string msg) IsValid()
         {
             var isValid = true;
             // The message is returned even when valid; callers should check isValid first.

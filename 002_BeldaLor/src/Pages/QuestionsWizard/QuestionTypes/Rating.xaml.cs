@@ -39,7 +39,7 @@ namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes {
             }
         }
 
-        public (bool isValid, string erroMessage) IsValid () {
+        public (bool ok, string msg) IsValid () {
             bool valid = true;
             string msg = LocalizationExtension.getDisplayString("ObrigatoryAnswerMsg");
             if (_question.isObrigatory) {

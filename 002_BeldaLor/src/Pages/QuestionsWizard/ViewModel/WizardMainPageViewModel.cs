@@ -56,7 +56,7 @@ namespace BeldaLor.Pages.QuestionsWizard.ViewModel
                 {
                     id = 1,
                     text = "Há quanto tempo você trabalha na empresa?",
-                    mdEvaluation = mdEvaluation.acimaDaMedia,
+                    mdEvaluation = mdEvaluation.Qualitative_Radio,
                     alternatives = new List<Alternative>()
                     {
                         new Alternative(){id = 0, text = "Menos de 1 Ano"},
@@ -71,7 +71,7 @@ namespace BeldaLor.Pages.QuestionsWizard.ViewModel
                 {
                     id = 2,
                     text = "O que você mais gosta do ambiente de trabalho?",
-                    mdEvaluation = mdEvaluation.satisfacao,
+                    mdEvaluation = mdEvaluation.Qualitative_Check,
                      alternatives = new List<Alternative>()
                     {
                         new Alternative(){id = 0, text = "Autonomia"},
@@ -87,7 +87,7 @@ namespace BeldaLor.Pages.QuestionsWizard.ViewModel
                     id = 3,
                     text = "Como você avalia o ambiente de trabalho do seu setor? ",
                     complementaryInfo = "Faça uma avaliação baseada em como você percebe o ambiente de trabalho de um modo geral.Avalie com 1 estrela para péssimo e 5 para ótimo",
-                    mdEvaluation = mdEvaluation.stars,
+                    mdEvaluation = mdEvaluation.Rule_Rating,
                          alternatives = new List<Alternative>()
                     {
                         new Alternative(){id = 0, text = "Autonomia"},
@@ -102,7 +102,7 @@ namespace BeldaLor.Pages.QuestionsWizard.ViewModel
                 {
                     id = 4,
                     text = "O que você avalia que poderia mudar em seu ambiente de trabalho? ",
-                    mdEvaluation = mdEvaluation.semelhancaApenas,
+                    mdEvaluation = mdEvaluation.Dissertative,
                          alternatives = new List<Alternative>()
                     {
                         new Alternative()
