@@ -4,11 +4,9 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using BeldaLor;
-using BeldaLor.ViewModels;
 using BeldaLor.Services;
 using Xamarin.Essentials;
 using PelneRix.Database.Models;
-using PelneRix.Common.Clients;
 using BeldaLor.PlatformServices;
 
 namespace BeldaLor.Pages.Configuration
@@ -16,7 +14,6 @@ namespace BeldaLor.Pages.Configuration
 	/// <summary>
 	/// Página que permite configurar as preferencias anonimopolo escolhas de funcionamento e ajuste das telas dos aplicativos.
 	/// </summary>
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AppSettings : ContentPageBase
 	{
 

@@ -5,7 +5,6 @@ using BeldaLor.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BeldaLor.ViewModels;
 using BeldaLor.Pages.PopUp;
 using PelneRix.Utils;
 using BeldaLor.PlatformServices;

@@ -1,6 +1,4 @@
 using BeldaLor.Helpers;
-using BeldaLor.Pages.CustomControls;
-using BeldaLor.Pages.YourServerAddress;
 using LeoJHarris.FormsPlugin.Abstractions;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;

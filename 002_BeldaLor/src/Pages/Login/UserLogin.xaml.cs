@@ -10,7 +10,6 @@ using PelneRix.Utils;
 using PelneRix.Buffer;
 using BeldaLor.Pages.PopUp;
 using BeldaLor.Pages.MainAppPage;
-using BeldaLor.Pages.PasswordChange;
 using BeldaLor.Pages.Password;
 using PelneRix.Client;
 using BeldaLor.Pages.Configuration;
@@ -28,10 +27,7 @@ using BeldaLor.Pages.VirtualPunchInPunchOut;
 using System.Threading;
 using BeldaLor.Pages.MobileVersion;
 
-using static PelneRix.Client.Client;
 using static BeldaLor.Helpers.LocalizationExtension;
-using static BeldaLor.Pages.DashBoardCharts.DashBoardCharts;
-using BeldaLor.Pages.DashBoard.TypePanels;
 using Xamarin.CommunityToolkit.Effects;
 
 namespace BeldaLor.Pages.Login

@@ -1,8 +1,6 @@
 using PelneRix;
 using PelneRix.Buffer;
 using PelneRix.Client;
-using PelneRix.Exceptions;
-using PelneRix.Helpers;
 using PelneRix.Models;
 using PelneRix.RemoteComponents;
 using PelneRix.RemoteComponents.Dashboard;
@@ -35,7 +33,6 @@ using BeldaLor.Pages.OnBoarding.Training;
 using BeldaLor.Pages.Payslip;
 using BeldaLor.Pages.Report;
 using BeldaLor.Pages.Survey;
-using BeldaLor.Pages.Timesheets;
 using BeldaLor.Pages.WizardBase;
 using BeldaLor.Pages.Configuration;
 

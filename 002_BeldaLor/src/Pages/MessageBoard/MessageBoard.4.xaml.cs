@@ -1,22 +1,14 @@
 using System;
-using ApLib.DataContracts;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ApLib.Interfaces;
 using BeldaLor.Helpers;
 using BeldaLor.CustomUIComponents.Inputs;
 using BeldaLor.CustomUIComponents.Shadow;
 
 namespace BeldaLor.Pages.MessageBoard
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MessageBoard : ContentPageBase
     {
-        public MessageBoard()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Looks up the page's own resource dictionary first and falls back to the application-wide
         /// one, so a key defined on the page overrides the app value. A key missing from both

@@ -1,4 +1,3 @@
-using EntityR1;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
