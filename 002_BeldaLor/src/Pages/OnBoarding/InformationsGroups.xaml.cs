@@ -1,4 +1,3 @@
-using PelneRix.CompletedComponents.Utils;
 using PelneRix.RemoteComponents.OnBoarding;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.OnBoarding.MarkPresence;
@@ -11,7 +10,6 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using XamarinUtils.Utils;
 using ItemTappedEventArgs = Syncfusion.ListView.XForms.ItemTappedEventArgs;
 
 
