@@ -76,8 +76,8 @@ namespace BeldaLor.Pages.Timesheet
             var RecBuf = new PelneRix.BufferRecord.BindableBuffer();
 
             RecBuf.rewrite(true);
-            RecBuf.setFieldNameAndType(0, "FIELD_0", PelneRix.Buffer.RPCFieldType.rpcFieldInt);
-            RecBuf.setFieldNameAndType(1, "FIELD_1", PelneRix.Buffer.RPCFieldType.rpcFieldChar);
+            RecBuf.setFieldNameAndType(0, "FIELD_0", PelneRix.Buffer.RPCFieldType.dtInteger);
+            RecBuf.setFieldNameAndType(1, "FIELD_1", PelneRix.Buffer.RPCFieldType.dtString);
 
             var lBuffers = new PelneRix.Client.RequestPair[]
             {

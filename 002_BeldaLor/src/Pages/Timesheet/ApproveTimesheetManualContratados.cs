@@ -7,8 +7,13 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Timesheet {
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ApproveTimesheetManualContratados : ContentPageBase {
+
+        private ApproveTimesheetManualContratados pagTimesheet;
+        private StackLayout CustomToolbar;
+        private SfListView lstContratados;
+        private Button btnReprove;
+        private Button btnAprove;
 
         private void InitializeComponent () {
             // Assigned first so that every handler wired below can already reach the page through
@@ -257,6 +262,35 @@ namespace BeldaLor.Pages.Timesheet {
                 return value;
             }
             return Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// Builds a selected row (LoadDataTemplate, green check).
+        /// </summary>
+        private sealed class SelectedItemTemplateLoader {
+            internal ApproveTimesheetManualContratados root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate () {
+                return root.LoadDataTemplate();
+            }
+        }
+
+        /// <summary>
+        /// Builds a row as ApproveTimesheetManualContratados.xaml draws it: the selected row with
+        /// the grey dot in place of the green check.
+        /// </summary>
+        private sealed class ItemTemplateLoader {
+            internal ApproveTimesheetManualContratados root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate () {
+                var row = (StackLayout)root.LoadDataTemplate();
+                var mark = (Label)((StackLayout)((Grid)row.Children[0]).Children[1]).Children[0];
+                mark.Text = "\uF111";
+                mark.TextColor = Color.LightSlateGray;
+                return row;
+            }
         }
     }
 }

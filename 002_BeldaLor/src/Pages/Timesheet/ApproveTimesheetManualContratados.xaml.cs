@@ -219,11 +219,11 @@ namespace BeldaLor.Pages.Timesheet
                 {
                     if (tipo == 0)
                     {
-                        ScreenUtils.showOkToast(getDisplayString(nameof(Locales.Locale.MarkingApprovedMessage)), 5000);
+                        ScreenUtils.showOkToast(getDisplayString("MarkingApprovedMessage"), 5000);
                     }
                     else
                     {
-                        ScreenUtils.showOkToast(getDisplayString(nameof(Locales.Locale.MarkingDisapproveMessage)), 5000);
+                        ScreenUtils.showOkToast(getDisplayString("MarkingDisapproveMessage"), 5000);
                     }
                     // The grid is rebuilt after a successful call so that contractors with no
                     // pending entries left can drop out of the list.

@@ -8,9 +8,14 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Timesheet
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ApproveTimesheetManualData : ContentPageBase
 	{
+		private ApproveTimesheetManualData pagTimesheet;
+		private StackLayout CustomToolbar;
+		private SfListView lstDatas;
+		private Button btnReprove;
+		private Button btnAprove;
+
 		/// <summary>
 		/// Builds the page in code; ga and gb supply the selected-row and normal-row templates.
 		/// </summary>
@@ -219,6 +224,26 @@ namespace BeldaLor.Pages.Timesheet
 			mainGrid.Children.Add(buttonBar);
 
 			Content = mainGrid;
+		}
+
+		/// <summary>
+		/// Builds a selected row (CreateManualDataItemView, green dot).
+		/// </summary>
+		private sealed class ga
+		{
+			internal object[] parentValues;
+			internal ApproveTimesheetManualData root;
+
+			internal object LoadDataTemplate()
+			{
+				return root.CreateManualDataItemView();
+			}
+		}
+
+		private sealed partial class gb
+		{
+			internal object[] parentValues;
+			internal ApproveTimesheetManualData root;
 		}
 	}
 }

@@ -1,5 +1,4 @@
 using BeldaLor.Helpers;
-using BeldaLor.ViewModels.Timesheet;
 using Syncfusion.ListView.XForms;
 using Syncfusion.ListView.XForms.Control.Helpers;
 using Xamarin.Essentials;
@@ -8,24 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Timesheet
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ApproveTimesheetManualData : ContentPageBase
     {
-        public ApproveTimesheetManualData()
-        {
-            InitializeComponent();
-        }
-        public ApproveTimesheetManualData(ApproveTimesheetManualDataViewModel objCTX)
-        {
-            InitializeComponent();
-            // Assigns the field and the binding context in one step, so the refresh handler below
-            // subscribes on the same view model the bindings read from.
-            BindingContext = (objectContext = objCTX);
-            // A refresh raised by the view model rebuilds the pages. The lambda keeps a reference
-            // to this page for as long as the view model lives, since it is never unsubscribed.
-            objectContext.RefreshEvent += (s, a) => { RefreshDataPages(); };
-        }
-
         /// <summary>
         /// A new DataTemplate is built on every read, and each item view it creates gets its own
         /// controls and tap recognizers.

@@ -25,7 +25,7 @@ namespace BeldaLor.Pages.Timesheet
 
         protected override Page getScopePage()
         {
-            if (App.client.currentView.Equals(PelneRix.Utils.EnumUtils.UserViews.invisibility))
+            if (App.client.currentView.Equals(PelneRix.Utils.EnumUtils.UserViews.Manager))
             {
                 return new Scopes.Focused(serverContext)
                 {
@@ -84,7 +84,7 @@ namespace BeldaLor.Pages.Timesheet
             try
             {
                 await _viewModel.CarregaContratados();
-                if (!App.client.currentView.Equals(PelneRix.Utils.EnumUtils.UserViews.invisibility))
+                if (!App.client.currentView.Equals(PelneRix.Utils.EnumUtils.UserViews.Manager))
                 {
                     // Outside the invisibility view the first contract is taken; an empty list
                     // throws here.

@@ -54,7 +54,7 @@ namespace BeldaLor.Pages.Timesheet
             // CorFonte 1 and the contractor has the OplAcessoMarcarAnalisado access.
             if ( _viewModel.lstFilterEventos.Where(w => w.CdiConRCDiaPontoEvento == _viewModel.EventoPontoSelecionado.CdiConRCDiaPontoEvento).FirstOrDefault().CorFonte == 1 &&
                 _viewModel.ContratadoSelecionado.OplAcessoMarcarAnalisado)
-                _viewModel.lstFilterEventosPxEventosPTrocas.Add(new Model.itemLstEventosPxEventosPTrocas()
+                _viewModel.lstFilterEventosPxEventosPTrocas.Add(new itemLstEventosPxEventosPTrocas()
                 {
                     CdiEventoPxEventoPTroca = 0,
                     CdiEventoPonto = 0,
@@ -64,7 +64,7 @@ namespace BeldaLor.Pages.Timesheet
 
 
             // Only replacements whose origin is the selected event are listed.
-            foreach (Model.itemLstEventosPxEventosPTrocas d in _viewModel.lstEventosPxEventosPTrocas.Where(w => w.CdiEventoPontoOrigem == _viewModel.EventoPontoSelecionado.CdiEventoPonto))
+            foreach (itemLstEventosPxEventosPTrocas d in _viewModel.lstEventosPxEventosPTrocas.Where(w => w.CdiEventoPontoOrigem == _viewModel.EventoPontoSelecionado.CdiEventoPonto))
 				{
                 _viewModel.lstFilterEventosPxEventosPTrocas.Add(d);
             }
@@ -79,13 +79,13 @@ namespace BeldaLor.Pages.Timesheet
             {
                 // An id of 0 identifies the "mark analysed" entry added in CarregaEventosAbono.
                 // Real replacement events go to the justification page.
-                if (((Model.itemLstEventosPxEventosPTrocas)e.ItemData).CdiEventoPxEventoPTroca == 0)
+                if (((itemLstEventosPxEventosPTrocas)e.ItemData).CdiEventoPxEventoPTroca == 0)
                 {
                     await MarcarAnalisado();
                     return;
                 }
 
-                _viewModel.EventoAbonoSelecionado = ((Model.itemLstEventosPxEventosPTrocas)e.ItemData);
+                _viewModel.EventoAbonoSelecionado = ((itemLstEventosPxEventosPTrocas)e.ItemData);
 
                 App.pushPage(new RegularizeTimeSheetEventsAbonoJustificativa(serverContext, _viewModel));
             }

@@ -431,9 +431,9 @@ namespace BeldaLor.Pages.Timesheet
 
                 // On failure the error is shown and the page stays open with its data intact. The
                 // finally block still hides the activity indicator.
-                if (transactionResult.executionResult != ExecutionResult.reOK)
+                if (transactionResult.Item1 != ExecutionResult.reOK)
                 {
-                    ScreenUtils.showException(transactionResult.exceptionErrorMessage);
+                    ScreenUtils.showException(transactionResult.Item3);
                     return;
                 }
 
@@ -478,9 +478,9 @@ namespace BeldaLor.Pages.Timesheet
 
                 var transactionResult = await App.client.simpleTransactionExecute(_viewModel.Handle, parRequest, handlesExecutar);
 
-                if (transactionResult.executionResult != ExecutionResult.reOK)
+                if (transactionResult.Item1 != ExecutionResult.reOK)
                 {
-                    ScreenUtils.showException(transactionResult.exceptionErrorMessage);
+                    ScreenUtils.showException(transactionResult.Item3);
                     return;
                 }
 

@@ -36,7 +36,7 @@ namespace BeldaLor.Pages.Timesheet
         {
             // Only data rows count; taps on other SfListView item types are ignored.
             if (e.ItemType != ItemType.Record) return;
-            var orgSelected = e.ItemData as itemLstEventosPxEventosPTrocasJusticativaID;
+            var orgSelected = e.ItemData as itemLstEventosPontoxJustifsPonto;
             // A non-positive code is ignored, so it never overwrites the chosen justification.
             if (orgSelected is null || orgSelected.CdiJustificativaPonto <= 0) return;
             _viewModel.JustificativaSelecionado.CdiJustificativaPonto = orgSelected.CdiJustificativaPonto;
@@ -68,12 +68,12 @@ namespace BeldaLor.Pages.Timesheet
             }
             else
             {
-                var tab = new List<itemLstEventosPxEventosPTrocasJusticativaID>();
+                var tab = new List<itemLstEventosPontoxJustifsPonto>();
                 // Reads rows until eof: field 0 is the justification code, field 1 its text. No
                 // rows leaves an empty list.
                 while (!responses[0].buffer.eof)
                 {
-                    tab.Add(new itemLstEventosPxEventosPTrocasJusticativaID(responses[0].buffer.fieldAsInt[0],
+                    tab.Add(new itemLstEventosPontoxJustifsPonto(responses[0].buffer.fieldAsInt[0],
                         responses[0].buffer.fieldAsString[1]));
                     responses[0].buffer.next();
                 }

@@ -712,4 +712,60 @@ namespace BeldaLor.Pages.Timesheet
         public int OplMotivoInclusao { get; set; }
         public int OplDesativado { get; set; }
     }
+
+    /// <summary>
+    /// One punch of the month, loaded in CarregaMarcacoes; the last three members are set by the
+    /// insert and delete screens.
+    /// </summary>
+    public class itemLstBatidas : BaseViewModel
+    {
+        public int CdiConBatidaRealClassifIt { get; set; }
+        public int CdiConBatidaRealClassif { get; set; }
+        public string HrdBatidaHoraMinuto { get; set; }
+        public int CdiOrigemBatidaPonto { get; set; }
+        public int CdiStatusMarcacao { get; set; }
+        public string DssMotivoLancamento { get; set; }
+        public string DssMotivoStatusMarcacao { get; set; }
+        public int CdiUsuario_Lancamento { get; set; }
+        public int CdiUsuario_StatusMarcacao { get; set; }
+        public int CdiOcorrenciaMarcacao { get; set; }
+        public int ModoAdesaoLegalPonto { get; set; }
+        public int CdiOpcao_AtivarAprovMarc { get; set; }
+        public int CdiHorario { get; set; }
+        public int StatusDia { get; set; }
+        public string DssTipoBatida { get; set; }
+        public bool OplAdicionarBatida { get; set; }
+        public string DssTextoLabelOCorrenciaMarcacao { get; set; }
+        bool _BatidaInvalida;
+        public bool BatidaInvalida
+        {
+            get => _BatidaInvalida;
+            set { _BatidaInvalida = value; notifyPropertyChanged("BatidaInvalida"); }
+        }
+    }
+
+    /// <summary>
+    /// One time event of the month, loaded in CarregaMarcacoes and matched to its day by DtdDataDia.
+    /// </summary>
+    public class itemLstEventos
+    {
+        public int CdiConRCDiaPontoEvento { get; set; }
+        public DateTime DtdDataDia { get; set; }
+        public int CdiEventoPonto { get; set; }
+        public string D1sEventoPonto { get; set; }
+        public string QtnEventoPonto_Jus { get; set; }
+        public string QtnEventoPonto_JusForAccessibility { get; set; }
+        public int OplAnalisado { get; set; }
+        public int CdiJustificativaPonto { get; set; }
+        public string D1sJustificativaPonto { get; set; }
+        public string DsbJustificativaManual { get; set; }
+        public string DsbJustificativaManualImagem { get; set; }
+        public int CdiStatusRegularizacao { get; set; }
+        public int CorFonte { get; set; }
+        public int TamanhoAnexo { get; set; }
+        /// <summary>
+        /// The same CorFonte colour codes as the days.
+        /// </summary>
+        public Color CorFundoFormat => new itemLstDias { CorFonte = CorFonte }.CorFundoFormat;
+    }
 }

@@ -137,7 +137,7 @@ namespace BeldaLor.Pages.Timesheet
         }
 
         public string dateForAccessibility => dateFmt + ", " + dayOfWeek;
-        public string dayTotalFmtForAccessibility => App.GetHoraMinutoForAccessibility(dayTotal);
+        public string dayTotalFmtForAccessibility => App.GetHoraMinutoForAccessibility("", dayTotalFmt);
 
         public TimesheetEventInfo(int pIdPunch, DateTime pDate, double pQtnEvent)
 		{

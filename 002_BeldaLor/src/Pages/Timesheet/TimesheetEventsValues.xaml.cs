@@ -32,7 +32,7 @@ namespace BeldaLor.Pages.Timesheet
         protected override Page getScopePage()
         {
             // In the scope view the scope page is a Focused page that targets this page.
-            if (App.client.currentView.Equals(UserViews.SCOPE))
+            if (App.client.currentView.Equals(UserViews.Manager))
             {
                 return new Focused(serverContext) { targetObject = this };
             }
@@ -60,7 +60,7 @@ namespace BeldaLor.Pages.Timesheet
             {
                 // The day balance is credit minus debit, e.g. 8.5 credited and 6.0 debited gives
                 // 2.5. Both keys must be present in values or the indexer throws.
-                double balance = item.values[EventGroupType.CREDIT_HOURS].totalValue - item.values[EventGroupType.DEBIT_HOURS].totalValue;
+                double balance = item.values[EventGroupType.egCreditedHours].totalValue - item.values[EventGroupType.egDebitedHours].totalValue;
                 _viewModel.timesheetEventInfos.Add(new TimesheetEventInfo(item.punchId, item.date, balance));
             }
 

@@ -1,17 +1,13 @@
 using PelneRix.Buffer;
 using PelneRix.Client;
-using PelneRix.Helpers;
-using PelneRix.Helpers.Images;
 using PelneRix.Models;
 using PelneRix.RemoteComponents.Timesheet;
 using PelneRix.Utils;
 using BeldaLor.CustomUIComponents.Inputs;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.Camera;
 using BeldaLor.Pages.Login;
 using BeldaLor.Pages.Survey;
 using BeldaLor.Pages.WizardBase;
-using BeldaLor.Services.RemoteComponents;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Extensions;
 using Syncfusion.DataSource.Extensions;
@@ -29,7 +25,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using static BeldaLor.App;
-using static BeldaLor.Helpers.AbsenceTimeRules;
 
 namespace BeldaLor.Pages.Timesheet
 {
@@ -67,7 +62,7 @@ namespace BeldaLor.Pages.Timesheet
             }
         }
 
-        public bool visibleHeader => client.currentView.Equals(EnumUtils.UserViews.Viewer);
+        public bool visibleHeader => client.currentView.Equals(EnumUtils.UserViews.Manager);
         public string name
         {
             get => _name;
@@ -142,7 +137,7 @@ namespace BeldaLor.Pages.Timesheet
                 string[] stringArray;
                 // Labels come from the service and are empty until it is set or when it has no
                 // label for the group.
-                if (timesheet is null || !timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.Worked, out stringArray))
+                if (timesheet is null || !timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egWorkedHours, out stringArray))
                     return "";
                 return stringArray[0];
             }
@@ -151,29 +146,29 @@ namespace BeldaLor.Pages.Timesheet
         /// Once monthlyValues is set it must hold Worked, Credited, Debited and all six balance
         /// groups, since these getters index it without checks.
         /// </summary>
-        public string monthlyWorkedHours => monthlyValues is null ? "00:00" : monthlyValues[EventGroupType.Worked].totalHour;
+        public string monthlyWorkedHours => monthlyValues is null ? "00:00" : monthlyValues[EventGroupType.egWorkedHours].totalHour;
         public string monthlyCreditedHoursLabel
         {
             get
             {
                 string[] stringArray;
-                if (timesheet is null || !timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.Credited, out stringArray))
+                if (timesheet is null || !timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egCreditedHours, out stringArray))
                     return "";
                 return stringArray[0];
             }
         }
-        public string monthlyCreditedHours => monthlyValues is null ? "00:00" : monthlyValues[EventGroupType.Credited].totalHour;
+        public string monthlyCreditedHours => monthlyValues is null ? "00:00" : monthlyValues[EventGroupType.egCreditedHours].totalHour;
         public string monthlyDebitedHoursLabel
         {
             get
             {
                 string[] stringArray;
-                if (timesheet is null || !timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.Debited, out stringArray))
+                if (timesheet is null || !timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egDebitedHours, out stringArray))
                     return "";
                 return stringArray[0];
             }
         }
-        public string monthlyDebitedHours => monthlyValues is null ? "00:00" : monthlyValues[EventGroupType.Debited].totalHour;
+        public string monthlyDebitedHours => monthlyValues is null ? "00:00" : monthlyValues[EventGroupType.egDebitedHours].totalHour;
         public string lastBalancesLabel
         {
             get
@@ -184,13 +179,13 @@ namespace BeldaLor.Pages.Timesheet
                 string[] s;
                 // The first balance group with a positive amount wins, in the order initial,
                 // overload, debit; lastBalance uses the same order so label and value match.
-                if (monthlyValues[EventGroupType.InitalBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.InitalBalance, out s))
+                if (monthlyValues[EventGroupType.egPreviousBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egPreviousBalance, out s))
                     return s[0];
 
-                if (monthlyValues[EventGroupType.OverloadInicialBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.OverloadInicialBalance, out s))
+                if (monthlyValues[EventGroupType.egPreviousBalancePositive].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egPreviousBalancePositive, out s))
                     return s[0];
 
-                if (monthlyValues[EventGroupType.DebitInicialBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.DebitInicialBalance, out s))
+                if (monthlyValues[EventGroupType.egPreviousBalanceNegative].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egPreviousBalanceNegative, out s))
                     return s[0];
 
                 return "";
@@ -206,12 +201,12 @@ namespace BeldaLor.Pages.Timesheet
 
                 // Same order as lastBalancesLabel; when no group has a positive amount the balance
                 // reads 00:00.
-                if (monthlyValues[EventGroupType.InitalBalance].amount > 0)
-                    return monthlyValues[EventGroupType.InitalBalance].totalHour;
-                else if (monthlyValues[EventGroupType.OverloadInicialBalance].amount > 0)
-                    return monthlyValues[EventGroupType.OverloadInicialBalance].totalHour;
-                else if (monthlyValues[EventGroupType.DebitInicialBalance].amount > 0)
-                    return monthlyValues[EventGroupType.DebitInicialBalance].totalHour;
+                if (monthlyValues[EventGroupType.egPreviousBalance].amount > 0)
+                    return monthlyValues[EventGroupType.egPreviousBalance].totalHour;
+                else if (monthlyValues[EventGroupType.egPreviousBalancePositive].amount > 0)
+                    return monthlyValues[EventGroupType.egPreviousBalancePositive].totalHour;
+                else if (monthlyValues[EventGroupType.egPreviousBalanceNegative].amount > 0)
+                    return monthlyValues[EventGroupType.egPreviousBalanceNegative].totalHour;
 
                 return "00:00";
             }
@@ -227,13 +222,13 @@ namespace BeldaLor.Pages.Timesheet
                 string[] s;
                 // The first current-balance group with a positive amount wins, in the same order
                 // actualBalance uses.
-                if (monthlyValues[EventGroupType.CurrentBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.CurrentBalance, out s))
+                if (monthlyValues[EventGroupType.egApprovedBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egApprovedBalance, out s))
                     return s[0];
 
-                if (monthlyValues[EventGroupType.OverloadCurrentBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.OverloadCurrentBalance, out s))
+                if (monthlyValues[EventGroupType.egActualBalancePositive].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egActualBalancePositive, out s))
                     return s[0];
 
-                if (monthlyValues[EventGroupType.DebitCurrentBalance].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.DebitCurrentBalance, out s))
+                if (monthlyValues[EventGroupType.egActualBalanceNegative].amount > 0 && timesheet.eventsGroupsLabels.TryGetValue(EventGroupType.egActualBalanceNegative, out s))
                     return s[0];
 
                 return "";
@@ -247,12 +242,12 @@ namespace BeldaLor.Pages.Timesheet
                 if (monthlyValues is null)
                     return "00:00";
 
-                if (monthlyValues[EventGroupType.CurrentBalance].amount > 0)
-                    return monthlyValues[EventGroupType.CurrentBalance].totalHour;
-                else if (monthlyValues[EventGroupType.OverloadCurrentBalance].amount > 0)
-                    return monthlyValues[EventGroupType.OverloadCurrentBalance].totalHour;
-                else if (monthlyValues[EventGroupType.DebitCurrentBalance].amount > 0)
-                    return monthlyValues[EventGroupType.DebitCurrentBalance].totalHour;
+                if (monthlyValues[EventGroupType.egApprovedBalance].amount > 0)
+                    return monthlyValues[EventGroupType.egApprovedBalance].totalHour;
+                else if (monthlyValues[EventGroupType.egActualBalancePositive].amount > 0)
+                    return monthlyValues[EventGroupType.egActualBalancePositive].totalHour;
+                else if (monthlyValues[EventGroupType.egActualBalanceNegative].amount > 0)
+                    return monthlyValues[EventGroupType.egActualBalanceNegative].totalHour;
 
                 return "00:00";
             }

@@ -11,4 +11,14 @@ namespace BeldaLor.Pages.Workforce
         Alertas,
         Aprovacoes
     }
+
+    /// <summary>
+    /// Day codes of a day-off swap (UserPanelWFMViewModel.TrocarFolga): Folga is a day off given
+    /// up, NovaFolga the day off taken in its place.
+    /// </summary>
+    public enum TipoDiaWFM
+    {
+        Folga = 1,
+        NovaFolga = 3
+    }
 }

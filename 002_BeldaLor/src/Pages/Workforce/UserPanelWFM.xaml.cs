@@ -10,18 +10,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XamarinUtils;
 
-using ObvobexWrapper;
-using static ObvobexWrapperReferences.GlobalVars;
-
-using BeldaLor.Classes;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.PopUp;
-using BeldaLor.Services.Implementations.Rest;
-using BeldaLor.Settings.Enums;
-using BeldaLor.Settings;
-using BeldaLor.Services.Globalization;
-
-using BeldaLor.ViewModels.Workforce;
 
 namespace BeldaLor.Pages.Workforce
 {

@@ -67,7 +67,7 @@ namespace BeldaLor.Pages.Workforce
                 // a justification.
                 if (this.JustifManual.Text == null || this.JustifManual.Text.Trim() == "")
                 {
-                    ScreenUtils.showException(LocalizationExtension.getDisplayString("JustificationMandatory"), null);
+                    ScreenUtils.showException(LocalizationExtension.getDisplayString("JustificationMandatory"));
                     return;
                 }
             }

@@ -19,7 +19,7 @@ namespace BeldaLor.Pages.Workforce
         public TipoOcorrencia Tipo { get; set; }
         public string DssItem { get; set; }
         /// <summary>
-        /// Derived from Tipo: Folga and Alertas have their own colours, and Concorrencia shares the
+        /// Derived from Tipo: Folgas and Alertas have their own colours, and Aprovacoes shares the
         /// fallback colour returned for any other value.
         /// </summary>
         public Color FontColor
@@ -28,9 +28,9 @@ namespace BeldaLor.Pages.Workforce
             {
                 switch (Tipo)
                 {
-                    case TipoOcorrencia.Folga:
+                    case TipoOcorrencia.Folgas:
                         return Color.FromHex("#00b2e5");
-                    case TipoOcorrencia.Concorrencia:
+                    case TipoOcorrencia.Aprovacoes:
                         return Color.FromHex("#f6d743");
                     case TipoOcorrencia.Alertas:
                         return Color.FromHex("#ff9d95");
