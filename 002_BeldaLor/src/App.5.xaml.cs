@@ -166,21 +166,14 @@ namespace BeldaLor
 
         public static async System.Threading.Tasks.Task showAppRatingDialog()
         {
-            if (DateTime.Now < Preferences.Get(AppConstants.NEXT_DATE_REQUEST_APP_REVIEW, DateTime.MinValue))
+            if (Current.Properties.TryGetValue(AppConstants.NEXT_DATE_REQUEST_APP_REVIEW, out object next) && DateTime.Now < (DateTime)next)
                 return;
-            switch (await ScreenUtils.requestAppRating())
-            {
-                case RequestAppReviewOption.roReview:
-                    Preferences.Set(AppConstants.NEXT_DATE_REQUEST_APP_REVIEW, DateTime.MaxValue);
-                    Plugin.StoreReview.CrossStoreReview.Current.OpenStoreListing(Device.RuntimePlatform == Device.iOS ? APP_ID_IOS : APP_ID_ANDROID);
-                    break;
-                case RequestAppReviewOption.roAskLater:
-                    Preferences.Set(AppConstants.NEXT_DATE_REQUEST_APP_REVIEW, DateTime.Now.AddDays(30));
-                    break;
-                case RequestAppReviewOption.roDontAsk:
-                    Preferences.Set(AppConstants.NEXT_DATE_REQUEST_APP_REVIEW, DateTime.MaxValue);
-                    break;
-            }
+            RequestAppReviewOption option = await ScreenUtils.requestAppRating();
+            // Asked again in a month when the user puts it off; never again once answered.
+            Current.Properties[AppConstants.NEXT_DATE_REQUEST_APP_REVIEW] = option == RequestAppReviewOption.roAskLater ? DateTime.Now.AddDays(30) : DateTime.MaxValue;
+            await Current.SavePropertiesAsync();
+            if (option == RequestAppReviewOption.roReview)
+                Plugin.StoreReview.CrossStoreReview.Current.OpenStoreListing(Device.RuntimePlatform == Device.iOS ? APP_ID_IOS : APP_ID_ANDROID);
         }
 
         public static bool GetMarcaPonto() => GetTemAcessoPortlet(AppConstants.MARCA_PONTO);
@@ -198,13 +191,7 @@ namespace BeldaLor
         public static bool IsAutoDateTimeAndroid() => DependencyService.Get<ISettingsService>().IsAutoDateTime().Item2;
         public static bool IsAutoDateTime() => DependencyService.Get<ISettingsService>().IsAutoDateTime().Item1;
 
-        public static async System.Threading.Tasks.Task<bool> VerifyAccessLocation()
-        {
-            PermissionStatus status = await Permissions.CheckStatusAsync<Permissions.LocationWhenInUse>();
-            if (status != PermissionStatus.Granted)
-                status = await Permissions.RequestAsync<Permissions.LocationWhenInUse>();
-            return status == PermissionStatus.Granted;
-        }
+        public static System.Threading.Tasks.Task<bool> VerifyAccessLocation() => XamarinUtils.Permissions.PermissionUtil.hasLocationPermissionAsync();
 
         public static void AccessibilityFocus(VisualElement pElement) => _a11YService?.SetFocus(pElement);
         public static void OpenActionSettings() => DependencyService.Get<ISettingsService>().OpenActionSettings(OpenGPSPermission);

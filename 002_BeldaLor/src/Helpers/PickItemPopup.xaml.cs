@@ -16,6 +16,7 @@ namespace BeldaLor.Helpers
     {
 
         private Popup _popup;
+        public Popup mPopup => _popup;
 
         private string _title;
         private object _itemsSource;

@@ -11,6 +11,7 @@ namespace BeldaLor.Helpers
     public partial class RequestRemarkPopup : ContentView
     {
         private Pages.PopUp.Popup _popup;
+        public Pages.PopUp.Popup mPopup => _popup;
 
         /// <summary>
         /// Completes with true when the user confirms and with false when the popup closes without

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using PelneRix.Buffer;
+using PelneRix.Client;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using device = Xamarin.Forms.Device;
@@ -84,7 +85,7 @@ namespace BeldaLor.CustomUIComponents.Lookup
         /// <summary>
         /// Constructor that takes values from a local instance of a remote PER.
         /// </summary>
-        public ApLookupList(Popup pOwner, uint pRemoteHandle, string pServerContext, string pTitle, string pIdField, string pDescriptionField, int CdiCampo) : this(pOwner, String.Empty, pIdField, pDescriptionField, CdiCampo)
+        public ApLookupList(Popup pOwner, uint pRemoteHandle, string pServerContext, string pTitle, string pIdField = "", string pDescriptionField = "", int CdiCampo = 0) : this(pOwner, String.Empty, pIdField, pDescriptionField, CdiCampo)
         {
             remoteHandle = pRemoteHandle;
         }
@@ -237,7 +238,7 @@ namespace BeldaLor.CustomUIComponents.Lookup
                 // Description field not specified, automatic mode tries to find first suitable string field:
                 for (int i = 0; i < _grid.recordsData.fieldCount; i++)
                 {
-                    if (_grid.recordsData.fieldType[i] == RPCFieldType.String)
+                    if (_grid.recordsData.fieldType[i] == RPCFieldType.dtString)
                     {
                         descriptionField = i.ToString();
                         break;

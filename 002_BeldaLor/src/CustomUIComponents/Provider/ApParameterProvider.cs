@@ -153,8 +153,8 @@ namespace BeldaLor.CustomUIComponents.Provider
         {
             var result = new BindableBuffer();
 
-            result.setFieldNameAndType(0, "id", RPCFieldType.rpcInteger);
-            result.setFieldNameAndType(1, "description", RPCFieldType.rpcString);
+            result.setFieldNameAndType(0, "id", RPCFieldType.dtInteger);
+            result.setFieldNameAndType(1, "description", RPCFieldType.dtString);
 
             // Quotes are stripped, then entries are split on ',' and each entry on '='. For
             // example, "Open=1,Closed=2" gives rows (1, Open) and (2, Closed).
@@ -223,21 +223,21 @@ namespace BeldaLor.CustomUIComponents.Provider
                     }
                 }
             }
-            else if(pParam.dataType == RPCFieldType.rpcInteger || 
-                    pParam.dataType == RPCFieldType.rpcLong ||
-                    pParam.dataType == RPCFieldType.rpcDecimal || 
-                    pParam.dataType == RPCFieldType.rpcDouble)
+            else if(pParam.dataType == RPCFieldType.dtInteger || 
+                    pParam.dataType == RPCFieldType.dtLargeint ||
+                    pParam.dataType == RPCFieldType.dtCurrency || 
+                    pParam.dataType == RPCFieldType.dtExtended)
             {
                 providerField = new NumericApProviderFieldModel(this, pParam.dataType);
             }
-            else if(pParam.dataType == RPCFieldType.rpcBoolean || 
-                    pParam.dataType == RPCFieldType.rpcBytes)
+            else if(pParam.dataType == RPCFieldType.dtBoolean || 
+                    pParam.dataType == RPCFieldType.dtByte)
             {
                 providerField = new BooleanApProviderFieldModel(this, pParam.dataType);
             }
-            else if (pParam.dataType == RPCFieldType.rpcDate || 
-                     pParam.dataType == RPCFieldType.rpcDateTime || 
-                     pParam.dataType == RPCFieldType.rpcTime)
+            else if (pParam.dataType == RPCFieldType.dtDate || 
+                     pParam.dataType == RPCFieldType.dtDateTime || 
+                     pParam.dataType == RPCFieldType.dtTime)
             {
                 providerField = new DateTimeApProviderFieldModel(this, pParam.dataType);
             }

@@ -25,7 +25,7 @@ namespace BeldaLor.CustomUIComponents.Provider
 			ApProviderFieldModel providerField;
 			string lookupName = pRec["providerHeaderLookupName"].asString;
 			int fType = (int)pRec["providerHeaderDataType"].asInteger;
-			RPCFieldType flType = Mobile.apdataToRpcFieldType(fType);
+			RPCFieldType flType = Mobile.tallarioToRpcFieldType(fType);
 			// A lookup name wins over the data type, so a numeric or boolean field with a lookup
 			// still becomes a lookup model.
 			if (!String.IsNullOrWhiteSpace(lookupName))
@@ -36,7 +36,7 @@ namespace BeldaLor.CustomUIComponents.Provider
 					context = owner?.serverContext
 				};
 			}
-			else if (flType == RPCFieldType.ftBoolean)
+			else if (flType == RPCFieldType.dtBoolean)
 			{
 				providerField = new BooleanApProviderFieldModel(owner, flType);
 			}

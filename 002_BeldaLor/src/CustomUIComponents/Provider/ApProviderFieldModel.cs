@@ -90,8 +90,8 @@ namespace BeldaLor.CustomUIComponents.Provider
 				if (owner?.providerService != null)
 				{
 					canWrite = owner.providerService.writeNullStatus
-						       && (owner.providerService.state == PelneRix.RemoteComponents.ApProvider.ProviderState.saving 
-						           || owner.providerService.state == PelneRix.RemoteComponents.ApProvider.ProviderState.inserting);
+						       && (owner.providerService.state == PelneRix.RemoteComponents.ApProvider.ProviderState.dsUpdate 
+						           || owner.providerService.state == PelneRix.RemoteComponents.ApProvider.ProviderState.dsInsert);
 				}
 				return !readOnly && canWrite && !fieldValueIsNull;
 			}
@@ -230,14 +230,14 @@ namespace BeldaLor.CustomUIComponents.Provider
 			{
 				switch (dataType)
 				{
-					case RPCFieldType.ftBoolean:
+					case RPCFieldType.dtBoolean:
 						// A boolean that is empty or false reads as deactivated.
 						return labelText + ", " + (fieldValueIsNull || !(bool)fieldValue
 							? Translation.getValueFromResource("DeactivatedStatusToggleButton")
 							: Translation.getValueFromResource("ActivatedStatusToggleButton"));
-					case RPCFieldType.ftDateTime:
-                    case RPCFieldType.ftTime:
-	                case RPCFieldType.ftDate:
+					case RPCFieldType.dtDateTime:
+                    case RPCFieldType.dtTime:
+	                case RPCFieldType.dtDate:
 		                if (!fieldValueIsNull)
 		                {
 			                return labelText + ", " + fieldValueFmt;
@@ -445,9 +445,9 @@ namespace BeldaLor.CustomUIComponents.Provider
 				{
 					switch (dataType)
 					{
-						case RPCFieldType.ftTime:
+						case RPCFieldType.dtTime:
 							return d.ToString("T");
-                        case RPCFieldType.ftDate:
+                        case RPCFieldType.dtDate:
 							return d.ToString("d");
                         // A date-time with no time part shows only the date, for example midnight
                         // shows as a short date.

@@ -21,9 +21,8 @@ namespace BeldaLor.Pages.Configuration
 		/// <summary>
 		///Construtor da página de <see cref="AppSettings" /> que serve para configurar as preferencias anonimopolo escolhas de funcionamento e ajuste das telas dos aplicativos.
 		/// </summary>
-		public AppSettings()
+		public AppSettings() : this(string.Empty)
 		{
-			InitializeComponent();
 		}
 
 	}

@@ -210,12 +210,12 @@ namespace BeldaLor.Pages.Menu
                 var _teamMenusByDefault = Preferences.Get("teamMenusByDefault", false);
                 if (!_teamMenusByDefault)
                 {
-                    App.client.currentView = (pE.Index <= 0) ? PelneRix.Utils.EnumUtils.UserViews.employee : PelneRix.Utils.EnumUtils.UserViews.manager;
+                    App.client.currentView = (pE.Index <= 0) ? PelneRix.Utils.EnumUtils.UserViews.Employee : PelneRix.Utils.EnumUtils.UserViews.Manager;
                     _viewModel.setCurrentList((pE.Index <= 0) ? _viewModel.menuCategory.employeeObjects : _viewModel.menuCategory.managerObjects);
                 }
                 else
                 {
-                    App.client.currentView = (pE.Index <= 0) ? PelneRix.Utils.EnumUtils.UserViews.manager : PelneRix.Utils.EnumUtils.UserViews.employee;
+                    App.client.currentView = (pE.Index <= 0) ? PelneRix.Utils.EnumUtils.UserViews.Manager : PelneRix.Utils.EnumUtils.UserViews.Employee;
                     _viewModel.setCurrentList((pE.Index <= 0) ? _viewModel.menuCategory.managerObjects : _viewModel.menuCategory.employeeObjects);
                 }
             }

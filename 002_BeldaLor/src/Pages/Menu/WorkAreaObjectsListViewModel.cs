@@ -130,7 +130,7 @@ namespace BeldaLor.Pages.Menu
             // List.Equals compares references, so only the category's own employee list counts as
             // personal. Even then it counts only when one of its items is visible; every other
             // case is recorded as MyTeam.
-            App.client.currentView = (pValue.Equals(menuCategory.employeeObjects) && isEVisible) ? EnumUtils.UserViews.MyWorkplace : EnumUtils.UserViews.MyTeam;
+            App.client.currentView = (pValue.Equals(menuCategory.employeeObjects) && isEVisible) ? EnumUtils.UserViews.Employee : EnumUtils.UserViews.Manager;
 
             try
             {

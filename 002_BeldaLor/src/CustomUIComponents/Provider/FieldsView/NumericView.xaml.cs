@@ -29,36 +29,34 @@ namespace BeldaLor.CustomUIComponents.Provider.FieldsView {
 			// Bounds follow the field's data type; types without their own case keep both bounds
 			// null.
 			switch(providerField.dataType) {
-				case RPCFieldType.INT:
+				case RPCFieldType.dtInteger:
 					minValue = Int32.MinValue;
 					maxValue = Int32.MaxValue;
 					break;
-				case RPCFieldType.FLOAT:
+				case RPCFieldType.dtExtended:
 					minValue = decimal.MinValue;
 					maxValue = decimal.MaxValue;
 					break;
-				case RPCFieldType.MONEY:
+				case RPCFieldType.dtCurrency:
 					minValue = decimal.MinValue;
 					maxValue = decimal.MaxValue;
 					// Money fields use the currency format.
 					stringSyn = "c";
 					break;
-				case RPCFieldType.U_SHORT:
+				case RPCFieldType.dtWord:
 					minValue = UInt16.MinValue;
 					maxValue = UInt16.MaxValue;
 					break;
-				case RPCFieldType.U_BYTE:
+				case RPCFieldType.dtByte:
 					minValue = Byte.MinValue;
 					maxValue = Byte.MaxValue;
 					break;
-				case RPCFieldType.LONGLONG:
+				case RPCFieldType.dtLargeint:
 					minValue = Int64.MinValue;
 					maxValue = Int64.MaxValue;
 					break;
-				case RPCFieldType.STRING:
-				case RPCFieldType.SHORT:
-				case RPCFieldType.BYTE:
-				case RPCFieldType.BOOLEAN:
+				case RPCFieldType.dtString:
+				case RPCFieldType.dtBoolean:
 					break;
 
 			}
