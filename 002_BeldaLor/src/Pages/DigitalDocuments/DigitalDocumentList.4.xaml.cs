@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.DigitalDocuments
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DigitalDocumentList : ContentPageBase
     {
         private sealed partial class yk

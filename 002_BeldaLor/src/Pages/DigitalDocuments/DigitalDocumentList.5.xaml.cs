@@ -17,7 +17,6 @@ using PelneRix.BufferRecord;
 
 namespace BeldaLor.Pages.DigitalDocuments
 {
-    [XamlCompilation( XamlCompilationOptions.Compile )]
     public partial class DigitalDocumentList:ContentPageBase
     {
         /// <summary>

@@ -9,10 +9,62 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.DigitalSignature
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DigitalSignatureGetImageTabbedPage : CustomTabbedPage
     {
-       
+        private SfImageEditor imageSignature;
+
+        /// <summary>
+        /// The page has no XAML: it builds its three tabs here, in the order the constructor
+        /// removes them by index: 0 the typed name, 1 the drawn signature, 2 the stored image.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            Title = LocalizationExtension.getDisplayString("Signature");
+            CurrentPageChanged += TabbedPage_CurrentPageChanged;
+
+            var nameLabel = new Label { HorizontalTextAlignment = TextAlignment.Center, FontSize = 24, Margin = new Thickness(0, 30) };
+            nameLabel.SetBinding(Label.TextProperty, "digitalSignatureInfo.textSignature");
+            Children.Add(new ContentPage
+            {
+                Title = LocalizationExtension.getDisplayString("Signature"),
+                Content = new StackLayout
+                {
+                    Padding = new Thickness(20),
+                    Children = { nameLabel, newButton("Sign", "DefaultButton", signButton_Clicked), newButton("Cancel", "SimpleButton", cancelButon_Clicked) }
+                }
+            });
+
+            imageSignature = new SfImageEditor { VerticalOptions = LayoutOptions.FillAndExpand, HeightRequest = 200 };
+            imageSignature.ImageSaving += imageSignature_ImageSaving;
+            Children.Add(new ContentPage
+            {
+                Title = LocalizationExtension.getDisplayString("AddSignature"),
+                Content = new StackLayout
+                {
+                    Padding = new Thickness(20),
+                    Children = { imageSignature, newButton("Sign", "DefaultButton", signImageButton_Clicked) }
+                }
+            });
+
+            var storedImage = new Image { HeightRequest = 150 };
+            storedImage.SetBinding(Image.SourceProperty, "digitalSignatureInfo.imageSignature");
+            Children.Add(new ContentPage
+            {
+                Title = LocalizationExtension.getDisplayString("StoredSignature"),
+                Content = new StackLayout
+                {
+                    Padding = new Thickness(20),
+                    Children = { storedImage, newButton("AddSignature", "SimpleButton", btnAddSignature_Clicked), newButton("Sign", "DefaultButton", useButton_Clicked), newButton("Delete1", "SimpleButton", deleteButon_Clicked) }
+                }
+            });
+        }
+
+        private static Button newButton(string pTextId, string pStyle, EventHandler pClicked)
+        {
+            var button = new Button { Text = LocalizationExtension.getDisplayString(pTextId), Style = (Style)Application.Current.Resources[pStyle] };
+            button.Clicked += pClicked;
+            return button;
+        }
     }
 
     #region DIGITAL SIGNATURE VIEW TEXT

@@ -1,4 +1,3 @@
-using BeldaLor.Configuration;
 using BeldaLor.CustomUIComponents.Inputs;
 using BeldaLor.CustomUIComponents.Tabs;
 using BeldaLor.Helpers;

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -10,6 +12,15 @@ namespace BeldaLor.Pages.EmployeeDependents
         {
             // Builds the XAML layout; must run before touching its elements.
             InitializeComponent();
+        }
+
+        protected override bool internalInitialize()
+        {
+            return true;
+        }
+
+        protected override void internalFinalize(List<Task> pEndTasks)
+        {
         }
     }
 }

@@ -4,7 +4,7 @@ using System.Globalization;
 using PelneRix.RemoteComponents;
 using Xamarin.Forms;
 
-using static PelneRix.RemoteComponents.VacationRequest;
+using PelneRix.RemoteComponents.VacationRequest;
 
 namespace BeldaLor.Pages.Vacations
 {

@@ -1,7 +1,6 @@
 using BeldaLor.CustomUIComponents.Bars;
 using BeldaLor.CustomUIComponents.Provider;
 using BeldaLor.Helpers;
-using BeldaLor.Pages.Commons;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -76,15 +75,8 @@ namespace BeldaLor.Pages.Vacations
                 ItemTemplate = new ProviderFieldTemplateSelector()
             };
 
-            var groupHeaderLoader = new GroupHeaderTemplateLoader { root = this };
-            var groupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
-            groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, lstVacationFields, scrollView, rootLayout, this };
-            lstVacationFields.GroupHeaderTemplate = groupHeaderTemplate;
-
-            var footerLoader = new FooterTemplateLoader { root = this };
-            var footerTemplate = new DataTemplate(footerLoader.LoadDataTemplate);
-            footerLoader.parentValues = new object[] { footerTemplate, lstVacationFields, scrollView, rootLayout, this };
-            lstVacationFields.FooterTemplate = footerTemplate;
+            lstVacationFields.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            lstVacationFields.FooterTemplate = CreateRequestActionsTemplate();
 
             scrollView.Content = lstVacationFields;
             rootLayout.Children.Add(scrollView);

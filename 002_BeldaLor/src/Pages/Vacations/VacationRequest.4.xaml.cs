@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Vacations
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class VacationRequest : ContentPageBase
 	{
 		/// <summary>

@@ -1,9 +1,4 @@
 using Newtonsoft.Json;
-using BeldaLor.Classes;
-using BeldaLor.Classes.Api;
-using BeldaLor.Classes.Globals;
-using BeldaLor.Classes.Objects;
-using BeldaLor.CustomUIComponents.Utils;
 using BeldaLor.Helpers;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfCalendar.XForms.Popup;
@@ -16,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Vacations
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VacationRequest : ContentPageBase
     {
         public class CalendarRange
@@ -199,13 +193,6 @@ namespace BeldaLor.Pages.Vacations
 
             frame.Content = content;
             return frame;
-        }
-
-        private static string Localize(string key)
-        {
-            // No service provider is passed, so the extension must resolve the text from its key
-            // alone.
-            return (string)((IMarkupExtension)new LocalizationExtension { text = key }).ProvideValue(null);
         }
 
         private T GetPageResource<T>(string key)
