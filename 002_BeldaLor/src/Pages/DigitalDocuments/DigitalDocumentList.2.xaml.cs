@@ -68,7 +68,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 lbl.SetBinding(Label.TextProperty, "[TDU_D1sTipoDocumento]");
                 // The help text is set once to the closed-state phrase and is not changed here
                 // when the row opens.
-                AutomationProperties.SetHelpText(lbl, Translate("SemanticExpanderClose"));
+                AutomationProperties.SetHelpText(lbl, (string)Translate("SemanticExpanderClose"));
                 header.Children.Add(lbl);
 
                 Grid.SetColumn(lblChevron, 1);

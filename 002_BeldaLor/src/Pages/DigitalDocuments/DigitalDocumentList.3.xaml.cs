@@ -4,7 +4,6 @@ using Xamarin.Forms.Internals;
 using Syncfusion.SfPullToRefresh.XForms;
 using Syncfusion.SfListView.XForms;
 using Syncfusion.ListView.XForms;
-using BeldaLor.Helpers;
 
 namespace BeldaLor.Pages.DigitalDocuments
 {
@@ -18,7 +17,7 @@ namespace BeldaLor.Pages.DigitalDocuments
 		/// </summary>
 		private void InitializeComponent()
 		{
-			Title = LocalizationExtension.getDisplayString("DigitalDocumentListTitle");
+			Title = getDisplayString("DigitalDocumentListTitle");
 
 			Resources.Add("pendingDocumentTemplate", new DataTemplate(new ExpanderItemTemplate { root = this }.LoadDataTemplate));
 			Resources.Add("signedDocumentTemplate", new DataTemplate(new yk { root = this }.LoadDataTemplate));

@@ -100,14 +100,14 @@ namespace BeldaLor.Pages.DigitalSignature
         #region METHODS : SAVE SIGNATURE
         public async Task<bool> saveTextSignature()
         {
-            digitalSignatureInfo.contentType = PelneRix.RemoteComponents.DigitalSignature.SignatureContentType.TEXT;
+            digitalSignatureInfo.contentType = PelneRix.RemoteComponents.DigitalSignature.SignatureContentType.sctText;
 
             return await save();
         }
 
         public async Task<bool> saveImageSignature(Stream pImageStream)
         {
-            digitalSignatureInfo.contentType = PelneRix.RemoteComponents.DigitalSignature.SignatureContentType.IMAGE;
+            digitalSignatureInfo.contentType = PelneRix.RemoteComponents.DigitalSignature.SignatureContentType.sctImage;
             // The cast throws InvalidCastException if the caller passes a Stream that is not a
             // MemoryStream.
             digitalSignatureInfo.streamImageSignature = (MemoryStream)pImageStream;
@@ -121,7 +121,7 @@ namespace BeldaLor.Pages.DigitalSignature
             // handler must read the image before returning.
             using (MemoryStream ms = new MemoryStream(pImageStream))
             {
-                digitalSignatureInfo.contentType = PelneRix.RemoteComponents.DigitalSignature.SignatureContentType.IMAGE;
+                digitalSignatureInfo.contentType = PelneRix.RemoteComponents.DigitalSignature.SignatureContentType.sctImage;
                 digitalSignatureInfo.streamImageSignature = ms;
 
                 return await save();

@@ -27,12 +27,12 @@ namespace BeldaLor.Pages.DigitalSignature
         {
             // The content type is set before saving so the save handler sees which kind of
             // signature to store.
-            this.digitalSignatureInfo.contentType = SignatureContentType.TEXT;
+            this.digitalSignatureInfo.contentType = SignatureContentType.sctText;
             return await this.save();
         }
         public async Task<bool> saveImageSignature(System.IO.Stream pImageStream)
         {
-            this.digitalSignatureInfo.contentType = SignatureContentType.IMAGE;
+            this.digitalSignatureInfo.contentType = SignatureContentType.sctImage;
             // Callers must pass a MemoryStream; any other stream type makes this cast throw
             // InvalidCastException before anything is saved.
             this.digitalSignatureInfo.streamImageSignature = (System.IO.MemoryStream)pImageStream;

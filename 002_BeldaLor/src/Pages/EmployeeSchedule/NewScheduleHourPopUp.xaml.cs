@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Input;
 
 using PelneRix.RemoteComponents.EmployeeSchedule;
 
@@ -19,6 +20,8 @@ namespace BeldaLor.Pages.EmployeeSchedule
 
 		private EmployeeScheduleViewModel _viewModel;
 		private IEmployeeScheduleService _employeeSchedule;
+
+		public ICommand closeCommand { get; set; }
 
 		public NewScheduleHourPopUp (Popup pOwner, EmployeeScheduleViewModel pViewModel, IEmployeeScheduleService pServices)
 		{

@@ -60,7 +60,7 @@ namespace BeldaLor.Pages.MedicalCertificate
             }
             catch (Exception exception)
             {
-                exception.showException();
+                ScreenUtils.showException(exception);
                 return false;
             }
 
@@ -83,7 +83,7 @@ namespace BeldaLor.Pages.MedicalCertificate
                 var (success, failureMessage) = await _medicalCertificate.getStoredPhoto();
 
                 if (!success)
-                    failureMessage.showException();
+                    ScreenUtils.showException(failureMessage);
 
                 var medicalCertificatePhoto = _medicalCertificate.getMedicalCertificatePhoto();
 
@@ -363,7 +363,7 @@ namespace BeldaLor.Pages.MedicalCertificate
                 }
                 else
                 {
-                    errorMessage.showException();
+                    ScreenUtils.showException(errorMessage);
                 }
             }
             finally
@@ -409,7 +409,7 @@ namespace BeldaLor.Pages.MedicalCertificate
             {
                 _viewModel.medicalCertificatePhoto.streamImage?.Dispose();
                 _viewModel.medicalCertificatePhoto.streamImage = null;
-                failureMessage.showException();
+                ScreenUtils.showException(failureMessage);
                 return (success, failureMessage);
             }
 
@@ -433,7 +433,7 @@ namespace BeldaLor.Pages.MedicalCertificate
                 // A failure message can be shown twice: updatePhoto shows it, this block shows it
                 // again, and deleteButon_Tapped shows it once more.
                 if (!success)
-                    failureMessage.showException();
+                    ScreenUtils.showException(failureMessage);
 
                 return (success, failureMessage);
             }
@@ -450,7 +450,7 @@ namespace BeldaLor.Pages.MedicalCertificate
                 var (success, failureMessage) = await deleteImage();
 
                 if (!success)
-                    failureMessage.showException();
+                    ScreenUtils.showException(failureMessage);
             }
         }
     }

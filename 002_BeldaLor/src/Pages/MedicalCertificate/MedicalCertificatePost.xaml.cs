@@ -160,7 +160,7 @@ namespace BeldaLor.Pages.MedicalCertificate
                 {
                     // Only visible, non-buffer fields are listed. The two named key fields stay
                     // hidden even when the form marks them visible.
-                    if (lField.isVisible && lField.dataType != RPCFieldType.BufferType && lField.name != "LWF_CdiLancamentoWF" && lField.name != "CON_CdiContratado")
+                    if (lField.isVisible && lField.dataType != RPCFieldType.dtObject && lField.name != "LWF_CdiLancamentoWF" && lField.name != "CON_CdiContratado")
                     {
                         _visibleProviderFields.Add(lField);
                     }

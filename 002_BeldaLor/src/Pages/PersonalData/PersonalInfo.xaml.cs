@@ -58,11 +58,11 @@ namespace BeldaLor.Pages.PersonalData {
 			InitializeComponent();
 			// These column names must match the [fieldDescription], [fieldValue], [fontSize] and
 			// [fontFamily] bindings in the item template.
-			_buff.setFieldNameAndType(0, "fieldName", RPCFieldType.ftString, null);
-			_buff.setFieldNameAndType(1, "fieldDescription", RPCFieldType.ftString, null);
-			_buff.setFieldNameAndType(2, "fieldValue", RPCFieldType.ftString, null);
-			_buff.setFieldNameAndType(3, "fontSize", RPCFieldType.ftInteger, null);
-			_buff.setFieldNameAndType(4, "fontFamily", RPCFieldType.ftVariant, null);
+			_buff.setFieldNameAndType(0, "fieldName", RPCFieldType.dtString, null);
+			_buff.setFieldNameAndType(1, "fieldDescription", RPCFieldType.dtString, null);
+			_buff.setFieldNameAndType(2, "fieldValue", RPCFieldType.dtString, null);
+			_buff.setFieldNameAndType(3, "fontSize", RPCFieldType.dtInteger, null);
+			_buff.setFieldNameAndType(4, "fontFamily", RPCFieldType.dtVariant, null);
 		}
 
 		#region Overriden Methods
@@ -129,26 +129,26 @@ namespace BeldaLor.Pages.PersonalData {
 							// replace it with fa-solid.
 							_buff.fieldAsVariant["fontFamily"] = Application.Current.Resources["open-sans-regular"];
 
-							var fieldType = RPCBuffer.apdataToRpcFieldType(header.fieldAsInt["gridHeaderDataType"]);
+							var fieldType = RPCBuffer.tallarioToRpcFieldType(header.fieldAsInt["gridHeaderDataType"]);
 							// Header rows describe the record's columns in order, so the header's
 							// current position is also the column index into the single data row.
 							var fieldIndex = header.recNo;
 							string value;
 							switch (fieldType) {
-								case RPCFieldType.ftDateTime: //dtDateTime
+								case RPCFieldType.dtDateTime: //dtDateTime
 									// Empty dates show as "" instead of a default date. The date
 									// cases use current-culture formats: "G" for date and time,
 									// "T" for time, "d" for date.
 									value = record.fieldValueIsEmpty(fieldIndex) ? "" : record.fieldAsDateTime[fieldIndex].ToString("G");
 									break;
-								case RPCFieldType.ftTime: //dtTime
+								case RPCFieldType.dtTime: //dtTime
 									value = record.fieldValueIsEmpty(fieldIndex) ? "" : record.fieldAsDateTime[fieldIndex].ToString("T");
 									break;
-								case RPCFieldType.ftDate: //dtDate
+								case RPCFieldType.dtDate: //dtDate
 									value = record.fieldValueIsEmpty(fieldIndex) ? "" : record.fieldAsDateTime[fieldIndex].ToString("d");
 
 									break;
-								case RPCFieldType.ftFloat: //dtFloat
+								case RPCFieldType.dtExtended: //dtFloat
 									// A decimals value of zero or below falls back to 4, so 3.5
 									// shows as "3.5000" in the current culture.
 									int decimals = header.fieldAsInt["gridHeaderDecimals"];
@@ -156,7 +156,7 @@ namespace BeldaLor.Pages.PersonalData {
 										decimals = 4;
 									value = record.fieldAsFloat[fieldIndex].ToString(string.Format("N{0}", decimals));
 									break;
-								case RPCFieldType.ftCurrency: //dtCurrency
+								case RPCFieldType.dtCurrency: //dtCurrency
 									// Currency falls back to 2 decimals, so 3.5 shows as the
 									// culture's currency text with two places.
 									decimals = header.fieldAsInt["gridHeaderDecimals"];
@@ -164,27 +164,24 @@ namespace BeldaLor.Pages.PersonalData {
 										decimals = 2;
 									value = record.fieldAsFloat[fieldIndex].ToString(string.Format("C{0}", decimals));
 									break;
-								case RPCFieldType.ftUnknown: //dtNull
-								case RPCFieldType.ftBlob: //dtImage
-								case RPCFieldType.ftBlobText: //dtMemo
+								case RPCFieldType.dtNotTyped: //dtNull
+								case RPCFieldType.dtBlob: //dtImage
 									// The value text is a glyph that renders only in the fa-solid
 									// font set here.
 									_buff.fieldAsVariant["fontFamily"] = Application.Current.Resources["fa-solid"];
 									value = "(Blob) \uf070";
 									break;
-								case RPCFieldType.ftBool: //dtBoolean
+								case RPCFieldType.dtBoolean: //dtBoolean
 									_buff.fieldAsVariant["fontFamily"] = Application.Current.Resources["fa-solid"];
 									if (record.fieldAsBool[fieldIndex] == true)
 										value = "\uf205";
 									else
 										value = "\uf204";
 									break;
-								case RPCFieldType.ftString: //dtChar
-								case RPCFieldType.ftInteger:
-								case RPCFieldType.ftStringVariable: //dtVarchar
-								case RPCFieldType.ftStringDB: //dtNText
-								case RPCFieldType.ftStringVariableDB: //dtNVarchar
-								case RPCFieldType.ftString2: //dtGuid
+								case RPCFieldType.dtString: //dtChar
+								case RPCFieldType.dtInteger:
+								case RPCFieldType.dtByte:
+								case RPCFieldType.dtWord:
 									value = record.fieldAsString[fieldIndex];
 									break;
 								default:
@@ -198,7 +195,7 @@ namespace BeldaLor.Pages.PersonalData {
 							// 11 and 25 gives 15. A boolean glyph of 20 characters or fewer gets
 							// 28, and anything else that short gets 18.
 							_buff.fieldAsInt["fontSize"] = len > 50 ? 9 : len > 40 ? 11 : len > 30 ? 13 : len > 20 ? 15 :
-								fieldType == RPCFieldType.ftBool ? 28 :
+								fieldType == RPCFieldType.dtBoolean ? 28 :
 								18;
 							// The full caption replaces the short one only when caption plus value
 							// stay under 35 characters. For example, 20 + 10 = 30 uses the full

@@ -111,7 +111,7 @@ namespace BeldaLor.Pages.PersonalData
             _viewModel = new PersonalInfoViewModel();
 
             PersonalDataService = new PersonalDataService(
-                pObvobexClient: App.client,
+                pClient: App.client,
                 pEmployeeId: App.client.employeeId);
 
             lstPersonalInfosupdate.DataSource.LiveDataUpdateMode = LiveDataUpdateMode.AllowDataShaping;

@@ -38,20 +38,20 @@ namespace BeldaLor.Pages.Vacations
                         // than one period is scheduled, and only for scheduled or balance/days
                         // errors.
                         return (page.serverHasBalanceDetailsImpl == true && (page.unknownStatusCount > 0 || page.scheduleCount > 1)
-                            && (statuPeriod.status == VacationPeriodStatus.SCHEDULED || statuPeriod.status == VacationPeriodStatus.ERROR_DAYS_ONLY
-                            || statuPeriod.status == VacationPeriodStatus.ERROR_NO_BALANCE));
+                            && (statuPeriod.status == VacationPeriodStatus.vpsScheduled || statuPeriod.status == VacationPeriodStatus.vpsScheduledAuto
+                            || statuPeriod.status == VacationPeriodStatus.vpsPendingSchedule));
                     }
                     else if (targetType.Name == "Color")
                     {
                         switch (statuPeriod.status)
                         {
-                            case VacationPeriodStatus.SCHEDULED:
+                            case VacationPeriodStatus.vpsScheduled:
                                 return (Color)Application.Current.Resources["vacationRequestScheduledPeriod"];
-                            case VacationPeriodStatus.ERROR_NO_BALANCE:
-                            case VacationPeriodStatus.ERROR_DAYS_ONLY:
+                            case VacationPeriodStatus.vpsPendingSchedule:
+                            case VacationPeriodStatus.vpsScheduledAuto:
                                 return (Color)Application.Current.Resources["vacationRequestEditablePeriod"];
-                            case VacationPeriodStatus.ERROR_CE:
-                            case VacationPeriodStatus.ERROR_BLOCK:
+                            case VacationPeriodStatus.vpsWaitingApproval:
+                            case VacationPeriodStatus.vpsTaken:
                                 return (Color)Application.Current.Resources["vacationRequestReadOnlyPeriod"];
                             default:
                                 return Color.Black;

@@ -322,9 +322,9 @@ namespace BeldaLor.Pages.Vacations
                 int idx = getIdxPeriod(pk, vacationRequestService.statusPeriods);
 
                 if (idx >= 0 &&
-                    (vacationRequestService.statusPeriods[idx].status == VacationPeriodStatus.FreeToRequest ||
-                     vacationRequestService.statusPeriods[idx].status == VacationPeriodStatus.Scheduled ||
-                     vacationRequestService.statusPeriods[idx].status == VacationPeriodStatus.FreeToRequest))
+                    (vacationRequestService.statusPeriods[idx].status == VacationPeriodStatus.vpsPendingSchedule ||
+                     vacationRequestService.statusPeriods[idx].status == VacationPeriodStatus.vpsScheduled ||
+                     vacationRequestService.statusPeriods[idx].status == VacationPeriodStatus.vpsPendingSchedule))
                 {
                     this.removeVacationPeriod(idx);
                 }
@@ -452,8 +452,8 @@ namespace BeldaLor.Pages.Vacations
                     StatusPeriod sp = this.vacationRequestService.statusPeriods[field.groupId];
 
                     if (field.readOnly ||
-                        sp.status == VacationPeriodStatus.WaitingApproval ||
-                        sp.status == VacationPeriodStatus.ApprovedAndScheduled)
+                        sp.status == VacationPeriodStatus.vpsWaitingApproval ||
+                        sp.status == VacationPeriodStatus.vpsTaken)
                     {
                         field.readOnly = true;
                         field.opacity = 0.5;
@@ -474,12 +474,12 @@ namespace BeldaLor.Pages.Vacations
                     {
                         ApProviderFieldModel changedField = sender as ApProviderFieldModel;
 
-                        if (changedField != null && changedField.dataType != RPCFieldType.rpcTable)
+                        if (changedField != null && changedField.dataType != RPCFieldType.dtObject)
                         {
                             StatusPeriod sp = this.vacationRequestService.statusPeriods[changedField.groupId];
 
-                            if (sp.status != VacationPeriodStatus.WaitingApproval &&
-                                sp.status != VacationPeriodStatus.ApprovedAndScheduled)
+                            if (sp.status != VacationPeriodStatus.vpsWaitingApproval &&
+                                sp.status != VacationPeriodStatus.vpsTaken)
                             {
                                 sendRequestEnabled = true;
                             }
@@ -623,7 +623,7 @@ namespace BeldaLor.Pages.Vacations
                 }
 
                 //coloca o ultimo a ficar livre
-                _status[_status.Count - 1].status = VacationPeriodStatus.FreeToRequest;
+                _status[_status.Count - 1].status = VacationPeriodStatus.vpsPendingSchedule;
                 _status[_status.Count - 1].dssStatus = vacationRequestService.pendingScheduleStatusDss;
             }
 
@@ -1011,15 +1011,15 @@ namespace BeldaLor.Pages.Vacations
 
                     switch (sp.status)
                     {
-                        case VacationPeriodStatus.WaitingApproval:
+                        case VacationPeriodStatus.vpsWaitingApproval:
                             countWaitingApprov++;
                             break;
-                        case VacationPeriodStatus.FreeToRequest:
-                        case VacationPeriodStatus.Scheduled:
-                        case VacationPeriodStatus.ApprovingByWorkflow:
+                        case VacationPeriodStatus.vpsPendingSchedule:
+                        case VacationPeriodStatus.vpsScheduled:
+                        case VacationPeriodStatus.vpsScheduledAuto:
                             countApprovAndScheduled++;
                             break;
-                        case VacationPeriodStatus.Invalid:
+                        case VacationPeriodStatus.vpsUnknown:
                             countUnknown++;
                             break;
                         default:
@@ -1035,8 +1035,8 @@ namespace BeldaLor.Pages.Vacations
             // entirely.
             lastPeriodEnabled = !serverHasBalanceDetailsImpl ||
                                     _periodAdded > 0 && _periodAdded <= this.vacationRequestService.statusPeriods.Count &&
-                                    vacationRequestService.statusPeriods[_periodAdded - 1].status != VacationPeriodStatus.ApprovedAndScheduled &&
-                                    vacationRequestService.statusPeriods[_periodAdded - 1].status != VacationPeriodStatus.WaitingApproval;
+                                    vacationRequestService.statusPeriods[_periodAdded - 1].status != VacationPeriodStatus.vpsTaken &&
+                                    vacationRequestService.statusPeriods[_periodAdded - 1].status != VacationPeriodStatus.vpsWaitingApproval;
 
             scheduleCount = countApprovAndScheduled;
             waitingApprovsCount = countWaitingApprov;

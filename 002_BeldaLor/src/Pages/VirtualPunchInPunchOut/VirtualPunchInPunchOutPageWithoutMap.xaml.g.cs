@@ -784,7 +784,7 @@ namespace BeldaLor.Pages.VirtualPunchInPunchOut {
                 global::Xamarin.Forms.Internals.NameScope nameScope = new global::Xamarin.Forms.Internals.NameScope();
                 global::Xamarin.Forms.Internals.NameScope.SetNameScope(layout, nameScope);
                 layout.SetValue(StackLayout.OrientationProperty, StackOrientation.Horizontal);
-                layout.SetValue(Layout.PaddingProperty, new Thickness(20d, 0d));
+                layout.SetValue(global::Xamarin.Forms.Layout.PaddingProperty, new Thickness(20d, 0d));
                 
                 Label dateLabel = new Label();
                 dateLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.StartAndExpand);
