@@ -30,7 +30,7 @@ namespace BeldaLor.Pages.WizardBase
         }
 
         /// <summary>
-        /// Status codes 1 and 3 and unknown codes map to Current. Only 2 maps to Pending.
+        /// Status codes 1 and 3 and unknown codes map to seInProgress. Only 2 maps to seOpen.
         /// </summary>
         protected statusEval getStatusEvaluation(int pCdiStatus)
         {
@@ -45,7 +45,7 @@ namespace BeldaLor.Pages.WizardBase
         }
 
         /// <summary>
-        /// Maps the server evaluation mode to the UI mode. Modes 3 and 4 both become TextBox, and
+        /// Maps the server evaluation mode to the UI mode. Modes 3 and 4 both become Dissertative, and
         /// any other code throws.
         /// </summary>
         protected mdEvaluation getMdEvaluation(int pCdiMode, bool pIsMultipleSelection)
@@ -214,7 +214,7 @@ namespace BeldaLor.Pages.WizardBase
                         });
                         break;
                     case mdEvaluation.Quantitative:
-                        // Interval and TextBox keep only the first row of the question. Later rows
+                        // Quantitative and Dissertative keep only the first row of the question. Later rows
                         // are read past and ignored.
                         if (vFirstTime)
                         {
@@ -464,11 +464,11 @@ namespace BeldaLor.Pages.WizardBase
             if (selecteddAlternative != null)
             {
                 pBuffer.writeIntField(true, selecteddAlternative.id);
-                // The flag is true for MultipleSelection and Quantitative, which add one extra
+                // The flag is true for Qualitative_Check and Qualitative_Tabulated, which add one extra
                 // record per selected alternative below.
                 pBuffer.writeBoolField(false, vMultiSelectionMode.Contains(pQuestion.mdEvaluation));
 
-                // TextBox sends the typed answer. Every other mode sends the question comment.
+                // Dissertative sends the typed answer. Every other mode sends the question comment.
                 if (pQuestion.mdEvaluation != mdEvaluation.Dissertative)
                 {
                     pBuffer.writeStringField(false, pQuestion.userComment);
@@ -486,7 +486,7 @@ namespace BeldaLor.Pages.WizardBase
                     pBuffer.writeFloatField(false, (double)selecteddAlternative.quantitativeValue);
                     pBuffer.writeFloatField(false, selecteddAlternative.id);
                 }
-                else if (vMultiSelectionMode.Contains(pQuestion.mdEvaluation)) //MultipleSelection and Quantitative Selection
+                else if (vMultiSelectionMode.Contains(pQuestion.mdEvaluation)) //Qualitative_Check and Qualitative_Tabulated
                 {
                     foreach (Alternative pAlternative in pQuestion.alternatives)
                     {
