@@ -16,7 +16,7 @@ namespace BeldaLor.Helpers {
     public static class ScreenUtils {
         public const int OK_TOAST_DEFAULT_DISPLAY_TIME = 2000;
 
-        public static void showException(String pMsg) {
+        public static void showException(this String pMsg) {
             // A message containing this text means the session is gone, so the user is sent back
             // to login instead of seeing an alert; the match ignores case.
             if(!string.IsNullOrEmpty(pMsg) &&
@@ -53,7 +53,7 @@ namespace BeldaLor.Helpers {
 
         }
 
-        public static void showException(Exception pException) {
+        public static void showException(this Exception pException) {
             showException(pException.Message);
         }
 

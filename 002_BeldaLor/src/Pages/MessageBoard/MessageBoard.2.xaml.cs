@@ -104,10 +104,77 @@ namespace BeldaLor.Pages.MessageBoard
             Content = mainLayout;
         }
 
+        private MessageBoard @this;
+        private StackLayout mainLayout;
+        private Syncfusion.ListView.XForms.SfListView lstMessageBoard;
+        private StackLayout iconChatBot;
+
+        // The list's templates, built by the page's own builders (CreateMessageCell,
+        // CreateSendReceiptSwipeView, EmptyBoardFooterTemplate).
+        private sealed partial class ItemTemplateLoader
+        {
+            internal object[] parentValues;
+            internal MessageBoard root;
+            internal object LoadDataTemplate() => root.CreateMessageCell().View;
+        }
+
+        private sealed partial class RightSwipeTemplateLoader
+        {
+            internal object[] parentValues;
+            internal MessageBoard root;
+            internal object LoadDataTemplate() => root.CreateSendReceiptSwipeView();
+        }
+
+        private sealed partial class FooterTemplateLoader
+        {
+            internal object[] parentValues;
+            internal MessageBoard root;
+            internal object LoadDataTemplate() => root.EmptyBoardFooterTemplate.CreateContent();
+        }
+
+        // The portlets above the board: each shows when the view model says so, in the cell it
+        // gives, and opens its page when tapped.
         private sealed partial class HeaderTemplateLoader
         {
             internal object[] parentValues;
             internal MessageBoard root;
+
+            internal object LoadDataTemplate()
+            {
+                var grid = new Grid { Padding = new Thickness(10), ColumnSpacing = 10, RowSpacing = 10 };
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+                addPortlet(grid, "VirtualClockInClockOutMenuTitle", null, "isVisibleTimesheeetSummaryPortlet", "GridRowComptimeportlet", "GridColunmComptimeportlet", root.compTimeTapped, "timesheetSummaryValue", "month_year");
+                addPortlet(grid, "VirtualClockInClockOutMenuTitle", "PunchClockTime", "isVisibleVirtualClockInOutPortlet", "GridRowVirtualclockportlet", "GridColunmVirtualclockportlet", root.virtualClockInOutTapped);
+                addPortlet(grid, "PendingRequests", null, "isVisiblePendingRequestsPortlet", "GridRowWorkflowportlet", "GridColunmWorkflowportlet", root.pendingRequestsTapped, "pendingRequestsQty");
+                addPortlet(grid, "ReportsMenuTitle", null, "isVisibleReportPortlet", "GridRowReportportlet", "GridColunmReportportlet", root.reportsTapped);
+                addPortlet(grid, "DashboardMenuTitle", null, "isVisibleDashboardPortlet", "GridRowDashboardportlet", "GridColunmDashboardportlet", root.dashboardsTapped);
+                addPortlet(grid, "Signature", null, "isVisiblePendingDocuments", "GridRowSIGNATURESportlet", "GridColunmSIGNATURESportlet", root.signaturesTapped, "pendingDocumentQty");
+                addPortlet(grid, "OnboardingMenuTitle", null, "isVisibleOnboardingPortlet", "GridRowONBORDINGportlet", "GridColunmONBORDINGportlet", root.onboardingTapped);
+                return grid;
+            }
+
+            private static void addPortlet(Grid pGrid, string pTitle, string pSubtitle, string pVisible, string pRow, string pColumn, System.EventHandler pTapped, params string[] pValues)
+            {
+                var portlet = new StackLayout { Padding = new Thickness(10) };
+                portlet.SetDynamicResource(VisualElement.BackgroundColorProperty, "ItemBackgroundColor");
+                portlet.SetBinding(VisualElement.IsVisibleProperty, pVisible);
+                portlet.SetBinding(Grid.RowProperty, pRow);
+                portlet.SetBinding(Grid.ColumnProperty, pColumn);
+                portlet.Children.Add(new Label { Text = Helpers.LocalizationExtension.getDisplayString(pTitle), FontAttributes = FontAttributes.Bold });
+                if (pSubtitle != null)
+                    portlet.Children.Add(new Label { Text = Helpers.LocalizationExtension.getDisplayString(pSubtitle) });
+                foreach (string value in pValues)
+                {
+                    var label = new Label();
+                    label.SetBinding(Label.TextProperty, value);
+                    portlet.Children.Add(label);
+                }
+                var tap = new TapGestureRecognizer();
+                tap.Tapped += pTapped;
+                portlet.GestureRecognizers.Add(tap);
+                pGrid.Children.Add(portlet);
+            }
         }
     }
 }
