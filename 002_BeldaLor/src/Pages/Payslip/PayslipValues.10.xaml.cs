@@ -12,6 +12,9 @@ namespace BeldaLor.Pages.Payslip
     {
         private sealed partial class SalaryCardsTemplate
         {
+            internal object[] parentValues;
+            internal PayslipValues root;
+
             internal object LoadDataTemplate()
             {
                 // Layout salary evolution chart

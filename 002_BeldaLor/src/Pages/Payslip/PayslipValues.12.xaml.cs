@@ -12,6 +12,9 @@ namespace BeldaLor.Pages.Payslip
     {
         private sealed partial class PayslipValueItemTemplate
         {
+            internal object[] parentValues;
+            internal PayslipValues root;
+
             internal object LoadDataTemplate()
             {
                 // Null when no PayslipValues is among parentValues; FindResource then skips the

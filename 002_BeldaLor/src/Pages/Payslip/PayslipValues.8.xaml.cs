@@ -9,7 +9,6 @@ using FFImageLoading.Forms;
 
 namespace BeldaLor.Pages.Payslip
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PayslipValues : ContentPageBase
     {
         /// <summary>

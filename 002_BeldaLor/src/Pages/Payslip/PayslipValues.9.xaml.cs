@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Payslip
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PayslipValues : ContentPageBase
     {
         /// <summary>

@@ -191,9 +191,9 @@ namespace BeldaLor.Pages.Payslip
                     // Values and company info are fetched in parallel; a failure in either lands
                     // in the catch below, and the finally always resets both busy indicators.
                     await Task.WhenAll(tPayslipValues, tCompanyInfo).ConfigureAwait(true);
-                    if (tPayslipValues.Result.pWasSuccess)
+                    if (tPayslipValues.Result.result)
                     {
-                        _payslipValues = tPayslipValues.Result.pPayslipValues;
+                        _payslipValues = tPayslipValues.Result.payslipInfo;
                         fillPayslipValueInfoCollection(_payslipValues.values);
                         foreach (var basis in _payslipValues.basis)
                         {
@@ -216,7 +216,7 @@ namespace BeldaLor.Pages.Payslip
                     }
                     else
                     {
-                        ScreenUtils.showException(tPayslipValues.Result.pErrorMessage);
+                        ScreenUtils.showException(tPayslipValues.Result.message);
                     }
                 }
                 catch (Exception pException)
@@ -234,8 +234,8 @@ namespace BeldaLor.Pages.Payslip
         private void configureLpcProcessList()
         {
             BindableBuffer records = new BindableBuffer();
-            records.setFieldNameAndType(0, "FIELD_0", RPCFieldType.intType);
-            records.setFieldNameAndType(1, "FIELD_1", RPCFieldType.calcType);
+            records.setFieldNameAndType(0, "FIELD_0", RPCFieldType.dtInteger);
+            records.setFieldNameAndType(1, "FIELD_1", RPCFieldType.dtString);
             // This walks the availableLpcProcess cursor to eof and never rewinds it, so a second
             // call would find no records.
             while (!_payslip.availableLpcProcess.eof)

@@ -39,10 +39,10 @@ namespace BeldaLor.Pages.Payslip {
 
         public Color textColor {
             get {
-                // A negative amount or a Dividend item always gets the third colour, whatever its
-                // type; otherwise Cost items get the second and every other type the first.
-                return type != ValueType.Dividend && !(value < 0) ?
-                    type != ValueType.Cost ?
+                // A negative amount or a discount item always gets the third colour, whatever its
+                // type; otherwise salary items get the second and every other type the first.
+                return type != ValueType.vtDiscount && !(value < 0) ?
+                    type != ValueType.vtSalary ?
                         Color.FromHex("#017379") :
                         Color.FromHex("#26770a")
                     : Color.FromHex("#ab443e");

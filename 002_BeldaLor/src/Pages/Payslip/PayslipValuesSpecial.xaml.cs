@@ -80,14 +80,14 @@ namespace BeldaLor.Pages.Payslip
             await Task.WhenAll(specialValuesTask, companyInfoTask).ConfigureAwait(true);
 
 
-            if (specialValuesTask.Result.success)
+            if (specialValuesTask.Result.result)
             {
-                _payslipValues = specialValuesTask.Result.value;
+                _payslipValues = specialValuesTask.Result.payslipInfo;
                 fillPayslipValueSpecialInfoCollection(_payslipValues.values);
             }
             else
             {
-                Helpers.ScreenUtils.showException(specialValuesTask.Result.errorMessage);
+                Helpers.ScreenUtils.showException(specialValuesTask.Result.message);
             }
         }
 
@@ -125,7 +125,7 @@ namespace BeldaLor.Pages.Payslip
                 var initResult = await _payslip.initialize().ConfigureAwait(true);
 
                 Boolean success = initResult.success;
-                String msgErr = initResult.errorMessage;
+                String msgErr = initResult.message;
 
                 if (!success)
                 {

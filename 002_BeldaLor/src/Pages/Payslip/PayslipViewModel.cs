@@ -291,8 +291,8 @@ namespace BeldaLor.Pages.Payslip {
 
             public Color textColor {
                 get {
-                    return type != ValueType.Dividend && !(value < 0) ?
-                        type != ValueType.Cost ?
+                    return type != ValueType.vtDiscount && !(value < 0) ?
+                        type != ValueType.vtSalary ?
                             Color.FromHex("#217C83") :
                             Color.FromHex("#54751A")
                         : Color.FromHex("#B44D46");

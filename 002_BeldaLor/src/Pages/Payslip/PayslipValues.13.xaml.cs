@@ -1,9 +1,0 @@
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
-namespace BeldaLor.Pages.Payslip {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PayslipValues : ContentPageBase {
-    }
-}
