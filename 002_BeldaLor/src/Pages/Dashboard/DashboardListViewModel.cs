@@ -111,12 +111,12 @@ namespace BeldaLor.Pages.Dashboard
                         return _currentDashboardList;
                     else if (Preferences.Get("teamMenusByDefault", false) && hasManagerDash())
                     {
-                        App.client.currentView = EnumUtils.UserViews.MANAGER;
+                        App.client.currentView = EnumUtils.UserViews.Manager;
                         return managerDashs;
                     }
                     else if (!Preferences.Get("teamMenusByDefault", false) && hasEmployeeDash())
                     {
-                        App.client.currentView = EnumUtils.UserViews.EMPLOYEE;
+                        App.client.currentView = EnumUtils.UserViews.Employee;
                         return employeeDashs;
                     }
                 }
@@ -129,7 +129,7 @@ namespace BeldaLor.Pages.Dashboard
             {
                 // The value is compared against managerDashs; anything else counts as the employee
                 // view. A null value throws here when managerDashs is set.
-                App.client.currentView = (managerDashs != null && value.Equals(managerDashs)) ? EnumUtils.UserViews.MANAGER : EnumUtils.UserViews.EMPLOYEE;
+                App.client.currentView = (managerDashs != null && value.Equals(managerDashs)) ? EnumUtils.UserViews.Manager : EnumUtils.UserViews.Employee;
                 _currentDashboardList = value;
                 notifyPropertyChanged(nameof(currentDashboardList));
             }

@@ -1,11 +1,8 @@
 using PelneRix.Models;
 using PelneRix.RemoteComponents.Process;
 using PelneRix.RemoteComponents.SpoolManager;
-using PelneRix.Report;
-using PelneRix.Report.Callback;
 using PelneRix.Utils;
 using BeldaLor.Helpers;
-using BeldaLor.Utils.Stats;
 using Syncfusion.ListView.XForms;
 using System;
 using System.Globalization;
@@ -18,7 +15,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Report
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ReportList : ContentPageBase
 	{
 		/// <summary>

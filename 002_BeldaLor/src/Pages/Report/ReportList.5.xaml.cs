@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace BeldaLor.Pages.Report
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ReportList : ContentPageBase
 	{
 	}

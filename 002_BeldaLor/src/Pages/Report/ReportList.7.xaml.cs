@@ -10,7 +10,6 @@ using BeldaLor.Pages;
 
 namespace BeldaLor.Pages.Report
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportList : ContentPageBase
     {
 

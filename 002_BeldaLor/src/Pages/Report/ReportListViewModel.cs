@@ -112,7 +112,7 @@ namespace BeldaLor.Pages.Report
                 var lRetVal = await t;
                 if (!lRetVal.success)
                 {
-                    ScreenUtils.showException(lRetVal.errorMessage);
+                    ScreenUtils.showException(lRetVal.message);
                     return false;
                 }
 
@@ -260,9 +260,9 @@ namespace BeldaLor.Pages.Report
             var lDestType = pReport.type;
             // PCL reports are stored and shown as PDF, so the cached file name gets a .pdf
             // extension.
-            if (lDestType == FileType.PCL)
+            if (lDestType == FileType.tfRAF)
             {
-                lDestType = FileType.PDF;
+                lDestType = FileType.tfPDF;
                 fileName = System.IO.Path.ChangeExtension(fileName, ".pdf");
             }
 
@@ -321,7 +321,7 @@ namespace BeldaLor.Pages.Report
 
                     bool lOk;
                     using (lStream)
-                        (lOk, lContentType) = await spoolManager.downloadReport(pReport, TargetConversion.None, lStream, dr.progressCallback);
+                        (lOk, lContentType) = await spoolManager.downloadReport(pReport, TargetConversion.tcNone, lStream, dr.progressCallback);
 
                     // On failure the second value returned by downloadReport is shown as the error
                     // text.
@@ -357,9 +357,9 @@ namespace BeldaLor.Pages.Report
                 try
                 {
                     var lResult2 = await spoolManager.deleteReport(pReport.fileName);
-                    if (!lResult2.success)
+                    if (!lResult2.result)
                     {
-                        ScreenUtils.showException(lResult2.errorMessage);
+                        ScreenUtils.showException(lResult2.message);
                         return false;
                     }
 
@@ -411,9 +411,9 @@ namespace BeldaLor.Pages.Report
                 foreach (var l in pProcesses)
                 {
                     // process
-                    if (l.processType == ProcessType.Process)
+                    if (l.processType == ProcessType.ptReport)
                     {
-                        if (l.processState != ProcessState.Running)
+                        if (l.processState != ProcessState.psRunning)
                             lShouldRefresh = true;
 
                         // Each process is copied, so later changes made by the monitor do not show
