@@ -10,6 +10,10 @@ namespace BeldaLor.Pages.PendingRequests
 {
     public partial class PendingRequests : ContentPageBase
     {
+        private PendingRequests @this;
+        private SfPullToRefresh pullToRefresh;
+        private SfListView lstPendencias;
+
         //Método de inicialização de Layout
         private void InitializeComponent()
         {
@@ -62,29 +66,9 @@ namespace BeldaLor.Pages.PendingRequests
             }.LoadDataTemplate;
             lstPendencias.SetValue(SfListView.HeaderTemplateProperty, headerTemplate);
 
-            DataTemplate itemTemplate = new DataTemplate();
-            ((IDataTemplate)itemTemplate).LoadTemplate = new nm
-            {
-                parentValues = new object[] { itemTemplate, lstPendencias, pullToRefresh, absoluteLayout, this },
-                root = this
-            }.LoadDataTemplate;
-            lstPendencias.SetValue(SfListView.ItemTemplateProperty, itemTemplate);
+            lstPendencias.SetValue(SfListView.ItemTemplateProperty, CreateItemTemplate());
 
-            DataTemplate footerTemplate = new DataTemplate();
-            ((IDataTemplate)footerTemplate).LoadTemplate = new nn
-            {
-                parentValues = new object[] { footerTemplate, lstPendencias, pullToRefresh, absoluteLayout, this },
-                root = this
-            }.LoadDataTemplate;
-            lstPendencias.SetValue(SfListView.FooterTemplateProperty, footerTemplate);
-
-            DataTemplate rightSwipeTemplate = new DataTemplate();
-            ((IDataTemplate)rightSwipeTemplate).LoadTemplate = new no
-            {
-                parentValues = new object[] { rightSwipeTemplate, lstPendencias, pullToRefresh, absoluteLayout, this },
-                root = this
-            }.LoadDataTemplate;
-            lstPendencias.SetValue(SfListView.RightSwipeTemplateProperty, rightSwipeTemplate);
+            lstPendencias.SetValue(SfListView.RightSwipeTemplateProperty, CreateSwipeTemplate());
 
             pullToRefresh.SetValue(SfPullToRefresh.PullableContentProperty, lstPendencias);
             absoluteLayout.Children.Add(pullToRefresh);

@@ -16,7 +16,7 @@ namespace BeldaLor.Pages.PendingRequests
 			set => setProperty(ref _swipeOpen, value);
 		}
 
-		public int currentEntryId { get; set; }
+		public int currentEntryId { get; set; } = -1;
 
 		bool _loading;
 		public bool loading

@@ -9,6 +9,13 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 {
     public partial class WFInspector : ContentView
     {
+        private WFInspector @this;
+        private DataTemplate topButtonTemplate;
+        private Grid topButtonsGrid;
+        private ApProvider inspector;
+        private StackLayout stackChildForms;
+        private SfListView lstChildForms;
+
         /// <summary>
         /// Builds the layout in code; child forms header, list and bottom strip show only while
         /// childFormsVisible.
@@ -20,9 +27,9 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
             @this = this;
             Resources = new ResourceDictionary();
 
-            topButtonTemplate = new DataTemplate(new TopButtonTemplateLoader { root = this }.LoadDataTemplate);
+            topButtonTemplate = new DataTemplate(LoadTopButtonTemplate);
             Resources.Add("topButtonTemplate", topButtonTemplate);
-            Resources.Add("otherActionsItemTemplate", new DataTemplate(new OtherActionsItemTemplateLoader { root = this }.LoadDataTemplate));
+            Resources.Add("otherActionsItemTemplate", TabItemTemplate());
 
             SizeChanged += pageSizeChanged;
 
@@ -181,7 +188,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
             lstChildForms.SetBinding(SfListView.ItemsSourceProperty, new Binding("childForms", source: this));
             lstChildForms.ItemTapped += lstChildFormsItemTapped;
             lstChildForms.IsVisible = false;
-            lstChildForms.ItemTemplate = new DataTemplate(new ChildFormItemTemplateLoader { root = this }.LoadDataTemplate);
+            lstChildForms.ItemTemplate = CreateWorkflowFormTemplate();
             stackChildForms.Children.Add(lstChildForms);
             rootLayout.Children.Add(stackChildForms);
 

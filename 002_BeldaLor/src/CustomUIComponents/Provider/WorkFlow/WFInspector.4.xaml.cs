@@ -8,14 +8,8 @@ using Xamarin.CommunityToolkit.Extensions;
 
 namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class WFInspector : ContentView
 	{
-		public WFInspector ()
-		{
-			InitializeComponent ();
-		}
-
 		void OpenMenu(object sender, EventArgs e)
 		{
 		

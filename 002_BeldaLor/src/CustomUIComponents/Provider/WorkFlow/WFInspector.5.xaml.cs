@@ -5,14 +5,8 @@ using Syncfusion.SfListView.XForms;
 
 namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WFInspector : ContentView
     {
-        public WFInspector()
-        {
-			InitializeComponent ();
-        }
-
         /// <summary>
         /// Looks up the key in this view's own resources first, then in the application's
         /// resources, so a local entry overrides an app-wide one. Returns null when neither has it.

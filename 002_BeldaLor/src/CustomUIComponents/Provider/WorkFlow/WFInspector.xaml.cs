@@ -1,5 +1,4 @@
 using PelneRix.RemoteComponents.ApProvider;
-using AppProvider;
 using BeldaLor.CustomUIComponents.Attachments;
 using BeldaLor.Helpers;
 using BeldaLor.PlatformServices;
@@ -207,7 +206,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                 var wAb = new AttachmentButton()
                 {
                     transactionId = -1,
-                    iconTuple = this.findIcon(WorkflowTransactionType.None),
+                    iconTuple = this.findIcon(WorkflowTransactionType.wttNone),
                     description = Helpers.LocalizationExtension.getDisplayString("Attachments"),
                     disableRemarks = true,
                     remarksRequired = false,
@@ -225,7 +224,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                         this.topButtons.Add(new TransactionButton
                         {
                             transactionId = -1,
-                            iconTuple = this.findIcon(WorkflowTransactionType.None),
+                            iconTuple = this.findIcon(WorkflowTransactionType.wttNone),
                             description = Translation.getValueFromResource("PendingRequestsOtherActions"),
                             disableRemarks = false,
                             remarksRequired = false
@@ -347,7 +346,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
         /// </summary>
         private (char, string) findIcon(WorkflowTransactionType pTransactionType)
         {
-            (char, string) result = WorkflowConsts.TRANSACTION_TYPE_ICONS.TryGetValue(pTransactionType, out var tt) ? tt : WorkflowConsts.TRANSACTION_TYPE_ICONS[WorkflowTransactionType.None];
+            (char, string) result = WorkflowConsts.TRANSACTION_TYPE_ICONS.TryGetValue(pTransactionType, out var tt) ? tt : WorkflowConsts.TRANSACTION_TYPE_ICONS[WorkflowTransactionType.wttNone];
 
             return result;
         }
@@ -381,7 +380,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                     // the id, 1 the caption, 2 the flag that disables remarks, and 4 the flag that
                     // makes remarks required.
                     var tt = (WorkflowTransactionType)((byte)transaction[5].asInteger);
-                    if (tt == WorkflowTransactionType.Yes)
+                    if (tt == WorkflowTransactionType.wttApproval)
                     {
                         this.topButtons.Add(new TransactionButton
                         {
@@ -399,7 +398,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                 foreach (var transaction in rs)
                 {
                     var tt = (WorkflowTransactionType)((byte)transaction[5].asInteger);
-                    if (tt == WorkflowTransactionType.No)
+                    if (tt == WorkflowTransactionType.wttRejection)
                     {
                         this.topButtons.Add(new TransactionButton
                         {
@@ -443,7 +442,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                                 this.topButtons.Add(new TransactionButton
                                 {
                                     transactionId = -1,
-                                    iconTuple = this.findIcon(WorkflowTransactionType.None),
+                                    iconTuple = this.findIcon(WorkflowTransactionType.wttNone),
                                     description = Translation.getValueFromResource("PendingRequestsOtherActions"),
                                     disableRemarks = false,
                                     remarksRequired = false
