@@ -57,7 +57,7 @@ namespace BeldaLor.Pages.PendingRequests
 
                 search.VerticalOptions = LayoutOptions.Start;
                 search.HorizontalOptions = LayoutOptions.FillAndExpand;
-                search.SetValue(Layout.PaddingProperty, new Thickness(15, 5, 15, 5));
+                search.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15, 5, 15, 5));
                 search.HeightRequest = 40;
                 search.backgroundColor = (Color)FindResource("SearchboxDefaultBackgroundColor");
                 search.textColor = (Color)FindResource("SearchboxDefaultTextColor");

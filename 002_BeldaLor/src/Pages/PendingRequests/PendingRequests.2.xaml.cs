@@ -40,7 +40,7 @@ namespace BeldaLor.Pages.PendingRequests
             pullToRefresh.Refreshing += ptrRefreshing;
 
             lstPendencias = new SfListView();
-            lstPendencias.SetValue(Layout.PaddingProperty, new Thickness(0.0d, 20d, 0.0d, 0.0d));
+            lstPendencias.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0.0d, 20d, 0.0d, 0.0d));
             lstPendencias.SetValue(View.VerticalOptionsProperty, LayoutOptions.FillAndExpand);
             lstPendencias.SetValue(View.HorizontalOptionsProperty, LayoutOptions.FillAndExpand);
             lstPendencias.SetValue(View.MarginProperty, new Thickness(0.0d));

@@ -421,7 +421,7 @@ namespace BeldaLor.Pages.PendingRequests
                                 }
 
                                 // mensagem de confirmacao com callback pra rating app
-                                ScreenUtils.showOkToast(Translation.getValueFromResource("PendingRequestsAnswered"), onShown: async () =>
+                                ScreenUtils.showOkToast(Translation.getValueFromResource("PendingRequestsAnswered"), pAfterShow: async () =>
                                 {
                                     await App.showAppRatingDialog().ConfigureAwait(false);
                                 });

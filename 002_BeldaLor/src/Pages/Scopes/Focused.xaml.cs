@@ -95,7 +95,7 @@ namespace BeldaLor.Pages.Scopes
                 filters.writeIntField(true, 0); //Dados do Field
                 filters.writeIntField(false, this._grid.recordsData.fieldIndexByName("CON_DssNome")); //FieldIndex (Primeiro campo de nome referente ao funcionário: CON_DssNome - Mas no Field de Enum)
                 filters.writeIntField(true, (int)RPCField.fieldTypeEnum.fByte); //Tipo dos dados de condição
-                filters.writeByteField(false, (Byte)RPCField.compareConditionEnum.appendFinal); //RPCFieldConditionEnum.appendFinal - Retorna todos os registros que possuam o inicio igual
+                filters.writeByteField(false, (Byte)GridOperatorType.otLike); //RPCFieldConditionEnum.appendFinal - Retorna todos os registros que possuam o inicio igual
                 filters.writeIntField(true, (int)RPCField.fieldTypeEnum.fString); //Tipo dos dados de comparação
                 filters.writeStringField(false, "*"); //Sinal de * para término do comando de pesquisa
                 
@@ -311,17 +311,17 @@ namespace BeldaLor.Pages.Scopes
                         tmpFilters.writeIntField(true, 0); //Dados do Field
                         tmpFilters.writeIntField(false, this._grid.recordsData.fieldIndexByName("CON_DssNome")); //FieldIndex (Primeiro campo de nome referente ao funcionário: CON_DssNome - Mas no Field de Enum)
                         tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fByte); //Tipo dos dados de condição
-                        tmpFilters.writeByteField(false, (Byte)RPCField.compareConditionEnum.appendFinal); //RPCFieldConditionEnum.appendFinal - Retorna todos os registros que possuam o inicio igual
+                        tmpFilters.writeByteField(false, (Byte)GridOperatorType.otLike); //RPCFieldConditionEnum.appendFinal - Retorna todos os registros que possuam o inicio igual
                         tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fString); //Tipo dos dados de comparação
                         tmpFilters.writeStringField(false, tmpSearchText); //Texto pesquisado
 
                         //Filtro 2: Cargo da pessoa
                         tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fByte); //Tipo dos dados de condição
-                        tmpFilters.writeByteField(false, (Byte)RPCField.compareConditionEnum.or); //Operador OU entre os filtros
+                        tmpFilters.writeByteField(false, (Byte)GridOperatorType.otOr); //Operador OU entre os filtros
                         tmpFilters.writeIntField(true, 0); //Dados do Field
                         tmpFilters.writeIntField(false, this._grid.recordsData.fieldIndexByName("CAR_D1sCargo")); //FieldIndex (Campo do cargo: CAR_D1sCargo)
                         tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fByte); //Tipo dos dados de condição
-                        tmpFilters.writeByteField(false, (Byte)RPCField.compareConditionEnum.appendFinal); //RPCFieldConditionEnum.appendFinal - Retorna todos os registros que possuam o inicio igual
+                        tmpFilters.writeByteField(false, (Byte)GridOperatorType.otLike); //RPCFieldConditionEnum.appendFinal - Retorna todos os registros que possuam o inicio igual
                         tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fString); //Tipo dos dados de comparação
                         tmpFilters.writeStringField(false, tmpSearchText); //Texto pesquisado
 
@@ -333,18 +333,18 @@ namespace BeldaLor.Pages.Scopes
                         if (int.TryParse(tmpSearchText, out tmpSearchTextEmployeeId))
                         {
                             tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fByte); //Tipo dos dados de condição
-                            tmpFilters.writeByteField(false, (Byte)RPCField.compareConditionEnum.or); //Operador OU entre os filtros
+                            tmpFilters.writeByteField(false, (Byte)GridOperatorType.otOr); //Operador OU entre os filtros
                             tmpFilters.writeIntField(true, 0); //Dados do Field
                             tmpFilters.writeIntField(false, this._grid.recordsData.fieldIndexByName("CON_CdiContratado")); //FieldIndex (Campo do código do funcionário: CON_CdiContratado)
                             tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fByte); //Tipo dos dados de condição
-                            tmpFilters.writeByteField(false, (Byte)RPCField.compareConditionEnum._equal); //Condição de igualdade
+                            tmpFilters.writeByteField(false, (Byte)GridOperatorType.otEqual); //Condição de igualdade
                             tmpFilters.writeIntField(true, (int)RPCField.fieldTypeEnum.fString); //Tipo dos dados de comparação
                             tmpFilters.writeStringField(false, tmpSearchText +"*"); //Sinal de * para término do comando de pesquisa
                         }
                     }
 
                     //Aplica o filtro na grid
-                    (result, message) = await this._grid.filter(tmpFilters,clearGroups:true) ;
+                    (result, message) = await this._grid.filter(tmpFilters, true) ;
                 }
                 finally
                 {
@@ -372,7 +372,7 @@ namespace BeldaLor.Pages.Scopes
             {
                 // The clear button applies an empty buffer, which removes every condition; it is
                 // skipped while the list is busy.
-                await this._grid.filter(new RPCBuffer(), clearGroups: true);
+                await this._grid.filter(new RPCBuffer(), true);
             }
         }
 

@@ -78,7 +78,7 @@ public partial class WFWizard : ContentPageBase
     /// </summary>
     public void OnScopeSelect(object sender, Syncfusion.ListView.XForms.ItemTappedEventArgs e)
     {
-        var selectedLookupField = _wfinspector.inspector.ProviderFields[_viewModel.WorkflowInspectorRemote.BaseFieldIndex] as Provider.ApLookupApProviderFieldModel;
+        var selectedLookupField = _wfinspector.inspector.ProviderFields[_viewModel.WorkflowInspectorRemote.BaseFieldIndex] as CustomUIComponents.Provider.ApLookupApProviderFieldModel;
         if (selectedLookupField != null)
         {
             selectedLookupField.lookupDescription = _scopeList.valueSelectedDescription;
@@ -106,7 +106,7 @@ public partial class WFWizard : ContentPageBase
         if (string.IsNullOrWhiteSpace(_viewModel.WorkflowInspectorRemote.scopeClassName))
             return true;
 
-        _scopeList = new ApLookupList(null, _viewModel.WorkflowInspectorRemote.scopeClassName, _viewModel.serverContext, "Custom Title", String.Empty, string.Empty);
+        _scopeList = new ApLookupList(null, _viewModel.WorkflowInspectorRemote.scopeClassName, _viewModel.serverContext, "Custom Title", String.Empty, string.Empty, 0);
         _scopeList.OnSelectItem += OnScopeSelect;
         _scopeList.initialize();
 
@@ -256,7 +256,7 @@ public partial class WFWizard : ContentPageBase
             // so they run on the main thread.
             await MainThread.InvokeOnMainThreadAsync(async () =>
             {
-                (ok, message) = await this._wfinspector.inspector.executePreConsistency(false, true);
+                (ok, message) = await this._wfinspector.inspector.executePreConsistency(false, new object[] { true });
                 // A failed check closes the whole wizard page, not just the current step.
                 if (!ok)
                 {
@@ -329,7 +329,7 @@ public partial class WFWizard : ContentPageBase
 
     private Boolean CreateResumeStep()
     {
-        _resumeList = new ApLookupList(null, _viewModel.ResumeValues, "Confirmação dos dados lançados", "0", "1");
+        _resumeList = new ApLookupList(null, _viewModel.ResumeValues, "Confirmação dos dados lançados", "0", "1", 0);
         _resumeList.initialize();
         // Keeps the summary list from being closed, because it is embedded as a page rather than
         // shown as a popup.

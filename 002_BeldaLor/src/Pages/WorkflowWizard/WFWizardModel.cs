@@ -108,8 +108,8 @@ namespace BeldaLor.Pages.WorkflowWizard
             : base(pServerContext)
         {
             _resumeValues = new BindableBuffer();
-            _resumeValues.setFieldNameAndType(0, "lbl", RPCFieldType.rpcString);
-            _resumeValues.setFieldNameAndType(1, "val", RPCFieldType.rpcString);
+            _resumeValues.setFieldNameAndType(0, "lbl", RPCFieldType.dtString);
+            _resumeValues.setFieldNameAndType(1, "val", RPCFieldType.dtString);
             _currentStep = string.Format(BeldaLor.Helpers.LocalizationExtension.getDisplayString("SomethingOneOfMany"), BeldaLor.Helpers.LocalizationExtension.getDisplayString("Step"), 0, 0);
             WfForm = pWfForm;
             _workflowInspectorRemote = new WorkflowInspectorRemote(App.client, pServerContext, pOwnerGrid, pWorkflowEntryId, pWorkflowFormId, pWorkflowParentId);

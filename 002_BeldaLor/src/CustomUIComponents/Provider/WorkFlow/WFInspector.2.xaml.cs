@@ -12,7 +12,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
         private WFInspector @this;
         private DataTemplate topButtonTemplate;
         private Grid topButtonsGrid;
-        private ApProvider inspector;
+        public ApProvider inspector;
         private StackLayout stackChildForms;
         private SfListView lstChildForms;
 

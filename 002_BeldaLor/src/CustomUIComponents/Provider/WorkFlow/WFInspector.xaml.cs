@@ -602,15 +602,15 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
             if (!pTransaction.disableRemarks)
             {
                 (ok, currentRemark) = await ScreenUtils.requestUserRemarks(
-                                               pParentView: pTransaction,
-                                               pRemarkTitle: Translation.getValueFromResource("PendingRequestsRemarks"),
-                                               pRemarkSubtitle: Translation.getValueFromResource("PendingRequestsRemarksSubtitle"),
-                                               pAnswer: pTransaction.description,
-                                               pRemark: currentRemark,
-                                               pRemarkRequired: pTransaction.remarksRequired,
-                                               pRemarkRequiredMessage: Translation.getValueFromResource("PendingRequestsRemarksRequired"),
-                                               pHeightRequestMultiplier: 0.9d,
-                                               pWidthRequestMultiplier: 0.85d);
+                                               pSender: pTransaction,
+                                               pTitle: Translation.getValueFromResource("PendingRequestsRemarks"),
+                                               pSubtitle: Translation.getValueFromResource("PendingRequestsRemarksSubtitle"),
+                                               pAction: pTransaction.description,
+                                               pDefaultRemark: currentRemark,
+                                               pRemarksRequired: pTransaction.remarksRequired,
+                                               pRemarksRequiredMsg: Translation.getValueFromResource("PendingRequestsRemarksRequired"),
+                                               pScreenHeightFavor: 0.9d,
+                                               pScreenWidthFactor: 0.85d);
             }
 
             if (ok)
