@@ -7,6 +7,9 @@ namespace PelneRix.Buffer {
 	/// that brackets the store with beginUpdateField and endUpdateField.
 	/// </summary>
 	public abstract class RPCField : IComparable<RPCField>, IComparable, IEquatable<RPCField>, IDisposable, IConvertible {
+		// Tags of a grid filter buffer: the kind of the value that follows.
+		public enum fieldTypeEnum { fByte = 1, fString = 2 }
+
 		protected RPCFieldType _fieldType;
 
 		public abstract RPCFieldType fieldType { get; set; }

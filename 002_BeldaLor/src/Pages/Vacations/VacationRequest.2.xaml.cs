@@ -38,7 +38,7 @@ namespace BeldaLor.Pages.Vacations
                     await App.getNavigationPage().PopAsync();
                     showOkToast(getDisplayString("VacationRequestSent"),2000, async () => await App.showAppRatingDialog()); 
                 }
-                else showException(resultMessage);
+                else ScreenUtils.showException(resultMessage);
             }
             finally
             {
