@@ -43,7 +43,8 @@ namespace BeldaLor
                 _apClient.serverAddress = webDispatcherBaseUrl;
             _processMonitor = new PelneRix.RemoteComponents.Process.ProcessMonitorRemote(_apClient);
             _a11YService = DependencyService.Get<A11YTools.IA11yService>();
-            _database = System.Threading.Tasks.Task.Run(async () => new SqLiteDatabase(await DependencyService.Get<ISaveFileService>().getInternalDatabasePath()));
+            // The platform gives the folder; the database is one file in it.
+            _database = System.Threading.Tasks.Task.Run(async () => new SqLiteDatabase(System.IO.Path.Combine(await DependencyService.Get<ISaveFileService>().getInternalDatabasePath(), "BeldaLor.db3")));
 
             if (!Preferences.Get(AppConstants.APP_INTRO_VISUALIZED, false))
                 setMainPage(new Pages.Introduction.AppIntroduction());
