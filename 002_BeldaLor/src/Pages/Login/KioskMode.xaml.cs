@@ -208,7 +208,7 @@ namespace BeldaLor.Pages.Login
 			Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 			{
 				var CurrCulture = App.currentCultureInfo.Name;
-				_viewModel.selectedLanguage = new CydaNiaSpecs(CydaNia.enUS);
+				_viewModel.selectedLanguage = new CydaNiaSpecs(CydaNia.alEnglish);
 				_viewModel.availableLanguages.Clear();
 
 				if (App.client.availableLanguages != null)
@@ -361,7 +361,7 @@ namespace BeldaLor.Pages.Login
 		{
 			try
 			{
-				var (ExecRes, _, _) = await App.client.serverConnect("");
+				var (ExecRes, _) = await App.client.serverConnect("");
 
 				if (!_KioskOnline && ExecRes == ExecutionResult.reOK)
 					DoLogin();

@@ -82,7 +82,7 @@ namespace BeldaLor.Pages.Login
             this._userSettings = await this.settingsStore.get(App.client.idUser);
             App.setUserSettings(this._userSettings);
         }
-        protected async Task<(string, string)> getUserAndPassword(bool pIsBiometric = false)
+        protected async Task<(string user, string pass)> getUserAndPassword(bool pIsBiometric = false)
         {
             if (pIsBiometric)
             {

@@ -81,9 +81,9 @@ namespace BeldaLor.Pages.Login
         {
             get
             {
-                // Credentials are shown only for Login or CredentialInMenu; any other mode hides
+                // Credentials are shown only for native or Active Directory login; an SSO mode hides
                 // the user name and password fields.
-                var appAccessModeDefined = new List<AuthenticationMode>() { AuthenticationMode.Login, AuthenticationMode.CredentialInMenu };
+                var appAccessModeDefined = new List<AuthenticationMode>() { AuthenticationMode.amNative, AuthenticationMode.amActiveDirectory };
                 if (!this.serverAvailable)
                 {
                     // With the server down, the mode comes from the value stored in the
@@ -164,10 +164,10 @@ namespace BeldaLor.Pages.Login
             get
             {
                 // When credentials are hidden and not forced, recovery follows the stored mode, so
-                // it appears only if that mode is Login.
+                // it appears only if that mode is native login.
                 if (!showCredentialFields && !_ForceLoginCredential)
                 {
-                    return ((AuthenticationMode)Convert.ToInt32(Xamarin.Forms.Application.Current.Properties["appShowCredentialFields"])).Equals(AuthenticationMode.Login);
+                    return ((AuthenticationMode)Convert.ToInt32(Xamarin.Forms.Application.Current.Properties["appShowCredentialFields"])).Equals(AuthenticationMode.amNative);
                 }
 
                 // A ShowForgetPassword flag from the client overrides the mode check.
@@ -176,7 +176,7 @@ namespace BeldaLor.Pages.Login
                     return true;
                 }
 
-                return App.client.authenticationMode.Equals(AuthenticationMode.Login);
+                return App.client.authenticationMode.Equals(AuthenticationMode.amNative);
 
             }
         }

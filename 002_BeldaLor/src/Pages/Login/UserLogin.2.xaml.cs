@@ -19,7 +19,7 @@ namespace BeldaLor.Pages.Login
             var oldLanguage = _viewModel.selectedLanguage;
             (bool success, object selItem) = await ScreenUtils.requestUserPickItem(sender, "SelectLanguage".getDisplayString(), _viewModel.availableLanguages,
                                                         new DataTemplate(() => { return new LanguageSelectorPopUp(); }), 0.7, 0.4,
-                                                        selectedItem: oldLanguage);
+                                                        pItemSelected: oldLanguage);
 
             // Both checks are needed: a cancelled pick leaves the current language untouched, and
             // an item that is not an CydaNiaSpecs is ignored.

@@ -9,6 +9,21 @@ namespace BeldaLor.Pages.Login
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class UserLogin : Login
 	{
+		private Image imgBackground;
+		private Image imgMainLogo;
+		private Label lblLogin;
+		private Frame FrameUser;
+		private EnhancedEntry txtUser;
+		private Label lblPassword;
+		private Frame FramePassword;
+		private EnhancedEntry txtPassword;
+		private Button btnLogin;
+		private Button btnLoginChange;
+		private Button btnForgotPassword;
+		private StackLayout layTopButtonBar;
+		private Button btConfigServer2;
+		private Button btChangeLanguage;
+
 		/// <summary>
 		/// Android tab order runs from 10 (setup) to 90 (forgot password); iOS leaves every
 		/// TabIndex at 0.
@@ -253,7 +268,7 @@ namespace BeldaLor.Pages.Login
 			serverOfflineIcon.HorizontalOptions = LayoutOptions.CenterAndExpand;
 			AutomationProperties.SetIsInAccessibleTree(serverOfflineIcon, false);
 			serverOfflineIcon.VerticalTextAlignment = TextAlignment.Center;
-			serverOfflineIcon.FontFamily = (string)FindStaticResource("fa-solid");
+			serverOfflineIcon.FontFamily = (OnPlatform<string>)FindStaticResource("fa-solid");
 			serverOfflineIcon.TextColor = Color.FromHex("#EB552C");
 			serverOfflineIcon.Text = "\uF111";
 			serverOfflineIcon.FontSize = 11;
@@ -285,7 +300,7 @@ namespace BeldaLor.Pages.Login
 			AutomationProperties.SetIsInAccessibleTree(copyrightLabel, false);
 			copyrightLabel.HorizontalTextAlignment = TextAlignment.Center;
 			copyrightLabel.Margin = new Thickness(15, 0, 15, 15);
-			copyrightLabel.FontFamily = (string)FindStaticResource("open-sans-light");
+			copyrightLabel.FontFamily = (OnPlatform<string>)FindStaticResource("open-sans-light");
 			copyrightLabel.FontSize = 12;
 			copyrightLabel.SetDynamicResource(Label.TextColorProperty, "TextColorToPrimary");
 			copyrightLabel.SetBinding(Label.TextProperty, new Binding("copyrightText", BindingMode.OneTime));
@@ -320,7 +335,7 @@ namespace BeldaLor.Pages.Login
 			configIcon.VerticalOptions = LayoutOptions.CenterAndExpand;
 			configIcon.VerticalTextAlignment = TextAlignment.Center;
 			configIcon.Margin = new Thickness(0);
-			configIcon.FontFamily = (string)FindStaticResource("fa-solid");
+			configIcon.FontFamily = (OnPlatform<string>)FindStaticResource("fa-solid");
 			configIcon.SetDynamicResource(Label.TextColorProperty, "TextColorToPrimary");
 			configIcon.Text = "\uF053";
 			AutomationProperties.SetIsInAccessibleTree(configIcon, false);

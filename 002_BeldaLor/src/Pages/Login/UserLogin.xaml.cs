@@ -14,6 +14,7 @@ using BeldaLor.Pages.Password;
 using PelneRix.Client;
 using BeldaLor.Pages.Configuration;
 using BeldaLor.Pages.PrivacyTerm;
+using BeldaLor.Pages.SecurityQuestions;
 using BeldaLor.Helpers;
 using Xamarin.Essentials;
 using BeldaLor.Services;
@@ -190,7 +191,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception pEx)
 			{
-				pEx.showException();
+				showException(pEx);
 			}
 			finally
 			{
@@ -276,7 +277,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception e) 
 			{
-				e.showException();
+				showException(e);
 			}
 
 			return true;
@@ -312,7 +313,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception e)
 			{
-				e.showException();
+				showException(e);
 			}
 		}
 
@@ -378,7 +379,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception e)
 			{
-				e.showException();
+				showException(e);
 			}
 		}
 
@@ -467,7 +468,7 @@ namespace BeldaLor.Pages.Login
 			catch (Exception e)
 			{
 				//Algum problema ao salvar o termo aceito ou passar para a proxima pagina, apenas retorna para a tela inicial
-				e.showException();
+				showException(e);
 				await updateServerStatus(false);
 				return;
 			}
@@ -540,21 +541,21 @@ namespace BeldaLor.Pages.Login
 						    }
 						    catch (ERPCErrorTyped ex)
 						    {
-						    	if (ex.ErrorType.Equals(EnumUtils.ApErrorType.UseMustChangePassW))
+						    	if (ex.ErrorType.Equals(EnumUtils.ApErrorType.etNeedChangePassword))
 						    	{					    		
 						    		DoChangePassword(user, pass);
 						    		return;
 						    	}				    	
 						    	else
 						    	{
-						    		ex.showException();
+						    		showException(ex);
 						    		await updateServerStatus(false);
 						    		return;
 						    	}
 						    }
 						    catch (Exception ex)
 						    {
-						    	ex.showException();
+						    	showException(ex);
 						    	await updateServerStatus(false);
 						    	return;
 						    }
@@ -587,7 +588,7 @@ namespace BeldaLor.Pages.Login
 			}
 				catch (Exception e)
 				{
-					e.showException();
+					showException(e);
 				}
 			}
 			finally
@@ -737,7 +738,7 @@ namespace BeldaLor.Pages.Login
 			{
 				if (String.IsNullOrEmpty(_viewModel.userName) || String.IsNullOrWhiteSpace(_viewModel.userName))
 				{
-					"Informe o usuário.".showException();
+					showException("Informe o usuário.");
 					return;
 				}
 				else
@@ -783,7 +784,7 @@ namespace BeldaLor.Pages.Login
 											}
 											catch (Exception e)
 											{
-												e.showException();
+												showException(e);
 												return;
 											}
 											finally
@@ -809,13 +810,13 @@ namespace BeldaLor.Pages.Login
 											{
 												(ok, message) = await App.client.resetPassword(_viewModel.userName, (string)pEmailOrPhone, _viewModel.tenantName);
 												if (ok)
-													message.showOkToast();
+													showOkToast(message);
 												else
-													message.showException();
+													showException(message);
 											}
 											catch (Exception e)
 											{
-												e.showException();
+												showException(e);
 												return;
 											}
 											finally
@@ -831,12 +832,12 @@ namespace BeldaLor.Pages.Login
 						}
 						else
 						{
-							message.showException();
+							showException(message);
 						}
 					}
 					catch (Exception e)
 					{
-						e.showException();
+						showException(e);
 					}
 				}
 			}

@@ -1,4 +1,5 @@
 using BeldaLor.Pages.PopUp;
+using BeldaLor.Pages.SecurityQuestions;
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;

@@ -87,7 +87,7 @@ namespace BeldaLor.Pages.SecurityQuestions
             // TapGestureRecognizer whose CommandParameter is bound to IdxItemPerguntasRespostas,
             // so that row index is parsed and passed to ListQuestions.
             Xamarin.Forms.TapGestureRecognizer Tgr = (Xamarin.Forms.TapGestureRecognizer)((Xamarin.Forms.Label)sender).GestureRecognizers[0];
-            Pages.App.pushPage(new ListQuestions(_SeverContext, _SecQuestVM, int.Parse(Tgr.CommandParameter.ToString())));
+            App.pushPage(new ListQuestions(_SeverContext, _SecQuestVM, int.Parse(Tgr.CommandParameter.ToString())));
             #endregion
         }
 

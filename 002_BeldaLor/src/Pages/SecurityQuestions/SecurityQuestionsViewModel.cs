@@ -118,9 +118,9 @@ namespace BeldaLor.Pages.SecurityQuestions
             // the field order must match what the server reads.
             foreach (ItemPerguntasRespostas perguntasRespostas in _LstPerguntasRespostas)
             {
-                input0.writeIntField(first: true, perguntasRespostas.CdiRespostaResetSenha);
-                input0.writeIntField(first: false, perguntasRespostas.CdiPerguntaResetSenha);
-                input0.writeStringField(first: false, perguntasRespostas.D1sRespostaResetSenha);
+                input0.writeIntField(pNewRec: true, perguntasRespostas.CdiRespostaResetSenha);
+                input0.writeIntField(pNewRec: false, perguntasRespostas.CdiPerguntaResetSenha);
+                input0.writeStringField(pNewRec: false, perguntasRespostas.D1sRespostaResetSenha);
             }
 
             RequestPair[] requests = new RequestPair[] { new RequestPair(1896153605u, input0) };
@@ -158,6 +158,7 @@ namespace BeldaLor.Pages.SecurityQuestions
     {
         public int CdiPerguntaResetSenha { get; set; }
         public string D1sPerguntaResetSenha { get; set; }
+        public string Resposta { get; set; }
     }
 
 
