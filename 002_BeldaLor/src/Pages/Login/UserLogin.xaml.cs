@@ -191,7 +191,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception pEx)
 			{
-				showException(pEx);
+				pEx.showException();
 			}
 			finally
 			{
@@ -277,7 +277,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception e) 
 			{
-				showException(e);
+				e.showException();
 			}
 
 			return true;
@@ -313,7 +313,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception e)
 			{
-				showException(e);
+				e.showException();
 			}
 		}
 
@@ -379,7 +379,7 @@ namespace BeldaLor.Pages.Login
 			}
 			catch (Exception e)
 			{
-				showException(e);
+				e.showException();
 			}
 		}
 
@@ -468,7 +468,7 @@ namespace BeldaLor.Pages.Login
 			catch (Exception e)
 			{
 				//Algum problema ao salvar o termo aceito ou passar para a proxima pagina, apenas retorna para a tela inicial
-				showException(e);
+				e.showException();
 				await updateServerStatus(false);
 				return;
 			}
@@ -548,14 +548,14 @@ namespace BeldaLor.Pages.Login
 						    	}				    	
 						    	else
 						    	{
-						    		showException(ex);
+						    		ex.showException();
 						    		await updateServerStatus(false);
 						    		return;
 						    	}
 						    }
 						    catch (Exception ex)
 						    {
-						    	showException(ex);
+						    	ex.showException();
 						    	await updateServerStatus(false);
 						    	return;
 						    }
@@ -588,7 +588,7 @@ namespace BeldaLor.Pages.Login
 			}
 				catch (Exception e)
 				{
-					showException(e);
+					e.showException();
 				}
 			}
 			finally
@@ -738,7 +738,7 @@ namespace BeldaLor.Pages.Login
 			{
 				if (String.IsNullOrEmpty(_viewModel.userName) || String.IsNullOrWhiteSpace(_viewModel.userName))
 				{
-					showException("Informe o usuário.");
+					"Informe o usuário.".showException();
 					return;
 				}
 				else
@@ -784,7 +784,7 @@ namespace BeldaLor.Pages.Login
 											}
 											catch (Exception e)
 											{
-												showException(e);
+												e.showException();
 												return;
 											}
 											finally
@@ -812,11 +812,11 @@ namespace BeldaLor.Pages.Login
 												if (ok)
 													showOkToast(message);
 												else
-													showException(message);
+													message.showException();
 											}
 											catch (Exception e)
 											{
-												showException(e);
+												e.showException();
 												return;
 											}
 											finally
@@ -832,12 +832,12 @@ namespace BeldaLor.Pages.Login
 						}
 						else
 						{
-							showException(message);
+							message.showException();
 						}
 					}
 					catch (Exception e)
 					{
-						showException(e);
+						e.showException();
 					}
 				}
 			}
