@@ -14,6 +14,7 @@ using BeldaLor.Pages.Password;
 using PelneRix.Client;
 using BeldaLor.Pages.Configuration;
 using BeldaLor.Pages.PrivacyTerm;
+using BeldaLor.Pages.SecurityQuestions;
 using BeldaLor.Helpers;
 using Xamarin.Essentials;
 using BeldaLor.Services;
@@ -540,7 +541,7 @@ namespace BeldaLor.Pages.Login
 						    }
 						    catch (ERPCErrorTyped ex)
 						    {
-						    	if (ex.ErrorType.Equals(EnumUtils.ApErrorType.UseMustChangePassW))
+						    	if (ex.ErrorType.Equals(EnumUtils.ApErrorType.etNeedChangePassword))
 						    	{					    		
 						    		DoChangePassword(user, pass);
 						    		return;
@@ -809,7 +810,7 @@ namespace BeldaLor.Pages.Login
 											{
 												(ok, message) = await App.client.resetPassword(_viewModel.userName, (string)pEmailOrPhone, _viewModel.tenantName);
 												if (ok)
-													message.showOkToast();
+													showOkToast(message);
 												else
 													message.showException();
 											}
