@@ -84,7 +84,7 @@ namespace BeldaLor
 				var menuIcon = new Label
 				{
 					Text = "\uF0C9",
-					FontFamily = (string)root.Resources["fa-solid"],
+					FontFamily = (string)(OnPlatform<string>)root.Resources["fa-solid"],
 					FontSize = 28d,
 					VerticalOptions = LayoutOptions.Center,
 					Margin = new Thickness(20d, 12d, 0d, 20d)
