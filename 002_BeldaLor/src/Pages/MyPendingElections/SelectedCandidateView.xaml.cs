@@ -53,7 +53,7 @@ namespace BeldaLor.Pages.MyPendingElections
             }
             catch (Exception ex)
             {
-                ScreenUtils.showException(ex);
+                ex.showException();
                 return false;
             }
             finally
@@ -78,7 +78,7 @@ namespace BeldaLor.Pages.MyPendingElections
             }
             catch (Exception ex)
             {
-                ScreenUtils.showException(ex);
+                ex.showException();
             }
 
 
@@ -96,7 +96,7 @@ namespace BeldaLor.Pages.MyPendingElections
             }
             catch (Exception ex)
             {
-                ScreenUtils.showException(ex);
+                ex.showException();
             }
         }
 
