@@ -67,7 +67,7 @@ namespace BeldaLor
         public static IStatusBarService statusBarService => DependencyService.Get<IStatusBarService>();
         public static string shortAppName => DependencyService.Get<IAssemblyInfoService>().getAppName();
         public string copyrightInfo => DependencyService.Get<IAssemblyInfoService>().getAppAboutInfo().copyright;
-        public static string webDispatcherBaseUrl => Current.Properties.TryGetValue(AppConstants.DISPATCHER_URL_PROP, out object url) ? url as string : null;
+        public static string webDispatcherBaseUrl => Current.Properties.TryGetValue(AppConstants.DISPATCHER_URL_PROP, out object url) ? url as string : string.Empty;
         public static long elapsedRealtime => DependencyService.Get<ISettingsService>().getElapsedRealtime();
 
         public static CultureInfo currentCultureInfo

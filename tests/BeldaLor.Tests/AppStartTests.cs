@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using BeldaLor.Host;
+using BeldaLor.Server;
+using Microsoft.AspNetCore.Builder;
+using Xunit;
+
+namespace BeldaLor.Tests
+{
+    // Xamarin.Forms keeps its state in statics: the app's tests run one at a time.
+    [CollectionDefinition("App", DisableParallelization = true)]
+    public class AppCollection { }
+
+    // The app as a user starts it: the host stands in for the phone, the server stand-in for the HR server.
+    [Collection("App")]
+    public class AppStartTests
+    {
+        internal static string newDataFolder() => Directory.CreateTempSubdirectory("beldalor-").FullName;
+
+        internal static async Task<(WebApplication server, HostSession app)> startWithServer()
+        {
+            WebApplication server = ServerHost.Start(ServerHost.DefaultDataPath, out string url);
+            HostSession app = HostMain.Start(newDataFolder(), null, url + "/api/");
+            await app.Run("tap Enter");
+            await app.Run("tap btnManuallySetup");
+            await app.Run("type https://hr.example.com " + url);
+            await app.Run("tap Next");
+            return (server, app);
+        }
+
+        [Fact]
+        public async Task OnAnEmptyPhoneTheIntroductionLeadsToTheServerSetup()
+        {
+            HostSession app = HostMain.Start(newDataFolder());
+            Assert.StartsWith("== AppIntroduction", app.Screen());
+            Assert.StartsWith("== ServerConfig", await app.Run("tap Enter"));
+        }
+
+        [Fact]
+        public async Task TheServerAddressIsCheckedThenKeptAndTheLoginFollows()
+        {
+            WebApplication server = ServerHost.Start(ServerHost.DefaultDataPath, out string url);
+            await using (server)
+            {
+                HostSession app = HostMain.Start(newDataFolder(), null, url + "/api/");
+                await app.Run("tap Enter");
+                await app.Run("tap btnManuallySetup");
+                // No address: the alias lookup (the licensed web services) refuses, and the app says so.
+                Assert.Contains("Invalid HR portal address", await app.Run("tap Next"));
+                await app.Run("answer OK");
+                await app.Run("type https://hr.example.com " + url);
+                Assert.StartsWith("== UserLogin", await app.Run("tap Next"));
+                Assert.Equal(url, app.App.Properties["dispatcherBaseUrl"]);
+            }
+        }
+    }
+}
