@@ -6,8 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using BeldaLor.Helpers;
-using BeldaLor.CustomUIComponents.Lists;
-using BeldaLor.Models.RequestReponseClasses;
 using PelneRix.Buffer;
 using BeldaLor.CustomUIComponents.Provider;
 using Syncfusion.Data.Extensions;
