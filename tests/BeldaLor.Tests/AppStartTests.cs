@@ -32,9 +32,13 @@ namespace BeldaLor.Tests
         [Fact]
         public async Task OnAnEmptyPhoneTheIntroductionLeadsToTheServerSetup()
         {
-            HostSession app = HostMain.Start(newDataFolder());
+            string data = newDataFolder();
+            HostSession app = HostMain.Start(data);
             Assert.StartsWith("== AppIntroduction", app.Screen());
             Assert.StartsWith("== ServerConfig", await app.Run("tap Enter"));
+            await app.Run("quit");
+            // Started again: the introduction was seen and no address is kept.
+            Assert.StartsWith("== ServerConfig", HostMain.Start(data).Screen());
         }
 
         [Fact]
