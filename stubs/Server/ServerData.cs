@@ -39,6 +39,10 @@ namespace BeldaLor.Server
         public string ServerVersion { get; set; }
         public string DispatcherVersion { get; set; }
         public List<byte> Languages { get; set; } = new List<byte>();
+        // Several companies share this server: the phone asks for the company (tenant) name.
+        public bool MultiTenancy { get; set; }
+        // A new phone gives it before it is set up (ServerConfigBase.SenhaAtivacao); none: not asked.
+        public string ActivationPassword { get; set; }
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();

@@ -77,6 +77,7 @@ namespace BeldaLor.Server
             app.MapPost(root + "loginNewMobile", server.login);
             app.MapPost(root + "mobileGetRealDateTime", server.realDateTime);
             app.MapPost(root + "mobileAction", server.action);
+            app.MapPost(root + "MobileLockPassword", server.lockPassword);
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
         }
@@ -84,7 +85,7 @@ namespace BeldaLor.Server
         private IResult checkNewMobile()
         {
             RPCBuffer info = new RPCBuffer();
-            info.writeBoolField(true, false); // multi-tenancy
+            info.writeBoolField(true, Data.MultiTenancy);
             info.writeStringField(false, Data.ServerVersion);
             info.writeStringField(false, Data.DispatcherVersion);
             info.writeIntField(false, RPCClientConsts.MAXIMUM_TRANSPORT_PROTOCOL_REVISION);
@@ -154,6 +155,17 @@ namespace BeldaLor.Server
             answer.writeBoolField(false, user.Perimeter);
             answer.writeBoolField(false, user.GpsTimezone);
             answer.writeIntField(false, user.PunchMessageMs);
+            return send(answer);
+        }
+
+        // [b onlyCheck, s password, s tenant] -> [b true, b result]: with onlyCheck, whether this phone
+        // must give the activation password; else, whether the password given is it.
+        private async Task<IResult> lockPassword(HttpRequest pRequest)
+        {
+            RPCBuffer request = await read(pRequest, false);
+            bool asked = !string.IsNullOrEmpty(Data.ActivationPassword);
+            RPCBuffer answer = ok();
+            answer.writeBoolField(false, request.fieldAsBool[0] ? asked : !asked || request.fieldAsString[1] == Data.ActivationPassword);
             return send(answer);
         }
 

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using BeldaLor.Host;
 using BeldaLor.Server;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace BeldaLor.Tests
@@ -26,7 +27,17 @@ namespace BeldaLor.Tests
             await app.Run("tap btnManuallySetup");
             await app.Run("type https://hr.example.com " + url);
             await app.Run("tap Next");
+            await activate(server, app);
             return (server, app);
+        }
+
+        // A new phone gives the server's activation password, then a name for itself.
+        internal static async Task<string> activate(WebApplication server, HostSession app)
+        {
+            await app.Run("type txtPassword " + server.Services.GetRequiredService<ServerHost>().Data.ActivationPassword);
+            await app.Run("tap Continue");
+            await app.Run("type txtDeviceName \"Ana's phone\"");
+            return await app.Run("tap Continue");
         }
 
         [Fact]
@@ -50,7 +61,8 @@ namespace BeldaLor.Tests
                 Assert.Contains("Invalid HR portal address", await app.Run("tap Next"));
                 await app.Run("answer OK");
                 await app.Run("type https://hr.example.com " + url);
-                Assert.StartsWith("== UserLogin", await app.Run("tap Next"));
+                await app.Run("tap Next");
+                Assert.StartsWith("== UserLogin", await activate(server, app));
                 Assert.Equal(url, app.App.Properties["dispatcherBaseUrl"]);
             }
         }
