@@ -19,6 +19,10 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["ExecuteSingleReportsMobile"] = () => new ReportExecutorClass(),
+            ["RunningObjects"] = () => new RunningObjectsClass(),
+            ["PrintManager"] = () => new PrintManagerClass(),
+            ["QueryDashboardProvider"] = () => new DashboardProviderClass(),
         };
 
         public string Name { get; set; }

@@ -46,6 +46,12 @@ namespace BeldaLor.Server
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+        public List<ServerReport> Reports { get; set; } = new List<ServerReport>();
+        // How long a report run takes before its file is in the spool.
+        public int ReportRunSeconds { get; set; } = 2;
+        public List<ServerReportRun> ReportRuns { get; set; } = new List<ServerReportRun>();
+        public List<ServerSpoolFile> Spool { get; set; } = new List<ServerSpoolFile>();
+        public List<ServerDashboard> Dashboards { get; set; } = new List<ServerDashboard>();
 
         public static ServerData Load(string pPath)
         {

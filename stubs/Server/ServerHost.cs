@@ -188,12 +188,15 @@ namespace BeldaLor.Server
                         answer.writeCardinalField(true, handle);
                         return send(answer);
                     case "trxExec":
+                    case "trxAsync":
                         return execute(session, request);
                     case "trxSimpleExec":
                         return simpleExecute(session, request);
                     case "trxTerm":
                         session.Transactions.Remove(request.fieldAsCardinal[0]);
                         return send(ok());
+                    case "rptDownload":
+                        return ReportFiles.Download(pRequest.HttpContext.Response, session, Data, request) ?? error("No report file " + request.fieldAsString[1]);
                     case "logoff":
                         _sessions.TryRemove(session.Token, out _);
                         return send(ok());
