@@ -31,11 +31,25 @@ namespace BeldaLor.Tests
             return (server, app);
         }
 
+        // The screen once it shows pText: some screens come up after a short delay the app starts itself.
+        internal static async Task<string> waitFor(HostSession app, string pText)
+        {
+            string screen = app.Screen();
+            for (int i = 0; i < 40 && !screen.Contains(pText); i++)
+            {
+                await Task.Delay(250);
+                screen = app.Screen();
+            }
+            return screen;
+        }
+
         // A new phone gives the server's activation password, then a name for itself.
         internal static async Task<string> activate(WebApplication server, HostSession app)
         {
+            await waitFor(app, "txtPassword");
             await app.Run("type txtPassword " + server.Services.GetRequiredService<ServerHost>().Data.ActivationPassword);
             await app.Run("tap Continue");
+            await waitFor(app, "txtDeviceName");
             await app.Run("type txtDeviceName \"Ana's phone\"");
             return await app.Run("tap Continue");
         }
