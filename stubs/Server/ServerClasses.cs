@@ -19,6 +19,7 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["SolicitacaoFeriasProvider"] = () => new VacationProvider(),
         };
 
         public string Name { get; set; }

@@ -46,10 +46,15 @@ namespace BeldaLor.Server
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+        // Generic form providers (ProviderClass) by server class name.
+        public Dictionary<string, ProviderDefinition> Providers { get; set; } = new Dictionary<string, ProviderDefinition>();
 
         public static ServerData Load(string pPath)
         {
-            return JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            ServerData data = JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            foreach (ProviderDefinition provider in data.Providers.Values)
+                provider.Normalize();
+            return data;
         }
     }
 }
