@@ -208,7 +208,9 @@ namespace BeldaLor.Pages.Vacations
         {
             // Throws if the key is absent from the application resources or the stored value is
             // not of type T; callers rely on every key being registered before the page is built.
-            return (T)Application.Current.Resources[key];
+            // Fonts are kept per platform (OnPlatform<string>), which converts to the font name.
+            object value = Application.Current.Resources[key];
+            return value is OnPlatform<T> onPlatform ? (T)onPlatform : (T)value;
         }
 
         private static string Localize(string text, IValueConverter converter = null)

@@ -74,7 +74,7 @@ namespace BeldaLor.Pages.Vacations
 				{
 					Margin = new Thickness(0),
 					FontSize = 14,
-					FontFamily = (string)GetStaticResource("open-sans-semiBold")
+					FontFamily = (string)(OnPlatform<string>)GetStaticResource("open-sans-semiBold")
 				};
 				// One converter drives text colour, text and icon visibility, with the page passed
 				// as its parameter. It must return a value of each target's type (Color, string,
@@ -90,7 +90,7 @@ namespace BeldaLor.Pages.Vacations
 
 				var removeIcon = new Label
 				{
-					FontFamily = (string)GetStaticResource("fa-solid"),
+					FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
 					TextColor = (Color)GetStaticResource("vacationRequestIndexedPeriodDel"),
 					FontSize = 18,
 					Text = "\uF057"

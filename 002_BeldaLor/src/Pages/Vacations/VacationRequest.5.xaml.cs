@@ -201,7 +201,9 @@ namespace BeldaLor.Pages.Vacations
             // throws KeyNotFoundException from the application dictionary. A value of another type
             // throws InvalidCastException.
             if (Resources != null && Resources.TryGetValue(key, out var value)) return (T)value;
-            return (T)Application.Current.Resources[key];
+            // Fonts are kept per platform (OnPlatform<string>), which converts to the font name.
+            var appValue = Application.Current.Resources[key];
+            return appValue is OnPlatform<T> onPlatform ? (T)onPlatform : (T)appValue;
         }
     }
 }
