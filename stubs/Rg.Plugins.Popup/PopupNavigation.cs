@@ -31,6 +31,9 @@ namespace Rg.Plugins.Popup.Services
             if (animate)
                 page.Animation?.Preparing(page.Content, page);
             await Navigation.PushModalAsync(page, false);
+            // On the phone the popup has appeared (its OnAppearing ran) when PushAsync returns.
+            page.IsPlatformEnabled = true;
+            page.SendAppearing();
             if (animate && page.Animation != null)
                 await page.Animation.Appearing(page.Content, page);
         }
