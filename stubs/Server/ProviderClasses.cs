@@ -65,7 +65,7 @@ namespace BeldaLor.Server
                 return pValue;
             switch (e.ValueKind)
             {
-                case JsonValueKind.Number: return e.TryGetInt32(out int i) ? i : e.GetDouble();
+                case JsonValueKind.Number: return e.TryGetInt32(out int i) ? (object)i : e.GetDouble();
                 case JsonValueKind.String: return e.GetString();
                 case JsonValueKind.True: return true;
                 case JsonValueKind.False: return false;
