@@ -23,6 +23,7 @@ namespace BeldaLor.Server
             ["RunningObjects"] = () => new RunningObjectsClass(),
             ["PrintManager"] = () => new PrintManagerClass(),
             ["QueryDashboardProvider"] = () => new DashboardProviderClass(),
+            ["SolicitacaoFeriasProvider"] = () => new VacationProvider(),
         };
 
         public string Name { get; set; }

@@ -52,10 +52,15 @@ namespace BeldaLor.Server
         public List<ServerReportRun> ReportRuns { get; set; } = new List<ServerReportRun>();
         public List<ServerSpoolFile> Spool { get; set; } = new List<ServerSpoolFile>();
         public List<ServerDashboard> Dashboards { get; set; } = new List<ServerDashboard>();
+        // Generic form providers (ProviderClass) by server class name.
+        public Dictionary<string, ProviderDefinition> Providers { get; set; } = new Dictionary<string, ProviderDefinition>();
 
         public static ServerData Load(string pPath)
         {
-            return JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            ServerData data = JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
+            foreach (ProviderDefinition provider in data.Providers.Values)
+                provider.Normalize();
+            return data;
         }
     }
 }
