@@ -19,6 +19,8 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["TimesheetMobile"] = () => new TimesheetMobile(),
+            ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
         };
 
         public string Name { get; set; }

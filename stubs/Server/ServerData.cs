@@ -46,6 +46,8 @@ namespace BeldaLor.Server
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+        // The employees' time sheets (TimesheetClasses.cs).
+        public TimesheetData Timesheet { get; set; } = new TimesheetData();
 
         public static ServerData Load(string pPath)
         {
