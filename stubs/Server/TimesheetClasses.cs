@@ -290,9 +290,12 @@ namespace BeldaLor.Server
                     reply.writeIntField(false, months.Last().Month);
                     return (pMsg, reply);
                 }
-                case ApplicationRPCMessages.AM_APONTSIMPL_CARREGAMARCACOES: // [i employee, s yyyyMM]
-                    writeMonth(reply, data.Month(pIn.fieldAsInt[0], int.Parse(pIn.fieldAsString[1].Substring(0, 4)), int.Parse(pIn.fieldAsString[1].Substring(4))), data.Justifications);
+                case ApplicationRPCMessages.AM_APONTSIMPL_CARREGAMARCACOES: // [i employee, s yyyyMM]: a month without days is empty
+                {
+                    (int year, int month) = (int.Parse(pIn.fieldAsString[1].Substring(0, 4)), int.Parse(pIn.fieldAsString[1].Substring(4)));
+                    writeMonth(reply, data.Employee(pIn.fieldAsInt[0]).Months.FirstOrDefault(m => m.Year == year && m.Month == month) ?? new TimesheetMonth(), data.Justifications);
                     return (pMsg, reply);
+                }
                 case ApplicationRPCMessages.AM_APONTSIMPL_SALVABATIDAS: // [i employee] [i day, i punch, s hh:mm, i 1 invalidate|2 add, i occurrence, i 1, s remarks, ...]
                 {
                     pIn.next();
