@@ -24,6 +24,8 @@ namespace BeldaLor.Server
             ["PrintManager"] = () => new PrintManagerClass(),
             ["QueryDashboardProvider"] = () => new DashboardProviderClass(),
             ["SolicitacaoFeriasProvider"] = () => new VacationProvider(),
+            ["TimesheetMobile"] = () => new TimesheetMobile(),
+            ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
         };
 
         public string Name { get; set; }

@@ -54,6 +54,8 @@ namespace BeldaLor.Server
         public List<ServerDashboard> Dashboards { get; set; } = new List<ServerDashboard>();
         // Generic form providers (ProviderClass) by server class name.
         public Dictionary<string, ProviderDefinition> Providers { get; set; } = new Dictionary<string, ProviderDefinition>();
+        // The employees' time sheets (TimesheetClasses.cs).
+        public TimesheetData Timesheet { get; set; } = new TimesheetData();
 
         public static ServerData Load(string pPath)
         {
