@@ -19,6 +19,7 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["MobilePayslip"] = () => new MobilePayslip(),
         };
 
         public string Name { get; set; }

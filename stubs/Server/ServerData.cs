@@ -46,6 +46,10 @@ namespace BeldaLor.Server
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+        // The payroll processes, the company lines printed on a payslip and the employees' payslips.
+        public List<ServerLpcProcess> LpcProcesses { get; set; } = new List<ServerLpcProcess>();
+        public List<string> CompanyInfo { get; set; } = new List<string>();
+        public List<ServerPayslip> Payslips { get; set; } = new List<ServerPayslip>();
 
         public static ServerData Load(string pPath)
         {

@@ -187,9 +187,16 @@ namespace Syncfusion.ListView.XForms
             return view;
         }
 
+        // Like the control, a hidden list makes its views (header, items, footer) only once it is shown.
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            if (propertyName == nameof(IsVisible) && IsVisible) Render();
+        }
+
         void Render()
         {
-            if (batch > 0 || DataSource == null) return;
+            if (batch > 0 || DataSource == null || !IsVisible) return;
             body.Children.Clear();
             if (Make(HeaderTemplate, null, false) is View header) body.Children.Add(header);
             int span = (layout as GridLayout)?.SpanCount ?? 1;

@@ -56,7 +56,7 @@ namespace BeldaLor.Pages.Payslip
                         LabelStyle = new ChartAxisLabelStyle
                         {
                             LabelsPosition = AxisElementPosition.Inside,
-                            FontFamily = (string)FindResource("open-sans-light"),
+                            FontFamily = (OnPlatform<string>)FindResource("open-sans-light"),
                             TextColor = Color.FromHex("#C2C2C2"),
                             FontSize = 6,
                             LabelAlignment = ChartAxisLabelAlignment.End,
@@ -176,7 +176,7 @@ namespace BeldaLor.Pages.Payslip
                         LabelStyle = new ChartLegendLabelStyle
                         {
                             TextColor = Color.FromHex("#010101"),
-                            FontFamily = (string)FindResource("open-sans-light"),
+                            FontFamily = (OnPlatform<string>)FindResource("open-sans-light"),
                             FontSize = 11
                         }
                     },
@@ -224,7 +224,7 @@ namespace BeldaLor.Pages.Payslip
                     VerticalOptions = LayoutOptions.StartAndExpand,
                     HorizontalTextAlignment = TextAlignment.Center,
                     FontSize = 16,
-                    FontFamily = (string)FindResource("open-sans-light")
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-light")
                 };
                 // The month text is formatted by dateConverter with the "monthLongU" parameter,
                 // then placed into the localized card format string. That string must contain a
@@ -276,7 +276,7 @@ namespace BeldaLor.Pages.Payslip
                     TextColor = Color.FromHex("#FFFFFF"),
                     VerticalTextAlignment = TextAlignment.Center,
                     HorizontalOptions = LayoutOptions.Start,
-                    FontFamily = (string)FindResource("open-sans-semiBold")
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold")
                 };
                 Grid.SetColumn(descriptionHeaderLabel, 0);
                 // Header texts bind through the translation model's indexer, so they update when
@@ -296,7 +296,7 @@ namespace BeldaLor.Pages.Payslip
                     VerticalTextAlignment = TextAlignment.Center,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     TextColor = Color.FromHex("#FFFFFF"),
-                    FontFamily = (string)FindResource("open-sans-semiBold")
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold")
                 };
                 Grid.SetColumn(valueHeaderLabel, 1);
                 valueHeaderLabel.SetBinding(Label.TextProperty, new Binding

@@ -52,7 +52,7 @@ namespace BeldaLor.Pages.Payslip
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     HorizontalTextAlignment = TextAlignment.End,
                     TextColor = Color.FromRgb(84, 117, 26),
-                    FontFamily = (string)FindResource("open-sans-semiBold")
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold")
                 };
                 // The label's BindingContext is rebound to currentSelectedDate, so totalEarnings
                 // is read from that object rather than from the page model. If currentSelectedDate
@@ -90,7 +90,7 @@ namespace BeldaLor.Pages.Payslip
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     HorizontalTextAlignment = TextAlignment.End,
                     TextColor = Color.FromRgb(180, 77, 70),
-                    FontFamily = (string)FindResource("open-sans-semiBold")
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold")
                 };
                 // Like the earnings row, this label reads totalDiscounts from currentSelectedDate,
                 // not from the page model.
@@ -117,7 +117,7 @@ namespace BeldaLor.Pages.Payslip
                 {
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    FontFamily = (string)FindResource("open-sans-semiBold"),
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold"),
                     TextColor = Color.FromRgb(82, 82, 82),
                     Text = Translate("PayslipNetTotal")
                 });
@@ -127,7 +127,7 @@ namespace BeldaLor.Pages.Payslip
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     HorizontalTextAlignment = TextAlignment.End,
-                    FontFamily = (string)FindResource("open-sans-semiBold"),
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold"),
                     TextColor = Color.FromRgb(84, 117, 26)
                 };
                 // netAmount comes from currentSelectedDate as well. It is bound as its own value
@@ -172,7 +172,7 @@ namespace BeldaLor.Pages.Payslip
                 {
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.StartAndExpand,
-                    FontFamily = (string)FindResource("open-sans-semiBold"),
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold"),
                     TextColor = Color.FromRgb(82, 82, 82),
                     Text = Translate("SpecialFounds")
                 });
@@ -181,7 +181,7 @@ namespace BeldaLor.Pages.Payslip
                 {
                     VerticalTextAlignment = TextAlignment.Center,
                     HorizontalOptions = LayoutOptions.EndAndExpand,
-                    FontFamily = (string)FindResource("fa-solid"),
+                    FontFamily = (OnPlatform<string>)FindResource("fa-solid"),
                     FontSize = 20,
                     TextColor = (Color)FindResource("PrimaryColor"),
                     Text = "\uF054"
@@ -234,7 +234,7 @@ namespace BeldaLor.Pages.Payslip
                     VerticalTextAlignment = TextAlignment.Center,
                     TextColor = Color.White,
                     Text = Translate("CalculationBases"),
-                    FontFamily = (string)FindResource("open-sans-semiBold")
+                    FontFamily = (OnPlatform<string>)FindResource("open-sans-semiBold")
                 };
                 // The bar's children are hidden from accessibility. The bar itself carries the
                 // spoken name, taken from calculationBasesTitleStatus.
@@ -246,7 +246,7 @@ namespace BeldaLor.Pages.Payslip
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     VerticalTextAlignment = TextAlignment.Center,
-                    FontFamily = (string)FindResource("fa-solid"),
+                    FontFamily = (OnPlatform<string>)FindResource("fa-solid"),
                     TextColor = Color.White,
                     Text = "\uF078"
                 };

@@ -53,7 +53,7 @@ namespace BeldaLor.Pages.Payslip
                 // Lookup order is page resources first, then application resources; a key found in
                 // neither gives null, so the font falls back to the default and no converter is
                 // applied.
-                var semiBoldFont = (string)FindResource(pagPayslip, "open-sans-semiBold");
+                var semiBoldFont = (OnPlatform<string>)FindResource(pagPayslip, "open-sans-semiBold");
                 var floatConverter = (IValueConverter)FindResource(pagPayslip, "floatConverter");
 
                 // Value row

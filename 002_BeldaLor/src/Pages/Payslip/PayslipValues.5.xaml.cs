@@ -96,7 +96,7 @@ namespace BeldaLor.Pages.Payslip
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = 0,
                 TextColor = (Color)Application.Current.Resources["TitleTextColor"],
-                FontFamily = (string)Application.Current.Resources["open-sans-regular"],
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["open-sans-regular"],
                 FontSize = 19,
                 MaxLines = 1,
             };
@@ -111,7 +111,7 @@ namespace BeldaLor.Pages.Payslip
                 HorizontalTextAlignment = TextAlignment.Center,
                 Margin = new Thickness(0, -6, 0, 0),
                 TextColor = (Color)Application.Current.Resources["TitleTextColor"],
-                FontFamily = (string)Application.Current.Resources["open-sans-bold"],
+                FontFamily = (OnPlatform<string>)Application.Current.Resources["open-sans-bold"],
                 FontSize = 14,
                 MaxLines = 1,
             };

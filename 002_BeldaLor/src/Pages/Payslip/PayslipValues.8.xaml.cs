@@ -53,7 +53,7 @@ namespace BeldaLor.Pages.Payslip
                     VerticalTextAlignment = TextAlignment.Start,
                     HorizontalTextAlignment = TextAlignment.Center,
                     TextColor = (Color)FindDateTemplateResource("TitleTextColor"),
-                    FontFamily = (string)FindDateTemplateResource("open-sans-bold"),
+                    FontFamily = (OnPlatform<string>)FindDateTemplateResource("open-sans-bold"),
                     FontSize = 14,
                     MaxLines = 1
                 };
@@ -68,7 +68,7 @@ namespace BeldaLor.Pages.Payslip
                     HorizontalTextAlignment = TextAlignment.Center,
                     Margin = new Thickness(0, -19, 0, 0),
                     TextColor = (Color)FindDateTemplateResource("TitleTextColor"),
-                    FontFamily = (string)FindDateTemplateResource("open-sans-regular"),
+                    FontFamily = (OnPlatform<string>)FindDateTemplateResource("open-sans-regular"),
                     FontSize = 19,
                     MaxLines = 1
                 };

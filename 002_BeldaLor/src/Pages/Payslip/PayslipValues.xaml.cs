@@ -42,6 +42,16 @@ namespace BeldaLor.Pages.Payslip
         {
             viewModel = new PayslipViewModel();
             InitializeComponent();
+            // The templates built in code (pieces .5, .7-.12) in the places the XAML holds for them.
+            Resources["dayFirstSelected"] = new DataTemplate(LoadDataTemplate);
+            Resources["monthFirst"] = GenerateDataTemplate();
+            Resources["monthFirstSelected"] = CreateDateItemTemplate();
+            lstMonths.HeaderTemplate = leadingSpacerTemplate;
+            lstMonths.FooterTemplate = trailingSpacerTemplate;
+            object[] listParents = { lstPayslipValues, this };
+            lstPayslipValues.HeaderTemplate = new DataTemplate(new SalaryCardsTemplate { root = this, parentValues = listParents }.LoadDataTemplate);
+            lstPayslipValues.ItemTemplate = new DataTemplate(new PayslipValueItemTemplate { root = this, parentValues = listParents }.LoadDataTemplate);
+            lstPayslipValues.FooterTemplate = new DataTemplate(new oo { root = this, parentValues = listParents }.LoadDataTemplate);
             lstMonths.ItemsSource = viewModel.payslipValuesDates;
             lokLpcProcess.apLookupValueChanged += lokLpcProcess_apLookupValueChanged;
             selYear.onUp += selYear_onUpOrDow;
