@@ -23,8 +23,8 @@ namespace Syncfusion.ListView.XForms
 
         public static readonly BindableProperty ItemsSourceProperty = P<IEnumerable>(nameof(ItemsSource), changed: (b, o, n) => ((SfListView)b).DataSource.SetSource((IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = P<DataTemplate>(nameof(ItemTemplate), changed: Rerender);
-        public static readonly BindableProperty HeaderTemplateProperty = P<DataTemplate>(nameof(HeaderTemplate), changed: Rerender);
-        public static readonly BindableProperty FooterTemplateProperty = P<DataTemplate>(nameof(FooterTemplate), changed: Rerender);
+        public static readonly BindableProperty HeaderTemplateProperty = P<DataTemplate>(nameof(HeaderTemplate), changed: (b, o, n) => { ((SfListView)b).header = null; Rerender(b, o, n); });
+        public static readonly BindableProperty FooterTemplateProperty = P<DataTemplate>(nameof(FooterTemplate), changed: (b, o, n) => { ((SfListView)b).footer = null; Rerender(b, o, n); });
         public static readonly BindableProperty RightSwipeTemplateProperty = P<DataTemplate>(nameof(RightSwipeTemplate));
         public static readonly BindableProperty SelectionModeProperty = P(nameof(SelectionMode), SelectionMode.Single);
         public static readonly BindableProperty AutoFitModeProperty = P<AutoFitMode>(nameof(AutoFitMode));
@@ -108,6 +108,7 @@ namespace Syncfusion.ListView.XForms
         internal readonly Control.Helpers.ExtendedScrollView scroll = new Control.Helpers.ExtendedScrollView();
         int batch;
         object swiped;
+        View header, footer; // made once from their templates, as the control does: a refresh redraws the items only
         bool loaded;
 
         public SfListView()
@@ -187,18 +188,18 @@ namespace Syncfusion.ListView.XForms
             return view;
         }
 
-        // Like the control, a hidden list makes its views (header, items, footer) only once it is shown.
+        // Like the control, a hidden list makes its views (header, items, footer) only when it is next laid out shown.
         protected override void OnPropertyChanged(string propertyName = null)
         {
             base.OnPropertyChanged(propertyName);
-            if (propertyName == nameof(IsVisible) && IsVisible) Render();
+            if (propertyName == nameof(IsVisible) && IsVisible) Device.BeginInvokeOnMainThread(Render);
         }
 
         void Render()
         {
             if (batch > 0 || DataSource == null || !IsVisible) return;
             body.Children.Clear();
-            if (Make(HeaderTemplate, null, false) is View header) body.Children.Add(header);
+            if ((header ??= Make(HeaderTemplate, null, false)) != null) body.Children.Add(header);
             int span = (layout as GridLayout)?.SpanCount ?? 1;
             foreach (var group in DataSource.Groups)
             {
@@ -223,7 +224,7 @@ namespace Syncfusion.ListView.XForms
             }
             if (LoadMoreCommand != null && LoadMoreOption != LoadMoreOption.None)
                 body.Children.Add(new Button { Text = "Load more", Command = new Command(() => { if (LoadMoreCommand?.CanExecute(LoadMoreCommandParameter) == true) LoadMoreCommand.Execute(LoadMoreCommandParameter); }) });
-            if (Make(FooterTemplate, null, false) is View footer) body.Children.Add(footer);
+            if ((footer ??= Make(FooterTemplate, null, false)) != null) body.Children.Add(footer);
         }
     }
 }

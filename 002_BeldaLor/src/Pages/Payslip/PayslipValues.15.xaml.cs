@@ -30,7 +30,7 @@ namespace BeldaLor.Pages.Payslip
             // The "2" is handed to floatConverter as its converter parameter, and the tile expects
             // it to set two decimal places. The converter is looked up in this page's Resources,
             // so it throws if the page doesn't define "floatConverter".
-            valueLabel.SetBinding(Label.TextProperty, new Binding("value", BindingMode.OneWay, (IValueConverter)Resources["floatConverter"], "2"));
+            valueLabel.SetBinding(Label.TextProperty, new Binding("value", BindingMode.OneWay, (IValueConverter)Application.Current.Resources["floatConverter"], "2"));
 
             StackLayout stl = new StackLayout()
             {

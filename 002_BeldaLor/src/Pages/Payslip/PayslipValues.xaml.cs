@@ -625,6 +625,7 @@ namespace BeldaLor.Pages.Payslip
             _salaryChartLineSeries = (LineSeries)pSender;
             // A handler is added each time the binding context changes, so repeated changes on the
             // same series attach it more than once.
+            _salaryChartLineSeries.PropertyChanged -= salaryChartLineSeries_PropertyChanged;
             _salaryChartLineSeries.PropertyChanged += salaryChartLineSeries_PropertyChanged;
         }
 
