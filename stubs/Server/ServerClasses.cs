@@ -26,6 +26,7 @@ namespace BeldaLor.Server
             ["SolicitacaoFeriasProvider"] = () => new VacationProvider(),
             ["TimesheetMobile"] = () => new TimesheetMobile(),
             ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
+            ["MobilePayslip"] = () => new MobilePayslip(),
         };
 
         public string Name { get; set; }

@@ -56,6 +56,10 @@ namespace BeldaLor.Server
         public Dictionary<string, ProviderDefinition> Providers { get; set; } = new Dictionary<string, ProviderDefinition>();
         // The employees' time sheets (TimesheetClasses.cs).
         public TimesheetData Timesheet { get; set; } = new TimesheetData();
+        // The payroll processes, the company lines printed on a payslip and the employees' payslips.
+        public List<ServerLpcProcess> LpcProcesses { get; set; } = new List<ServerLpcProcess>();
+        public List<string> CompanyInfo { get; set; } = new List<string>();
+        public List<ServerPayslip> Payslips { get; set; } = new List<ServerPayslip>();
 
         public static ServerData Load(string pPath)
         {
