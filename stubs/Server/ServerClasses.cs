@@ -19,6 +19,8 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
+            ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
         };
 
         public string Name { get; set; }

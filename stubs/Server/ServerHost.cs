@@ -78,6 +78,7 @@ namespace BeldaLor.Server
             app.MapPost(root + "mobileGetRealDateTime", server.realDateTime);
             app.MapPost(root + "mobileAction", server.action);
             app.MapPost(root + "MobileLockPassword", server.lockPassword);
+            app.MapPost(root + "MobileSendEntryRemotely", server.sendEntryRemotely);
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
         }
@@ -167,6 +168,24 @@ namespace BeldaLor.Server
             RPCBuffer answer = ok();
             answer.writeBoolField(false, request.fieldAsBool[0] ? asked : !asked || request.fieldAsString[1] == Data.ActivationPassword);
             return send(answer);
+        }
+
+        // Offline punches sent without a transaction (OfflineClockInOutHandler, IsRemote) -> [b accepted].
+        private async Task<IResult> sendEntryRemotely(HttpRequest pRequest)
+        {
+            RPCBuffer request = await read(pRequest, false);
+            lock (Data)
+            {
+                try
+                {
+                    Data.VirtualClock.AddOffline(Data, request);
+                }
+                catch (ServerError e)
+                {
+                    return error(e.Message);
+                }
+            }
+            return send(ok());
         }
 
         private async Task<IResult> action(HttpRequest pRequest)
