@@ -28,7 +28,7 @@ namespace BeldaLor.Server
         public bool DeviceAccess { get; set; }
         public bool Perimeter { get; set; }
         public bool GpsTimezone { get; set; }
-        public int PunchMessageMs { get; set; }
+        public int PunchMessageSeconds { get; set; }
         // The server asks for a new password before it lets this user in.
         public bool MustChangePassword { get; set; }
         public List<string> PushIds { get; set; } = new List<string>();

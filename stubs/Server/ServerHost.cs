@@ -155,7 +155,7 @@ namespace BeldaLor.Server
             answer.writeBoolField(false, user.DeviceAccess);
             answer.writeBoolField(false, user.Perimeter);
             answer.writeBoolField(false, user.GpsTimezone);
-            answer.writeIntField(false, user.PunchMessageMs);
+            answer.writeIntField(false, user.PunchMessageSeconds);
             return send(answer);
         }
 
