@@ -43,13 +43,20 @@ namespace Rg.Plugins.Popup.Services
             return RemovePageAsync(lTop, animate);
         }
 
+        // A popup under others leaves the stack too: the ones above it are taken off and put back.
         public async Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            if (Navigation.ModalStack.LastOrDefault() != page)
-                throw new InvalidOperationException("The popup page is not the page on top");
+            int lIndex = Navigation.ModalStack.ToList().IndexOf(page);
+            if (lIndex < 0)
+                throw new InvalidOperationException("The popup page is not shown");
+            Page[] lAbove = Navigation.ModalStack.Skip(lIndex + 1).ToArray();
+            foreach (Page lPage in lAbove)
+                await Navigation.PopModalAsync(false);
             if (animate && page.Animation != null)
                 await page.Animation.Disappearing(page.Content, page);
             await Navigation.PopModalAsync(false);
+            foreach (Page lPage in lAbove)
+                await Navigation.PushModalAsync(lPage, false);
         }
     }
 }
