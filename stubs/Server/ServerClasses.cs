@@ -27,6 +27,8 @@ namespace BeldaLor.Server
             ["TimesheetMobile"] = () => new TimesheetMobile(),
             ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
             ["MobilePayslip"] = () => new MobilePayslip(),
+            ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
+            ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
         };
 
         public string Name { get; set; }

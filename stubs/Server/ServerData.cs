@@ -28,7 +28,7 @@ namespace BeldaLor.Server
         public bool DeviceAccess { get; set; }
         public bool Perimeter { get; set; }
         public bool GpsTimezone { get; set; }
-        public int PunchMessageMs { get; set; }
+        public int PunchMessageSeconds { get; set; }
         // The server asks for a new password before it lets this user in.
         public bool MustChangePassword { get; set; }
         public List<string> PushIds { get; set; } = new List<string>();
@@ -60,6 +60,7 @@ namespace BeldaLor.Server
         public List<ServerLpcProcess> LpcProcesses { get; set; } = new List<ServerLpcProcess>();
         public List<string> CompanyInfo { get; set; } = new List<string>();
         public List<ServerPayslip> Payslips { get; set; } = new List<ServerPayslip>();
+        public ServerVirtualClock VirtualClock { get; set; }
 
         public static ServerData Load(string pPath)
         {
