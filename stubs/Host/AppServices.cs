@@ -159,7 +159,18 @@ namespace BeldaLor.Host
         public void OpenActionSettings(bool OpenDetailSettings) => Console.WriteLine(OpenDetailSettings ? "[Settings] would open the app's settings" : "[Settings] would open the location settings");
         public void ClearCookies() => (DependencyService.Get<IWebViewCookiesService>() as WebViewCookiesHost)?.Clear();
         public bool IsAccessibilityServiceIsOn() => false;
-        public string GetPushID() => "";
+
+        // OneSignal's id for this phone (SettingsDroid reads it from the SDK): one per install, kept in the data folder.
+        public string GetPushID()
+        {
+            string lFile = Path.Combine(DeviceStandIn.DataFolder, "push-id");
+            if (!File.Exists(lFile))
+            {
+                Directory.CreateDirectory(DeviceStandIn.DataFolder);
+                File.WriteAllText(lFile, Guid.NewGuid().ToString());
+            }
+            return File.ReadAllText(lFile);
+        }
     }
 
     public class ShareHost : IShareService

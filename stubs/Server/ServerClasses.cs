@@ -19,6 +19,7 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
         };
 
         public string Name { get; set; }

@@ -42,6 +42,8 @@ namespace BeldaLor.Server
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+        public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
+        public ServerCustomization Customization { get; set; }
 
         public static ServerData Load(string pPath)
         {

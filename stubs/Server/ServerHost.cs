@@ -77,6 +77,7 @@ namespace BeldaLor.Server
             app.MapPost(root + "loginNewMobile", server.login);
             app.MapPost(root + "mobileGetRealDateTime", server.realDateTime);
             app.MapPost(root + "mobileAction", server.action);
+            app.MapGet(root + "getCustomerConfigurations", (string fileHash) => ServerCustomization.answer(server.Data, fileHash));
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
         }

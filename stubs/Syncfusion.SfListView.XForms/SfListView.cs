@@ -107,6 +107,7 @@ namespace Syncfusion.ListView.XForms
         readonly ActivityIndicator busy = new ActivityIndicator { IsVisible = false, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center };
         internal readonly Control.Helpers.ExtendedScrollView scroll = new Control.Helpers.ExtendedScrollView();
         int batch;
+        (DataTemplate template, View view) header, footer;
         object swiped;
         bool loaded;
 
@@ -122,7 +123,11 @@ namespace Syncfusion.ListView.XForms
         public void BatchBegin() => batch++;
         public void BatchCommit() { if (batch > 0) batch--; Render(); }
         public void RefreshView() => Render();
-        public void RefreshListViewItem(int startIndex, int endIndex, bool canReload) => Render();
+        public void RefreshListViewItem(int startIndex, int endIndex, bool canReload)
+        {
+            if (canReload) header = footer = default;
+            Render();
+        }
         public void ScrollTo(double offset, bool animated) => _ = Orientation == Orientation.Horizontal ? scroll.ScrollToAsync(offset, 0, animated) : scroll.ScrollToAsync(0, offset, animated);
 
         internal void ScrollToRow(int index, ScrollToPosition position, bool animated)
@@ -190,13 +195,18 @@ namespace Syncfusion.ListView.XForms
         void Render()
         {
             if (batch > 0 || DataSource == null) return;
-            body.Children.Clear();
-            if (Make(HeaderTemplate, null, false) is View header) body.Children.Add(header);
+            // The header and footer are made once for their template and stay on while the items are made again, as the control keeps them.
+            if (header.template != HeaderTemplate) header = (HeaderTemplate, Make(HeaderTemplate, null, false));
+            if (footer.template != FooterTemplate) footer = (FooterTemplate, Make(FooterTemplate, null, false));
+            foreach (View old in body.Children.Where(v => v != header.view && v != footer.view).ToList()) body.Children.Remove(old);
+            if (header.view != null && !body.Children.Contains(header.view)) body.Children.Insert(0, header.view);
+            if (footer.view != null && !body.Children.Contains(footer.view)) body.Children.Add(footer.view);
+            int at = header.view != null ? 1 : 0;
             int span = (layout as GridLayout)?.SpanCount ?? 1;
             foreach (var group in DataSource.Groups)
             {
                 if (DataSource.GroupDescriptors.Count > 0)
-                    body.Children.Add(Make(GroupHeaderTemplate, group, true) ?? new Label { Text = group.Key?.ToString() });
+                    body.Children.Insert(at++, Make(GroupHeaderTemplate, group, true) ?? new Label { Text = group.Key?.ToString() });
                 StackLayout row = null;
                 for (int i = 0; i < group.Items.Count; i++)
                 {
@@ -204,19 +214,18 @@ namespace Syncfusion.ListView.XForms
                     var view = Make(SelectedItemTemplate != null && SelectedItems.Contains(item) ? SelectedItemTemplate : ItemTemplate, item, true) ?? new Label { Text = item?.ToString() };
                     view.Margin = ItemSpacing;
                     view.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => TapItem(item)) });
-                    if (span <= 1) body.Children.Add(view);
+                    if (span <= 1) body.Children.Insert(at++, view);
                     else
                     {
-                        if (i % span == 0) body.Children.Add(row = new StackLayout { Orientation = StackOrientation.Horizontal });
+                        if (i % span == 0) body.Children.Insert(at++, row = new StackLayout { Orientation = StackOrientation.Horizontal });
                         row.Children.Add(view);
                     }
-                    if (swiped != null && Equals(item, swiped) && Make(RightSwipeTemplate, item, true) is View swipeView) body.Children.Add(swipeView);
+                    if (swiped != null && Equals(item, swiped) && Make(RightSwipeTemplate, item, true) is View swipeView) body.Children.Insert(at++, swipeView);
                     if (item != null) ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(item));
                 }
             }
             if (LoadMoreCommand != null && LoadMoreOption != LoadMoreOption.None)
-                body.Children.Add(new Button { Text = "Load more", Command = new Command(() => { if (LoadMoreCommand?.CanExecute(LoadMoreCommandParameter) == true) LoadMoreCommand.Execute(LoadMoreCommandParameter); }) });
-            if (Make(FooterTemplate, null, false) is View footer) body.Children.Add(footer);
+                body.Children.Insert(at++, new Button { Text = "Load more", Command = new Command(() => { if (LoadMoreCommand?.CanExecute(LoadMoreCommandParameter) == true) LoadMoreCommand.Execute(LoadMoreCommandParameter); }) });
         }
     }
 }

@@ -86,7 +86,7 @@ namespace BeldaLor.Pages.Login
                     // The tenant name is sent only in multi-tenant mode.
                     string tenantParam = App.client.isMultiTenancy ? "&tenantName=" + pTenantName : "";
 
-                    string baseUrl = App.webDispatcherBaseUrl + ".net/index.ashx/getCustomerConfigurations?fileHash=" + fileHash + tenantParam;
+                    string baseUrl = App.webDispatcherBaseUrl.TrimEnd('/') + "/.net/index.ashx/getCustomerConfigurations?fileHash=" + fileHash + tenantParam;
                     // ConfigureAwait(false) means the code below may run off the UI thread.
                     // applyCustomization therefore marshals to the main thread by default.
                     response = await httpClient.GetAsync(baseUrl).ConfigureAwait(false);

@@ -166,7 +166,7 @@ namespace BeldaLor.Pages.MainAppPage
                     {
                         // Push registration is removed before the login page replaces this one,
                         // matching clickExit.
-                        DeletePushIdent();
+                        await DeletePushIdent();
                         App.setMainPage(new UserLogin());
                         break;
                     }
@@ -214,9 +214,9 @@ namespace BeldaLor.Pages.MainAppPage
             }
         }
 
-        public void clickExit()
+        public async void clickExit()
         {
-            DeletePushIdent();
+            await DeletePushIdent();
             App.setMainPage(new UserLogin());
         }
 
@@ -301,7 +301,7 @@ namespace BeldaLor.Pages.MainAppPage
         /// Unregisters this device's push ID on the server. Failures are swallowed so that logout
         /// always proceeds.
         /// </summary>
-        private async void DeletePushIdent()
+        private async Task DeletePushIdent()
         {
             var rpc = new RPCBuffer();
             rpc.writeStringField(true, DependencyService.Get<ISettingsService>().GetPushID());

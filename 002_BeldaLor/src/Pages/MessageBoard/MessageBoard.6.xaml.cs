@@ -26,7 +26,7 @@ namespace BeldaLor.Pages.MessageBoard
             };
             emptyLabel.SetBinding(VisualElement.HeightRequestProperty, "noticesBoardIsEmptyHeight");
             emptyLabel.FontSize = 23;
-            emptyLabel.FontFamily = (string)FindResource("open-sans-semiBold");
+            emptyLabel.FontFamily = (string)(OnPlatform<string>)FindResource("open-sans-semiBold");
             emptyLabel.TextColor = (Color)FindResource("DashboardIconColor");
             // The notice only shows while the bound context reports an empty board; the spacer
             // below keeps its bound height either way.
