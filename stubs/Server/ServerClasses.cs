@@ -29,6 +29,7 @@ namespace BeldaLor.Server
             ["MobilePayslip"] = () => new MobilePayslip(),
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
+            ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
         };
 
         public string Name { get; set; }

@@ -61,6 +61,8 @@ namespace BeldaLor.Server
         public List<string> CompanyInfo { get; set; } = new List<string>();
         public List<ServerPayslip> Payslips { get; set; } = new List<ServerPayslip>();
         public ServerVirtualClock VirtualClock { get; set; }
+        public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
+        public ServerCustomization Customization { get; set; }
 
         public static ServerData Load(string pPath)
         {

@@ -79,6 +79,7 @@ namespace BeldaLor.Server
             app.MapPost(root + "mobileAction", server.action);
             app.MapPost(root + "MobileLockPassword", server.lockPassword);
             app.MapPost(root + "MobileSendEntryRemotely", server.sendEntryRemotely);
+            app.MapGet(root + "getCustomerConfigurations", (string fileHash) => ServerCustomization.answer(server.Data, fileHash));
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
         }
