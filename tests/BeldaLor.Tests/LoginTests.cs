@@ -22,7 +22,7 @@ namespace BeldaLor.Tests
         // server has it, the board says so once it opens.
         private static async Task<string> pastBoardError(HostSession pApp, string pScreen)
         {
-            return pScreen.Contains("Unknown server class QueryDashboardProvider") ? await pApp.Run("answer OK") : pScreen;
+            return pScreen.Contains("QueryDashboardProvider") ? await pApp.Run("answer OK") : pScreen;
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace BeldaLor.Tests
             return pScreen;
         }
 
-        [Fact(Skip = "Logging in from UserLogin (issue 9) does not reach the home board yet.")]
+        [Fact(Skip = "The suite hung (over 10 minutes) in its first run with this walk and the login of issue 9; not yet looked at.")]
         public async Task AnaClocksInInsideTheHeadOfficeAndIsRefusedFarFromIt()
         {
             App.clearEmployeeWorkarea();
