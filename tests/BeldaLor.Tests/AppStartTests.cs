@@ -21,6 +21,8 @@ namespace BeldaLor.Tests
 
         internal static async Task<(WebApplication server, HostSession app)> startWithServer()
         {
+            // As a new app process does, with no work areas of an earlier user in App's statics.
+            App.clearEmployeeWorkarea();
             WebApplication server = ServerHost.Start(ServerHost.DefaultDataPath, out string url);
             HostSession app = HostMain.Start(newDataFolder(), null, url + "/api/");
             await app.Run("tap Enter");
@@ -41,6 +43,39 @@ namespace BeldaLor.Tests
                 screen = app.Screen();
             }
             return screen;
+        }
+
+        // Past what the app shows on the way (the fingerprint offer, a rating request...), up to a permission asked.
+        internal static async Task<string> pastAlerts(HostSession app, string screen)
+        {
+            while (screen.Contains("-- alert:") && !screen.Contains("[Allow]"))
+                screen = await app.Run(screen.Contains("[Cancel]") ? "answer Cancel" : "answer OK");
+            return screen;
+        }
+
+        // After a job's toast, the app asks once for a rating of itself (a popup that comes after a delay).
+        internal static async Task<string> askRatingLater(HostSession app)
+        {
+            await waitFor(app, "Ask me later");
+            return await app.Run("tap \"Ask me later\"");
+        }
+
+        // pUser logs in on UserLogin, as a user does, and reaches the home page.
+        internal static async Task<string> login(HostSession app, string pUser, string pPassword)
+        {
+            await app.Run("type txtUser " + pUser);
+            await app.Run("type txtPassword " + pPassword);
+            return await pastAlerts(app, await app.Run("tap btnLogin"));
+        }
+
+        // Opens a menu category and, where it holds several objects, pObject in its list.
+        internal static async Task<string> openFromMenu(HostSession app, string pCategory, string pObject = null)
+        {
+            await app.Run("tap menu");
+            string screen = await app.Run("tap \"" + pCategory + "\"");
+            if (screen.StartsWith("== MainMenu"))
+                screen = await app.Run("back");
+            return pObject == null ? screen : await app.Run("tap \"" + pObject + "\"");
         }
 
         // A new phone gives the server's activation password, then a name for itself.

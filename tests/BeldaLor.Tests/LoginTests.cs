@@ -10,14 +10,6 @@ namespace BeldaLor.Tests
     [Collection("App")]
     public class LoginTests
     {
-        // As a new app process does, with no work areas of an earlier user in App's statics, which
-        // outlive an app in this test process when the earlier test did not log out.
-        private static Task<(Microsoft.AspNetCore.Builder.WebApplication, HostSession)> start()
-        {
-            App.clearEmployeeWorkarea();
-            return AppStartTests.startWithServer();
-        }
-
         // The home board's own server class (QueryDashboardProvider) is the board's job; until the
         // server has it, the board says so once it opens.
         private static async Task<string> pastBoardError(HostSession pApp, string pScreen)
@@ -28,7 +20,7 @@ namespace BeldaLor.Tests
         [Fact]
         public async Task AnaLogsInOpensHerMenuAndACategoryThenLogsOut()
         {
-            var (server, app) = await start();
+            var (server, app) = await AppStartTests.startWithServer();
             await using (server)
             {
                 ServerUser ana = server.Services.GetRequiredService<ServerHost>().Data.Users.Find(u => u.User == "ana");
@@ -65,7 +57,7 @@ namespace BeldaLor.Tests
         [Fact]
         public async Task AWrongPasswordShowsTheServersMessageAndTheManagerSeesHisTeamsObjects()
         {
-            var (server, app) = await start();
+            var (server, app) = await AppStartTests.startWithServer();
             await using (server)
             {
                 ServerUser bruno = server.Services.GetRequiredService<ServerHost>().Data.Users.Find(u => u.User == "bruno");

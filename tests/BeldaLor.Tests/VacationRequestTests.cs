@@ -16,12 +16,7 @@ namespace BeldaLor.Tests
     [Collection("App")]
     public class VacationRequestTests
     {
-        private static async Task<string> openVacations(HostSession pApp)
-        {
-            await pApp.Run("tap menu");
-            string screen = await pApp.Run("tap Vacations");
-            return screen.StartsWith("== MainMenu") ? await pApp.Run("back") : screen;
-        }
+        private static Task<string> openVacations(HostSession pApp) => AppStartTests.openFromMenu(pApp, "Vacations");
 
         private static async Task<string> send(HostSession pApp)
         {
@@ -29,30 +24,15 @@ namespace BeldaLor.Tests
             return await pApp.Run("answer OK");
         }
 
-        // After its toast, the app asks once for a rating of itself.
-        private static async Task askRatingLater(HostSession pApp)
-        {
-            for (int i = 0; i < 100 && !pApp.Screen().Contains("Ask me later"); i++)
-                await Task.Delay(100);
-            await pApp.Run("answer Ask me later");
-        }
-
-        // Walked through in the host against the login in progress (issue 9); on until that lands.
-        [Fact(Skip = "needs the login and menu of issue 9")]
+        [Fact]
         public async Task AnaRequestsTwoPeriodsWithinHerBalanceAndTheServerKeepsThem()
         {
-            App.clearEmployeeWorkarea();
             var (server, app) = await AppStartTests.startWithServer();
             await using (server)
             {
                 List<Dictionary<string, object>> rows = server.Services.GetRequiredService<ServerHost>().Data.Providers["SolicitacaoFeriasProvider"].Rows;
                 Dictionary<string, object> ana() => rows.Find(r => Equals(r["CONTRATADO"], 101));
-                await app.Run("type txtUser ana");
-                await app.Run("type txtPassword ana123");
-                await app.Run("tap btnLogin");
-                // The first login on this phone offers the fingerprint; the home board's own class is another job's.
-                if ((await app.Run("answer Cancel")).Contains("Unknown server class QueryDashboardProvider"))
-                    await app.Run("answer OK");
+                await AppStartTests.login(app, "ana", "ana123");
 
                 string screen = await openVacations(app);
                 Assert.StartsWith("== VacationRequest", screen);
@@ -78,7 +58,7 @@ namespace BeldaLor.Tests
                 await app.Run("tap OK");
                 Assert.Contains("Request sent successfully.", await send(app));
                 Assert.Equal((new DateTime(2027, 1, 11), 10, 4, 20.0), (ana()["INICIO1"], ana()["DIAS1"], ana()["STATUS1"], ana()["DIAS_RESTANTES"]));
-                await askRatingLater(app);
+                await AppStartTests.askRatingLater(app);
 
                 // Opened again, the first period waits for approval; a second one is added.
                 screen = await openVacations(app);
