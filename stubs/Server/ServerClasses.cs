@@ -19,6 +19,8 @@ namespace BeldaLor.Server
         {
             ["ApWebServicesCommunication"] = () => new PushRegistry(),
             ["PushNotification"] = () => new PushRegistry(),
+            ["QueryDashboardProvider"] = () => new MessageBoardProvider(),
+            ["TimesheetMobile"] = () => new TimesheetPortlet(),
         };
 
         public string Name { get; set; }

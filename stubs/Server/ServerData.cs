@@ -46,6 +46,7 @@ namespace BeldaLor.Server
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();
+        public ServerMessageBoard MessageBoard { get; set; }
 
         public static ServerData Load(string pPath)
         {

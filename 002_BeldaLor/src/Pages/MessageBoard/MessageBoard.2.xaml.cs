@@ -75,6 +75,7 @@ namespace BeldaLor.Pages.MessageBoard
             };
             AbsoluteLayout.SetLayoutBounds(iconChatBot, new Rectangle(0, 0, 100, 100));
             AbsoluteLayout.SetLayoutFlags(iconChatBot, AbsoluteLayoutFlags.None);
+            iconChatBot.SetDynamicResource(VisualElement.IsVisibleProperty, "chatbotEnabled");
 
             var chatBotFrame = new Frame
             {
@@ -144,7 +145,7 @@ namespace BeldaLor.Pages.MessageBoard
                 var grid = new Grid { Padding = new Thickness(10), ColumnSpacing = 10, RowSpacing = 10 };
                 grid.ColumnDefinitions.Add(new ColumnDefinition());
                 grid.ColumnDefinitions.Add(new ColumnDefinition());
-                addPortlet(grid, "VirtualClockInClockOutMenuTitle", null, "isVisibleTimesheeetSummaryPortlet", "GridRowComptimeportlet", "GridColunmComptimeportlet", root.compTimeTapped, "timesheetSummaryValue", "month_year");
+                addPortlet(grid, "TimesheetMenuTitle", null, "isVisibleTimesheeetSummaryPortlet", "GridRowComptimeportlet", "GridColunmComptimeportlet", root.compTimeTapped, "timesheetSummaryValue", "month_year");
                 addPortlet(grid, "VirtualClockInClockOutMenuTitle", "PunchClockTime", "isVisibleVirtualClockInOutPortlet", "GridRowVirtualclockportlet", "GridColunmVirtualclockportlet", root.virtualClockInOutTapped);
                 addPortlet(grid, "PendingRequests", null, "isVisiblePendingRequestsPortlet", "GridRowWorkflowportlet", "GridColunmWorkflowportlet", root.pendingRequestsTapped, "pendingRequestsQty");
                 addPortlet(grid, "ReportsMenuTitle", null, "isVisibleReportPortlet", "GridRowReportportlet", "GridColunmReportportlet", root.reportsTapped);

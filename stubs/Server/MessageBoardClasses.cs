@@ -1,0 +1,154 @@
+// Stand-in for what the HR server gives for the home page (not to be had): the message board
+// (class QueryDashboardProvider, as MessageBoardRemote reads it) with its notices, their icons, the
+// dashboards, the onboarding count and the read receipts; and the hours-bank portlet (class
+// TimesheetMobile, message timesheetPortletValue). Kept in data.json under "messageBoard".
+using System;
+using System.Collections.Generic;
+using PelneRix.Buffer;
+using PelneRix.RemoteComponents;
+
+namespace BeldaLor.Server
+{
+    public class ServerMessageBoard
+    {
+        public List<ServerNoticeIcon> Icons { get; set; } = new List<ServerNoticeIcon>();
+        public List<ServerNotice> Notices { get; set; } = new List<ServerNotice>();
+        public List<ServerDashboard> Dashboards { get; set; } = new List<ServerDashboard>();
+        // Onboarding items not yet read, by employee id.
+        public Dictionary<string, int> OnboardingQty { get; set; } = new Dictionary<string, int>();
+        public List<ServerHoursBank> HoursBank { get; set; } = new List<ServerHoursBank>();
+    }
+
+    // The icon (a glyph of the icon font) for a structure level; level 0 is the fallback.
+    public class ServerNoticeIcon
+    {
+        public int Level { get; set; }
+        public string Icon { get; set; }
+    }
+
+    public class ServerNotice
+    {
+        public int Id { get; set; }
+        public DateTime Date { get; set; }
+        // The company asks each reader to confirm reading it.
+        public bool ReadReceipt { get; set; }
+        public int Level { get; set; }
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public string HtmlText { get; set; }
+        // Object 90 with a report id in Parameter: the notice runs that report.
+        public int LinkedObject { get; set; }
+        public string Parameter { get; set; } = "";
+        public string ObjectName { get; set; } = "";
+        public int Type { get; set; }
+        public string Link { get; set; } = "";
+        // The users (idUser) who confirmed reading it.
+        public List<int> ReadBy { get; set; } = new List<int>();
+    }
+
+    public class ServerDashboard
+    {
+        public int Id { get; set; }
+        public string Name { get; set; }
+    }
+
+    public class ServerHoursBank
+    {
+        public int EmployeeId { get; set; }
+        public string Value { get; set; }
+        public string Sign { get; set; }
+        public bool Visible { get; set; }
+        public int Month { get; set; }
+        public string MonthName { get; set; }
+        public int Year { get; set; }
+    }
+
+    public class MessageBoardProvider : ServerClass
+    {
+        public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
+        {
+            ServerMessageBoard board = Data.MessageBoard ?? new ServerMessageBoard();
+            RPCBuffer answer = new RPCBuffer();
+            switch (pMsg)
+            {
+                case RemoteMessageName.execSignal:
+                    return (pMsg, answer);
+                case RemoteMessageName.getMuralAvisos: // read by the client as the icon table [i level, s icon]
+                    foreach (ServerNoticeIcon icon in board.Icons)
+                    {
+                        answer.writeIntField(true, icon.Level);
+                        answer.writeStringField(false, icon.Icon);
+                    }
+                    return (pMsg, answer);
+                case RemoteMessageName.setParametros: // [b, b]: read by the client as the notices
+                    foreach (ServerNotice notice in board.Notices)
+                        writeNotice(answer, notice);
+                    return (pMsg, answer);
+                case RemoteMessageName.getColunas:
+                    foreach (ServerDashboard dashboard in board.Dashboards)
+                    {
+                        answer.writeIntField(true, dashboard.Id);
+                        answer.writeStringField(false, dashboard.Name);
+                    }
+                    return (pMsg, answer);
+                case RemoteMessageName.getOnboardingQty:
+                    board.OnboardingQty.TryGetValue(Session.User.EmployeeId.ToString(), out int qty);
+                    answer.writeIntField(true, qty);
+                    return (pMsg, answer);
+                case RemoteMessageName.setMarcarLeituraMural: // [i cdiMural]
+                    ServerNotice read = board.Notices.Find(n => n.Id == pIn.fieldAsInt[0]) ?? throw new ServerError("Unknown notice " + pIn.fieldAsInt[0]);
+                    if (!read.ReadBy.Contains(Session.User.IdUser))
+                        read.ReadBy.Add(Session.User.IdUser);
+                    return (pMsg, answer);
+            }
+            return Unknown(pMsg);
+        }
+
+        // In the order of MessageBoardRemote.initializeRecordsBuffer; a receipt is asked for only
+        // until this user has sent it.
+        private void writeNotice(RPCBuffer pBuffer, ServerNotice pNotice)
+        {
+            pBuffer.writeIntField(true, pNotice.Id);
+            pBuffer.writeByteArrayField(false, new byte[0]); // no picture
+            pBuffer.writeDateTimeField(false, pNotice.Date);
+            pBuffer.writeBoolField(false, pNotice.ReadReceipt && !pNotice.ReadBy.Contains(Session.User.IdUser));
+            pBuffer.writeIntField(false, pNotice.Level);
+            pBuffer.writeStringField(false, pNotice.Title);
+            pBuffer.writeStringField(false, pNotice.Text);
+            pBuffer.writeIntField(false, pNotice.LinkedObject);
+            pBuffer.writeStringField(false, pNotice.Parameter);
+            pBuffer.writeStringField(false, pNotice.ObjectName);
+            pBuffer.writeBoolField(false, false);
+            pBuffer.writeIntField(false, pNotice.Type);
+            pBuffer.writeStringField(false, pNotice.Link);
+            pBuffer.writeStringField(false, "");
+            pBuffer.writeIntField(false, pNotice.Id);
+            pBuffer.writeStringField(false, pNotice.HtmlText ?? pNotice.Text);
+        }
+    }
+
+    // The hours-bank portlet of the home page: [s value, s sign, b visible, i idMonth, s month, i year].
+    public class TimesheetPortlet : ServerClass
+    {
+        public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
+        {
+            RPCBuffer answer = new RPCBuffer();
+            switch (pMsg)
+            {
+                case RemoteMessageName.execSignal:
+                    return (pMsg, answer);
+                case RemoteMessageName.timesheetPortletValue:
+                    ServerHoursBank bank = Data.MessageBoard?.HoursBank.Find(h => h.EmployeeId == Session.User.EmployeeId)
+                        ?? throw new ServerError("No hours bank for employee " + Session.User.EmployeeId);
+                    answer.writeStringField(true, bank.Value);
+                    answer.writeStringField(false, bank.Sign);
+                    answer.writeBoolField(false, bank.Visible);
+                    answer.writeIntField(false, bank.Month);
+                    answer.writeStringField(false, bank.MonthName);
+                    answer.writeIntField(false, bank.Year);
+                    return (pMsg, answer);
+            }
+            return Unknown(pMsg);
+        }
+    }
+}
