@@ -56,7 +56,7 @@ namespace PelneRix.RemoteComponents.MessageBoard
         private void initializeRecordsBuffer()
         {
             recordsBuffer.setFieldNameAndType(0,  "cdiMural",               RPCFieldType.dtInteger);
-            recordsBuffer.setFieldNameAndType(1,  "dsbFoto",                RPCFieldType.dtString);
+            recordsBuffer.setFieldNameAndType(1,  "dsbFoto",                RPCFieldType.dtByteArray);
             recordsBuffer.setFieldNameAndType(2,  "dtdExibicaoInicio",      RPCFieldType.dtDateTime);
             recordsBuffer.setFieldNameAndType(3,  "oplReciboLeitura",       RPCFieldType.dtBoolean);
             recordsBuffer.setFieldNameAndType(4,  "cdiNivelEstrutura",      RPCFieldType.dtInteger);

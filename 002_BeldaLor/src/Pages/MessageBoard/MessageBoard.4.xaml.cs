@@ -76,7 +76,7 @@ namespace BeldaLor.Pages.MessageBoard
             {
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Start,
-                FontFamily = (string)GetStaticResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
                 InputTransparent = true,
                 FontSize = 6,
                 Text = "\uF005"
@@ -112,7 +112,7 @@ namespace BeldaLor.Pages.MessageBoard
                 VerticalTextAlignment = TextAlignment.Start,
                 HorizontalTextAlignment = TextAlignment.Start,
                 Margin = new Thickness(0),
-                FontFamily = (string)GetStaticResource("open-sans-semiBold"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("open-sans-semiBold"),
                 InputTransparent = true,
                 FontSize = 18,
                 MaxLines = 1,
@@ -133,7 +133,7 @@ namespace BeldaLor.Pages.MessageBoard
                 HorizontalTextAlignment = TextAlignment.End,
                 TextColor = (Color)GetStaticResource("DashboardIconColor"),
                 InputTransparent = true,
-                FontFamily = (string)GetStaticResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
                 FontSize = 12
             };
             // The category icon is a glyph in the solid icon font, so the bound value must be a
@@ -171,7 +171,7 @@ namespace BeldaLor.Pages.MessageBoard
                 HorizontalTextAlignment = TextAlignment.Start,
                 Margin = new Thickness(0),
                 FontSize = 14,
-                FontFamily = (string)GetStaticResource("open-sans-light"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("open-sans-light"),
                 InputTransparent = true,
                 MaxLines = 5,
                 LineBreakMode = LineBreakMode.TailTruncation
@@ -207,7 +207,7 @@ namespace BeldaLor.Pages.MessageBoard
                 converterParameter: "date"));
             AutomationProperties.SetIsInAccessibleTree(date, true);
             date.SetDynamicResource(Label.TextColorProperty, "GroupTitleHeaderColor");
-            date.FontFamily = (string)GetStaticResource("open-sans-semiBold");
+            date.FontFamily = (string)(OnPlatform<string>)GetStaticResource("open-sans-semiBold");
             footer.Children.Add(date);
 
             var readMore = new SemanticLabel
@@ -218,7 +218,7 @@ namespace BeldaLor.Pages.MessageBoard
                 VerticalTextAlignment = TextAlignment.End,
                 Margin = new Thickness(0),
                 FontSize = 11,
-                FontFamily = (string)GetStaticResource("open-sans-semiBold"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("open-sans-semiBold"),
                 TextColor = (Color)GetStaticResource("PrimaryColor"),
                 InputTransparent = true
             };
