@@ -324,16 +324,23 @@ namespace BeldaLor.Pages.MessageBoard
             }
         }
         /// <summary>
-        /// These visibility flags raise no change notification and must be set before the view
-        /// binds.
+        /// These visibility flags raise a change, so the tiles follow the settings each time the
+        /// board appears.
         /// </summary>
-        public bool isVisibleTimesheeetSummaryPortlet { get; set; }
-        public bool isVisiblePendingRequestsPortlet { get; set; }
-        public bool isVisibleVirtualClockInOutPortlet { get; set; }
-        public bool isVisibleReportPortlet { get; set; }
-        public bool isVisibleDashboardPortlet { get; set; }
-        public bool isVisibleOnboardingPortlet { get; set; }
-        public bool isVisiblePendingDocuments { get; set; }
+        bool _isVisibleTimesheeetSummaryPortlet;
+        public bool isVisibleTimesheeetSummaryPortlet { get => _isVisibleTimesheeetSummaryPortlet; set => setProperty(ref _isVisibleTimesheeetSummaryPortlet, value, nameof(isVisibleTimesheeetSummaryPortlet)); }
+        bool _isVisiblePendingRequestsPortlet;
+        public bool isVisiblePendingRequestsPortlet { get => _isVisiblePendingRequestsPortlet; set => setProperty(ref _isVisiblePendingRequestsPortlet, value, nameof(isVisiblePendingRequestsPortlet)); }
+        bool _isVisibleVirtualClockInOutPortlet;
+        public bool isVisibleVirtualClockInOutPortlet { get => _isVisibleVirtualClockInOutPortlet; set => setProperty(ref _isVisibleVirtualClockInOutPortlet, value, nameof(isVisibleVirtualClockInOutPortlet)); }
+        bool _isVisibleReportPortlet;
+        public bool isVisibleReportPortlet { get => _isVisibleReportPortlet; set => setProperty(ref _isVisibleReportPortlet, value, nameof(isVisibleReportPortlet)); }
+        bool _isVisibleDashboardPortlet;
+        public bool isVisibleDashboardPortlet { get => _isVisibleDashboardPortlet; set => setProperty(ref _isVisibleDashboardPortlet, value, nameof(isVisibleDashboardPortlet)); }
+        bool _isVisibleOnboardingPortlet;
+        public bool isVisibleOnboardingPortlet { get => _isVisibleOnboardingPortlet; set => setProperty(ref _isVisibleOnboardingPortlet, value, nameof(isVisibleOnboardingPortlet)); }
+        bool _isVisiblePendingDocuments;
+        public bool isVisiblePendingDocuments { get => _isVisiblePendingDocuments; set => setProperty(ref _isVisiblePendingDocuments, value, nameof(isVisiblePendingDocuments)); }
         /// <summary>
         /// Reads the preference on every get. With no stored value it defaults to tiles, not a
         /// list.
