@@ -205,7 +205,8 @@ namespace BeldaLor.Server
     }
 
     // QueryDashboardProvider: the dashboards of the employee's context ("") or the manager's.
-    public class DashboardProviderClass : ServerClass
+    // Also the home message board's messages (MessageBoardClasses.cs): one server class.
+    public partial class DashboardProviderClass : ServerClass
     {
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
@@ -214,6 +215,7 @@ namespace BeldaLor.Server
                 case (uint)MessageType.initialize:
                     return (pMsg, new RPCBuffer());
                 case (uint)MessageType.configuration:
+                case RemoteMessageName.getColunas: // the home board's dashboard list, the same [i id, s name]
                     bool manager = !string.IsNullOrEmpty(Context);
                     RPCBuffer buffer = new RPCBuffer();
                     if (!manager || Session.User.IsManager)
@@ -224,7 +226,7 @@ namespace BeldaLor.Server
                         }
                     return (pMsg, buffer);
             }
-            return Unknown(pMsg);
+            return execBoard(pMsg, pIn);
         }
     }
 

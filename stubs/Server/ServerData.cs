@@ -63,6 +63,7 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        public ServerMessageBoard MessageBoard { get; set; }
 
         public static ServerData Load(string pPath)
         {

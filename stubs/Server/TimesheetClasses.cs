@@ -191,8 +191,8 @@ namespace BeldaLor.Server
                 {
                     TimesheetMonth month = data.Employees.FirstOrDefault(e => e.EmployeeId == Session.User.EmployeeId)?.Months.OrderBy(m => m.Year * 12 + m.Month).LastOrDefault();
                     string balance = TimesheetData.Hours(month?.ActualBalance ?? 0);
-                    reply.writeStringField(true, balance.Substring(0, 1));
-                    reply.writeStringField(false, balance.Substring(1));
+                    reply.writeStringField(true, balance.Substring(1));
+                    reply.writeStringField(false, balance.Substring(0, 1));
                     reply.writeBoolField(false, month != null);
                     reply.writeIntField(false, month?.Month ?? 0);
                     reply.writeStringField(false, month == null ? "" : new DateTime(month.Year, month.Month, 1).ToString("MMMM", CultureInfo.InvariantCulture));
