@@ -71,6 +71,8 @@ namespace BeldaLor.Host
         static string Buttons(params string[] texts) => string.Join(" ", texts.Where(t => t != null).Select(t => $"[{t}]"));
         static string Flat(string text) => (text ?? "").Trim().Replace("\r\n", " / ").Replace("\n", " / ");
         static bool Tappable(View v) => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+        // A named frame around one tappable view (the board's chatbot icon) is that view's name.
+        static bool HoldsOneTappable(View v) => v is Layout && ((IElementController)v).LogicalChildren is var c && c.Count == 1 && c[0] is View lIn && (Tappable(lIn) || HoldsOneTappable(lIn));
 
         public string NameOf(Element e) => names.TryGetValue(e, out string n) ? n : e.StyleId ?? e.AutomationId;
 
@@ -164,7 +166,7 @@ namespace BeldaLor.Host
                 case ActivityIndicator a: return a.IsRunning ? "(busy)" : null;
                 case WebView w: return $"web{lName}: " + ((w.Source as UrlWebViewSource)?.Url ?? $"{(w.Source as HtmlWebViewSource)?.Html?.Length ?? 0} characters of HTML");
                 case SfListView l: return $"list{lName}: {l.DataSource.DisplayItems.Count} items";
-                case View w when Tappable(w) && n != null: return $"[{n}]" + lOff;
+                case View w when (Tappable(w) || HoldsOneTappable(w)) && n != null: return $"[{n}]" + lOff;
             }
             return null;
         }

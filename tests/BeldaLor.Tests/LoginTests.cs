@@ -10,13 +10,6 @@ namespace BeldaLor.Tests
     [Collection("App")]
     public class LoginTests
     {
-        // The home board's own server class (QueryDashboardProvider) is the board's job; until the
-        // server has it, the board says so once it opens.
-        private static async Task<string> pastBoardError(HostSession pApp, string pScreen)
-        {
-            return pScreen.Contains("QueryDashboardProvider") ? await pApp.Run("answer OK") : pScreen;
-        }
-
         [Fact]
         public async Task AnaLogsInOpensHerMenuAndACategoryThenLogsOut()
         {
@@ -28,7 +21,7 @@ namespace BeldaLor.Tests
                 await app.Run("type txtPassword ana123");
                 // The first login on this phone offers the fingerprint.
                 Assert.Contains("log in with your fingerprint next time?", await app.Run("tap btnLogin"));
-                string screen = await pastBoardError(app, await app.Run("answer Cancel"));
+                string screen = await app.Run("answer Cancel");
                 Assert.StartsWith("== MessageBoard", screen);
                 // The phone's push id is registered for her.
                 Assert.Single(ana.PushIds);
@@ -69,9 +62,7 @@ namespace BeldaLor.Tests
                 Assert.Empty(bruno.PushIds);
 
                 await app.Run("answer OK");
-                await app.Run("type txtPassword bruno123");
-                await app.Run("tap btnLogin");
-                await pastBoardError(app, await app.Run("answer Cancel"));
+                await AppStartTests.login(app, "bruno", "bruno123");
                 Assert.Contains("MANAGER", await app.Run("tap menu"));
                 await app.Run("tap \"Time and attendance\"");
                 Assert.Contains("2. Virtual time clock", await app.Run("back"));
