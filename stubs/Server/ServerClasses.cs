@@ -30,6 +30,9 @@ namespace BeldaLor.Server
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
+            ["DocumentosDigitalizadosContratadoGrid"] = () => new DocumentGrid(),
+            ["DocumentosDigitalizadosAssinarContratado"] = () => new DocumentSigning(),
+            ["DocumentosDigitalizadosContratadoService"] = () => new SignatureImageService(),
         };
 
         public string Name { get; set; }

@@ -63,6 +63,8 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
+        public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
 
         public static ServerData Load(string pPath)
         {

@@ -59,7 +59,10 @@ namespace Syncfusion.DataSource
         public void Refresh()
         {
             if (initDepth > 0) return;
-            Items = source?.Cast<object>().ToList() ?? new List<object>();
+            // The list's own items (foreach): Cast<object> would take a list that is also an IEnumerable<T> of
+            // another type (PelneRix's BindableBufferDataList, of DictionaryWrapper and RPCRecord) as either.
+            Items = new List<object>();
+            foreach (object item in source ?? new object[0]) Items.Add(item);
             var shown = Items.Where(i => Filter == null || Filter(i)).ToList();
             var descriptor = GroupDescriptors.FirstOrDefault();
             Groups = descriptor == null

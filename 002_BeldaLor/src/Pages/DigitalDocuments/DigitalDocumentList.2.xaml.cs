@@ -74,7 +74,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 Grid.SetColumn(lblChevron, 1);
                 lblChevron.Text = "\uF078";
                 lblChevron.Margin = new Thickness(0, 0, 0, 0);
-                lblChevron.FontFamily = (string)GetResource("fa-solid");
+                lblChevron.FontFamily = (string)(OnPlatform<string>)GetResource("fa-solid");
                 lblChevron.VerticalTextAlignment = TextAlignment.Center;
                 lblChevron.HorizontalTextAlignment = TextAlignment.Center;
                 lblChevron.HorizontalOptions = LayoutOptions.Start;
@@ -90,7 +90,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 lblChevronup.Text = "\uF077";
                 lblChevronup.Margin = new Thickness(0, 0, 0, 0);
                 lblChevronup.IsVisible = false;
-                lblChevronup.FontFamily = (string)GetResource("fa-solid");
+                lblChevronup.FontFamily = (string)(OnPlatform<string>)GetResource("fa-solid");
                 lblChevronup.VerticalTextAlignment = TextAlignment.Center;
                 lblChevronup.HorizontalTextAlignment = TextAlignment.Center;
                 lblChevronup.HorizontalOptions = LayoutOptions.Start;

@@ -68,7 +68,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 Grid.SetColumn(lblChevronAssinado, 1);
                 lblChevronAssinado.Text = "\uF078";
                 lblChevronAssinado.Margin = new Thickness(0, 0, 0, 0);
-                lblChevronAssinado.FontFamily = (string)FindResource("fa-solid");
+                lblChevronAssinado.FontFamily = (string)(OnPlatform<string>)FindResource("fa-solid");
                 lblChevronAssinado.VerticalTextAlignment = TextAlignment.Center;
                 lblChevronAssinado.HorizontalTextAlignment = TextAlignment.Start;
                 lblChevronAssinado.HorizontalOptions = LayoutOptions.Start;
@@ -84,7 +84,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 lblChevronupAssina.Text = "\uF077";
                 lblChevronupAssina.Margin = new Thickness(0, 0, 0, 0);
                 lblChevronupAssina.IsVisible = false;
-                lblChevronupAssina.FontFamily = (string)FindResource("fa-solid");
+                lblChevronupAssina.FontFamily = (string)(OnPlatform<string>)FindResource("fa-solid");
                 lblChevronupAssina.VerticalTextAlignment = TextAlignment.Center;
                 lblChevronupAssina.HorizontalTextAlignment = TextAlignment.Center;
                 lblChevronupAssina.HorizontalOptions = LayoutOptions.Start;
@@ -123,7 +123,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 lblSignedOnDate.HeightRequest = (double)FindResource("defaultListViewItemHeight");
                 lblSignedOnDate.HorizontalTextAlignment = TextAlignment.Start;
                 lblSignedOnDate.VerticalTextAlignment = TextAlignment.Start;
-                lblSignedOnDate.FontFamily = (string)FindResource("open-sans-regular");
+                lblSignedOnDate.FontFamily = (string)(OnPlatform<string>)FindResource("open-sans-regular");
                 lblSignedOnDate.FontSize = 16;
                 lblSignedOnDate.TextColor = DefaultTextColor;
                 // Like the header, this binds through an indexer. The shared converter receives

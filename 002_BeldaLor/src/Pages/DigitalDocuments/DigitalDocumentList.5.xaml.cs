@@ -60,7 +60,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                     Margin = new Thickness( 5, 0 ),
                     FontSize = 16,
                     TextColor = Color.FromRgb( 110, 110, 110 ),
-                    FontFamily = (string)findResource( "open-sans-semiBold" )
+                    FontFamily = (string)(OnPlatform<string>)findResource( "open-sans-semiBold" )
                 };
                 // Shows the group key passed through the case converter with parameter "u".
                 title.SetBinding( Label.TextProperty, new Binding( "Key", converter: (IValueConverter)findResource( "caseConverter" ), converterParameter: "u" ) );
@@ -158,7 +158,7 @@ namespace BeldaLor.Pages.DigitalDocuments
                 // Subscribed before initialize so the employee id is written into the init buffer
                 // of the first request.
                 _page.grid.beforeInitialize += this.onBeforeInitialize;
-                ( bool hadSuccess, string errorDescription ) = await _page.grid.initialize( true );
+                ( bool hadSuccess, string errorDescription ) = await _page.grid.initialize( false );
 
                 // The first page is fetched only after a successful initialize, and the error
                 // shown is the one from whichever step failed.

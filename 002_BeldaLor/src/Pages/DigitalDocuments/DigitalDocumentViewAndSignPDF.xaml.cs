@@ -76,9 +76,9 @@ namespace BeldaLor.Pages.DigitalDocuments {
                 if (userLocation != null)
                 {
                     viewModel.digitalDocumentInfo.hasLocation = true;
-                    // Stored as a (latitude, longitude) tuple, keeping only the two coordinates
+                    // Stored as a (longitude, latitude) tuple, keeping only the two coordinates
                     // from the Location.
-                    viewModel.digitalDocumentInfo.userLocation = (userLocation.Latitude, userLocation.Longitude);
+                    viewModel.digitalDocumentInfo.userLocation = (userLocation.Longitude, userLocation.Latitude);
                 }
 
             }

@@ -121,7 +121,7 @@ namespace BeldaLor.Pages.DigitalSignature
             {
                 // Reloading after a successful save refreshes the displayed image and its storage
                 // date.
-                await _viewModel.initialize();
+                await _viewModel.digitalSignatureInfo.getStoredSignature();
             }
 
             _popupDialog.closePopup();
@@ -157,7 +157,7 @@ namespace BeldaLor.Pages.DigitalSignature
                 }
                 else
                 {
-                    await _viewModel.initialize();
+                    await _viewModel.digitalSignatureInfo.getStoredSignature();
                 }
             }
 
