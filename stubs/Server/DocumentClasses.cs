@@ -211,6 +211,8 @@ namespace BeldaLor.Server
                         return (pMsg, result(0, "No document " + pIn.fieldAsInt[0]));
                     if (d.Status == SIGNED)
                         return (pMsg, result(0, "The document " + d.Type + " is already signed."));
+                    if (pIn.fieldAsInt[3] == 2 && (pIn.fieldAsByteArray[5]?.Length ?? 0) == 0)
+                        return (pMsg, result(0, "There is no signature image to sign with."));
                     d.SignatureType = pIn.fieldAsInt[3];
                     d.SignatureText = pIn.fieldAsString[4];
                     d.SignatureImage = pIn.fieldAsByteArray[5];
