@@ -64,6 +64,8 @@ namespace BeldaLor.Server
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
         public ServerMessageBoard MessageBoard { get; set; }
+        // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
+        public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
 
         public static ServerData Load(string pPath)
         {
