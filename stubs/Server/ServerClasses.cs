@@ -28,7 +28,7 @@ namespace BeldaLor.Server
             ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
             ["MobilePayslip"] = () => new MobilePayslip(),
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
-            ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
+            ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClockKiosk(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
         };
 

@@ -31,6 +31,8 @@ namespace BeldaLor.Server
         public int PunchMessageSeconds { get; set; }
         // The server asks for a new password before it lets this user in.
         public bool MustChangePassword { get; set; }
+        // This user may switch a phone to kiosk mode (login field 18, CanActiveKioskMode).
+        public bool KioskMode { get; set; }
         public List<string> PushIds { get; set; } = new List<string>();
     }
 
@@ -63,6 +65,7 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
 
         public static ServerData Load(string pPath)
         {

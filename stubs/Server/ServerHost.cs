@@ -130,6 +130,7 @@ namespace BeldaLor.Server
             answer.writeIntField(false, user.WebWorkareaId);
             answer.writeIntField(false, user.ManagerProfileId);
             answer.writeIntField(false, user.ManagerWorkareaId);
+            answer.writeBoolField(false, user.KioskMode);
             // Revision 1 of each server class the app names in its second record.
             request.next();
             for (int i = 0; i < request.fieldCount; i++)
