@@ -1,8 +1,11 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using BeldaLor.Host;
 using BeldaLor.Server;
+using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using PelneRix.Database.SqLite;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -12,6 +15,36 @@ namespace BeldaLor.Tests
     [Collection("App")]
     public class KioskModeTests
     {
+        // The kiosk's account switches the phone to kiosk mode in the settings; the kiosk then asks for
+        // its account and device, and shows the server's time once it is online.
+        private static async Task<string> startKiosk(HostSession pApp)
+        {
+            await AppStartTests.login(pApp, "kiosk", "kiosk123");
+            await AppStartTests.openFromMenu(pApp, "Settings");
+            Assert.Contains("kiosk mode", await pApp.Run("tap btnKioskMode"));
+            Assert.Contains("Please enter the password.", await pApp.Run("answer Continue"));
+            await pApp.Run("answer OK");
+            await pApp.Run("tap Setup");
+            await pApp.Run("type \"Device ID\" 21");
+            await pApp.Run("type usuário kiosk");
+            await pApp.Run("type Password kiosk123");
+            string screen = await pApp.Run("tap Connect");
+            for (int i = 0; i < 40 && !Regex.IsMatch(screen, @"\n\d\d:\d\d\n"); i++)
+            {
+                await Task.Delay(250);
+                screen = pApp.Screen();
+            }
+            return screen;
+        }
+
+        private static async Task<string> punch(HostSession pApp, string pUser, string pPassword)
+        {
+            await pApp.Run("tap \"VIRTUAL TIME CLOCK\"");
+            await pApp.Run("type txtUser " + pUser);
+            await pApp.Run("type txtPassword " + pPassword);
+            return await pApp.Run("tap Continue");
+        }
+
         [Fact]
         public async Task TheKioskPunchesAnEmployeeByLoginAndIsLeftOnlyWithItsPassword()
         {
@@ -23,37 +56,14 @@ namespace BeldaLor.Tests
                 DeviceStandIn.Location = new Location(-23.5616, -46.6561);
                 try
                 {
-                    // The kiosk's account may switch the phone to kiosk mode; the kiosk asks for its account and device.
-                    await AppStartTests.login(app, "kiosk", "kiosk123");
-                    await AppStartTests.openFromMenu(app, "Settings");
-                    Assert.Contains("kiosk mode", await app.Run("tap btnKioskMode"));
-                    Assert.Contains("Please enter the password.", await app.Run("answer Continue"));
-                    await app.Run("answer OK");
-                    await app.Run("tap Setup");
-                    await app.Run("type \"Device ID\" 21");
-                    await app.Run("type usuário kiosk");
-                    await app.Run("type Password kiosk123");
-                    string screen = await app.Run("tap Connect");
-                    for (int i = 0; i < 40 && !Regex.IsMatch(screen, @"\n\d\d:\d\d\n"); i++)
-                    {
-                        await Task.Delay(250);
-                        screen = app.Screen();
-                    }
-                    Assert.StartsWith("== KioskMode", screen);
-
+                    Assert.StartsWith("== KioskMode", await startKiosk(app));
                     // A wrong password is refused and nothing is kept; ana's login punches.
-                    await app.Run("tap \"VIRTUAL TIME CLOCK\"");
-                    await app.Run("type txtUser bruno");
-                    await app.Run("type txtPassword bruno");
-                    Assert.Contains("Punch refused: invalid user name or password.", await app.Run("tap Continue"));
+                    Assert.Contains("Punch refused: invalid user name or password.", await punch(app, "bruno", "bruno"));
                     Assert.Equal(kept, clock.Punches.Count);
                     await app.Run("answer OK");
-                    await app.Run("tap \"VIRTUAL TIME CLOCK\"");
-                    await app.Run("type txtUser ana");
-                    await app.Run("type txtPassword ana123");
-                    Assert.Contains("Punch registered at", await app.Run("tap Continue"));
-                    ServerPunch punch = clock.Punches.Last();
-                    Assert.Equal((kept + 1, 101, -23.5616, "kiosk"), (clock.Punches.Count, punch.EmployeeId, punch.Latitude, punch.Origin));
+                    Assert.Contains("Punch registered at", await punch(app, "ana", "ana123"));
+                    ServerPunch last = clock.Punches.Last();
+                    Assert.Equal((kept + 1, 101, -23.5616, "kiosk"), (clock.Punches.Count, last.EmployeeId, last.Latitude, last.Origin));
 
                     // Leaving kiosk mode asks for the kiosk account's password.
                     await AppStartTests.waitFor(app, "== KioskMode");
@@ -71,6 +81,43 @@ namespace BeldaLor.Tests
                 {
                     DeviceStandIn.Location = null;
                 }
+            }
+        }
+
+        [Fact]
+        public async Task OfflineTheKioskKeepsThePunchAndSendsItWhenTheServerIsBack()
+        {
+            var (server, app) = await AppStartTests.startWithServer();
+            string url = server.Urls.First();
+            DeviceStandIn.Location = new Location(-23.5616, -46.6561);
+            try
+            {
+                Assert.StartsWith("== KioskMode", await startKiosk(app));
+                await server.StopAsync();
+                await server.DisposeAsync();
+                // The first punch finds the server gone; the next is kept on the phone.
+                Assert.Contains("Erro de conexão", await punch(app, "ana", "ana123"));
+                await app.Run("answer OK");
+                Assert.Contains("saved on this device", await punch(app, "ana", "ana123"));
+                Assert.Single(await new TimesheetEntrySqLite(App.database).getAll());
+
+                // The server is back: the kiosk logs in again within its 10 seconds and sends the punch.
+                server = ServerHost.Build(new[] { "--Logging:LogLevel:Default=Warning" }, ServerHost.DefaultDataPath);
+                server.Urls.Add(url);
+                await server.StartAsync();
+                ServerVirtualClock clock = server.Services.GetRequiredService<ServerHost>().Data.VirtualClock;
+                for (int i = 0; i < 80 && !clock.Punches.Any(p => p.Origin == "offline"); i++)
+                    await Task.Delay(250);
+                ServerPunch sent = clock.Punches.Last();
+                Assert.Equal((101, -23.5616, "offline"), (sent.EmployeeId, sent.Latitude, sent.Origin));
+                Assert.Empty(await new TimesheetEntrySqLite(App.database).getAll());
+                await AppStartTests.waitFor(app, "== KioskMode");
+                await app.Run("tap Setup"); // the kiosk's timers stop with its page
+            }
+            finally
+            {
+                DeviceStandIn.Location = null;
+                await server.DisposeAsync();
             }
         }
     }
