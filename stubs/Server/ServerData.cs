@@ -31,6 +31,8 @@ namespace BeldaLor.Server
         public int PunchMessageSeconds { get; set; }
         // The server asks for a new password before it lets this user in.
         public bool MustChangePassword { get; set; }
+        // This user may switch a phone to kiosk mode (login field 18, CanActiveKioskMode).
+        public bool KioskMode { get; set; }
         public List<string> PushIds { get; set; } = new List<string>();
     }
 
@@ -66,6 +68,7 @@ namespace BeldaLor.Server
         public ServerMessageBoard MessageBoard { get; set; }
         // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
         public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
+        public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
 
         public static ServerData Load(string pPath)
         {
