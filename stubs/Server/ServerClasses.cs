@@ -30,6 +30,9 @@ namespace BeldaLor.Server
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
+            ["AuthenticationFactor"] = () => new AuthenticationFactorClass(),
+            ["PerguntasSeguranca"] = () => new SecurityQuestionsClass(),
+            ["DefSisTermoPrivacidade"] = () => new PrivacyTermClass(),
         };
 
         public string Name { get; set; }

@@ -32,6 +32,15 @@ namespace BeldaLor.Server
         // The server asks for a new password before it lets this user in.
         public bool MustChangePassword { get; set; }
         public List<string> PushIds { get; set; } = new List<string>();
+        // The ways a second factor's code is sent (1 e-mail, 2 SMS, 3 push); none: no second factor.
+        public List<int> AuthFactors { get; set; } = new List<int>();
+        public string FactorCode { get; set; }
+        public int FactorCodesSent { get; set; }
+        // 3: a forgotten password is reset with the security questions; else by e-mail.
+        public int ModelPasswordReset { get; set; }
+        public List<ServerSecurityAnswer> SecurityAnswers { get; set; } = new List<ServerSecurityAnswer>();
+        // The security questions were just answered right: the password may be changed without the old one.
+        public bool SecurityQuestionsAnswered { get; set; }
     }
 
     public class ServerData
@@ -43,6 +52,10 @@ namespace BeldaLor.Server
         public bool MultiTenancy { get; set; }
         // A new phone gives it before it is set up (ServerConfigBase.SenhaAtivacao); none: not asked.
         public string ActivationPassword { get; set; }
+        // AuthenticationMode of the login: 0 native, 1 SAML, 2 ADFS (single sign-on in a web view), 3 AD.
+        public int AuthMode { get; set; }
+        public List<ServerSecurityQuestion> SecurityQuestions { get; set; } = new List<ServerSecurityQuestion>();
+        public int SecurityAnswersRequired { get; set; }
         public string PrivacyTermTitle { get; set; }
         public string PrivacyTermText { get; set; }
         public List<ServerUser> Users { get; set; } = new List<ServerUser>();

@@ -29,6 +29,8 @@ namespace BeldaLor.Server
         public string DispatcherId { get; set; }
         public uint Handle { get; set; }
         public ServerUser User { get; set; }
+        // Logged in with a password, but the second factor's code is not given yet.
+        public bool FactorPending { get; set; }
         public Dictionary<uint, ServerClass> Transactions { get; } = new Dictionary<uint, ServerClass>();
     }
 
@@ -79,6 +81,7 @@ namespace BeldaLor.Server
             app.MapPost(root + "mobileAction", server.action);
             app.MapPost(root + "MobileLockPassword", server.lockPassword);
             app.MapPost(root + "MobileSendEntryRemotely", server.sendEntryRemotely);
+            Accounts.Map(app, server, root);
             app.MapGet(root + "getCustomerConfigurations", (string fileHash) => ServerCustomization.answer(server.Data, fileHash));
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
@@ -91,7 +94,7 @@ namespace BeldaLor.Server
             info.writeStringField(false, Data.ServerVersion);
             info.writeStringField(false, Data.DispatcherVersion);
             info.writeIntField(false, RPCClientConsts.MAXIMUM_TRANSPORT_PROTOCOL_REVISION);
-            info.writeIntField(false, (int)AuthenticationMode.amNative);
+            info.writeIntField(false, Data.AuthMode);
             info.appendRecord();
             foreach (byte language in Data.Languages)
                 info.writeByteField(false, language);
@@ -108,9 +111,29 @@ namespace BeldaLor.Server
                 return error("Invalid user name or password.");
             if (user.MustChangePassword)
                 return error("Your password has expired. Choose a new one.", nameof(PelneRix.Utils.EnumUtils.ApErrorType.etNeedChangePassword));
+            RPCBuffer answer = loginAnswer(pRequest.HttpContext.Response, user);
+            // Revision 1 of each server class the app names in its second record.
+            request.next();
+            writeRevisions(answer, request);
+            return send(answer);
+        }
+
+        internal static void writeRevisions(RPCBuffer answer, RPCBuffer request)
+        {
+            for (int i = 0; i < request.fieldCount; i++)
+            {
+                answer.writeCardinalField(true, GlobalRPCMessages.UM_CLASS_REVISION);
+                answer.writeStringField(false, request.fieldAsString[i]);
+                answer.writeIntField(false, 1);
+            }
+        }
+
+        // A new session for pUser (cookie ts) and the login data record after the status record.
+        internal RPCBuffer loginAnswer(HttpResponse pResponse, ServerUser user)
+        {
             Session session = new Session { Token = Guid.NewGuid().ToString("N"), DispatcherId = Guid.NewGuid().ToString("N"), Handle = newHandle(), User = user };
             _sessions[session.Token] = session;
-            pRequest.HttpContext.Response.Cookies.Append("ts", session.Token, new CookieOptions { Path = "/" });
+            pResponse.Cookies.Append("ts", session.Token, new CookieOptions { Path = "/" });
             RPCBuffer answer = ok();
             answer.writeCardinalField(true, session.Handle);
             answer.writeStringField(false, session.DispatcherId);
@@ -130,15 +153,22 @@ namespace BeldaLor.Server
             answer.writeIntField(false, user.WebWorkareaId);
             answer.writeIntField(false, user.ManagerProfileId);
             answer.writeIntField(false, user.ManagerWorkareaId);
-            // Revision 1 of each server class the app names in its second record.
-            request.next();
-            for (int i = 0; i < request.fieldCount; i++)
+            answer.writeBoolField(false, false); // no kiosk mode
+            // The second factor: the handle of the transaction that takes its code, and what was sent.
+            uint factor = 0;
+            string factorMessage = "";
+            if (user.AuthFactors.Count > 0)
             {
-                answer.writeCardinalField(true, GlobalRPCMessages.UM_CLASS_REVISION);
-                answer.writeStringField(false, request.fieldAsString[i]);
-                answer.writeIntField(false, 1);
+                factor = open(session, "AuthenticationFactor", "").Item1;
+                factorMessage = ((AuthenticationFactorClass)session.Transactions[factor]).SendCode(user.AuthFactors[0]);
+                session.FactorPending = true;
             }
-            return send(answer);
+            answer.writeIntField(false, (int)factor);
+            answer.writeStringField(false, factorMessage);
+            answer.writeIntField(false, user.ModelPasswordReset);
+            // The app offers to set up the security questions while the user has fewer answers than asked.
+            answer.writeBoolField(false, user.SecurityAnswers.Count < Data.SecurityAnswersRequired);
+            return answer;
         }
 
         private IResult realDateTime(HttpRequest pRequest)
@@ -295,6 +325,8 @@ namespace BeldaLor.Server
         {
             if (!ServerClass.Classes.TryGetValue(pClassName, out Func<ServerClass> create))
                 return (0, "Unknown server class " + pClassName);
+            if (pSession.FactorPending && pSession.Transactions.Count > 0)
+                return (0, "Enter the code sent to you first.");
             ServerClass serverClass = create();
             serverClass.Name = pClassName;
             serverClass.Context = pContext;
@@ -310,7 +342,7 @@ namespace BeldaLor.Server
             return (uint)Interlocked.Increment(ref _lastHandle);
         }
 
-        private Session find(HttpRequest pRequest)
+        internal Session find(HttpRequest pRequest)
         {
             string token = pRequest.Headers["tsc"];
             if (string.IsNullOrEmpty(token))
@@ -320,7 +352,7 @@ namespace BeldaLor.Server
 
         // The request's one buffer part (RPCClientWeb.bufferToContent), on its first record after
         // the header record [s app, s version, i language] that a logged-in client puts first.
-        private static async Task<RPCBuffer> read(HttpRequest pRequest, bool pHeader)
+        internal static async Task<RPCBuffer> read(HttpRequest pRequest, bool pHeader)
         {
             string boundary = HeaderUtilities.RemoveQuotes(MediaTypeHeaderValue.Parse(pRequest.ContentType).Boundary).Value;
             MultipartSection section = await new MultipartReader(boundary, pRequest.Body).ReadNextSectionAsync();
@@ -343,7 +375,7 @@ namespace BeldaLor.Server
             return buffer;
         }
 
-        private static RPCBuffer ok()
+        internal static RPCBuffer ok()
         {
             RPCBuffer buffer = new RPCBuffer();
             buffer.writeBoolField(true, true);
@@ -351,7 +383,7 @@ namespace BeldaLor.Server
         }
 
         // A status record [b false, s message]: the client raises ERPCError with the message.
-        private static IResult error(string pMessage, string pErrorType = null)
+        internal static IResult error(string pMessage, string pErrorType = null)
         {
             RPCBuffer buffer = new RPCBuffer();
             buffer.writeBoolField(true, false);
@@ -366,7 +398,7 @@ namespace BeldaLor.Server
             return send(buffer);
         }
 
-        private static IResult send(RPCBuffer pBuffer)
+        internal static IResult send(RPCBuffer pBuffer)
         {
             MemoryStream stream = new MemoryStream();
             pBuffer.saveToStream(stream);
