@@ -228,10 +228,13 @@ namespace BeldaLor.Host
         CookieContainer jar = new CookieContainer();
 
         internal void Clear() => jar = new CookieContainer();
+        internal CookieContainer Jar => jar;
+        // Android's cookie manager takes a host name as well as a URL.
+        static Uri UriOf(string pUrl) => Uri.TryCreate(pUrl, UriKind.Absolute, out Uri u) ? u : new Uri("http://" + pUrl);
         public void Dispose() { }
         public void setCookiesPolicy(object pWebView) { }
-        public void setCookieValue(string pUrl, string pKey, string pValue) => jar.SetCookies(new Uri(pUrl), $"{pKey}={pValue}");
-        public CookieCollection getCookies(string pUrl) => jar.GetCookies(new Uri(pUrl));
+        public void setCookieValue(string pUrl, string pKey, string pValue) => jar.SetCookies(UriOf(pUrl), $"{pKey}={pValue}");
+        public CookieCollection getCookies(string pUrl) => jar.GetCookies(UriOf(pUrl));
         public Task<CookieCollection> getCookiesAsync(string pUrl) => Task.FromResult(getCookies(pUrl));
         public Cookie getCookieValue(string pUrl, string pKey) => getCookies(pUrl)[pKey] ?? new Cookie();
         public Task<Cookie> getCookieValueAsync(string pUrl, string pKey) => Task.FromResult(getCookieValue(pUrl, pKey));

@@ -76,7 +76,7 @@ namespace BeldaLor.Host
             if (App == null) return;
             List<Page> lNow = ScreenText.Displayed(App);
             foreach (Page p in shown.Where(p => !lNow.Contains(p)).Reverse()) p.SendDisappearing();
-            foreach (Page p in lNow.Where(p => !shown.Contains(p))) { p.IsPlatformEnabled = true; p.SendAppearing(); }
+            foreach (Page p in lNow.Where(p => !shown.Contains(p))) { p.IsPlatformEnabled = true; p.SendAppearing(); WebViewHost.Appearing(p); }
             shown = lNow;
         }
 
@@ -113,6 +113,7 @@ namespace BeldaLor.Host
                 case "tap": return Tap(lScreen, Unquote(lArgs));
                 case "type":
                     var (lTarget, lText) = FirstWord(lArgs);
+                    if (WebViewHost.Type(lScreen.Shown, lTarget, Unquote(lText))) return null;
                     return Act(lScreen, lTarget, e => e is InputView i && i.IsEnabled && !i.IsReadOnly ? e : null, e =>
                     {
                         var lInput = (InputView)e;
@@ -190,6 +191,7 @@ namespace BeldaLor.Host
             }
             foreach (Element e in screen.Shown.Where(e => screen.Matches(e, target)))
                 if (TapOn(e) is var lNote && lNote != "nothing to tap there") return lNote;
+            if (WebViewHost.Tap(screen.Shown, target)) return null;
             if (int.TryParse(target, out int n) && screen.Lists.FirstOrDefault(l => l.items.Count >= n && n > 0).items is List<View> lItems)
                 return TapOn(lItems[n - 1]);
             return $"nothing on the screen named \"{target}\" to tap";

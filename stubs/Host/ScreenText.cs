@@ -87,8 +87,24 @@ namespace BeldaLor.Host
             _ => null,
         };
 
-        public bool Matches(Element e, string target) => new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e) }
-            .Any(s => !string.IsNullOrEmpty(s) && string.Equals(s.Trim(), target.Trim(), StringComparison.OrdinalIgnoreCase));
+        // "N.TARGET": TARGET inside item N of a list. An element shown without a name is also pointed at by
+        // the kind the screen prints for it: entry, editor, (tap).
+        public bool Matches(Element e, string target)
+        {
+            int lDot = target.IndexOf('.');
+            if (lDot > 0 && int.TryParse(target.Substring(0, lDot), out int n))
+                return Lists.Any(l => n >= 1 && n <= l.items.Count && Within(e, l.items[n - 1])) && Matches(e, target.Substring(lDot + 1));
+            return new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e), NameOf(e) == null ? KindOf(e) : null }
+                .Any(s => !string.IsNullOrEmpty(s) && string.Equals(s.Trim(), target.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
+        static string KindOf(Element e) => e switch { Entry _ => "entry", Editor _ => "editor", Label l when Tappable(l) => "(tap)", _ => null };
+
+        static bool Within(Element e, Element item)
+        {
+            for (; e != null; e = e.Parent) if (e == item) return true;
+            return false;
+        }
 
         // The app's fields name its elements (XamlC's x:Name fields, or the fields of a page built in code).
         void NameFields(Element owner)
@@ -162,7 +178,7 @@ namespace BeldaLor.Host
                 case DatePicker d: return $"date{lName}: {d.Date:yyyy-MM-dd}" + lOff;
                 case TimePicker t: return $"time{lName}: {t.Time:hh\\:mm}" + lOff;
                 case ActivityIndicator a: return a.IsRunning ? "(busy)" : null;
-                case WebView w: return $"web{lName}: " + ((w.Source as UrlWebViewSource)?.Url ?? $"{(w.Source as HtmlWebViewSource)?.Html?.Length ?? 0} characters of HTML");
+                case WebView w: return $"web{lName}: " + ((w.Source as UrlWebViewSource)?.Url ?? $"{(w.Source as HtmlWebViewSource)?.Html?.Length ?? 0} characters of HTML") + WebViewHost.Describe(w);
                 case SfListView l: return $"list{lName}: {l.DataSource.DisplayItems.Count} items";
                 case View w when Tappable(w) && n != null: return $"[{n}]" + lOff;
             }

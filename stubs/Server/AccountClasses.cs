@@ -38,7 +38,7 @@ namespace BeldaLor.Server
             app.MapGet(root + "checkForgotPassword", (string username) => checkForgotPassword(server.Data, username));
             app.MapGet(root + "mobileResetPassword", (string username, string cosEmail) => resetPassword(server.Data, username, cosEmail));
             app.MapPost(root + "MobileResetPasswordSecurityQuestion", (HttpRequest r) => answerQuestions(server.Data, r));
-            app.MapGet(root + "login", () => Results.Content(ssoPage(""), "text/html"));
+            app.MapGet(root + "login", (string message) => Results.Content(ssoPage(message ?? ""), "text/html"));
             app.MapPost(root + "LoginBySSO", (HttpRequest r) => loginBySso(server, r));
             app.MapPost(root + "getServerClassRevisions", (HttpRequest r) => classRevisions(server, r));
         }
@@ -139,13 +139,13 @@ namespace BeldaLor.Server
             "<form method=\"post\" action=\"LoginBySSO\"><input name=\"username\" placeholder=\"User\"/>" +
             "<input name=\"password\" type=\"password\" placeholder=\"Password\"/><input type=\"submit\" value=\"Sign in\"/></form></body></html>";
 
-        // The form posted: cookie ts (the session) and mobileb (the login data, in base64) for the app.
+        // The form posted: back to the page with a wrong password; else cookie ts (the session) and mobileb (the login data, in base64) for the app.
         private static async Task<IResult> loginBySso(ServerHost pServer, HttpRequest pRequest)
         {
             IFormCollection form = await pRequest.ReadFormAsync();
             ServerUser user = find(pServer.Data, form["username"]);
             if (user == null || user.Password != form["password"])
-                return Results.Content(ssoPage("Invalid user name or password."), "text/html");
+                return Results.Redirect("login?message=" + Uri.EscapeDataString("Invalid user name or password."));
             RPCBuffer answer = pServer.loginAnswer(pRequest.HttpContext.Response, user);
             System.IO.MemoryStream stream = new System.IO.MemoryStream();
             answer.saveToStream(stream);

@@ -14,7 +14,10 @@ namespace BeldaLor.Pages.Password
 
         public string emailOrPhone { get => _emailOrPhone; set => this.setProperty(ref _emailOrPhone, value); }
 
-        public ICommand resetPassowrdCommand { get; set; }
+        private ICommand _resetPassowrdCommand;
+
+        // Set by UserLogin after the popup is built, so the OK button's binding must hear of it.
+        public ICommand resetPassowrdCommand { get => _resetPassowrdCommand; set => this.setProperty(ref _resetPassowrdCommand, value); }
 
         public ObservableCollection<ItemPerguntas> _LstPerguntas { get; } = new ObservableCollection<ItemPerguntas>();
     }
