@@ -33,6 +33,9 @@ namespace BeldaLor.Server
             ["DocumentosDigitalizadosContratadoGrid"] = () => new DocumentGrid(),
             ["DocumentosDigitalizadosAssinarContratado"] = () => new DocumentSigning(),
             ["DocumentosDigitalizadosContratadoService"] = () => new SignatureImageService(),
+            ["AuthenticationFactor"] = () => new AuthenticationFactorClass(),
+            ["PerguntasSeguranca"] = () => new SecurityQuestionsClass(),
+            ["DefSisTermoPrivacidade"] = () => new PrivacyTermClass(),
         };
 
         public string Name { get; set; }
