@@ -30,6 +30,7 @@ namespace BeldaLor.Server
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
+            ["ConAgendsServerClass"] = () => new ConAgendsServerClass(),
         };
 
         public string Name { get; set; }

@@ -63,6 +63,8 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        // The appointment book (ScheduleClasses.cs).
+        public ServerSchedule Schedule { get; set; } = new ServerSchedule();
 
         public static ServerData Load(string pPath)
         {

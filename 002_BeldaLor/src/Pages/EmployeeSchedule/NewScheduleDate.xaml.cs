@@ -137,9 +137,8 @@ namespace BeldaLor.Pages.EmployeeSchedule
                     _viewModel.addInfosScreenDateList(_employeeSchedule.infosSreenDateList[i]);
                 }
 
-                // The month and year are passed as fixed values, so only the days returned for
-                // them get calendar markers.
-                await _employeeSchedule.getDaysAvailable(_cdiAgendaSaudexProf, 4, 2020);
+                // The free days of the month the calendar opens on, the current one, get markers.
+                await _employeeSchedule.getDaysAvailable(_cdiAgendaSaudexProf, DateTime.Today.Month, DateTime.Today.Year);
 
 
                 for (int i = 0; i < _employeeSchedule.infosDaysAvailable.Count; i++)
