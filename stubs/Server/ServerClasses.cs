@@ -36,6 +36,7 @@ namespace BeldaLor.Server
             ["AuthenticationFactor"] = () => new AuthenticationFactorClass(),
             ["PerguntasSeguranca"] = () => new SecurityQuestionsClass(),
             ["DefSisTermoPrivacidade"] = () => new PrivacyTermClass(),
+            ["ConAgendsServerClass"] = () => new ConAgendsServerClass(),
         };
 
         public string Name { get; set; }

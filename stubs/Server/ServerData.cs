@@ -82,6 +82,8 @@ namespace BeldaLor.Server
         // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
         public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
         public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
+        // The appointment book (ScheduleClasses.cs).
+        public ServerSchedule Schedule { get; set; } = new ServerSchedule();
 
         public static ServerData Load(string pPath)
         {
