@@ -114,7 +114,15 @@ namespace BeldaLor
         {
             await (pNavigation ?? getNavigationPage().Navigation).PushAsync(pPage);
             cascadeInitialize(pPage);
+            // A page taken off the stack (back, PopAsync) is finalized: its timers and transactions end with it.
+            if (pPage.Parent is NavigationPage lNavigation)
+            {
+                lNavigation.Popped -= finalizePopped;
+                lNavigation.Popped += finalizePopped;
+            }
         }
+
+        private static void finalizePopped(object pSender, NavigationEventArgs pE) => cascadeFinalize(pE.Page, new List<System.Threading.Tasks.Task>());
 
         // Initializes an element and what it holds: pages, their content and layouts' children.
         public static bool cascadeInitialize(object pElement)

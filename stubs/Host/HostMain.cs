@@ -2,7 +2,7 @@
 // the phone's launcher: it reports unobserved task errors as MainActivity does, registers the platform
 // services, creates the App, points the client's licensed web services at --webservices, and runs the
 // host's commands from the terminal (see HostSession).
-//   dotnet run --project stubs/Host -- [--data DIR] [--location LAT,LON] [--webservices URL]
+//   dotnet run --project stubs/Host -- [--data DIR] [--location LAT,LON[,mock]] [--webservices URL]
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -58,7 +58,7 @@ namespace BeldaLor.Host
                     case "--webservices": lWebServices = args[i + 1]; break;
                     case "--location":
                         string[] lParts = args[i + 1].Split(',');
-                        lLocation = new Location(double.Parse(lParts[0], CultureInfo.InvariantCulture), double.Parse(lParts[1], CultureInfo.InvariantCulture));
+                        lLocation = new Location(double.Parse(lParts[0], CultureInfo.InvariantCulture), double.Parse(lParts[1], CultureInfo.InvariantCulture)) { IsFromMockProvider = lParts.Length > 2 && lParts[2] == "mock" };
                         break;
                 }
             HostSession lSession = Start(lData, lLocation, lWebServices);

@@ -4,7 +4,7 @@
 // Open alerts, action sheets and prompts wait for `answer`. Pages get IsPlatformEnabled and
 // Appearing/Disappearing as the phone shows and hides them, as Android's renderers do.
 //   screen | type TARGET TEXT | tap TARGET | pick TARGET N | toggle TARGET | date TARGET yyyy-mm-dd
-//   time TARGET hh:mm | answer TEXT | back | file PATH | quit
+//   time TARGET hh:mm | answer TEXT | back | file PATH | network on|off | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -37,6 +37,7 @@ namespace BeldaLor.Host
             lSession.ui.Invoke(() =>
             {
                 dialogs.Clear();
+                lSession.ui.ClearTimers();
                 lSession.ui.Unhandled = e => { lSession.notes.Add("! " + e.Message); unhandled?.Invoke(e); };
                 lSession.ui.Drained = lSession.SyncAppearing;
                 lSession.App = createApp();
@@ -104,6 +105,7 @@ namespace BeldaLor.Host
             if (lVerb == "quit") { App.SendSleep(); Ended = true; return "the app is closed"; }
             if (lVerb == "answer") return Answer(Unquote(lArgs));
             if (lVerb == "back") return Back();
+            if (lVerb == "network") { DeviceStandIn.Online = lArgs.Trim().ToLowerInvariant() != "off"; return DeviceStandIn.Online ? "the phone is online" : "the phone is offline"; }
             if (lVerb == "file") { DeviceStandIn.NextFile = Path.GetFullPath(Unquote(lArgs)); return "the next picture or file is " + DeviceStandIn.NextFile; }
             if (!new[] { "tap", "type", "pick", "toggle", "date", "time" }.Contains(lVerb)) return $"unknown command {lVerb}";
             if (dialogs.Count > 0) return "an alert is open: answer it first";

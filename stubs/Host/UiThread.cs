@@ -44,6 +44,9 @@ namespace BeldaLor.Host
             queue.Add(() => { });
         }
 
+        // A new app process starts with none of the timers the last one left running.
+        public void ClearTimers() { lock (timers) timers.Clear(); }
+
         public Task Invoke(Action action) => Invoke(() => { action(); return true; });
 
         public Task<T> Invoke<T>(Func<T> func)
@@ -93,13 +96,15 @@ namespace BeldaLor.Host
         }
     }
 
-    // The app's HTTP handler, counted while a request is on the wire so that the host waits for its answer.
+    // The app's HTTP handler, counted while a request is on the wire so that the host waits for its answer;
+    // with the phone offline a request fails as it does on a phone without a network.
     public sealed class CountingHandler : DelegatingHandler
     {
         public CountingHandler(HttpMessageHandler inner) : base(inner) { }
 
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
+            if (!Xamarin.Essentials.DeviceStandIn.Online) throw new HttpRequestException("The phone has no network.");
             Interlocked.Increment(ref UiThread.requests);
             try { return await base.SendAsync(request, cancellationToken).ConfigureAwait(false); }
             finally { Interlocked.Decrement(ref UiThread.requests); UiThread.Touch(); }

@@ -1,23 +1,26 @@
 // Stand-in for Xamarin.Essentials Connectivity, MainThread, Geolocation, AppInfo and DeviceInfo
-// on this machine: the network is up, the main thread is Xamarin.Forms' UI thread, the GPS fix
-// is DeviceStandIn.Location, and the app and OS versions are read from what runs here.
+// on this machine: the network is DeviceStandIn.Online, the main thread is Xamarin.Forms' UI thread,
+// the GPS fix is DeviceStandIn.Location, and the app and OS versions are read from what runs here.
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace Xamarin.Essentials
 {
-    public enum NetworkAccess { Internet, ConstrainedInternet }
+    public enum NetworkAccess { Internet, ConstrainedInternet, None }
 
     public class ConnectivityChangedEventArgs : EventArgs
     {
+        public ConnectivityChangedEventArgs(NetworkAccess access) => NetworkAccess = access;
         public NetworkAccess NetworkAccess { get; }
     }
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
+        public static NetworkAccess NetworkAccess => DeviceStandIn.Online ? NetworkAccess.Internet : NetworkAccess.None;
         public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
+
+        internal static void Changed() => ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(NetworkAccess));
     }
 
     public static class MainThread
@@ -44,7 +47,7 @@ namespace Xamarin.Essentials
         }
         public double Latitude { get; }
         public double Longitude { get; }
-        public bool IsFromMockProvider => false;
+        public bool IsFromMockProvider { get; set; }
     }
 
     public static class Geolocation

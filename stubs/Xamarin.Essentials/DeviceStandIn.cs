@@ -1,7 +1,8 @@
 // Stand-in for the phone behind Xamarin.Essentials: what the host sets for the device.
 // Hooks the host sets:
 //   DataFolder  folder for Preferences, SecureStorage and picked files (default ".host-data")
-//   Location    the GPS fix that Geolocation returns (null = no fix)
+//   Location    the GPS fix that Geolocation returns (null = no fix; IsFromMockProvider = a mock app's fix)
+//   Online      whether the phone has a network (Connectivity tells the app when it changes)
 //   NextFile    the file that the next camera shot, photo pick, file pick or QR scan returns;
 //               TakeNextFile() hands it over once and clears it (null = the user cancelled)
 using System.Collections.Generic;
@@ -15,6 +16,13 @@ namespace Xamarin.Essentials
         public static string DataFolder { get; set; } = ".host-data";
         public static Location Location { get; set; }
         public static string NextFile { get; set; }
+        private static bool online = true;
+
+        public static bool Online
+        {
+            get => online;
+            set { online = value; Connectivity.Changed(); }
+        }
 
         public static string TakeNextFile()
         {
