@@ -85,6 +85,8 @@ namespace BeldaLor.Tests
                     Assert.Contains("Offline clock-ins/outs were sent.", await AppStartTests.waitFor(app, "Offline clock-ins/outs were sent."));
                     ServerPunch punch = clock.Punches.Last();
                     Assert.Equal((kept + 1, 101, -23.5616, "offline"), (clock.Punches.Count, punch.EmployeeId, punch.Latitude, punch.Origin));
+                    // The toast goes (its delayed close must not reach the next test's app) and the home page is back.
+                    Assert.StartsWith("== MessageBoard", await AppStartTests.waitFor(app, "== MessageBoard"));
                 }
                 finally
                 {
