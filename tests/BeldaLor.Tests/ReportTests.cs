@@ -1,70 +1,95 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using BeldaLor.Host;
 using BeldaLor.Server;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using PelneRix.Client;
-using PelneRix.RemoteComponents.Dashboard;
-using PelneRix.RemoteComponents.Report;
-using PelneRix.RemoteComponents.SpoolManager;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J24, J25 as the app's remote components see the server stand-in: a report run with a parameter
-    // ends in the spool, downloads as a PDF made from it and is deleted; a run missing its required
-    // parameter ends as an error; the employee's dashboards are listed.
+    // J24, J25 walked from the menu: ana runs her income statement without its year (the run ends
+    // as an error), then with one, downloads the PDF made from it and deletes it; she opens a dashboard.
+    [Collection("App")]
     public class ReportTests
     {
-        [Fact]
-        public async Task AnaRunsAReportDownloadsItDeletesItAndSeesHerDashboards()
+        // The history once no run is still generating.
+        private static async Task<string> finished(HostSession app)
         {
-            await using WebApplication app = ServerHost.Start(ServerHost.DefaultDataPath, out string url);
-            ServerData data = app.Services.GetRequiredService<ServerHost>().Data;
-            RPCClientWeb client = new RPCClientWeb((uri, cookies, proxy) => new HttpClientHandler { CookieContainer = cookies, UseCookies = true, Proxy = proxy, UseProxy = true, AutomaticDecompression = DecompressionMethods.None })
+            string screen = app.Screen();
+            for (int i = 0; i < 40 && screen.Contains("Generating"); i++)
             {
-                serverAddress = url, applicationName = "BeldaLor", version = "1.0"
-            };
-            Assert.True(await client.login("ana", "ana123", "", ""));
-
-            foreach (object year in new object[] { 2025, null })
-            {
-                ReportRemote report = new ReportRemote(client, "ExecuteSingleReportsMobile", "", 501);
-                Assert.Equal((true, ""), await report.initialize());
-                Assert.Equal("Year", report.paramsData.getParam("Ano").caption);
-                report.paramsData.getParam("Ano").informedValue = year;
-                await report.execute();
+                await Task.Delay(250);
+                screen = app.Screen();
             }
-            Assert.Equal(2, data.ReportRuns.Count);
+            return screen;
+        }
 
-            SpoolManagerRemote spool = new SpoolManagerRemote(client, "");
-            Assert.Equal((true, ""), await spool.initialize());
-            await Task.Delay(data.ReportRunSeconds * 1000 + 500);
-            Assert.Equal((true, ""), await spool.getReportList());
-            PrintFileInfo[] files = spool.reportsAvailable.ToArray();
-            Assert.Equal(3, files.Length);
-            Assert.Equal(("Error", "Year is required."), (files[2].status, files[2].errorMessage));
+        [Fact]
+        public async Task AnaRunsAReportDownloadsItAndDeletesIt()
+        {
+            (WebApplication server, HostSession app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                ServerData data = server.Services.GetRequiredService<ServerHost>().Data;
+                await AppStartTests.login(app, "ana", "ana123");
+                Assert.Contains("1. Income statement | ID: 501", await AppStartTests.openFromMenu(app, "Reports"));
 
-            PrintFileInfo made = files[1];
-            Assert.Equal(("Finished", FileType.tfPDF, 1), (made.status, made.type, made.pageCount));
-            MemoryStream pdf = new MemoryStream();
-            Assert.Equal((true, "application/pdf"), await spool.downloadReport(made, TargetConversion.tcNone, pdf, null));
-            string text = Encoding.Latin1.GetString(pdf.ToArray());
-            Assert.StartsWith("%PDF-1.4", text);
-            Assert.Contains("(Year: 2025)", text);
+                // The year left empty: the run ends as an error.
+                await app.Run("tap 1");
+                await AppStartTests.waitFor(app, "Year | Not provided");
+                await app.Run("tap btnExecReport");
+                Assert.Contains("1. Income statement | PDF | The report could not be generated.", await finished(app));
 
-            Assert.Equal((true, ""), await spool.deleteReport(made.fileName));
-            Assert.DoesNotContain(data.Spool, f => f.FileName == made.fileName);
-            Assert.False((await spool.deleteReport(made.fileName)).result);
+                await app.Run("tap Reports");
+                await app.Run("tap 1");
+                await AppStartTests.waitFor(app, "Year | Not provided");
+                await app.Run("tap 1");
+                await app.Run("type \"Enter a number\" 2025");
+                await app.Run("tap OK");
+                await app.Run("tap btnExecReport");
+                Assert.Contains("1. Income statement | PDF | 1 pages", await finished(app));
+                ServerSpoolFile made = data.Spool.Last();
+                Assert.Equal(("ana", ""), (made.User, made.Error));
 
-            DashboardRemote dashboards = new DashboardRemote(client, "");
-            Assert.Equal((true, ""), await dashboards.initialize());
-            Assert.Equal(new[] { "My absences", "My overtime", "My pay history" }, dashboards.dashboards.Select(d => d.name));
+                await app.Run("tap 1");
+                await AppStartTests.waitFor(app, "[Allow]");
+                await app.Run("answer Allow");
+                string file = Path.Combine(DeviceStandIn.DataFolder, "files", "Reports", made.FileName);
+                Assert.True(File.Exists(file));
+                string text = Encoding.Latin1.GetString(File.ReadAllBytes(file));
+                Assert.StartsWith("%PDF", text);
+                Assert.Contains("(Year: 2025)", text);
+
+                // Swiped, its delete button (a trash glyph), confirmed.
+                await app.Run("swipe lstReportsHistory 1");
+                await app.Run("tap \uf2ed");
+                await AppStartTests.waitFor(app, "[Delete]");
+                await app.Run("answer Delete");
+                Assert.DoesNotContain(data.Spool, f => f.FileName == made.FileName);
+                Assert.DoesNotContain("1 pages | " + made.End.ToString("MM/dd/yyyy HH:mm"), await AppStartTests.waitFor(app, "3 items"));
+            }
+        }
+
+        [Fact]
+        public async Task AnaSeesHerDashboardsAndOpensOne()
+        {
+            (WebApplication server, HostSession app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "ana", "ana123");
+                string screen = await AppStartTests.openFromMenu(app, "Dashboard");
+                Assert.Contains("1. My absences", screen);
+                Assert.Contains("3. My pay history", screen);
+                screen = await app.Run("tap \"My overtime\"");
+                Assert.StartsWith("== DashboardWebView \"My overtime\"", screen);
+                Assert.Contains("/.net/MobileDashBoard.aspx?SessionID=", screen);
+                Assert.Contains("&id=12&", screen);
+            }
         }
     }
 }
