@@ -208,6 +208,7 @@ namespace BeldaLor.Host
                     case Switch s: s.IsToggled = !s.IsToggled; return null;
                     case CheckBox c: c.IsChecked = !c.IsChecked; return null;
                     case RadioButton r: r.IsChecked = true; return null;
+                    case Cell c when c.Parent is ListView l: l.NotifyRowTapped(((ITemplatedItemsView<Cell>)l).TemplatedItems.GetGlobalIndexOfItem(c.BindingContext), c); return null;
                     case View w when w.GestureRecognizers.OfType<TapGestureRecognizer>().Any(g => g.NumberOfTapsRequired <= 1):
                         foreach (TapGestureRecognizer g in w.GestureRecognizers.OfType<TapGestureRecognizer>().Where(g => g.NumberOfTapsRequired <= 1).ToList())
                             g.SendTapped(w);

@@ -128,6 +128,10 @@ namespace BeldaLor.Host
                 depth++;
             }
             foreach (Element c in Children(e)) Walk(c, depth, inList);
+            // A ListView draws its rows through its template as cells (their parent is the list).
+            if (e is ListView lRows)
+                foreach (Cell lCell in ((ITemplatedItemsView<Cell>)lRows).TemplatedItems)
+                    if (lCell is ViewCell lViewCell && lViewCell.View != null) Walk(lViewCell.View, depth + 1, inList);
         }
 
         // An item of a list is one line: what its template shows, joined.

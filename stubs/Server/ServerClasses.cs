@@ -30,6 +30,8 @@ namespace BeldaLor.Server
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
+            ["OnboardingServerClass"] = () => new OnboardingServerClass(),
+            ["AutoInscricaoEventosOnBoardingGrid"] = () => new TrainingGrid(),
         };
 
         public string Name { get; set; }

@@ -63,6 +63,8 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        // Onboarding groups, items and trainings, and what each employee read and signed up for (OnboardingClasses.cs).
+        public ServerOnboarding Onboarding { get; set; } = new ServerOnboarding();
 
         public static ServerData Load(string pPath)
         {

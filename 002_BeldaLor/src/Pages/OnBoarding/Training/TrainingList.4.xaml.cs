@@ -120,7 +120,7 @@ namespace BeldaLor.Pages.OnBoarding.Training
                     HorizontalOptions = LayoutOptions.Start,
                     Margin = new Thickness(5, 0, 0, 0),
                     FontSize = 14,
-                    FontFamily = (string)FindResource("fa-solid"),
+                    FontFamily = (string)(OnPlatform<string>)FindResource("fa-solid"),
                     Text = "\uf017"
                 };
                 lblDataTreinamentoss.SetBinding(VisualElement.IsVisibleProperty, "isVisible");

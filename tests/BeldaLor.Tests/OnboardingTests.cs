@@ -1,0 +1,106 @@
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using BeldaLor.Host;
+using BeldaLor.Server;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using SkiaSharp;
+using Xunit;
+using ZXing;
+using ZXing.Common;
+using ZXing.Rendering;
+
+namespace BeldaLor.Tests
+{
+    // J31 to J33: onboarding content (InformationsGroups, Informations), trainings (TrainingList) and
+    // presence at a training by its QR code (MarkPresence).
+    [Collection("App")]
+    public class OnboardingTests
+    {
+        private static ServerOnboarding data(WebApplication pServer) => pServer.Services.GetRequiredService<ServerHost>().Data.Onboarding;
+
+        [Fact]
+        public async Task AnaReadsAnItemOfAGroupAndTheServerKeepsItRead()
+        {
+            var (server, app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "ana", "ana123");
+                Assert.Equal(3, data(server).Unread(101));
+                string screen = await AppStartTests.openFromMenu(app, "Onboarding");
+                Assert.Contains("4. \uf029 | Check in to a training", await AppStartTests.waitFor(app, "Check in to a training"));
+                await app.Run("tap \"Welcome to the company\"");
+                screen = await AppStartTests.waitFor(app, "Meet your team");
+                Assert.Contains("1. About us | \uf111 | \uf054", screen);
+                screen = await app.Run("tap \"About us\"");
+                Assert.Contains("We have been making garden tools since 1987", screen);
+                Assert.Equal((3, 2), (data(server).Status(101, 11), data(server).Unread(101)));
+                Assert.Contains("PDF document, 1 page(s)", await app.Run("tap \"Employee handbook.pdf\""));
+                await app.Run("back");
+                screen = await app.Run("back");
+                Assert.Contains("About us | \uf054", screen);
+                Assert.Contains("2. Our values | \uf111 | \uf054", screen);
+                screen = await app.Run("tap \"Meet your team\"");
+                Assert.Contains("1. Bruno Costa | Sales manager", await AppStartTests.waitFor(app, "Carla Dias"));
+            }
+        }
+
+        [Fact]
+        public async Task AnaSignsUpForATrainingWithAJustificationThenCancels()
+        {
+            var (server, app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "ana", "ana123");
+                string screen = await AppStartTests.openFromMenu(app, "Training");
+                screen = await AppStartTests.waitFor(app, "Spreadsheets for beginners");
+                Assert.Contains("Workplace safety | AVAILABLE", screen);
+                await app.Run("tap \"Workplace safety\"");
+                await app.Run("tap \"Sign up\"");
+                Assert.Contains("Give a justification for your sign-up.", await app.Run("tap \"Send request\""));
+                await app.Run("answer OK");
+                Assert.DoesNotContain(data(server).Signups, s => s.EmployeeId == 101 && s.Training == 1);
+                await app.Run("type frame \"I lift boxes in the warehouse.\"");
+                Assert.Contains("Your sign-up request for Workplace safety was sent.", await app.Run("tap \"Send request\""));
+                Assert.Equal("I lift boxes in the warehouse.", data(server).Signups.Find(s => s.EmployeeId == 101 && s.Training == 1).Justification);
+                await AppStartTests.waitFor(app, "== TrainingList");
+                screen = await app.Run("tap \"Signed up\"");
+                Assert.Contains("Workplace safety | REGISTERED", screen);
+                Assert.Contains("Customer service basics | REGISTERED", screen);
+                await app.Run("tap \"Workplace safety\"");
+                Assert.Contains("Do you want to cancel your participation?", await app.Run("tap \"Cancel participation\""));
+                Assert.Contains("Your participation in Workplace safety was cancelled.", await app.Run("answer Yes"));
+                Assert.DoesNotContain(data(server).Signups, s => s.EmployeeId == 101 && s.Training == 1);
+                Assert.DoesNotContain("Workplace safety", await AppStartTests.waitFor(app, "== TrainingList"));
+            }
+        }
+
+        [Fact]
+        public async Task AnaChecksInToHerTrainingWithItsQrCode()
+        {
+            string qr = Path.Combine(AppStartTests.newDataFolder(), "class.png");
+            PixelData pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 240, Height = 240 } }
+                .Write("{\"i\":502,\"n\":\"Customer service basics\"}");
+            using (SKBitmap bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888)))
+            using (FileStream file = File.Create(qr))
+            {
+                Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
+                bitmap.Encode(file, SKEncodedImageFormat.Png, 100);
+            }
+            var (server, app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "ana", "ana123");
+                await AppStartTests.openFromMenu(app, "Onboarding");
+                await AppStartTests.waitFor(app, "Check in to a training");
+                Assert.Contains("[Allow]", await app.Run("tap \"Check in to a training\""));
+                Assert.StartsWith("== QrCodeScanner", await app.Run("answer Allow"));
+                await app.Run("file " + qr);
+                string screen = await AppStartTests.waitFor(app, "Attendance confirmed for Customer service basics.");
+                Assert.Contains("Attendance confirmed for Customer service basics.", screen);
+                Assert.True(data(server).Signups.Find(s => s.EmployeeId == 101 && s.Training == 2).Present);
+            }
+        }
+    }
+}
