@@ -94,10 +94,11 @@ namespace BeldaLor.Tests
                 await AppStartTests.login(app, "ana", "ana123");
                 await AppStartTests.openFromMenu(app, "Onboarding");
                 await AppStartTests.waitFor(app, "Check in to a training");
-                Assert.Contains("[Allow]", await app.Run("tap \"Check in to a training\""));
                 // The picture the camera will see is named first: a scanner looking at nothing keeps the host busy.
                 await app.Run("file " + qr);
-                await app.Run("answer Allow");
+                // The camera is asked for unless an earlier walk in this process allowed it.
+                if ((await app.Run("tap \"Check in to a training\"")).Contains("[Allow]"))
+                    await app.Run("answer Allow");
                 string screen = await AppStartTests.waitFor(app, "Attendance confirmed for Customer service basics.");
                 Assert.Contains("Attendance confirmed for Customer service basics.", screen);
                 Assert.True(data(server).Signups.Find(s => s.EmployeeId == 101 && s.Training == 2).Present);
