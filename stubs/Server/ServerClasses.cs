@@ -37,6 +37,8 @@ namespace BeldaLor.Server
             ["PerguntasSeguranca"] = () => new SecurityQuestionsClass(),
             ["DefSisTermoPrivacidade"] = () => new PrivacyTermClass(),
             ["ConAgendsServerClass"] = () => new ConAgendsServerClass(),
+            ["OnboardingServerClass"] = () => new OnboardingServerClass(),
+            ["AutoInscricaoEventosOnBoardingGrid"] = () => new TrainingGrid(),
         };
 
         public string Name { get; set; }

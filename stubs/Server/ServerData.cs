@@ -84,6 +84,8 @@ namespace BeldaLor.Server
         public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
         // The appointment book (ScheduleClasses.cs).
         public ServerSchedule Schedule { get; set; } = new ServerSchedule();
+        // Onboarding groups, items and trainings, and what each employee read and signed up for (OnboardingClasses.cs).
+        public ServerOnboarding Onboarding { get; set; } = new ServerOnboarding();
 
         public static ServerData Load(string pPath)
         {
