@@ -26,6 +26,7 @@ namespace BeldaLor.Server
             ["SolicitacaoFeriasProvider"] = () => new VacationProvider(),
             ["TimesheetMobile"] = () => new TimesheetMobile(),
             ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
+            ["FocusEmployeeByIDMobileGrid"] = () => new FocusEmployeeGrid(),
             ["MobilePayslip"] = () => new MobilePayslip(),
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),

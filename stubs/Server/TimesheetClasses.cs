@@ -20,6 +20,8 @@ namespace BeldaLor.Server
         public bool Invalidated { get; set; }
         public int Occurrence { get; set; }
         public string Remarks { get; set; } = "";
+        // A punch the employee added waits for the manager (AprovacaoMarcacoesManuais): 1 pending, 2 approved, 3 refused.
+        public int Approval { get; set; }
     }
 
     public class TimesheetEvent
@@ -37,6 +39,8 @@ namespace BeldaLor.Server
         public string Justification { get; set; } = "";
         public string AttachmentName { get; set; } = "";
         public string Attachment { get; set; } = "";
+        // A regularised event waits for the manager (mobileDoApproveEvents): 1 pending, 2 approved, 3 refused.
+        public int Approval { get; set; }
     }
 
     public class TimesheetDay
@@ -51,7 +55,7 @@ namespace BeldaLor.Server
         public List<TimesheetPunch> Punches { get; set; } = new List<TimesheetPunch>();
         public List<TimesheetEvent> Events { get; set; } = new List<TimesheetEvent>();
 
-        public IEnumerable<TimesheetPunch> ValidPunches => Punches.Where(p => !p.Invalidated).OrderBy(p => p.Time, StringComparer.Ordinal);
+        public IEnumerable<TimesheetPunch> ValidPunches => Punches.Where(p => !p.Invalidated && p.Approval != 3).OrderBy(p => p.Time, StringComparer.Ordinal);
         // 1 red: an event still to regularise; 4 green: regularised; 0 plain.
         public int Colour => Events.Any(e => e.Divergent && e.Status == "") ? 1 : Events.Any(e => e.Status != "") ? 4 : 0;
     }
@@ -70,6 +74,8 @@ namespace BeldaLor.Server
     {
         public int EmployeeId { get; set; }
         public string Name { get; set; }
+        // The manager whose team the employee is in (Scopes/Focused, Scopes/PendingApprove).
+        public int ManagerId { get; set; }
         public List<TimesheetMonth> Months { get; set; } = new List<TimesheetMonth>();
     }
 
@@ -311,7 +317,7 @@ namespace BeldaLor.Server
                     {
                         if (!TimeSpan.TryParseExact(pIn.fieldAsString[2], @"hh\:mm", CultureInfo.InvariantCulture, out TimeSpan time))
                             throw new ServerError("Invalid time " + pIn.fieldAsString[2]);
-                        day.Punches.Add(new TimesheetPunch { Id = day.Punches.Select(p => p.Id).DefaultIfEmpty(day.Id * 100).Max() + 1, Time = time.ToString(@"hh\:mm"), Manual = true, Occurrence = pIn.fieldAsInt[4], Remarks = pIn.fieldAsString[6] });
+                        day.Punches.Add(new TimesheetPunch { Id = day.Punches.Select(p => p.Id).DefaultIfEmpty(day.Id * 100).Max() + 1, Time = time.ToString(@"hh\:mm"), Manual = true, Occurrence = pIn.fieldAsInt[4], Remarks = pIn.fieldAsString[6], Approval = 1 });
                     }
                     return (pMsg, reply);
                 }
@@ -325,7 +331,7 @@ namespace BeldaLor.Server
                     }
                     TimesheetChoice swap = data.EventSwaps.FirstOrDefault(s => s.From == ev.Code && s.To == pIn.fieldAsInt[1]) ?? throw new ServerError("Event " + ev.Name + " cannot be changed to " + pIn.fieldAsInt[1]);
                     (ev.OriginalCode, ev.OriginalName) = (ev.Code, ev.Name);
-                    (ev.Code, ev.Name, ev.Hours, ev.Status) = (swap.To, swap.Name, pIn.fieldAsString[2], "excused");
+                    (ev.Code, ev.Name, ev.Hours, ev.Status, ev.Approval) = (swap.To, swap.Name, pIn.fieldAsString[2], "excused", 1);
                     ev.JustificationId = pIn.fieldAsInt[3];
                     ev.Justification = pIn.fieldAsString[4] ?? "";
                     ev.AttachmentName = pIn.fieldAsString[5] ?? "";
@@ -335,7 +341,7 @@ namespace BeldaLor.Server
                 case ApplicationRPCMessages.AM_SET_OBSERV_STATUS_EVENTO: // [i event, s image base64, s remarks]
                 {
                     TimesheetEvent ev = data.Event(pIn.fieldAsInt[0]);
-                    ev.Status = "justified";
+                    (ev.Status, ev.Approval) = ("justified", 1);
                     ev.Attachment = pIn.fieldAsString[1] ?? "";
                     ev.Justification = pIn.fieldAsString[2] ?? "";
                     return (pMsg, reply);
@@ -355,7 +361,7 @@ namespace BeldaLor.Server
                     {
                         if (ev.Status == "excused")
                             (ev.Code, ev.Name) = (ev.OriginalCode, ev.OriginalName);
-                        (ev.Status, ev.JustificationId, ev.Justification, ev.AttachmentName, ev.Attachment) = ("", 0, "", "", "");
+                        (ev.Status, ev.JustificationId, ev.Justification, ev.AttachmentName, ev.Attachment, ev.Approval) = ("", 0, "", "", "", 0);
                     }
                     return (pMsg, reply);
                 }

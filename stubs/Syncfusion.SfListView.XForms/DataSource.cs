@@ -59,7 +59,10 @@ namespace Syncfusion.DataSource
         public void Refresh()
         {
             if (initDepth > 0) return;
-            Items = source?.Cast<object>().ToList() ?? new List<object>();
+            // As the control reads its source, through IEnumerable: a list that also enumerates as another type (PelneRix's
+            // BindableBufferDataList: DictionaryWrapper and RPCRecord) gives the items it holds.
+            Items = new List<object>();
+            if (source != null) foreach (object i in source) Items.Add(i);
             var shown = Items.Where(i => Filter == null || Filter(i)).ToList();
             var descriptor = GroupDescriptors.FirstOrDefault();
             Groups = descriptor == null

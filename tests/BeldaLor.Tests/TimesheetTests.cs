@@ -2,11 +2,9 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using BeldaLor.Host;
-using BeldaLor.Pages.Timesheet;
 using BeldaLor.Server;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
-using Xamarin.Forms;
 using Xunit;
 
 namespace BeldaLor.Tests
@@ -15,35 +13,20 @@ namespace BeldaLor.Tests
     [Collection("App")]
     public class TimesheetTests
     {
-        // Until the login and the menu run (issue 9), the page is opened as the menu would: logged in,
-        // on a navigation page.
-        private static async Task<(WebApplication, HostSession, TimesheetData)> open(Func<Page> pPage)
+        // ana logs in and opens pObject from the menu's Time and attendance.
+        private static async Task<(WebApplication, HostSession, TimesheetData)> open(string pObject)
         {
             (WebApplication server, HostSession app) = await AppStartTests.startWithServer();
-            // On a busy machine the set-up's popups can come after its commands ran, and the rating popup of
-            // an earlier test stays (both reported): finish them.
-            for (int i = 0; i < 10 && !app.Screen().StartsWith("== UserLogin"); i++)
-            {
-                string screen = app.Screen();
-                await (screen.Contains("-- alert") ? app.Run("answer OK") : screen.Contains("entry txtPassword") ? AppStartTests.activate(server, app)
-                    : screen.Contains("entry txtDeviceName") ? app.Run("tap Continue") : screen.StartsWith("== ServerConfigManual") ? app.Run("tap Next")
-                    : screen.Contains("[Ask me later]") ? app.Run("tap Ask me later") : Task.Delay(1000));
-            }
-            Assert.True(app.Screen().StartsWith("== UserLogin"), app.Screen());
-            await Device.InvokeOnMainThreadAsync(async () =>
-            {
-                Assert.True(await App.client.login("ana", "ana123", "", ""));
-                Application.Current.MainPage = new NavigationPage(new ContentPage());
-                App.pushPage(pPage());
-            });
-            await app.Run("screen");
+            await AppStartTests.login(app, "ana", "ana123");
+            await AppStartTests.openFromMenu(app, "Time and attendance", pObject);
+            await AppStartTests.waitFor(app, "lstMonths");
             return (server, app, server.Services.GetRequiredService<ServerHost>().Data.Timesheet);
         }
 
         [Fact]
         public async Task AnaSeesHerMonthsTotalsAndADaysPunchesAndEvents()
         {
-            (WebApplication server, HostSession app, _) = await open(() => new TimesheetEventsValues(""));
+            (WebApplication server, HostSession app, _) = await open("Timesheet");
             await using (server)
             {
                 // The newest month first: three days, the balance brought and the balance now.
@@ -62,9 +45,27 @@ namespace BeldaLor.Tests
         }
 
         [Fact]
+        public async Task BrunoPicksAnaInHisTeamThenSeesHerTimesheet()
+        {
+            (WebApplication server, HostSession app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "bruno", "bruno123");
+                await AppStartTests.openFromMenu(app, "Time and attendance");
+                await app.Run("tap \"Your team\"");
+                await app.Run("tap Timesheet");
+                Assert.Contains("2. Carla Dias Rocha | Clerk", await AppStartTests.waitFor(app, "Carla"));
+                await app.Run("type txtSearchTerm ana");
+                Assert.Contains("1. Ana Paula Souza | HR Analyst", await AppStartTests.waitFor(app, "lstEmployees: 1 items"));
+                await app.Run("tap 1");
+                Assert.Matches(@"2\. 02/12 \| [^|]+ \| -04:00", await AppStartTests.waitFor(app, "02/12"));
+            }
+        }
+
+        [Fact]
         public async Task AnaExcusesAnAbsenceWithAnAttachmentAndAddsAPunch()
         {
-            (WebApplication server, HostSession app, TimesheetData data) = await open(() => new RegularizeTimeSheet(""));
+            (WebApplication server, HostSession app, TimesheetData data) = await open("Adjust timesheet");
             await using (server)
             {
                 string picture = Path.Combine(AppStartTests.newDataFolder(), "note.png");
@@ -82,11 +83,11 @@ namespace BeldaLor.Tests
                 await app.Run("tap Attach file");
                 await app.Run("tap Select an image");
                 await app.Run("tap Send adjustment");
+                await AppStartTests.askRatingLater(app);
                 TimesheetEvent absence = data.Event(120202);
                 Assert.Equal(("Medical leave", "excused", 1, "Doctor's note"), (absence.Name, absence.Status, absence.JustificationId, absence.Justification));
                 Assert.NotEqual("", absence.AttachmentName);
                 Assert.NotEmpty(Convert.FromBase64String(absence.Attachment));
-                await app.Run("back");
                 Assert.Contains("2. Medical leave | 04:00", await app.Run("back"));
 
                 // A punch added on the 1st: the server asks for a reason, so an empty one is refused.
@@ -101,6 +102,7 @@ namespace BeldaLor.Tests
                 await app.Run("type JustifManual \"Clock was down\"");
                 string saved = await app.Run("tap Save");
                 Assert.Contains("Timesheet changes saved.", saved);
+                await AppStartTests.askRatingLater(app);
                 TimesheetPunch punch = data.Day(1201).Punches.Find(p => p.Time == "18:10");
                 Assert.Equal((true, 1, "Clock was down"), (punch.Manual, punch.Occurrence, punch.Remarks));
             }
