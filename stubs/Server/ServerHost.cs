@@ -79,6 +79,8 @@ namespace BeldaLor.Server
             app.MapPost(root + "mobileAction", server.action);
             app.MapPost(root + "MobileLockPassword", server.lockPassword);
             app.MapPost(root + "MobileSendEntryRemotely", server.sendEntryRemotely);
+            app.MapPost(root + "mobileGetEventWaitingApprove", server.eventsWaitingApproval);
+            app.MapPost(root + "mobileDoApproveEvents", server.approveEvents);
             app.MapGet(root + "getCustomerConfigurations", (string fileHash) => ServerCustomization.answer(server.Data, fileHash));
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
@@ -180,6 +182,35 @@ namespace BeldaLor.Server
                 try
                 {
                     Data.VirtualClock.AddOffline(Data, request);
+                }
+                catch (ServerError e)
+                {
+                    return error(e.Message);
+                }
+            }
+            return send(ok());
+        }
+
+        // The manager's approvals of an employee's events (ApprovalClasses.cs).
+        private async Task<IResult> eventsWaitingApproval(HttpRequest pRequest)
+        {
+            if (find(pRequest) == null)
+                return error(NOT_LOGGED);
+            RPCBuffer request = await read(pRequest, true);
+            lock (Data)
+                return send(Approvals.Waiting(Data.Timesheet, request));
+        }
+
+        private async Task<IResult> approveEvents(HttpRequest pRequest)
+        {
+            if (find(pRequest) == null)
+                return error(NOT_LOGGED);
+            RPCBuffer request = await read(pRequest, true);
+            lock (Data)
+            {
+                try
+                {
+                    Approvals.Decide(Data.Timesheet, request);
                 }
                 catch (ServerError e)
                 {

@@ -78,7 +78,7 @@ namespace BeldaLor.Pages.Timesheet
             // The indexer path "[CON_DssNome]" reads the name from a keyed item, not a property.
             // The "tc" parameter asks the page's caseConverter for title case; the converter must
             // be in this page's Resources before the template is built.
-            txtTitle.SetBinding(Label.TextProperty, new Binding("[CON_DssNome]", converter: (IValueConverter)this.Resources["caseConverter"], converterParameter: "tc"));
+            txtTitle.SetBinding(Label.TextProperty, new Binding("[CON_DssNome]", converter: (IValueConverter)GetStaticResource("caseConverter"), converterParameter: "tc"));
             stackTitle.Children.Add(txtTitle);
             mainGrid.Children.Add(stackTitle);
 
@@ -107,7 +107,7 @@ namespace BeldaLor.Pages.Timesheet
                 FontSize = 23,
                 Margin = new Thickness(20, 20, 0, 0),
                 TextColor = Color.Green,
-                FontFamily = (string)this.Resources["fa-solid"],
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
                 LineBreakMode = LineBreakMode.TailTruncation,
             };
             stackMenuBtn.Children.Add(lblMenu);
@@ -141,7 +141,7 @@ namespace BeldaLor.Pages.Timesheet
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
                 InputTransparent = true,
-                FontFamily = (string)this.Resources["fa-solid"],
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
                 Text = "\uF054",
                 FontSize = 21,
                 Margin = new Thickness(0, 0, 20, 0),

@@ -47,7 +47,7 @@ namespace BeldaLor.Pages.Timesheet {
             var toolbarTitle = new Label {
                 Text = Localize("SelectEmployee"),
                 FontSize = 20,
-                FontFamily = (string)GetStaticResource("open-sans-semiBold"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("open-sans-semiBold"),
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = new OnPlatform<LayoutOptions> {
                     Platforms = {
@@ -60,7 +60,7 @@ namespace BeldaLor.Pages.Timesheet {
             CustomToolbar.Children.Add(toolbarTitle);
 
             var filterButton = new Button {
-                FontFamily = (string)GetStaticResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
                 WidthRequest = 20,
                 FontSize = 20,
                 Text = "\uf0b0",

@@ -28,7 +28,7 @@ namespace BeldaLor.Pages.Timesheet
 			var titleLabel = new Label
 			{
 				FontSize = 20,
-				FontFamily = (string)Application.Current.Resources["open-sans-semiBold"],
+				FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["open-sans-semiBold"],
 				VerticalOptions = LayoutOptions.Center
 			};
 			titleLabel.SetBinding(Label.TextProperty, "DssNome");
@@ -48,7 +48,7 @@ namespace BeldaLor.Pages.Timesheet
 
 			var filterButton = new Button
 			{
-				FontFamily = (string)Application.Current.Resources["fa-solid"],
+				FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fa-solid"],
 				WidthRequest = 20,
 				FontSize = 20,
 				Text = "\uF0B0",

@@ -106,7 +106,7 @@ namespace BeldaLor.Pages.Timesheet
                 FontSize = 23,
                 Margin = new Thickness(0, 0, 0, 0),
                 TextColor = Color.Green,
-                FontFamily = FindTemplateResource<string>("fa-solid"),
+                FontFamily = (string)FindTemplateResource<OnPlatform<string>>("fa-solid"),
                 LineBreakMode = LineBreakMode.TailTruncation
             };
             statusLayout.Children.Add(statusIcon);
@@ -134,7 +134,7 @@ namespace BeldaLor.Pages.Timesheet
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 VerticalTextAlignment = TextAlignment.Center,
                 InputTransparent = true,
-                FontFamily = FindTemplateResource<string>("fa-solid"),
+                FontFamily = (string)FindTemplateResource<OnPlatform<string>>("fa-solid"),
                 Margin = new Thickness(0, -10, 20, 0),
                 Text = "\uF054",
                 FontSize = 21

@@ -110,7 +110,7 @@ namespace BeldaLor.Pages.Timesheet
 				statusLabel.SetValue(Label.FontSizeProperty, 23.0);
 				statusLabel.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(0.0, 0.0, 0.0, 0.0));
 				statusLabel.SetValue(Label.TextColorProperty, Color.LightSlateGray);
-				statusLabel.FontFamily = (string)FindResource("fa-solid");
+				statusLabel.FontFamily = (string)(OnPlatform<string>)FindResource("fa-solid");
 				statusLabel.SetValue(Label.LineBreakModeProperty, LineBreakMode.TailTruncation);
 				statusLayout.Children.Add(statusLabel);
 				grid.Children.Add(statusLayout);
@@ -138,7 +138,7 @@ namespace BeldaLor.Pages.Timesheet
 				// This is a dynamic resource, unlike the one-time lookups in this method, so the
 				// arrow colour follows later changes to "PrimaryColor".
 				arrowLabel.SetDynamicResource(Label.TextColorProperty, "PrimaryColor");
-				arrowLabel.FontFamily = (string)FindResource("fa-solid");
+				arrowLabel.FontFamily = (string)(OnPlatform<string>)FindResource("fa-solid");
 				arrowLabel.SetValue(Xamarin.Forms.View.MarginProperty, new Thickness(0.0, -10.0, 20.0, 0.0));
 				arrowLabel.SetValue(Label.TextProperty, "\uf054");
 				arrowLabel.SetValue(Label.FontSizeProperty, 21.0);
