@@ -30,6 +30,12 @@ namespace BeldaLor.Server
             ["VirtualClockInClockOutMobile"] = () => new VirtualClock(),
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClock(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
+            ["ListaEleicoesPendentesVotacaoMobile"] = () => new PendingElections(),
+            ["MinhasEleicoesPendentesMobileGrid"] = () => new ElectionCandidatesGrid(),
+            ["MinhasEntrevistasAppGrid"] = () => new SurveyGrid(),
+            ["MinhasAvaliacoesAppGrid"] = () => new AssessmentGrid(),
+            ["ConClimaWizard1832"] = () => new SurveyWizard(),
+            ["AvaliationWizard3236"] = () => new AssessmentWizard(),
         };
 
         public string Name { get; set; }

@@ -63,6 +63,10 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        // Elections open to a vote, with their candidates and votes; surveys and assessments with their questions and answers.
+        public List<ServerElection> Elections { get; set; } = new List<ServerElection>();
+        public List<ServerQuestionary> Surveys { get; set; } = new List<ServerQuestionary>();
+        public List<ServerQuestionary> Assessments { get; set; } = new List<ServerQuestionary>();
 
         public static ServerData Load(string pPath)
         {
