@@ -63,6 +63,9 @@ namespace BeldaLor.Server
         public ServerVirtualClock VirtualClock { get; set; }
         public List<ServerWorkArea> WorkAreas { get; set; } = new List<ServerWorkArea>();
         public ServerCustomization Customization { get; set; }
+        public ServerMessageBoard MessageBoard { get; set; }
+        // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
+        public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
         // Elections open to a vote, with their candidates and votes; surveys and assessments with their questions and answers.
         public List<ServerElection> Elections { get; set; } = new List<ServerElection>();
         public List<ServerQuestionary> Surveys { get; set; } = new List<ServerQuestionary>();
