@@ -3,7 +3,7 @@
 // visible text, case-insensitive), then waits until the UI has settled and shows the screen again.
 // Open alerts, action sheets and prompts wait for `answer`. Pages get IsPlatformEnabled and
 // Appearing/Disappearing as the phone shows and hides them, as Android's renderers do.
-//   screen | type TARGET TEXT | tap TARGET | pick TARGET N | swipe LIST N | toggle TARGET | date TARGET yyyy-mm-dd
+//   screen | type TARGET TEXT | tap TARGET | pick TARGET N | swipe LIST N | toggle TARGET | slide TARGET N | date TARGET yyyy-mm-dd
 //   time TARGET hh:mm | answer TEXT | back | file PATH | quit
 using System;
 using System.Collections.Generic;
@@ -105,7 +105,7 @@ namespace BeldaLor.Host
             if (lVerb == "answer") return Answer(Unquote(lArgs));
             if (lVerb == "back") return Back();
             if (lVerb == "file") { DeviceStandIn.NextFile = Path.GetFullPath(Unquote(lArgs)); return "the next picture or file is " + DeviceStandIn.NextFile; }
-            if (!new[] { "tap", "type", "pick", "swipe", "toggle", "date", "time" }.Contains(lVerb)) return $"unknown command {lVerb}";
+            if (!new[] { "tap", "type", "pick", "swipe", "toggle", "slide", "date", "time" }.Contains(lVerb)) return $"unknown command {lVerb}";
             if (dialogs.Count > 0) return "an alert is open: answer it first";
             var lScreen = new ScreenText(App, dialogs, new string[0]);
             switch (lVerb)
@@ -153,6 +153,10 @@ namespace BeldaLor.Host
                         List<View> lItems = lScreen.Lists.First(l => l.list == e).items;
                         if (k >= 1 && k <= lItems.Count) ((SfListView)e).SwipeItem(lItems[k - 1].BindingContext);
                     });
+                case "slide":
+                    var (lSlid, lValue) = LastWord(lArgs);
+                    if (!double.TryParse(lValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double v)) return "slide TARGET N: N is a number";
+                    return Act(lScreen, lSlid, e => e is Slider ? e : null, e => ((Slider)e).Value = v);
                 case "date":
                     var (lDateTarget, lDate) = LastWord(lArgs);
                     if (!DateTime.TryParseExact(lDate, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d)) return "date TARGET yyyy-mm-dd";

@@ -89,7 +89,8 @@ namespace BeldaLor.Host
             _ => null,
         };
 
-        public bool Matches(Element e, string target) => new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e) }
+        // An input or picker with no name, hint or title is pointed at by its kind ("editor", "SfComboBox").
+        public bool Matches(Element e, string target) => new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e), e is InputView || e is Picker ? e.GetType().Name : null }
             .Any(s => !string.IsNullOrEmpty(s) && string.Equals(s.Trim(), target.Trim(), StringComparison.OrdinalIgnoreCase));
 
         // The app's fields name its elements (XamlC's x:Name fields, or the fields of a page built in code).

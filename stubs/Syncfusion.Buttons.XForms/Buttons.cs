@@ -31,6 +31,8 @@ namespace Syncfusion.XForms.Buttons
         public SfCheckBox()
         {
             box.CheckedChanged += (s, e) => IsChecked = e.Value;
+            // A finger on the text checks the box too.
+            label.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => IsChecked = !IsChecked) });
             Content = new StackLayout { Orientation = StackOrientation.Horizontal, Children = { box, label } };
         }
 

@@ -56,7 +56,7 @@ namespace BeldaLor.Pages
         private bool _activityIndicatorAdded = false;
         private void addActivityIndicator()
         {
-            Type mLayoutType = this.Content.GetType();
+            Type mLayoutType = this.Content?.GetType();
             if (ContentPageBase.MaskableLayouts.Contains(mLayoutType))
             {
                 if(App.mainApplicationPage!=null)

@@ -391,11 +391,11 @@ namespace BeldaLor.Pages.QuestionsWizard
                                     }
                                     lastQuestion = lastQuestionParent;
                                 }
-                                // No ancestor has a pending follow-up, so the main wizard moves on
-                                // or offers submission.
-                                if (!isConditionalOnParent)
-                                    verifyAndShowMessageIfLastQuestion();
                             }
+                            // No ancestor has a pending follow-up, so the main wizard moves on
+                            // or offers submission.
+                            if (!isConditionalOnParent)
+                                verifyAndShowMessageIfLastQuestion();
 
                         }
                     }
