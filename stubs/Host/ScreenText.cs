@@ -90,13 +90,13 @@ namespace BeldaLor.Host
         };
 
         // "N.TARGET": TARGET inside item N of a list. An element shown without a name is also pointed at by
-        // the kind the screen prints for it: entry, editor, (tap).
+        // the kind the screen prints for it: entry, editor, (tap), or its type (an input or picker: SfComboBox).
         public bool Matches(Element e, string target)
         {
             int lDot = target.IndexOf('.');
             if (lDot > 0 && int.TryParse(target.Substring(0, lDot), out int n))
                 return Lists.Any(l => n >= 1 && n <= l.items.Count && Within(e, l.items[n - 1])) && Matches(e, target.Substring(lDot + 1));
-            return new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e), NameOf(e) == null ? KindOf(e) : null }
+            return new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e), NameOf(e) == null ? KindOf(e) : null, e is InputView || e is Picker ? e.GetType().Name : null }
                 .Any(s => !string.IsNullOrEmpty(s) && string.Equals(s.Trim(), target.Trim(), StringComparison.OrdinalIgnoreCase));
         }
 

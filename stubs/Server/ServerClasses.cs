@@ -48,6 +48,12 @@ namespace BeldaLor.Server
             ["ConAgendsServerClass"] = () => new ConAgendsServerClass(),
             ["OnboardingServerClass"] = () => new OnboardingServerClass(),
             ["AutoInscricaoEventosOnBoardingGrid"] = () => new TrainingGrid(),
+            ["ListaEleicoesPendentesVotacaoMobile"] = () => new PendingElections(),
+            ["MinhasEleicoesPendentesMobileGrid"] = () => new ElectionCandidatesGrid(),
+            ["MinhasEntrevistasAppGrid"] = () => new SurveyGrid(),
+            ["MinhasAvaliacoesAppGrid"] = () => new AssessmentGrid(),
+            ["ConClimaWizard1832"] = () => new SurveyWizard(),
+            ["AvaliationWizard3236"] = () => new AssessmentWizard(),
         };
 
         public string Name { get; set; }
