@@ -26,11 +26,14 @@ namespace BeldaLor.Host
         public static UiThread Ui { get; private set; }
         public static readonly List<object> Dialogs = new List<object>();
 
+        // Each app process gets a main thread of its own: an earlier one's delayed work stops with it.
         public static void Init()
         {
-            if (Ui != null) return;
+            bool lFirst = Ui == null;
+            Ui?.Stop();
             Ui = new UiThread();
             Device.PlatformServices = new PlatformServices(Ui);
+            if (!lFirst) return;
             Device.Info = new PhoneInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();

@@ -18,7 +18,7 @@ namespace BeldaLor.Host
         readonly List<(long due, TimeSpan every, Func<bool> tick)> timers = new List<(long, TimeSpan, Func<bool>)>();
         readonly Thread thread;
         static long lastWork = Environment.TickCount64;
-        volatile bool running;
+        volatile bool running, stopped;
         internal static int requests;
 
         // Runs on this thread when an exception escapes posted work, and when the queue has drained.
@@ -34,7 +34,7 @@ namespace BeldaLor.Host
         }
 
         public bool IsCurrent => Thread.CurrentThread == thread;
-        public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+        public override void Post(SendOrPostCallback d, object state) { if (!stopped) queue.Add(() => d(state)); }
         public override void Send(SendOrPostCallback d, object state) { if (IsCurrent) d(state); else Invoke(() => d(state)).Wait(); }
         public override SynchronizationContext CreateCopy() => this;
 
@@ -46,6 +46,9 @@ namespace BeldaLor.Host
 
         // A new app process starts with none of the timers the last one left running.
         public void ClearTimers() { lock (timers) timers.Clear(); }
+
+        // The app process ended: what it left queued, posted later or timed never runs.
+        public void Stop() { stopped = true; ClearTimers(); queue.Add(() => { }); }
 
         public Task Invoke(Action action) => Invoke(() => { action(); return true; });
 
@@ -69,7 +72,7 @@ namespace BeldaLor.Host
         void Loop()
         {
             SetSynchronizationContext(this);
-            while (true)
+            while (!stopped)
             {
                 Action work = null;
                 long wait = 1000;
@@ -85,7 +88,7 @@ namespace BeldaLor.Host
                     }
                     else if (timers.Count > 0) wait = Math.Min(wait, timers.Min(x => x.due) - now);
                 }
-                if (work == null && !queue.TryTake(out work, (int)Math.Max(wait, 1))) continue;
+                if (work == null && !queue.TryTake(out work, (int)Math.Max(wait, 1)) || stopped) continue;
                 running = true;
                 try { work(); }
                 catch (Exception e) { Unhandled?.Invoke(e); }
