@@ -24,6 +24,8 @@ namespace BeldaLor.Server
             ["PrintManager"] = () => new PrintManagerClass(),
             ["QueryDashboardProvider"] = () => new DashboardProviderClass(),
             ["SolicitacaoFeriasProvider"] = () => new VacationProvider(),
+            ["AtestadosMobileProvider"] = () => new MedicalCertificateProvider(),
+            ["AtestadosMobileGrid"] = () => new MedicalCertificateGrid(),
             ["TimesheetMobile"] = () => new TimesheetMobile(),
             ["ApontamentoSimplificado"] = () => new ApontamentoSimplificado(),
             ["MobilePayslip"] = () => new MobilePayslip(),
