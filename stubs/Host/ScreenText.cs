@@ -90,13 +90,13 @@ namespace BeldaLor.Host
         };
 
         // "N.TARGET": TARGET inside item N of a list. An element shown without a name is also pointed at by
-        // the kind the screen prints for it: entry, editor, (tap).
+        // the kind the screen prints for it: entry, editor, (tap), or its type (an input or picker: SfComboBox).
         public bool Matches(Element e, string target)
         {
             int lDot = target.IndexOf('.');
             if (lDot > 0 && int.TryParse(target.Substring(0, lDot), out int n))
                 return Lists.Any(l => n >= 1 && n <= l.items.Count && Within(e, l.items[n - 1])) && Matches(e, target.Substring(lDot + 1));
-            return new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e), NameOf(e) == null ? KindOf(e) : null }
+            return new[] { NameOf(e), e.StyleId, e.AutomationId, TextOf(e), NameOf(e) == null ? KindOf(e) : null, e is InputView || e is Picker ? e.GetType().Name : null }
                 .Any(s => !string.IsNullOrEmpty(s) && string.Equals(s.Trim(), target.Trim(), StringComparison.OrdinalIgnoreCase));
         }
 
@@ -146,6 +146,10 @@ namespace BeldaLor.Host
                 depth++;
             }
             foreach (Element c in Children(e)) Walk(c, depth, inList);
+            // A ListView draws its rows through its template as cells (their parent is the list).
+            if (e is ListView lRows)
+                foreach (Cell lCell in ((ITemplatedItemsView<Cell>)lRows).TemplatedItems)
+                    if (lCell is ViewCell lViewCell && lViewCell.View != null) Walk(lViewCell.View, depth + 1, inList);
         }
 
         // An item of a list is one line: what its template shows, joined.

@@ -84,6 +84,12 @@ namespace BeldaLor.Server
         public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
         // The appointment book (ScheduleClasses.cs).
         public ServerSchedule Schedule { get; set; } = new ServerSchedule();
+        // Onboarding groups, items and trainings, and what each employee read and signed up for (OnboardingClasses.cs).
+        public ServerOnboarding Onboarding { get; set; } = new ServerOnboarding();
+        // Elections open to a vote, with their candidates and votes; surveys and assessments with their questions and answers.
+        public List<ServerElection> Elections { get; set; } = new List<ServerElection>();
+        public List<ServerQuestionary> Surveys { get; set; } = new List<ServerQuestionary>();
+        public List<ServerQuestionary> Assessments { get; set; } = new List<ServerQuestionary>();
 
         public static ServerData Load(string pPath)
         {
