@@ -234,7 +234,7 @@ namespace Syncfusion.ListView.XForms
             if (LoadMoreCommand != null && LoadMoreOption != LoadMoreOption.None)
                 body.Children.Insert(at++, new Button { Text = "Load more", Command = new Command(LoadMore) });
             // Auto: the list's end is in sight (the host shows it all), so the control asks for more itself.
-            if (LoadMoreOption == LoadMoreOption.Auto && LoadMoreCommand?.CanExecute(LoadMoreCommandParameter) == true)
+            if (LoadMoreOption == LoadMoreOption.Auto && LoadMoreCommand != null)
                 Device.BeginInvokeOnMainThread(LoadMore);
         }
 

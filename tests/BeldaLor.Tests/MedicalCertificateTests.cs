@@ -13,18 +13,44 @@ namespace BeldaLor.Tests
     public class MedicalCertificateTests
     {
         [Fact]
-        public async Task AnaSendsACertificateWithItsPhotoAndTheListShowsItPending()
+        public async Task AnaSendsACertificateWithItsPhotoAndTheListShowsIt()
         {
             var (server, app) = await AppStartTests.startWithServer();
             await using (server)
             {
                 List<Dictionary<string, object>> rows = server.Services.GetRequiredService<ServerHost>().Data.Providers["AtestadosMobileProvider"].Rows;
                 await AppStartTests.login(app, "ana", "ana123");
-                Console.Error.WriteLine("S1 " + await AppStartTests.openFromMenu(app, "Medical certificate"));
-                Console.Error.WriteLine("S2 " + await AppStartTests.waitFor(app, "Dr. Paulo Reis"));
-                Console.Error.WriteLine("S3 " + await app.Run("tap \"New certificate\""));
-                Console.Error.WriteLine("S4 " + await AppStartTests.waitFor(app, "Doctor"));
-                Console.Error.WriteLine("S5 " + await app.Run("tap 1"));
+                await AppStartTests.openFromMenu(app, "Medical certificate");
+                Assert.Contains("1. 10/06/2026 | Dr. Paulo Reis", await AppStartTests.waitFor(app, "Dr. Paulo Reis"));
+                await app.Run("tap \"New certificate\"");
+                await AppStartTests.waitFor(app, "Doctor");
+                await app.Run("tap Date");
+                await app.Run("date frame 2026-12-10");
+                await app.Run("tap \"Days off\"");
+                await app.Run("type frame 3");
+                await app.Run("tap OK");
+
+                // Without a photo the page offers none to send; the doctor left out, the server refuses it.
+                Assert.Contains("Select an image", await app.Run("tap Next"));
+                Assert.DoesNotContain("[Send]", await app.Run("back"));
+                string picture = Path.Combine(AppStartTests.newDataFolder(), "certificate.png");
+                File.WriteAllBytes(picture, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGP4z8AAAAMBAQDJ/pLvAAAAAElFTkSuQmCC"));
+                await app.Run("file " + picture);
+                await app.Run("tap \"ATTACH CERTIFICATE\"");
+                await app.Run("tap \"Select an image\"");
+                Assert.Contains("Doctor is required.", await app.Run("tap Send"));
+                await app.Run("answer OK");
+                await app.Run("back");
+                await app.Run("tap Doctor");
+                await app.Run("type frame \"Dr. Lia Prado\"");
+                await app.Run("tap OK");
+                // The photo sent before is the new certificate's still.
+                await app.Run("tap Next");
+                Assert.Contains("Certificate sent successfully.", await app.Run("tap Send"));
+                Dictionary<string, object> sent = rows.Find(r => Equals(r["DssMedicoNome"], "Dr. Lia Prado"));
+                // The photo as the phone sends it: a JPEG.
+                Assert.Equal((101, new DateTime(2026, 12, 10), 3, 1, "/9j/"), (sent["CON_CdiContratado"], sent["DtdAtestado"], sent["QtdDiasAfastamento"], sent["STATUS"], ((string)sent["PHOTO"]).Substring(0, 4)));
+                Assert.Contains("1. 12/10/2026 | Dr. Lia Prado", await AppStartTests.waitFor(app, "2 items"));
             }
         }
     }
