@@ -37,6 +37,7 @@ namespace BeldaLor.Server
             ["PerguntasSeguranca"] = () => new SecurityQuestionsClass(),
             ["DefSisTermoPrivacidade"] = () => new PrivacyTermClass(),
             ["ConAgendsServerClass"] = () => new ConAgendsServerClass(),
+            ["WorkforceEscalaTrabalho"] = () => new WorkforceEscalaTrabalho(),
         };
 
         public string Name { get; set; }

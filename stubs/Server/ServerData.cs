@@ -84,6 +84,8 @@ namespace BeldaLor.Server
         public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
         // The appointment book (ScheduleClasses.cs).
         public ServerSchedule Schedule { get; set; } = new ServerSchedule();
+        // The work-schedule teams, their rosters and the day-off requests (WorkforceClasses.cs).
+        public WorkforceData Workforce { get; set; } = new WorkforceData();
 
         public static ServerData Load(string pPath)
         {

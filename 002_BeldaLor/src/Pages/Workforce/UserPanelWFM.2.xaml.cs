@@ -28,7 +28,7 @@ namespace BeldaLor.Pages.Workforce
 		{
 			Title = LocalizationExtension.getDisplayString("UserPanelWFM");
 
-			LblVoltar = new Label { StyleId = "LblVoltar", FontSize = 20, VerticalTextAlignment = TextAlignment.Center, FontFamily = (string)Application.Current.Resources["fa-solid"] };
+			LblVoltar = new Label { StyleId = "LblVoltar", FontSize = 20, VerticalTextAlignment = TextAlignment.Center, FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fa-solid"] };
 			LblVoltar.GestureRecognizers.Add(Tocar(BtnBackPage_Click));
 			var titulo = new Label { FontSize = 20, VerticalTextAlignment = TextAlignment.Center };
 			titulo.SetBinding(Label.TextProperty, new Binding(nameof(Title), source: this));
@@ -82,7 +82,7 @@ namespace BeldaLor.Pages.Workforce
 
 		private static Label Seta(string pNome, string pTexto, System.EventHandler pHandler, string pHabilitado, string pOpacidade)
 		{
-			var seta = new Label { StyleId = pNome, Text = pTexto, FontSize = 20, VerticalTextAlignment = TextAlignment.Center, FontFamily = (string)Application.Current.Resources["fa-solid"] };
+			var seta = new Label { StyleId = pNome, Text = pTexto, FontSize = 20, VerticalTextAlignment = TextAlignment.Center, FontFamily = (string)(OnPlatform<string>)Application.Current.Resources["fa-solid"] };
 			seta.SetBinding(IsEnabledProperty, pHabilitado);
 			seta.SetBinding(OpacityProperty, pOpacidade);
 			seta.GestureRecognizers.Add(Tocar(pHandler));

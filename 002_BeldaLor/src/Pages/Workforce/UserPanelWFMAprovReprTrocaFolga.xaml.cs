@@ -33,6 +33,7 @@ namespace BeldaLor.Pages.Workforce
         /// </summary>
         private void CarregaListaAprovacoes()
         {
+            ViewModel.LstAprovacoes.Clear();
             foreach (ItemLstSolicitacoesFolga item in ViewModel.LstSolicitacoesFolga.Where(w => w.CdiContratado == ViewModel.Geral.ContratadoSelecionado && w.CdiStatusWFM == 9).OrderBy(o => o.CdiLogTransacao))
             {
                 // The first row of a transaction creates the entry and fills only the date
