@@ -56,6 +56,7 @@ namespace BeldaLor.Server
             ["MinhasAvaliacoesAppGrid"] = () => new AssessmentGrid(),
             ["ConClimaWizard1832"] = () => new SurveyWizard(),
             ["AvaliationWizard3236"] = () => new AssessmentWizard(),
+            ["WorkforceEscalaTrabalho"] = () => new WorkforceEscalaTrabalho(),
         };
 
         public string Name { get; set; }

@@ -90,6 +90,8 @@ namespace BeldaLor.Server
         public List<ServerElection> Elections { get; set; } = new List<ServerElection>();
         public List<ServerQuestionary> Surveys { get; set; } = new List<ServerQuestionary>();
         public List<ServerQuestionary> Assessments { get; set; } = new List<ServerQuestionary>();
+        // The work-schedule teams, their rosters and the day-off requests (WorkforceClasses.cs).
+        public WorkforceData Workforce { get; set; } = new WorkforceData();
 
         public static ServerData Load(string pPath)
         {
