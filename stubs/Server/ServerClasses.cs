@@ -33,6 +33,11 @@ namespace BeldaLor.Server
             ["DocumentosDigitalizadosContratadoGrid"] = () => new DocumentGrid(),
             ["DocumentosDigitalizadosAssinarContratado"] = () => new DocumentSigning(),
             ["DocumentosDigitalizadosContratadoService"] = () => new SignatureImageService(),
+            ["ExecuteQueriesGrid"] = () => new QueryGrid(),
+            ["ContratadosXLocalAlfaMobile"] = () => new EmployeeDirectory(),
+            ["NewHierarquiasWebGrid"] = () => new HierarchyGrid(),
+            ["AlteraDadosMobile"] = () => new PersonalDataChange(),
+            ["OuvidoriaScreenServer"] = () => new Ombudsman(),
         };
 
         public string Name { get; set; }

@@ -66,6 +66,8 @@ namespace BeldaLor.Server
         public ServerMessageBoard MessageBoard { get; set; }
         // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
         public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
+        // The employees, the queries that show them, and the messages to the ombudsman (PeopleClasses.cs).
+        public PeopleData People { get; set; } = new PeopleData();
 
         public static ServerData Load(string pPath)
         {
