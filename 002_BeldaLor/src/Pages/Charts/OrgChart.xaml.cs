@@ -134,7 +134,7 @@ namespace BeldaLor.Pages.Charts
           thumbnailSize = 180
         };
 
-        (bool bRet, string error) = await _grid.initialize();
+        (bool bRet, string error) = await _grid.initialize(true);
 
         // On failure the error is shown but execution continues with the grid as it is.
         if (bRet == false)
@@ -245,7 +245,7 @@ namespace BeldaLor.Pages.Charts
           if (bRet == false)
             ScreenUtils.showException( sError);
 
-          (bRet, sError) = await _grid.getFirstRecord();
+          (bRet, sError) = await _grid.refresh();
           if (bRet == false)
             ScreenUtils.showException( sError);
 
