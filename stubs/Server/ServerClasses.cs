@@ -57,6 +57,11 @@ namespace BeldaLor.Server
             ["ConClimaWizard1832"] = () => new SurveyWizard(),
             ["AvaliationWizard3236"] = () => new AssessmentWizard(),
             ["WorkforceEscalaTrabalho"] = () => new WorkforceEscalaTrabalho(),
+            ["ExecuteQueriesGrid"] = () => new QueryGrid(),
+            ["ContratadosXLocalAlfaMobile"] = () => new EmployeeDirectory(),
+            ["NewHierarquiasWebGrid"] = () => new HierarchyGrid(),
+            ["AlteraDadosMobile"] = () => new PersonalDataChange(),
+            ["OuvidoriaScreenServer"] = () => new Ombudsman(),
         };
 
         public string Name { get; set; }

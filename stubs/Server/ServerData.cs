@@ -92,6 +92,8 @@ namespace BeldaLor.Server
         public List<ServerQuestionary> Assessments { get; set; } = new List<ServerQuestionary>();
         // The work-schedule teams, their rosters and the day-off requests (WorkforceClasses.cs).
         public WorkforceData Workforce { get; set; } = new WorkforceData();
+        // The employees, the queries that show them, and the messages to the ombudsman (PeopleClasses.cs).
+        public PeopleData People { get; set; } = new PeopleData();
 
         public static ServerData Load(string pPath)
         {
