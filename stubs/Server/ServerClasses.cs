@@ -37,6 +37,8 @@ namespace BeldaLor.Server
             ["PerguntasSeguranca"] = () => new SecurityQuestionsClass(),
             ["DefSisTermoPrivacidade"] = () => new PrivacyTermClass(),
             ["ConAgendsServerClass"] = () => new ConAgendsServerClass(),
+            ["Web2Candidato2TiposVagas"] = () => new Web2Candidato2TiposVagas(),
+            ["ProcessosSelecoesNewWebCon"] = () => new ProcessosSelecoesNewWebCon(),
         };
 
         public string Name { get; set; }

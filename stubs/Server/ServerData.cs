@@ -84,6 +84,8 @@ namespace BeldaLor.Server
         public ServerKiosks Kiosks { get; set; } = new ServerKiosks();
         // The appointment book (ScheduleClasses.cs).
         public ServerSchedule Schedule { get; set; } = new ServerSchedule();
+        // The internal job openings and the employees' applications (SelectionProcessClasses.cs).
+        public ServerSelectionProcess SelectionProcess { get; set; } = new ServerSelectionProcess();
 
         public static ServerData Load(string pPath)
         {

@@ -59,9 +59,9 @@ namespace BeldaLor.Pages.SelectionProcess
             // ObservableCollection.
             var (result, _, pairsReturns, _) = await App.client.simpleTransactionExecute("Web2Candidato2TiposVagas", serverContext, pairs, new uint[] { 1896051821u }, -1);
             lstType.Clear();
-            // next() is called once before the loop to move onto the first record; the loop stops
+            // first() is called once before the loop to move onto the first record; the loop stops
             // when eof is set.
-            pairsReturns[0].buffer.next();
+            pairsReturns[0].buffer.first();
             // Rows are only read when the transaction finished as Done and returned at least one
             // record; otherwise the list stays empty.
             if (pairsReturns[0].buffer?.recordCount > 0 && result == ExecutionResult.reOK)
@@ -93,6 +93,8 @@ namespace BeldaLor.Pages.SelectionProcess
             }
             // The loading indicator is hidden on every path that returns normally, including an
             // empty or failed result.
+            lstTypeJobs.BatchCommit();
+            lstTypeJobs.IsBusy = false;
             showOrHideFullPageActivityIndicator(false);
 
         }

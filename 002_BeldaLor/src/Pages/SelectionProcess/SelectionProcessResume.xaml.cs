@@ -104,8 +104,8 @@ namespace BeldaLor.Pages.SelectionProcess
             var (status, requestsSaida) = (statusRetorno, ded);
 
             // Moves the cursor onto the first record before the count check and the loop; each row
-            // is read only after `next()` has positioned it.
-            requestsSaida[0].buffer.next();
+            // is read only after `first()` has positioned it.
+            requestsSaida[0].buffer.first();
 
             // Empties the shared collection before refilling, so switching tabs never mixes the
             // two lists. A failed call or an empty result leaves the list empty.
@@ -153,6 +153,8 @@ namespace BeldaLor.Pages.SelectionProcess
 
             }
             //Finaliza o loading
+            lstJobs.BatchCommit();
+            lstJobs.IsBusy = false;
             showOrHideFullPageActivityIndicator(false);
         }
 
@@ -189,8 +191,8 @@ namespace BeldaLor.Pages.SelectionProcess
             var (status, requestsSaida) = (statusRetorno, ded);
 
             // Moves the cursor onto the first record before the count check and the loop; each row
-            // is read only after `next()` has positioned it.
-            requestsSaida[0].buffer.next();
+            // is read only after `first()` has positioned it.
+            requestsSaida[0].buffer.first();
 
             // Empties the shared collection before refilling, so switching tabs never mixes the
             // two lists. A failed call or an empty result leaves the list empty.
@@ -236,6 +238,8 @@ namespace BeldaLor.Pages.SelectionProcess
 
             }
             //Finaliza o loading
+            lstJobs.BatchCommit();
+            lstJobs.IsBusy = false;
             showOrHideFullPageActivityIndicator(false);
         }
 
