@@ -62,6 +62,8 @@ namespace BeldaLor.Server
             ["NewHierarquiasWebGrid"] = () => new HierarchyGrid(),
             ["AlteraDadosMobile"] = () => new PersonalDataChange(),
             ["OuvidoriaScreenServer"] = () => new Ombudsman(),
+            ["Web2Candidato2TiposVagas"] = () => new Web2Candidato2TiposVagas(),
+            ["ProcessosSelecoesNewWebCon"] = () => new ProcessosSelecoesNewWebCon(),
         };
 
         public string Name { get; set; }

@@ -94,6 +94,8 @@ namespace BeldaLor.Server
         public WorkforceData Workforce { get; set; } = new WorkforceData();
         // The employees, the queries that show them, and the messages to the ombudsman (PeopleClasses.cs).
         public PeopleData People { get; set; } = new PeopleData();
+        // The internal job openings and the employees' applications (SelectionProcessClasses.cs).
+        public ServerSelectionProcess SelectionProcess { get; set; } = new ServerSelectionProcess();
 
         public static ServerData Load(string pPath)
         {
