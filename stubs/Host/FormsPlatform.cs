@@ -52,8 +52,10 @@ namespace BeldaLor.Host
         public bool IsInvokeRequired => !ui.IsCurrent;
         public string RuntimePlatform => Device.Android;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
-        public void BeginInvokeOnMainThread(Action action) => ui.Post(_ => action(), null);
-        public void StartTimer(TimeSpan interval, Func<bool> callback) => ui.StartTimer(interval, callback);
+        // Work that an earlier app process started (a toast's delayed close on a pool thread) stays with it.
+        bool Foreign => UiThread.Owner.Value != null && UiThread.Owner.Value != ui;
+        public void BeginInvokeOnMainThread(Action action) { if (!Foreign) ui.Post(_ => action(), null); }
+        public void StartTimer(TimeSpan interval, Func<bool> callback) { if (!Foreign) ui.StartTimer(interval, callback); }
         public Ticker CreateTicker() => new InstantTicker();
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public string GetHash(string input) => GetMD5Hash(input);

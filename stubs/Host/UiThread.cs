@@ -20,6 +20,8 @@ namespace BeldaLor.Host
         static long lastWork = Environment.TickCount64;
         volatile bool running, stopped;
         internal static int requests;
+        // The main thread whose work is running, here or in what it started (an ExecutionContext value).
+        public static readonly AsyncLocal<UiThread> Owner = new AsyncLocal<UiThread>();
 
         // Runs on this thread when an exception escapes posted work, and when the queue has drained.
         public Action<Exception> Unhandled = e => Console.Error.WriteLine("[UI] " + e);
@@ -72,6 +74,7 @@ namespace BeldaLor.Host
         void Loop()
         {
             SetSynchronizationContext(this);
+            Owner.Value = this;
             while (!stopped)
             {
                 Action work = null;
