@@ -81,7 +81,7 @@ namespace BeldaLor.Server
         private readonly List<object> _params = new List<object>();
         private int _position = -1;
 
-        protected ProviderDefinition Definition => Data.Providers.TryGetValue(Name, out ProviderDefinition d) ? d : throw new ServerError("No provider " + Name + " in data.json");
+        protected virtual ProviderDefinition Definition => Data.Providers.TryGetValue(Name, out ProviderDefinition d) ? d : throw new ServerError("No provider " + Name + " in data.json");
         protected Dictionary<string, object> Current => _position >= 0 && _position < selected().Count ? selected()[_position] : null;
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
@@ -182,7 +182,7 @@ namespace BeldaLor.Server
             return pValue == null || pValue is string s && s.Length == 0;
         }
 
-        private List<Dictionary<string, object>> selected()
+        protected virtual List<Dictionary<string, object>> selected()
         {
             return Definition.Rows.FindAll(row =>
             {

@@ -33,6 +33,8 @@ namespace BeldaLor.Server
             ["DocumentosDigitalizadosContratadoGrid"] = () => new DocumentGrid(),
             ["DocumentosDigitalizadosAssinarContratado"] = () => new DocumentSigning(),
             ["DocumentosDigitalizadosContratadoService"] = () => new SignatureImageService(),
+            ["PendenciasWFMobileGrid"] = () => new PendingWorkflowGrid(),
+            ["WorkFlowInspectorWithoutCheckAccessProvider"] = () => new WorkflowInspector(),
         };
 
         public string Name { get; set; }

@@ -66,12 +66,16 @@ namespace BeldaLor.Server
         public ServerMessageBoard MessageBoard { get; set; }
         // The documents the employees read and sign, and their stored signature images (DocumentClasses.cs).
         public DigitalDocumentData DigitalDocuments { get; set; } = new DigitalDocumentData();
+        // The workflow forms, their requests and who approves them (WorkflowClasses.cs).
+        public WorkflowData Workflow { get; set; } = new WorkflowData();
 
         public static ServerData Load(string pPath)
         {
             ServerData data = JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             foreach (ProviderDefinition provider in data.Providers.Values)
                 provider.Normalize();
+            foreach (WorkflowForm form in data.Workflow.Forms)
+                form.Provider.Normalize();
             return data;
         }
     }

@@ -167,12 +167,14 @@ namespace Syncfusion.ListView.XForms
             SwipeEnded?.Invoke(this, new SwipeEndedEventArgs(item));
         }
 
-        public void ResetSwipe(bool animated = false)
+        // Animated, the item slides back first: SwipeReset comes once the UI thread is free again.
+        public void ResetSwipe(bool animated = true)
         {
             if (swiped == null) return;
             swiped = null;
             Render();
-            SwipeReset?.Invoke(this, new ResetSwipeEventArgs());
+            if (animated) Device.BeginInvokeOnMainThread(() => SwipeReset?.Invoke(this, new ResetSwipeEventArgs()));
+            else SwipeReset?.Invoke(this, new ResetSwipeEventArgs());
         }
 
         protected override void OnParentSet()

@@ -111,7 +111,7 @@ namespace BeldaLor.Pages.PendingRequests
                 Padding = new Thickness(0),
                 Margin = new Thickness(0),
                 FontSize = 13,
-                FontFamily = (string)FindTemplateResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)FindTemplateResource("fa-solid"),
                 Text = icon
             };
         }

@@ -1,0 +1,254 @@
+// Stand-in for the HR server's workflow classes (not to be had): the grid of the requests waiting
+// for the user (PendenciasWFMobileGrid), with their transactions and the decisions taken on them,
+// and the workflow inspector (WorkFlowInspectorWithoutCheckAccessProvider), the generic provider
+// (ProviderClasses.cs) over one form's requests, which shows a request and starts a new one. Over
+// data.json's "workflow": the forms (a provider definition each; its rows are the requests), the
+// transactions a step offers, and each employee's approver.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using PelneRix.Buffer;
+
+namespace BeldaLor.Server
+{
+    public class WorkflowForm
+    {
+        public int Id { get; set; }
+        public string Caption { get; set; }
+        // The form's fields and its locate and insert transactions; the rows are its requests:
+        // the field values, and requester, status, decision, remarks, decidedBy, decidedOn.
+        public ProviderDefinition Provider { get; set; } = new ProviderDefinition();
+    }
+
+    public class WorkflowTransaction
+    {
+        public int Id { get; set; }
+        public string Caption { get; set; }
+        // WorkflowTransactionType: 1 approval, 2 rejection...
+        public int Type { get; set; }
+        public bool NoRemarks { get; set; }
+        public bool RemarksRequired { get; set; }
+        // The request's status once the transaction is executed.
+        public string Status { get; set; }
+    }
+
+    public class WorkflowData
+    {
+        public List<WorkflowForm> Forms { get; set; } = new List<WorkflowForm>();
+        public List<WorkflowTransaction> Transactions { get; set; } = new List<WorkflowTransaction>();
+        // Employee id -> the employee id of who approves the employee's requests.
+        public Dictionary<string, int> Approvers { get; set; } = new Dictionary<string, int>();
+
+        public const string ENTRY = "LWF_CdiLancamentoWF";
+        public const string PENDING = "pending";
+
+        public IEnumerable<(WorkflowForm form, Dictionary<string, object> row)> Entries() =>
+            Forms.SelectMany(f => f.Provider.Rows.Select(r => (f, r)));
+
+        public (WorkflowForm form, Dictionary<string, object> row) Entry(int pId) =>
+            Entries().FirstOrDefault(e => Convert.ToInt32(e.row[ENTRY]) == pId);
+
+        public int Approver(object pRequester) =>
+            Approvers.TryGetValue(Convert.ToString(pRequester, CultureInfo.InvariantCulture), out int a) ? a : 0;
+    }
+
+    // The requests waiting for the session's user, a page at a time (PROTOCOL.md §4.1), newest first.
+    public class PendingWorkflowGrid : ServerClass
+    {
+        private int _pageSize = 30;
+        private int _position;
+
+        private static readonly (string name, int type)[] Columns =
+        {
+            (WorkflowData.ENTRY, 1), ("FWF_CdiFormularioWF", 1), ("FWF_D1SFORMULARIOWF", 9),
+            ("LWF_DssReferencia", 9), ("LWF_DtdEtapaWorkflow", 10)
+        };
+
+        private WorkflowData Workflow => Data.Workflow;
+
+        private List<(WorkflowForm form, Dictionary<string, object> row)> rows() =>
+            Workflow.Entries().Where(e => Equals(e.row.GetValueOrDefault("status"), WorkflowData.PENDING)
+                && Workflow.Approver(e.row.GetValueOrDefault("requester")) == Session.User.EmployeeId)
+                .OrderByDescending(e => Convert.ToInt32(e.row[WorkflowData.ENTRY])).ToList();
+
+        public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
+        {
+            RPCBuffer answer = new RPCBuffer();
+            switch (pMsg)
+            {
+                case 0x70002001: // UM_GRID_INITIALIZE [i maxPage, s ""], or [] before a transaction
+                    if (pIn.fieldCount > 0)
+                        _pageSize = pIn.fieldAsInt[0] > 0 ? pIn.fieldAsInt[0] : int.MaxValue;
+                    return (0x70002002, answer);
+                case 0x70002004: // the columns
+                    answer.writeIntField(true, 0);
+                    foreach ((string name, int type) in Columns)
+                    {
+                        answer.writeStringField(true, name);
+                        answer.writeIntField(false, 10);
+                        answer.writeIntField(false, type);
+                        answer.writeIntField(false, 0);
+                        answer.writeStringField(false, "");
+                        answer.writeIntField(false, name == WorkflowData.ENTRY ? 0 : -1);
+                        answer.writeIntField(false, 0);
+                        answer.writeIntField(false, 0);
+                        answer.writeStringField(false, name);
+                        answer.writeStringField(false, name);
+                    }
+                    return (0x70002006, answer);
+                case 0x70002028: // the row count
+                    answer.writeIntField(true, rows().Count);
+                    return (0x70002029, answer);
+                case 0x7000200E: // requery from the start
+                    _position = 0;
+                    return (0x7000200F, answer);
+                case 0x70002007: // [i dir]: -2 first page, 1 next
+                {
+                    var all = rows();
+                    int dir = pIn.fieldAsInt[0];
+                    if (dir == -2)
+                        _position = 0;
+                    else if (dir != 1)
+                        return Unknown(pMsg);
+                    if (_position >= all.Count)
+                        return (0x7000201D, answer);
+                    foreach ((WorkflowForm form, Dictionary<string, object> row) in all.Skip(_position).Take(_pageSize))
+                    {
+                        answer.writeIntField(true, Convert.ToInt32(row[WorkflowData.ENTRY]));
+                        answer.writeIntField(false, form.Id);
+                        answer.writeStringField(false, form.Caption);
+                        answer.writeStringField(false, Data.Users.Find(u => Equals(u.EmployeeId, row.GetValueOrDefault("requester")))?.FullName ?? "");
+                        answer.writeDateField(false, DateTime.Parse(Convert.ToString(row["LWF_DtdEtapaWorkflow"]), CultureInfo.InvariantCulture));
+                    }
+                    _position += Math.Min(_pageSize, all.Count - _position);
+                    return (0x70002012, answer);
+                }
+                case 0x70001020: // [i entry] -> 0x70001021 R*[i trxId, s caption, b noRemarks, -, b remarksRequired, i type]
+                    pending(pIn.fieldAsInt[0]);
+                    foreach (WorkflowTransaction t in Workflow.Transactions)
+                    {
+                        answer.writeIntField(true, t.Id);
+                        answer.writeStringField(false, t.Caption);
+                        answer.writeBoolField(false, t.NoRemarks);
+                        answer.writeIntField(false, 0);
+                        answer.writeBoolField(false, t.RemarksRequired);
+                        answer.writeIntField(false, t.Type);
+                    }
+                    return (0x70001021, answer);
+                case 0x71037005: // [i entry, i trxId, s remarks, s signature]: the decision is kept
+                {
+                    Dictionary<string, object> row = pending(pIn.fieldAsInt[0]);
+                    WorkflowTransaction t = Workflow.Transactions.Find(x => x.Id == pIn.fieldAsInt[1]) ?? throw new ServerError("No workflow transaction " + pIn.fieldAsInt[1]);
+                    string remarks = pIn.fieldAsString[2];
+                    if (t.RemarksRequired && string.IsNullOrWhiteSpace(remarks))
+                        throw new ServerError("Remarks are required for " + t.Caption);
+                    row["status"] = t.Status;
+                    row["decision"] = t.Caption;
+                    row["remarks"] = remarks;
+                    row["decidedBy"] = Session.User.User;
+                    row["decidedOn"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                    return (pMsg, answer);
+                }
+            }
+            return Unknown(pMsg);
+        }
+
+        // A request waiting for the session's user.
+        private Dictionary<string, object> pending(int pEntry)
+        {
+            var entry = rows().Find(e => Convert.ToInt32(e.row[WorkflowData.ENTRY]) == pEntry);
+            return entry.row ?? throw new ServerError("Request " + pEntry + " is not waiting for you.");
+        }
+    }
+
+    // One form's requests through the generic provider: the request the inspector was opened on
+    // (its fields read-only), or a new one the wizard sends, which then waits for the requester's
+    // approver.
+    public class WorkflowInspector : ProviderClass
+    {
+        private WorkflowForm _form;
+        private int _entry;
+
+        protected override ProviderDefinition Definition => (_form ?? throw new ServerError("No workflow form opened")).Provider;
+
+        public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
+        {
+            RPCBuffer reply = new RPCBuffer();
+            switch (pMsg)
+            {
+                case 0x70000000: // UM_RPC_INITIALIZE R0[i wfParentId, i wfFormId]...
+                    _form = Data.Workflow.Forms.Find(f => f.Id == pIn.fieldAsInt[1]) ?? throw new ServerError("No workflow form " + pIn.fieldAsInt[1]);
+                    break;
+                case 0x70001024: // the form's base field -> R0[i baseFieldIdx, -, -, -, s emptyMsg, -, -, b autoHelp, i summaryRpt, i refFieldId]
+                    reply.writeIntField(true, 0);
+                    for (int i = 1; i < 7; i++)
+                        reply.writeStringField(false, "");
+                    reply.writeBoolField(false, false);
+                    reply.writeIntField(false, 0);
+                    reply.writeIntField(false, 0);
+                    return (pMsg, reply);
+                case 0x71037295: // [i entry] -> R0[b isVacation, i×5]
+                    _entry = pIn.fieldAsInt[0];
+                    reply.writeBoolField(true, false);
+                    for (int i = 0; i < 5; i++)
+                        reply.writeIntField(false, 0);
+                    return (pMsg, reply);
+                case 0x70001026: // ([i entry] or [i step]) -> R0[b overridden, b canInsert, b canUpdate, b canDelete, -, b checkOnInsert]
+                    reply.writeBoolField(true, false);
+                    reply.writeBoolField(false, _entry <= 0);
+                    reply.writeBoolField(false, false);
+                    reply.writeBoolField(false, false);
+                    reply.writeBoolField(false, false);
+                    reply.writeBoolField(false, false);
+                    return (pMsg, reply);
+                case 0x70001022: // [b hideReadOnly, b canUpload, i operation|step] -> 0x70001023, per field [b visible, b readOnly, b conditioner, -, b hidden]
+                    foreach (ProviderField f in Definition.Fields)
+                    {
+                        reply.writeBoolField(true, !f.Name.StartsWith("LWF_"));
+                        reply.writeBoolField(false, f.ReadOnly || _entry > 0);
+                        reply.writeBoolField(false, false);
+                        reply.writeIntField(false, 0);
+                        reply.writeBoolField(false, false);
+                    }
+                    return (0x70001023, reply);
+                case 0x70007008: // [i formId] -> the child forms: none
+                    return (pMsg, reply);
+                case 0x7103729D: // [i entry] -> 0x7103729E R0[s scopeClass]: no scope to choose
+                    reply.writeStringField(true, "");
+                    return (0x7103729E, reply);
+                case 0x70001043: // pre-consistency: R0[i -1, i emp, c trx, ...], then per field R[value, b null] -> per field R[value, b unchanged]
+                    pIn.first();
+                    for (int i = 0; i < Definition.Fields.Count; i++)
+                    {
+                        pIn.next();
+                        reply.writeFieldFromBuffer(true, pIn, 0);
+                        reply.writeBoolField(false, true);
+                    }
+                    return (pMsg, reply);
+                case 0x70001056: // the pre-consistency's values back -> the values the server changed: none
+                    return (pMsg, pIn);
+            }
+            return base.Exec(pMsg, pIn);
+        }
+
+        // The request the inspector shows, or the session user's own requests once a new one is sent.
+        protected override List<Dictionary<string, object>> selected()
+        {
+            return Definition.Rows.FindAll(r => _entry > 0 ? Convert.ToInt32(r[WorkflowData.ENTRY]) == _entry : Equals(r.GetValueOrDefault("requester"), Session.User.EmployeeId));
+        }
+
+        protected override string Validate(Dictionary<string, object> pRow)
+        {
+            string error = base.Validate(pRow);
+            if (error != null || pRow.ContainsKey("status"))
+                return error;
+            pRow[WorkflowData.ENTRY] = Data.Workflow.Entries().Select(e => Convert.ToInt32(e.row[WorkflowData.ENTRY])).DefaultIfEmpty(0).Max() + 1;
+            pRow["LWF_CdiEtapaWorkflow"] = 1;
+            pRow["LWF_DtdEtapaWorkflow"] = DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+            pRow["requester"] = Session.User.EmployeeId;
+            pRow["status"] = WorkflowData.PENDING;
+            return null;
+        }
+    }
+}
