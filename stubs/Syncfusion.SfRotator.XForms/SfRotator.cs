@@ -32,7 +32,7 @@ namespace Syncfusion.SfRotator.XForms
         DataTemplate itemTemplate;
 
         public IEnumerable ItemsSource { get => (IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
-        public DataTemplate ItemTemplate { get => itemTemplate; set { itemTemplate = value; Show(); } }
+        public DataTemplate ItemTemplate { get => itemTemplate; set { itemTemplate = value; views.Clear(); Show(); } }
         public int SelectedIndex
         {
             get => selectedIndex;
@@ -54,12 +54,19 @@ namespace Syncfusion.SfRotator.XForms
 
         void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e) => Show();
 
+        // Each item's view is made once, as the rotator keeps one view per item.
+        readonly System.Collections.Generic.Dictionary<object, View> views = new System.Collections.Generic.Dictionary<object, View>();
+
         void Show()
         {
             var item = ItemsSource?.Cast<object>().ElementAtOrDefault(selectedIndex);
-            var view = item == null ? null : ItemTemplate?.CreateContent() as View;
-            if (view != null) view.BindingContext = item;
-            Content = view;
+            if (item != null && !views.ContainsKey(item) && ItemTemplate?.CreateContent() is View made)
+            {
+                // In the tree first, then bound to its item, as a list's cell is.
+                views[item] = Content = made;
+                made.BindingContext = item;
+            }
+            Content = item != null && views.TryGetValue(item, out View view) ? view : null;
         }
     }
 }

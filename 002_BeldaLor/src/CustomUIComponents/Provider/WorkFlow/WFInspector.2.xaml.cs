@@ -123,7 +123,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Center,
                 InputTransparent = true,
-                FontFamily = (string)appResources["fa-solid"],
+                FontFamily = (string)(OnPlatform<string>)appResources["fa-solid"],
                 FontSize = 14,
                 Text = "\uF055",
                 TextColor = (Color)appResources["HeaderBackgroundColor"]

@@ -67,7 +67,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                 VerticalTextAlignment = TextAlignment.Start,
                 InputTransparent = true,
                 FontSize = 40d,
-                FontFamily = (string)FindTemplateResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)FindTemplateResource("fa-solid"),
                 Margin = new Thickness(0d, 8d, 0d, 0d)
             };
             iconLabel.SetBinding(Label.TextProperty, new Binding("icon"));

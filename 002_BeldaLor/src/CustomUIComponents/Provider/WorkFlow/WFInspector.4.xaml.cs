@@ -65,7 +65,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 					HorizontalTextAlignment = TextAlignment.Center,
 					VerticalTextAlignment = TextAlignment.Center,
 					Margin = new Thickness(0),
-					FontFamily = (string)FindResource("fa-solid")
+					FontFamily = (string)(OnPlatform<string>)FindResource("fa-solid")
 				};
 				Grid.SetColumn(iconLabel, 0);
 				Grid.SetRow(iconLabel, 0);
@@ -99,7 +99,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 					HorizontalTextAlignment = TextAlignment.Start,
 					VerticalTextAlignment = TextAlignment.Center,
 					Margin = new Thickness(0),
-					FontFamily = (string)FindResource("open-sans-regular"),
+					FontFamily = (string)(OnPlatform<string>)FindResource("open-sans-regular"),
 					LineBreakMode = LineBreakMode.TailTruncation,
 					MaxLines = 3
 				};

@@ -75,7 +75,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
                     VerticalTextAlignment = TextAlignment.Center,
                     InputTransparent = true,
                     TextColor = (Color)GetStaticResource("MainMenuChevronColor"),
-                    FontFamily = (string)GetStaticResource("fa-solid"),
+                    FontFamily = (string)(OnPlatform<string>)GetStaticResource("fa-solid"),
                     Text = "\uF054",
                     FontSize = 21
                 };
