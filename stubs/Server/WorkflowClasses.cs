@@ -67,9 +67,15 @@ namespace BeldaLor.Server
 
         private WorkflowData Workflow => Data.Workflow;
 
+        // What the list's search box holds: the form, the reference or the request number begins with it.
+        private string _filter = "";
+
+        private string reference(Dictionary<string, object> pRow) => Data.Users.Find(u => Equals(u.EmployeeId, pRow.GetValueOrDefault("requester")))?.FullName ?? "";
+
         private List<(WorkflowForm form, Dictionary<string, object> row)> rows() =>
             Workflow.Entries().Where(e => Equals(e.row.GetValueOrDefault("status"), WorkflowData.PENDING)
-                && Workflow.Approver(e.row.GetValueOrDefault("requester")) == Session.User.EmployeeId)
+                && Workflow.Approver(e.row.GetValueOrDefault("requester")) == Session.User.EmployeeId
+                && new[] { e.form.Caption, reference(e.row), Convert.ToString(e.row[WorkflowData.ENTRY]) }.Any(t => t.StartsWith(_filter, StringComparison.CurrentCultureIgnoreCase)))
                 .OrderByDescending(e => Convert.ToInt32(e.row[WorkflowData.ENTRY])).ToList();
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
@@ -118,12 +124,18 @@ namespace BeldaLor.Server
                         answer.writeIntField(true, Convert.ToInt32(row[WorkflowData.ENTRY]));
                         answer.writeIntField(false, form.Id);
                         answer.writeStringField(false, form.Caption);
-                        answer.writeStringField(false, Data.Users.Find(u => Equals(u.EmployeeId, row.GetValueOrDefault("requester")))?.FullName ?? "");
+                        answer.writeStringField(false, reference(row));
                         answer.writeDateField(false, DateTime.Parse(Convert.ToString(row["LWF_DtdEtapaWorkflow"]), CultureInfo.InvariantCulture));
                     }
                     _position += Math.Min(_pageSize, all.Count - _position);
                     return (0x70002012, answer);
                 }
+                case 0x7000203F: // filter: records [i tag, value], tag 2 the value searched for (PendingRequests.searchTextTyped); none: no filter
+                    _filter = "";
+                    for (pIn.first(); !pIn.eof; pIn.next())
+                        if (pIn.fieldCount > 1 && pIn.fieldAsInt[0] == 2 && _filter.Length == 0)
+                            _filter = pIn.fieldAsString[1].TrimEnd('*');
+                    return (0x70002015, answer);
                 case 0x70001020: // [i entry] -> 0x70001021 R*[i trxId, s caption, b noRemarks, -, b remarksRequired, i type]
                     pending(pIn.fieldAsInt[0]);
                     foreach (WorkflowTransaction t in Workflow.Transactions)
