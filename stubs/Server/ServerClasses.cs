@@ -64,6 +64,8 @@ namespace BeldaLor.Server
             ["OuvidoriaScreenServer"] = () => new Ombudsman(),
             ["Web2Candidato2TiposVagas"] = () => new Web2Candidato2TiposVagas(),
             ["ProcessosSelecoesNewWebCon"] = () => new ProcessosSelecoesNewWebCon(),
+            ["PendenciasWFMobileGrid"] = () => new PendingWorkflowGrid(),
+            ["WorkFlowInspectorWithoutCheckAccessProvider"] = () => new WorkflowInspector(),
         };
 
         public string Name { get; set; }

@@ -96,12 +96,16 @@ namespace BeldaLor.Server
         public PeopleData People { get; set; } = new PeopleData();
         // The internal job openings and the employees' applications (SelectionProcessClasses.cs).
         public ServerSelectionProcess SelectionProcess { get; set; } = new ServerSelectionProcess();
+        // The workflow forms, their requests and who approves them (WorkflowClasses.cs).
+        public WorkflowData Workflow { get; set; } = new WorkflowData();
 
         public static ServerData Load(string pPath)
         {
             ServerData data = JsonSerializer.Deserialize<ServerData>(File.ReadAllText(pPath), new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
             foreach (ProviderDefinition provider in data.Providers.Values)
                 provider.Normalize();
+            foreach (WorkflowForm form in data.Workflow.Forms)
+                form.Provider.Normalize();
             return data;
         }
     }
