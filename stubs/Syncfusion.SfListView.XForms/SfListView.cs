@@ -235,10 +235,19 @@ namespace Syncfusion.ListView.XForms
             }
             if (LoadMoreCommand != null && LoadMoreOption != LoadMoreOption.None)
                 body.Children.Insert(at++, new Button { Text = "Load more", Command = new Command(LoadMore) });
-            // Auto: the list's end is in sight (the host shows it all), so the control asks for more itself.
-            if (LoadMoreOption == LoadMoreOption.Auto && LoadMoreCommand != null)
-                Device.BeginInvokeOnMainThread(LoadMore);
+            // Auto: the list's end is in sight (the host shows it all), so the control asks for more itself,
+            // once for each length the list reaches.
+            int count = DataSource.Items?.Count ?? 0;
+            if (LoadMoreOption == LoadMoreOption.Auto && LoadMoreCommand != null && count != autoLoadedAt)
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    if (LoadMoreCommand?.CanExecute(LoadMoreCommandParameter) != true) return;
+                    autoLoadedAt = count;
+                    LoadMoreCommand.Execute(LoadMoreCommandParameter);
+                });
         }
+
+        int autoLoadedAt = -1;
 
         void LoadMore()
         {
