@@ -14,7 +14,7 @@ namespace BeldaLor.Pages.Timesheet
         /// The id, menu and approval flag are accepted but not stored or used by the constructor
         /// shown.
         /// </summary>
-        public ApproveTimesheetManualBatidas(string JDi_Id, List<Tuple<string, long, System.Windows.Input.ICommand>> _dynamicMenu, bool _isApproved = false)
+        public ApproveTimesheetManualBatidas(string JDi_Id, List<Tuple<string, long, System.Windows.Input.ICommand>> _dynamicMenu, bool _isApproved = false) : base("")
         {
             InitializeComponent();
 
@@ -174,7 +174,7 @@ namespace BeldaLor.Pages.Timesheet
                 Margin = new Thickness(0, 20, 0, 0),
                 FontSize = 23,
                 TextColor = Color.Green,
-                FontFamily = (string)FindStaticResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)FindStaticResource("fa-solid"),
                 LineBreakMode = LineBreakMode.TailTruncation
             };
             checkLayout.Children.Add(checkLabel);
@@ -202,7 +202,7 @@ namespace BeldaLor.Pages.Timesheet
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 VerticalTextAlignment = TextAlignment.Center,
                 InputTransparent = true,
-                FontFamily = (string)FindStaticResource("fa-solid"),
+                FontFamily = (string)(OnPlatform<string>)FindStaticResource("fa-solid"),
                 Text = "\uF054",
                 FontSize = 21
             };

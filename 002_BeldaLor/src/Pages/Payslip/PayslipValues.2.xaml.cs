@@ -1,0 +1,6 @@
+namespace BeldaLor.Pages.Payslip
+{
+    public partial class PayslipValues : ContentPageBase
+    {
+    }
+}
