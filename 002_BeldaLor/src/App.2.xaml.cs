@@ -55,6 +55,7 @@ namespace BeldaLor
       resources.Add("intToBoolConverter", new IntToBooleanConverter());
       resources.Add("labelVisibilityConverter", new LabelVisibilityConverter());
       resources.Add("imageNameConverter", new ImageNameConverter());
+      resources.Add("BooleanToValueConverter", new BooleanToValueConverter());
 
       resources.Add("PrimaryColor", new Color(0.90196078431372551, 0.57647058823529407, 0.090196078431372548, 1));
       resources.Add("PrimaryContrast", new Color(0.7215686274509804, 0.36862745098039218, 0.03921568627450981, 1));

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text;
 using PelneRix.Buffer;
 using PelneRix.RPCMessages;
 
@@ -36,9 +37,18 @@ namespace BeldaLor.Server
                 reply.writeIntField(false, ev.Code);
                 reply.writeStringField(false, ev.Name);
                 reply.writeFloatField(false, TimeSpan.Parse(ev.Hours, CultureInfo.InvariantCulture).TotalHours);
-                reply.writeByteArrayField(false, Convert.FromBase64String(ev.Attachment));
+                reply.writeByteArrayField(false, Attachment(ev));
             }
             return reply;
+        }
+
+        // An event's attachment as ApproveTimesheetAttachment reads it: [Int32 name length, name UTF-8, file]; none: empty.
+        public static byte[] Attachment(TimesheetEvent pEvent)
+        {
+            if (pEvent.Attachment.Length == 0)
+                return new byte[0];
+            byte[] name = Encoding.UTF8.GetBytes(pEvent.AttachmentName);
+            return BitConverter.GetBytes(name.Length).Concat(name).Concat(Convert.FromBase64String(pEvent.Attachment)).ToArray();
         }
 
         // [s context, i employee, i month, i year] [i 30146 approve|30147 refuse, i 2 this event|1 the month's, s]

@@ -42,7 +42,10 @@ namespace BeldaLor.Tests
                 Assert.Contains("1. Ana Paula Souza | HR Analyst", await AppStartTests.waitFor(app, "Ana Paula"));
                 string events = await app.Run("tap 1");
                 Assert.Contains("1. 04 / ", events);
-                Assert.Matches(@"2\. 05 / \w+ \| Justified delay \| 00:45", events);
+                Assert.Matches(@"2\. 05 / \w+ \| Justified delay \| .* \| 00:45", events);
+                // The delay's attachment, with the file name the server holds.
+                Assert.Matches(@"== Popup [^=]*Justified delay\n.*\nbus-ticket\.png", await app.Run("tap 2"));
+                await app.Run("back");
                 await app.Run("swipe lstEvents 2");
                 Assert.DoesNotContain("Justified delay", await app.Run("tap Reject"));
                 await app.Run("tap \"Approve all\"");
@@ -94,6 +97,37 @@ namespace BeldaLor.Tests
                 string day = await app.Run("tap 03/12");
                 Assert.Contains("Out 1\n12:00", day);
                 Assert.DoesNotContain("17:00", day);
+            }
+        }
+
+        [Fact]
+        public async Task BrunoApprovesOneOfCarlasAddedPunchesAndRefusesTheOther()
+        {
+            (WebApplication server, HostSession app, TimesheetData data) = await open("Manual entry approval");
+            await using (server)
+            {
+                await app.Run("tap Year");
+                await app.Run("tap 2026");
+                await app.Run("tap Month");
+                await app.Run("tap December");
+                await app.Run("tap Next");
+                await AppStartTests.waitFor(app, "Carla");
+                await app.Run("tap \"Carla Dias Rocha\"");
+                await AppStartTests.waitFor(app, "12/01/2026");
+                await app.Run("tap 12/01/2026");
+                // The day's clock punches above her two added ones.
+                Assert.Contains("Carla Dias Rocha\nMarcações do dia:\n08:00   12:00\nlist lstBatidas: 2 items", await AppStartTests.waitFor(app, "lstBatidas: 2 items"));
+                await app.Run("tap 1");
+                await app.Run("tap btnAprove");
+                await app.Run("answer Confirmar");
+                await AppStartTests.waitFor(app, "lstBatidas: 1 items");
+                TimesheetDay day = data.Day(3201);
+                Assert.Equal((2, 1), (day.Punches.Find(p => p.Id == 320103).Approval, day.Punches.Find(p => p.Id == 320104).Approval));
+                await app.Run("tap 1");
+                await app.Run("tap btnReprove");
+                await app.Run("answer Confirmar");
+                await AppStartTests.waitFor(app, "lstBatidas: 0 items");
+                Assert.Equal(3, day.Punches.Find(p => p.Id == 320104).Approval);
             }
         }
     }
