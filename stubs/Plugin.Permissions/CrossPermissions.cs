@@ -1,9 +1,10 @@
 // Stand-in for Plugin.Permissions: no permission is granted at first; a request shows the
 // system's question as an alert on Application.Current.MainPage, which the host's user answers
-// "Allow" or "Deny". A granted permission stays granted while the app runs.
+// "Allow" or "Deny". A granted permission stays granted on that phone (its data folder): a new phone has none.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.Permissions.Abstractions;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace Plugin.Permissions.Abstractions
@@ -40,7 +41,8 @@ namespace Plugin.Permissions
     {
         public static CrossPermissions Current { get; } = new CrossPermissions();
 
-        readonly HashSet<Permission> _granted = new HashSet<Permission>();
+        readonly Dictionary<string, HashSet<Permission>> _phones = new Dictionary<string, HashSet<Permission>>();
+        HashSet<Permission> _granted => _phones.TryGetValue(DeviceStandIn.DataFolder, out var s) ? s : _phones[DeviceStandIn.DataFolder] = new HashSet<Permission>();
 
         public Task<PermissionStatus> CheckPermissionStatusAsync<T>() where T : BasePermission, new() =>
             Task.FromResult(_granted.Contains(new T().Permission) ? PermissionStatus.Granted : PermissionStatus.Denied);

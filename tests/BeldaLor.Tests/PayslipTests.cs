@@ -16,9 +16,7 @@ namespace BeldaLor.Tests
     [Collection("App")]
     public class PayslipTests
     {
-        // Skipped: opened from the menu, PayslipValues' constructor fails now and then with a NullReferenceException in
-        // PayslipViewModel.payslipTotalEarningsLabel (no month selected yet), bound in PayslipValues.11; to be found.
-        [Fact(Skip = "PayslipValues' constructor fails now and then from the menu (payslipTotalEarningsLabel with no month)")]
+        [Fact]
         public async Task AnaSeesTwoMonthsSharesTheNovemberPdfAndFindsNoProfitSharing()
         {
             (WebApplication server, HostSession app) = await AppStartTests.startWithServer();
