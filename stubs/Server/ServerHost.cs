@@ -32,6 +32,8 @@ namespace BeldaLor.Server
         // Logged in with a password, but the second factor's code is not given yet.
         public bool FactorPending { get; set; }
         public Dictionary<uint, ServerClass> Transactions { get; } = new Dictionary<uint, ServerClass>();
+        // The temporary files (GetTmpFile) made for this session, by key.
+        public ConcurrentDictionary<string, byte[]> TmpFiles { get; } = new ConcurrentDictionary<string, byte[]>();
     }
 
     public class ServerHost
@@ -84,6 +86,8 @@ namespace BeldaLor.Server
             Accounts.Map(app, server, root);
             app.MapPost(root + "mobileGetEventWaitingApprove", server.eventsWaitingApproval);
             app.MapPost(root + "mobileDoApproveEvents", server.approveEvents);
+            app.MapPost(root + "WFAttachments", (HttpRequest r) => WorkflowAttachments.Answer(server, r));
+            app.MapPost(root + "GetTmpFile", (HttpRequest r) => WorkflowAttachments.TmpFile(server, r));
             app.MapGet(root + "getCustomerConfigurations", (string fileHash) => ServerCustomization.answer(server.Data, fileHash));
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;

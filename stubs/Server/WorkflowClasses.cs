@@ -3,11 +3,18 @@
 // and the workflow inspector (WorkFlowInspectorWithoutCheckAccessProvider), the generic provider
 // (ProviderClasses.cs) over one form's requests, which shows a request and starts a new one. Over
 // data.json's "workflow": the forms (a provider definition each; its rows are the requests), the
-// transactions a step offers, and each employee's approver.
+// transactions a step offers, and each employee's approver. The requests' attachments are listed
+// and fetched through the web actions WFAttachments and GetTmpFile (WorkflowAttachments).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 using PelneRix.Buffer;
 
 namespace BeldaLor.Server
@@ -16,6 +23,8 @@ namespace BeldaLor.Server
     {
         public int Id { get; set; }
         public string Caption { get; set; }
+        // Its requests take attachments (the inspector lists them).
+        public bool Attachments { get; set; }
         // The form's fields and its locate and insert transactions; the rows are its requests:
         // the field values, and requester, status, decision, remarks, decidedBy, decidedOn.
         public ProviderDefinition Provider { get; set; } = new ProviderDefinition();
@@ -39,6 +48,7 @@ namespace BeldaLor.Server
         public List<WorkflowTransaction> Transactions { get; set; } = new List<WorkflowTransaction>();
         // Employee id -> the employee id of who approves the employee's requests.
         public Dictionary<string, int> Approvers { get; set; } = new Dictionary<string, int>();
+        public List<WorkflowAttachment> Attachments { get; set; } = new List<WorkflowAttachment>();
 
         public const string ENTRY = "LWF_CdiLancamentoWF";
         public const string PENDING = "pending";
@@ -51,6 +61,32 @@ namespace BeldaLor.Server
 
         public int Approver(object pRequester) =>
             Approvers.TryGetValue(Convert.ToString(pRequester, CultureInfo.InvariantCulture), out int a) ? a : 0;
+    }
+
+    // A file attached to a request: a PDF page holding its lines.
+    public class WorkflowAttachment
+    {
+        public int Entry { get; set; }
+        public int Key { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public int Type { get; set; }
+        public DateTime Date { get; set; }
+        public string DocType { get; set; }
+        public List<string> Lines { get; set; } = new List<string>();
+
+        public byte[] Pdf()
+        {
+            PdfDocument document = new PdfDocument();
+            document.Info.Title = Description;
+            XGraphics gfx = XGraphics.FromPdfPage(document.AddPage());
+            XFont font = new XFont("DejaVu Sans", 10);
+            for (int i = 0; i < Lines.Count; i++)
+                gfx.DrawString(Lines[i], font, XBrushes.Black, new XPoint(50, 50 + 16 * i));
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream, false);
+            return stream.ToArray();
+        }
     }
 
     // The requests waiting for the session's user, a page at a time (PROTOCOL.md §4.1), newest first.
@@ -182,6 +218,9 @@ namespace BeldaLor.Server
         private WorkflowForm _form;
         private int _entry;
 
+        // The request the inspector was opened on, whose attachments the web actions list.
+        public int Entry => _entry;
+
         protected override ProviderDefinition Definition => (_form ?? throw new ServerError("No workflow form opened")).Provider;
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
@@ -223,6 +262,12 @@ namespace BeldaLor.Server
                         reply.writeIntField(false, 0);
                         reply.writeBoolField(false, false);
                     }
+                    // Named flags after the fields: the form and its step take attachments.
+                    foreach (string flag in new[] { "FPermiteAnexos", "PermiteAnexoEtapa" })
+                    {
+                        reply.writeBoolField(true, _form.Attachments);
+                        reply.writeStringField(false, flag);
+                    }
                     return (0x70001023, reply);
                 case 0x70007008: // [i formId] -> the child forms: none
                     return (pMsg, reply);
@@ -261,6 +306,47 @@ namespace BeldaLor.Server
             pRow["requester"] = Session.User.EmployeeId;
             pRow["status"] = WorkflowData.PENDING;
             return null;
+        }
+    }
+
+    // The web actions over the attachments of the request an inspector shows (the JSON RPCClientWeb
+    // posts): WFAttachments lists them (operation getfiles) or makes one a temporary file (downloadfile),
+    // whose bytes GetTmpFile then answers.
+    public static class WorkflowAttachments
+    {
+        public static async Task<IResult> Answer(ServerHost pServer, HttpRequest pRequest)
+        {
+            Session session = pServer.find(pRequest);
+            Dictionary<string, string> input = await JsonSerializer.DeserializeAsync<Dictionary<string, string>>(pRequest.Body);
+            lock (pServer.Data)
+            {
+                if (session == null || !session.Transactions.TryGetValue(uint.Parse(input["hwd"]), out ServerClass c) || !(c is WorkflowInspector inspector))
+                    return Results.Text("No workflow inspector " + input.GetValueOrDefault("hwd"), statusCode: 400);
+                List<WorkflowAttachment> files = pServer.Data.Workflow.Attachments.FindAll(a => a.Entry == inspector.Entry);
+                switch (input["operation"])
+                {
+                    case "getfiles": // -> files: [name, description, type, key as text, -, date, -, document type]
+                        return Results.Json(new { files = files.Select(a => new object[] { a.Name, a.Description, a.Type, a.Key.ToString(CultureInfo.InvariantCulture), null, a.Date, null, a.DocType }) });
+                    case "downloadfile": // [pk] -> file: the temporary file's link
+                        WorkflowAttachment file = files.Find(a => a.Key.ToString(CultureInfo.InvariantCulture) == input["pk"]);
+                        if (file == null)
+                            return Results.Text("No attachment " + input["pk"] + " on request " + inspector.Entry, statusCode: 404);
+                        string key = Guid.NewGuid().ToString("N");
+                        session.TmpFiles[key] = file.Pdf();
+                        return Results.Json(new { file = "GetTmpFile?f=" + key + "&fn=" + Uri.EscapeDataString(file.Name) });
+                }
+                return Results.Text("Unknown operation " + input["operation"], statusCode: 400);
+            }
+        }
+
+        // [f key, k, d, ft, fn] -> the temporary file's bytes.
+        public static async Task<IResult> TmpFile(ServerHost pServer, HttpRequest pRequest)
+        {
+            Session session = pServer.find(pRequest);
+            Dictionary<string, string> input = await JsonSerializer.DeserializeAsync<Dictionary<string, string>>(pRequest.Body);
+            if (session == null || !session.TmpFiles.TryGetValue(input["f"], out byte[] bytes))
+                return Results.Text("No temporary file " + input["f"], statusCode: 404);
+            return Results.Bytes(bytes, "application/pdf", input["fn"]);
         }
     }
 }

@@ -201,9 +201,25 @@ namespace Syncfusion.ListView.XForms
             if (propertyName == nameof(IsVisible) && IsVisible) Device.BeginInvokeOnMainThread(Render);
         }
 
+        // Like the control, which makes its item views when it is laid out on a page: a list whose views were made
+        // before it was on one makes them again once it is placed there, so their bindings see what the code
+        // building it set meanwhile (AttachedFiles' commands); ItemAppearing and an automatic load are not raised again.
+        bool watching, remaking;
+
+        void WatchPlacement(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e != null && e.PropertyName != nameof(Parent)) return;
+            if (sender is Element placed) placed.PropertyChanged -= WatchPlacement;
+            Element top = this;
+            while (top.Parent != null && !(top is Page)) top = top.Parent;
+            if (!(top is Page)) top.PropertyChanged += WatchPlacement;
+            else if (sender != null) { remaking = true; Render(); remaking = false; }
+        }
+
         void Render()
         {
             if (batch > 0 || DataSource == null || !IsVisible) return;
+            if (!watching) { watching = true; WatchPlacement(null, null); }
             // The header and footer are made once for their template and stay on while the items are made again, as the control keeps them.
             if (header.template != HeaderTemplate) header = (HeaderTemplate, Make(HeaderTemplate, null, false));
             if (footer.template != FooterTemplate) footer = (FooterTemplate, Make(FooterTemplate, null, false));
@@ -230,13 +246,13 @@ namespace Syncfusion.ListView.XForms
                         row.Children.Add(view);
                     }
                     if (swiped != null && Equals(item, swiped) && Make(RightSwipeTemplate, item, true) is View swipeView) body.Children.Insert(at++, swipeView);
-                    if (item != null) ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(item));
+                    if (item != null && !remaking) ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(item));
                 }
             }
             if (LoadMoreCommand != null && LoadMoreOption != LoadMoreOption.None)
                 body.Children.Insert(at++, new Button { Text = "Load more", Command = new Command(LoadMore) });
             // Auto: the list's end is in sight (the host shows it all), so the control asks for more itself.
-            if (LoadMoreOption == LoadMoreOption.Auto && LoadMoreCommand != null)
+            if (LoadMoreOption == LoadMoreOption.Auto && LoadMoreCommand != null && !remaking)
                 Device.BeginInvokeOnMainThread(LoadMore);
         }
 

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BeldaLor.Server;
 using Microsoft.Extensions.DependencyInjection;
+using PdfSharpCore.Pdf.IO;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace BeldaLor.Tests
@@ -40,6 +43,27 @@ namespace BeldaLor.Tests
                 Dictionary<string, object> request = workflow.Entry(5001).row;
                 Assert.Equal(("approved", "Approve", "New address checked", "bruno"), (request["status"], request["decision"], request["remarks"], request["decidedBy"]));
                 Assert.Equal("pending", workflow.Entry(5002).row["status"]);
+            }
+        }
+
+        [Fact]
+        public async Task BrunoOpensTheAttachmentsOfAnasChangeOfBankDetails()
+        {
+            var (server, app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "bruno", "bruno123");
+                await AppStartTests.openFromMenu(app, "Pending requests");
+                await app.Run("tap \"Load more\"");
+                Assert.StartsWith("== PendingRequestDetails", await app.Run("tap \"Change Of Bank Details\""));
+                Assert.Contains("| 2 | Attachments", await app.Run("tap \"Other actions\""));
+                string screen = await app.Run("tap Attachments");
+                Assert.Contains("1. bank-statement.pdf | 12/07/2026 10:15:00 | Bank statement", screen);
+                Assert.Contains("2. account-card.pdf | 12/07/2026 10:16:00 | Account card", screen);
+                Assert.Contains("Statement of the new account | [LUC Download]", await app.Run("tap bank-statement.pdf"));
+                await app.Run("tap \"LUC Download\"");
+                string file = Path.Combine(DeviceStandIn.DataFolder, "files", "Tallario_attachments", "bank-statement.pdf");
+                Assert.Equal("Statement of the new account", PdfReader.Open(file, PdfDocumentOpenMode.ReadOnly).Info.Title);
             }
         }
 
