@@ -95,78 +95,33 @@ namespace BeldaLor.Server
 
     // The list of the employee's documents, a page at a time (§4.1), and which ways of signing the
     // app offers.
-    public class DocumentGrid : DocumentClass
+    public class DocumentGrid : ServerGrid
     {
         private const uint GET_SIGNATURE_OPTIONS = 0x7105020B;
-        private int _pageSize = 10;
-        private int _position;
 
-        private static readonly (string name, int type)[] Columns =
+        private DigitalDocumentData Documents => Data.DigitalDocuments;
+
+        protected override (string name, int type)[] Columns => new[]
         {
-            ("CCH_CdiConDocumento", 1), ("TDU_D1sTipoDocumento", 9), ("JLL_CdiStatusAssinaturaDigDoc", 1),
-            ("JLI_D1sStatusAssinaturaDigDoc", 9), ("CCH_DtdStatusDocAssinado", 10)
+            ("CCH_CdiConDocumento", INT), ("TDU_D1sTipoDocumento", TEXT), ("JLL_CdiStatusAssinaturaDigDoc", INT),
+            ("JLI_D1sStatusAssinaturaDigDoc", TEXT), ("CCH_DtdStatusDocAssinado", DATETIME)
         };
 
-        private List<ServerDocument> rows() => Documents.Documents.Where(d => d.EmployeeId == Session.User.EmployeeId).OrderBy(d => d.Status).ThenBy(d => d.Id).ToList();
+        protected override IEnumerable<object[]> Rows()
+        {
+            return Documents.Documents.Where(d => d.EmployeeId == Session.User.EmployeeId).OrderBy(d => d.Status).ThenBy(d => d.Id)
+                .Select(d => new object[] { d.Id, d.Type, d.Status, Documents.Statuses.TryGetValue(d.Status, out string status) ? status : "", d.SignedOn });
+        }
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
+            if (pMsg != GET_SIGNATURE_OPTIONS) // [s user, s pushId] -> [b hideImage, b hideText, b hideApp]
+                return base.Exec(pMsg, pIn);
             RPCBuffer answer = new RPCBuffer();
-            switch (pMsg)
-            {
-                case 0x70002001: // UM_GRID_INITIALIZE [i maxPage, s ""]...
-                    _pageSize = Math.Max(1, pIn.fieldAsInt[0]);
-                    return (0x70002002, answer);
-                case 0x70002004: // the columns
-                    answer.writeIntField(true, 0);
-                    foreach ((string name, int type) in Columns)
-                    {
-                        answer.writeStringField(true, name);
-                        answer.writeIntField(false, 10);
-                        answer.writeIntField(false, type);
-                        answer.writeIntField(false, 0);
-                        answer.writeStringField(false, "");
-                        answer.writeIntField(false, name == "CCH_CdiConDocumento" ? 0 : -1);
-                        answer.writeIntField(false, 0);
-                        answer.writeIntField(false, 0);
-                        answer.writeStringField(false, name);
-                        answer.writeStringField(false, name);
-                    }
-                    return (0x70002006, answer);
-                case 0x70002028: // the row count
-                    answer.writeIntField(true, rows().Count);
-                    return (0x70002029, answer);
-                case 0x7000200E: // requery from the start
-                    _position = 0;
-                    return (0x7000200F, answer);
-                case 0x70002007: // [i dir]: -2 first page, 1 next
-                {
-                    List<ServerDocument> all = rows();
-                    int dir = pIn.fieldAsInt[0];
-                    if (dir == -2)
-                        _position = 0;
-                    else if (dir != 1)
-                        return Unknown(pMsg);
-                    if (_position >= all.Count)
-                        return (0x7000201D, answer);
-                    foreach (ServerDocument d in all.Skip(_position).Take(_pageSize))
-                    {
-                        answer.writeIntField(true, d.Id);
-                        answer.writeStringField(false, d.Type);
-                        answer.writeIntField(false, d.Status);
-                        answer.writeStringField(false, Documents.Statuses.TryGetValue(d.Status, out string status) ? status : "");
-                        answer.writeDateField(false, d.SignedOn);
-                    }
-                    _position += _pageSize;
-                    return (0x70002012, answer);
-                }
-                case GET_SIGNATURE_OPTIONS: // [s user, s pushId] -> [b hideImage, b hideText, b hideApp]
-                    answer.writeBoolField(true, Documents.HideImage);
-                    answer.writeBoolField(false, Documents.HideText);
-                    answer.writeBoolField(false, Documents.HideApp);
-                    return (pMsg, answer);
-            }
-            return Unknown(pMsg);
+            answer.writeBoolField(true, Documents.HideImage);
+            answer.writeBoolField(false, Documents.HideText);
+            answer.writeBoolField(false, Documents.HideApp);
+            return (pMsg, answer);
         }
     }
 
