@@ -1,9 +1,12 @@
 // Stand-in for what the HR server gives for the home page (not to be had): the message board
 // (class QueryDashboardProvider, as MessageBoardRemote reads it) with its notices, their icons, the
 // onboarding count and the read receipts, kept in data.json under "messageBoard". The board's
-// dashboards are those of ReportClasses.cs; its hours-bank portlet is TimesheetMobile's.
+// dashboards are those of ReportClasses.cs; its hours-bank portlet is TimesheetMobile's. Also the
+// chatbot's page (mainMobileChatBot.html) that the board's chatbot icon opens.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using Microsoft.AspNetCore.Http;
 using PelneRix.Buffer;
 using PelneRix.RemoteComponents;
 
@@ -47,6 +50,15 @@ namespace BeldaLor.Server
     // The board's messages of QueryDashboardProvider (its dashboards: ReportClasses.cs).
     public partial class DashboardProviderClass
     {
+        // ChatBotMain's page, for the session its SessionID cookie names.
+        internal static IResult ChatBotPage(ServerHost pServer, HttpRequest pRequest)
+        {
+            Session session = pServer.findBySessionId(pRequest.Cookies["SessionID"]);
+            if (session == null)
+                return ServerHost.webPage("<p>Refused: no session.</p>", StatusCodes.Status403Forbidden);
+            return ServerHost.webPage("<h1>Company assistant</h1><p>Hello, " + WebUtility.HtmlEncode(session.User.FullName) + ". How can I help you?</p>");
+        }
+
         private (uint, RPCBuffer) execBoard(uint pMsg, RPCBuffer pIn)
         {
             ServerMessageBoard board = Data.MessageBoard ?? new ServerMessageBoard();

@@ -1,12 +1,13 @@
 // Stand-in for the HR server's reports and BI dashboards (not to be had): the report definitions
 // and dashboards of data.json ("reports", "dashboards"), the report runs (ExecuteSingleReportsMobile,
 // followed through RunningObjects), the user's finished files (PrintManager's spool, "spool"),
-// which rptDownload hands out as text or PDF made from the parameters given, and the dashboard
-// list (QueryDashboardProvider).
+// which rptDownload hands out as text or PDF made from the parameters given, the dashboard
+// list (QueryDashboardProvider) and a dashboard's page (MobileDashBoard.aspx, with its figures).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Threading;
 using Microsoft.AspNetCore.Http;
@@ -71,6 +72,8 @@ namespace BeldaLor.Server
         public string Name { get; set; }
         // Shown in the manager's context (the team's dashboards), not the employee's.
         public bool Manager { get; set; }
+        // The lines its page shows, by user.
+        public Dictionary<string, List<string>> Figures { get; set; } = new Dictionary<string, List<string>>();
     }
 
     // ExecuteSingleReportsMobile: the parameters of one report, then its run (AM_PROCESS_EXECUTE).
@@ -227,6 +230,20 @@ namespace BeldaLor.Server
                     return (pMsg, buffer);
             }
             return execBoard(pMsg, pIn);
+        }
+
+        // DashboardWebView's page: dashboard id of the context's list, for the session SessionID names.
+        internal static IResult DashboardPage(ServerHost pServer, HttpRequest pRequest)
+        {
+            Session session = pServer.findBySessionId(pRequest.Query["SessionID"]);
+            bool manager = !string.IsNullOrEmpty(pRequest.Query["ConnectionContext"]);
+            ServerDashboard dashboard = session == null || manager && !session.User.IsManager ? null
+                : pServer.Data.Dashboards.Find(d => d.Manager == manager && d.Id.ToString() == pRequest.Query["id"]);
+            if (dashboard == null)
+                return ServerHost.webPage("<p>Refused: unknown session or dashboard.</p>", StatusCodes.Status403Forbidden);
+            dashboard.Figures.TryGetValue(session.User.User, out List<string> figures);
+            return ServerHost.webPage("<h1>" + WebUtility.HtmlEncode(dashboard.Name) + "</h1><h2>" + WebUtility.HtmlEncode(session.User.FullName) + "</h2>"
+                + string.Concat((figures ?? new List<string> { "No figures yet." }).Select(f => "<p>" + WebUtility.HtmlEncode(f) + "</p>")));
         }
     }
 

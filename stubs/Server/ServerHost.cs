@@ -89,6 +89,8 @@ namespace BeldaLor.Server
             app.MapPost(root + "WFAttachments", (HttpRequest r) => WorkflowAttachments.Answer(server, r));
             app.MapPost(root + "GetTmpFile", (HttpRequest r) => WorkflowAttachments.TmpFile(server, r));
             app.MapGet(root + "getCustomerConfigurations", (string fileHash) => ServerCustomization.answer(server.Data, fileHash));
+            app.MapGet("/mainMobileChatBot.html", (HttpRequest r) => DashboardProviderClass.ChatBotPage(server, r));
+            app.MapGet("/.net/MobileDashBoard.aspx", (HttpRequest r) => DashboardProviderClass.DashboardPage(server, r));
             app.MapPost("/api/{**name}", () => Results.Text("Refused: the licensed web services are not available.", statusCode: 403));
             return app;
         }
@@ -384,6 +386,13 @@ namespace BeldaLor.Server
                 token = pRequest.Cookies["ts"];
             return token != null && _sessions.TryGetValue(token, out Session session) ? session : null;
         }
+
+        // The session a web page names by its dispatcher id (cookie or parameter SessionID).
+        internal Session findBySessionId(string pSessionId) => _sessions.Values.FirstOrDefault(s => !string.IsNullOrEmpty(pSessionId) && s.DispatcherId == pSessionId);
+
+        // A plain HTML page for the app's web views.
+        internal static IResult webPage(string pBody, int pStatus = 200) =>
+            Results.Content("<html><body>" + pBody + "</body></html>", "text/html", statusCode: pStatus);
 
         // The request's one buffer part (RPCClientWeb.bufferToContent), on its first record after
         // the header record [s app, s version, i language] that a logged-in client puts first.

@@ -90,7 +90,7 @@ namespace BeldaLor.Tests
                 string chat = await app.Run("tap iconChatBot");
                 Assert.StartsWith("== ChatBotMain", chat);
                 string page = server.Urls.First() + "/mainMobileChatBot.html";
-                Assert.Contains("web WebViewChatBot: " + page, chat);
+                Assert.Contains("web WebViewChatBot: " + page + "\n  | Company assistant\n  | Hello, Ana Paula Souza.", chat);
                 IWebViewCookiesService cookies = DependencyService.Get<IWebViewCookiesService>();
                 Assert.False(string.IsNullOrEmpty(App.client.dispatcherSessionId));
                 Assert.Equal(App.client.dispatcherSessionId, cookies.getCookieValue(page, "SessionID").Value);

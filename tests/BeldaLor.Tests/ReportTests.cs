@@ -13,7 +13,7 @@ using Xunit;
 namespace BeldaLor.Tests
 {
     // J24, J25 walked from the menu: ana runs her income statement without its year (the run ends
-    // as an error), then with one, downloads the PDF made from it and deletes it; she opens a dashboard.
+    // as an error), then with one, downloads the PDF made from it and deletes it; she opens a dashboard and sees its figures.
     [Collection("App")]
     public class ReportTests
     {
@@ -89,6 +89,7 @@ namespace BeldaLor.Tests
                 Assert.StartsWith("== DashboardWebView \"My overtime\"", screen);
                 Assert.Contains("/.net/MobileDashBoard.aspx?SessionID=", screen);
                 Assert.Contains("&id=12&", screen);
+                Assert.Contains("| My overtime\n  | Ana Paula Souza\n  | November 2026: 2:00 h\n  | December 2026: 0:30 h", screen);
             }
         }
     }
