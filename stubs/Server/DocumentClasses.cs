@@ -1,5 +1,6 @@
 // Stand-in for the HR server's digital document classes (not to be had): the grid of the employee's
-// documents to sign (DocumentosDigitalizadosContratadoGrid), the signing of one document
+// documents to sign (DocumentosDigitalizadosContratadoGrid) and of those still pending, which the
+// home page counts (DocumentosDigitalizadosContratadoPendentesGrid), the signing of one document
 // (DocumentosDigitalizadosAssinarContratado) and the employee's stored signature image
 // (DocumentosDigitalizadosContratadoService), over data.json's "digitalDocuments". A document's
 // PDF is made from its text with PdfSharpCore.
@@ -58,7 +59,7 @@ namespace BeldaLor.Server
     public abstract class DocumentClass : ServerClass
     {
         protected const uint AM_DETALHE_CONTRATADO = 0x7103744D;
-        protected const int PENDING = 1;
+        public const int PENDING = 1;
         protected const int SIGNED = 4;
 
         protected DigitalDocumentData Documents => Data.DigitalDocuments;
@@ -123,6 +124,12 @@ namespace BeldaLor.Server
             answer.writeBoolField(false, Documents.HideApp);
             return (pMsg, answer);
         }
+    }
+
+    // The employee's documents still to sign: the home board's Signatures tile counts them.
+    public class PendingDocumentGrid : DocumentGrid
+    {
+        protected override IEnumerable<object[]> Rows() => base.Rows().Where(r => (int)r[2] == DocumentClass.PENDING);
     }
 
     // One document: its PDF, and its signature (MessageType.get / save).

@@ -1,7 +1,8 @@
 // Stand-in for what the HR server gives for the home page (not to be had): the message board
-// (class QueryDashboardProvider, as MessageBoardRemote reads it) with its notices, their icons, the
-// onboarding count and the read receipts, kept in data.json under "messageBoard". The board's
-// dashboards are those of ReportClasses.cs; its hours-bank portlet is TimesheetMobile's.
+// (class QueryDashboardProvider, as MessageBoardRemote reads it) with its notices, their icons and
+// the read receipts, kept in data.json under "messageBoard", and the count of the onboarding items
+// not yet read (OnboardingClasses.cs). The board's dashboards are those of ReportClasses.cs; its
+// hours-bank portlet is TimesheetMobile's.
 using System;
 using System.Collections.Generic;
 using PelneRix.Buffer;
@@ -13,8 +14,6 @@ namespace BeldaLor.Server
     {
         public List<ServerNoticeIcon> Icons { get; set; } = new List<ServerNoticeIcon>();
         public List<ServerNotice> Notices { get; set; } = new List<ServerNotice>();
-        // Onboarding items not yet read, by employee id.
-        public Dictionary<string, int> OnboardingQty { get; set; } = new Dictionary<string, int>();
     }
 
     // The icon (a glyph of the icon font) for a structure level; level 0 is the fallback.
@@ -65,8 +64,7 @@ namespace BeldaLor.Server
                         writeNotice(answer, notice);
                     return (pMsg, answer);
                 case RemoteMessageName.getOnboardingQty:
-                    board.OnboardingQty.TryGetValue(Session.User.EmployeeId.ToString(), out int qty);
-                    answer.writeIntField(true, qty);
+                    answer.writeIntField(true, Data.Onboarding.Unread(Session.User.EmployeeId));
                     return (pMsg, answer);
                 case RemoteMessageName.setMarcarLeituraMural: // [i cdiMural]
                     ServerNotice read = board.Notices.Find(n => n.Id == pIn.fieldAsInt[0]) ?? throw new ServerError("Unknown notice " + pIn.fieldAsInt[0]);

@@ -42,6 +42,7 @@ namespace BeldaLor.Server
             ["VirtualClockInClockOutMobileKiosk"] = () => new VirtualClockKiosk(),
             ["WorkAreaHierarquiaProvider"] = () => new WorkAreaProvider(),
             ["DocumentosDigitalizadosContratadoGrid"] = () => new DocumentGrid(),
+            ["DocumentosDigitalizadosContratadoPendentesGrid"] = () => new PendingDocumentGrid(),
             ["DocumentosDigitalizadosAssinarContratado"] = () => new DocumentSigning(),
             ["DocumentosDigitalizadosContratadoService"] = () => new SignatureImageService(),
             ["AuthenticationFactor"] = () => new AuthenticationFactorClass(),

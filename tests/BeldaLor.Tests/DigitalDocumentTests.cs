@@ -22,8 +22,9 @@ namespace BeldaLor.Tests
                 {
                     DigitalDocumentData data = server.Services.GetRequiredService<ServerHost>().Data.DigitalDocuments;
                     DeviceStandIn.Location = new Location(-23.5616, -46.6561);
-                    await AppStartTests.login(app, "ana", "ana123");
-                    Assert.StartsWith("== DigitalDocumentList", await AppStartTests.openFromMenu(app, "Documents"));
+                    // The home board's Signatures tile counts her pending documents and opens them.
+                    Assert.Contains("Signature\n  2\n", (await AppStartTests.login(app, "ana", "ana123")).Replace("\r", ""));
+                    Assert.StartsWith("== DigitalDocumentList", await app.Run("tap Signature"));
                     string screen = (await AppStartTests.waitFor(app, "Employment contract")).Replace("\r", "");
                     Assert.Matches(@"list lstDigitalDocumentList: 3 items\n  PENDING SIGNATURE\n  1\. Home office agreement \|.*\n  2\. Code of conduct 2027 \|.*\n  SIGNED\n  3\. Employment contract \|", screen);
 

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using BeldaLor.Server;
 using Microsoft.Extensions.DependencyInjection;
@@ -20,10 +21,12 @@ namespace BeldaLor.Tests
 
                 string screen = await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
                 screen = await AppStartTests.waitFor(app, "Staff council");
-                Assert.Contains("1. CIPA 2026", screen);
+                Assert.Contains("1. CIPA |", screen);
                 Assert.Contains("2. Staff council", screen);
                 await app.Run("tap 1");
                 screen = await AppStartTests.waitFor(app, "Fabio Nunes");
+                // The app adds the year to the election's name.
+                Assert.Contains("Election CIPA " + DateTime.Now.Year + "\n", screen.Replace("\r", ""));
                 Assert.Contains("2. Elisa Ramos | Accountant", screen);
                 await app.Run("tap 2");
                 Assert.Contains("1. Elisa Ramos", await app.Run("tap Vote"));

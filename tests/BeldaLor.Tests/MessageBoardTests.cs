@@ -64,6 +64,7 @@ namespace BeldaLor.Tests
                 string settings = await app.Run("tap btnMessageBoardSettings");
                 Assert.Contains("switch ToogleExibirCompTime: on", settings);
                 Assert.Contains("switch ToogleExibirComoLista: off", settings);
+                Assert.Contains("switch ToogleExibirSignatures: on", settings);
                 Assert.Contains("switch ToogleExibirCompTime: off", await app.Run("toggle ToogleExibirCompTime"));
                 Assert.StartsWith("== AppSettings", await app.Run("back"));
                 string board = await app.Run("back");

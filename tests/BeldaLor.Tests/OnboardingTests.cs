@@ -26,7 +26,7 @@ namespace BeldaLor.Tests
             var (server, app) = await AppStartTests.startWithServer();
             await using (server)
             {
-                await AppStartTests.login(app, "ana", "ana123");
+                Assert.Contains("Onboarding", await AppStartTests.login(app, "ana", "ana123"));
                 Assert.Equal(3, data(server).Unread(101));
                 string screen = await AppStartTests.openFromMenu(app, "Onboarding");
                 Assert.Contains("4. \uf029 | Check in to a training", await AppStartTests.waitFor(app, "Check in to a training"));
@@ -43,6 +43,21 @@ namespace BeldaLor.Tests
                 Assert.Contains("2. Our values | \uf111 | \uf054", screen);
                 screen = await app.Run("tap \"Meet your team\"");
                 Assert.Contains("1. Bruno Costa | Sales manager", await AppStartTests.waitFor(app, "Carla Dias"));
+
+                // Every item read, the home board's onboarding tile goes at the next login.
+                await app.Run("back");
+                await app.Run("tap \"Our values\"");
+                await app.Run("back");
+                await app.Run("back");
+                await app.Run("tap \"Your first week\"");
+                await AppStartTests.waitFor(app, "First day checklist");
+                await app.Run("tap \"First day checklist\"");
+                Assert.Equal(0, data(server).Unread(101));
+                await app.Run("tap menu");
+                await app.Run("tap btnExit");
+                string board = await AppStartTests.login(app, "ana", "ana123");
+                Assert.StartsWith("== MessageBoard", board);
+                Assert.DoesNotContain("Onboarding", board);
             }
         }
 
