@@ -21,7 +21,10 @@ namespace BeldaLor.Tests
                 List<Dictionary<string, object>> rows = server.Services.GetRequiredService<ServerHost>().Data.Providers["AtestadosMobileProvider"].Rows;
                 await AppStartTests.login(app, "ana", "ana123");
                 await AppStartTests.openFromMenu(app, "Medical certificate");
-                Assert.Contains("1. 10/06/2026 | Dr. Paulo Reis", await AppStartTests.waitFor(app, "Dr. Paulo Reis"));
+                string screen = await AppStartTests.waitFor(app, "Dr. Paulo Reis");
+                Assert.Contains("1. 10/06/2026 | Dr. Paulo Reis", screen);
+                Assert.Contains("MY CERTIFICATES", screen);
+                Assert.DoesNotContain("Não há atestados", screen);
                 await app.Run("tap \"New certificate\"");
                 await AppStartTests.waitFor(app, "Doctor");
                 await app.Run("tap Date");
@@ -51,6 +54,11 @@ namespace BeldaLor.Tests
                 // The photo as the phone sends it: a JPEG.
                 Assert.Equal((101, new DateTime(2026, 12, 10), 3, 1, "/9j/"), (sent["CON_CdiContratado"], sent["DtdAtestado"], sent["QtdDiasAfastamento"], sent["STATUS"], ((string)sent["PHOTO"]).Substring(0, 4)));
                 Assert.Contains("1. 12/10/2026 | Dr. Lia Prado", await AppStartTests.waitFor(app, "2 items"));
+                // Reopened, the certificate shows what was kept.
+                await app.Run("tap 1");
+                screen = await AppStartTests.waitFor(app, "Doctor");
+                Assert.Contains("Days off | 3", screen);
+                Assert.Contains("Doctor | Dr. Lia Prado", screen);
             }
         }
     }

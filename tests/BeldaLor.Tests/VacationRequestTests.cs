@@ -63,6 +63,7 @@ namespace BeldaLor.Tests
                 // Opened again, the first period waits for approval; a second one is added.
                 screen = await openVacations(app);
                 Assert.Contains("1ST PERIOD\n  WAITING APPROVAL", screen.Replace("\r", ""));
+                Assert.Contains("2. [self] | Days | 10", screen);
                 Assert.Contains("20 DAYS LEFT", screen);
                 screen = await app.Run("tap Add period");
                 Assert.Contains("2ND PERIOD\n  PENDING SCHEDULE", screen.Replace("\r", ""));

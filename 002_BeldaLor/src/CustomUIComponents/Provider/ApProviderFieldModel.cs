@@ -131,7 +131,7 @@ namespace BeldaLor.CustomUIComponents.Provider
 				}
                 _value = value;
                 // Assigning null makes the field not dirty again, so the default shows again while
-                // the service allows data changes.
+                // a new record is inserted.
                 isDirty = value != null;
                 // A change made outside a consistency pass clears both consistency markers; a
                 // change made during a pass leaves them set.
@@ -152,9 +152,9 @@ namespace BeldaLor.CustomUIComponents.Provider
 			}
 			get
 			{
-				// A field that has not been set shows its default only while the service allows
-				// data changes.
-				if (!isDirty && providerService != null && providerService.canChangeData)
+				// A field that has not been set shows its default only while a new record is
+				// inserted; an opened record shows what it holds.
+				if (!isDirty && providerService != null && providerService.state == PelneRix.RemoteComponents.ApProvider.ProviderState.dsInsert)
 				{
 					return defaultFieldValue;
                 }

@@ -92,7 +92,7 @@ namespace BeldaLor.Pages.MedicalCertificate
                     thumbnailSize = 180
                 };
 
-                var result = await _grid.initialize().ConfigureAwait(true);
+                var result = await _grid.initialize(true).ConfigureAwait(true);
 
                 OnPropertyChanged(nameof(isEmptyGrid));
 
