@@ -12,7 +12,8 @@ using Xunit;
 namespace BeldaLor.Tests
 {
     // J19: ana opens her payslips from the menu, sees October's special amounts, picks November,
-    // sees the net pay the server's lines add up to, shares its PDF, and finds no payslip of profit sharing.
+    // sees the net pay the server's lines add up to, shares its PDF, finds no payslip of profit sharing
+    // and sees each calculation base once, of her 13th salary and of October.
     [Collection("App")]
     public class PayslipTests
     {
@@ -54,9 +55,16 @@ namespace BeldaLor.Tests
                 Assert.StartsWith("%PDF", File.ReadAllText(pdf));
 
                 // A process with no payslip of hers: the page's own message.
+                await app.Run("tap \"10/31/2026 00:00:00: 3362.05\"");
                 await app.Run("tap \"Other payments\"");
                 await app.Run("tap layMainLayout");
                 Assert.Contains("No payslip found for this period.", await app.Run("tap \"Profit sharing\""));
+                // The 13th salary, then monthly pay again: each calculation base shows once.
+                await app.Run("answer OK");
+                await app.Run("tap layMainLayout");
+                await app.Run("tap \"13th salary\"");
+                Assert.Contains("lstPayslipTaxBases: 1 items", await app.Run("tap layCalculationsBasesBar"));
+                Assert.Contains("lstPayslipTaxBases: 2 items", await app.Run("tap \"Monthly payment\""));
             }
         }
     }

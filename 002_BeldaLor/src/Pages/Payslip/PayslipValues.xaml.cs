@@ -195,12 +195,12 @@ namespace BeldaLor.Pages.Payslip
                     showOrHideFullPageActivityIndicator(true);
                     var tPayslipValues = _payslip.getPayslipValues(pDateInfo.paymentId);
                     var tCompanyInfo = _payslip.getCompanyInfo();
-                    // Clearing again just before the results arrive drops anything a faster,
-                    // earlier load added, so only this payment's tax bases and composition remain.
-                    clearLastPayslipInfos();
                     // Values and company info are fetched in parallel; a failure in either lands
                     // in the catch below, and the finally always resets both busy indicators.
                     await Task.WhenAll(tPayslipValues, tCompanyInfo).ConfigureAwait(true);
+                    // Clearing once the results are in, with no await before the adds below, drops
+                    // what any other load added, so only this payment's bases and composition remain.
+                    clearLastPayslipInfos();
                     if (tPayslipValues.Result.result)
                     {
                         _payslipValues = tPayslipValues.Result.payslipInfo;
