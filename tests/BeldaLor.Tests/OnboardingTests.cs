@@ -67,7 +67,7 @@ namespace BeldaLor.Tests
                 await AppStartTests.waitFor(app, "== TrainingList");
                 screen = await app.Run("tap \"Signed up\"");
                 Assert.Contains("Workplace safety | REGISTERED", screen);
-                Assert.Contains("Customer service basics | REGISTERED", screen);
+                Assert.Contains("Customer service basics | REGISTERED | \uf017 | 20/01/2027 - 14:00", screen);
                 await app.Run("tap \"Workplace safety\"");
                 Assert.Contains("Do you want to cancel your participation?", await app.Run("tap \"Cancel participation\""));
                 Assert.Contains("Your participation in Workplace safety was cancelled.", await app.Run("answer Yes"));

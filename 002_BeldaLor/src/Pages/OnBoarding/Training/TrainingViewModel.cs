@@ -76,10 +76,8 @@ namespace BeldaLor.Pages.OnBoarding.Training
                     }
                     else
                     {
-                        // The "hh" pattern gives a 12-hour clock with no AM/PM marker, so 14:30
-                        // and 02:30 both display as 02:30.
-                        value[i].endDateTrainingFormated = value[i].endDateTraining.ToString("dd/MM/yyyy - hh:mm", App.currentCultureInfo);
-                        value[i].startDateTrainingFormated = value[i].startDateTraining.ToString("dd/MM/yyyy - hh:mm", App.currentCultureInfo);
+                        value[i].endDateTrainingFormated = value[i].endDateTraining.ToString("dd/MM/yyyy - HH:mm", App.currentCultureInfo);
+                        value[i].startDateTrainingFormated = value[i].startDateTraining.ToString("dd/MM/yyyy - HH:mm", App.currentCultureInfo);
                     }
                 }
 
@@ -150,8 +148,8 @@ namespace BeldaLor.Pages.OnBoarding.Training
                         value[i].duration = $"{durationConverted} {strHora}";
                     }
                         
-                    value[i].endDateTrainingFormated = value[i].endDateTraining.ToString("dd/MM/yyyy - hh:mm", App.currentCultureInfo);
-                    value[i].startDateTrainingFormated = value[i].startDateTraining.ToString("dd/MM/yyyy - hh:mm", App.currentCultureInfo);
+                    value[i].endDateTrainingFormated = value[i].endDateTraining.ToString("dd/MM/yyyy - HH:mm", App.currentCultureInfo);
+                    value[i].startDateTrainingFormated = value[i].startDateTraining.ToString("dd/MM/yyyy - HH:mm", App.currentCultureInfo);
                 }
                 setProperty(ref _trainingListRegistered, value);
             }
