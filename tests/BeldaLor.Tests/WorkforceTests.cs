@@ -100,6 +100,7 @@ namespace BeldaLor.Tests
                 string screen = await app.Run("tap \"Swap day off\"");
                 Assert.Contains("1. Bruno Lima Costa", screen);
                 Assert.Contains("2. Carla Dias Rocha", screen);
+                Assert.Contains("Select an employee to swap the day off on " + monday.ToString("dd/MM/yyyy") + "\n", screen);
                 screen = await app.Run("tap \"Bruno Lima Costa\"");
                 Assert.Contains("1. " + saturday.ToString("dd/MM/yyyy"), screen);
                 Assert.Contains("2. " + saturday.AddDays(7).ToString("dd/MM/yyyy"), screen);

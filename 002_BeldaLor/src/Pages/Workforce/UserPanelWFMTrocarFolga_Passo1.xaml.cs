@@ -47,7 +47,7 @@ namespace BeldaLor.Pages.Workforce
             // empty list, so exactly one of the two states is visible.
             LstTrocarFolga.IsVisible = ViewModel.LstContratadosFolgasDia.Count() > 0;
             LblTitulo.IsVisible = ViewModel.LstContratadosFolgasDia.Count() > 0;
-            LblTitulo.Text = String.Format("SelectEmployeeChangeDayOff".getDisplayString(), ViewModel.ItemCellSelecionado.DataDia); 
+            LblTitulo.Text = String.Format("SelectEmployeeChangeDayOff".getDisplayString(), ViewModel.ItemCellSelecionado.DataDia.ToString("dd/MM/yyyy")); 
             LblVazio.IsVisible = ViewModel.LstContratadosFolgasDia.Count() == 0;
         }
         #endregion
