@@ -34,6 +34,12 @@ namespace BeldaLor.Tests
                 Assert.NotEmpty(free);
                 DateTime day = DateTime.Parse(free[free.Count - 1].Groups[1].Value);
                 Assert.Equal((DateTime.Today.Year, DateTime.Today.Month), (day.Year, day.Month));
+                // An hour of next month's 1st first: the day then chosen lists and books its own hours.
+                await app.Run("tap >");
+                await app.Run("tap " + new DateTime(day.Year, day.Month, 1).AddMonths(1).ToString("yyyy-MM-dd"));
+                await AppStartTests.waitFor(app, "10:30");
+                Assert.Contains("1. Time | 10:30 |", await app.Run("tap 10:30"));
+                await app.Run("tap Date");
                 await app.Run("tap " + day.ToString("yyyy-MM-dd"));
                 await AppStartTests.waitFor(app, "18:30");
                 Assert.Contains("1. Time | 18:30 |", await app.Run("tap 18:30"));

@@ -50,27 +50,19 @@ namespace BeldaLor.Pages.EmployeeSchedule
 
             try
 			{
-                // Hours load only while the collection is null; it is created before the await, so
-                // a popup reopened on the same view model reuses the earlier list and does not
-                // fetch again for a changed professional or date.
-                if (this._viewModel.infosHoursAvailable == null)
+                this._viewModel.infosHoursAvailable = new System.Collections.ObjectModel.ObservableCollection<HoursAvailableList>();
+
+                var (resultGetHoursAvailable, returnGetHoursAvailable) = await this._employeeSchedule.getHoursAvailable(this._viewModel._cdiAgendaSaudexProf, this._viewModel._selectedDate);
+
+                if (!resultGetHoursAvailable)
                 {
-                    this._viewModel.infosHoursAvailable = new System.Collections.ObjectModel.ObservableCollection<HoursAvailableList>();
+                    ScreenUtils.showException(returnGetHoursAvailable);
+                    return;
+                }
 
-                    var (resultGetHoursAvailable, returnGetHoursAvailable) = await this._employeeSchedule.getHoursAvailable(this._viewModel._cdiAgendaSaudexProf, this._viewModel._selectedDate);
-
-                    // On failure the empty collection stays assigned, so later openings skip the
-                    // fetch and show an empty list.
-                    if (!resultGetHoursAvailable)
-                    {
-                        ScreenUtils.showException(returnGetHoursAvailable);
-                        return;
-                    }
-
-                    for (int i = 0; i < this._employeeSchedule.infosHoursAvailable.Count; i++)
-                    {
-                        this._viewModel.addHoursAvailableList(this._employeeSchedule.infosHoursAvailable[i]);
-                    }
+                for (int i = 0; i < this._employeeSchedule.infosHoursAvailable.Count; i++)
+                {
+                    this._viewModel.addHoursAvailableList(this._employeeSchedule.infosHoursAvailable[i]);
                 }
             }
 			finally
