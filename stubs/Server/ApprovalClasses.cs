@@ -161,7 +161,7 @@ namespace BeldaLor.Server
     public class PunchesGrid : ServerGrid
     {
         protected override (string name, int type)[] Columns => new[] { ("BTI_CdiConBatidaRealClassifIt", INT), ("CON_CdiContratado", INT), ("CON_DssNome", TEXT),
-            ("BTI_DtdData", DATETIME), ("BTI_HorBatida", TEXT), ("STATUS", TEXT), ("OCO_CdiOcorrencia", INT), ("OCO_D1sOcorrencia", TEXT),
+            ("BTI_DtdData", DATETIME), ("BTI_HrdBatidaHoraMinuto", TEXT), ("STATUS", TEXT), ("OCO_CdiOcorrencia", INT), ("OCO_D1sOcorrencia", TEXT),
             ("BTI_CdiStatus", INT), ("BTC_CdiDia", INT), ("BTI_OplManual", INT), ("BTI_DssObservacao", TEXT) };
 
         protected override IEnumerable<object[]> Rows()

@@ -44,6 +44,8 @@ namespace BeldaLor.Pages.Timesheet
             _viewModel = new ApproveTimesheetViewModel();
 
             InitializeComponent();
+            lstBatidas.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            lstBatidas.SelectedItemTemplate = new DataTemplate(CreateBatidaItemView);
 
             //set data context...
             base.BindingContext = _viewModel;
