@@ -115,8 +115,8 @@ namespace BeldaLor.Tests
                 await app.Run("tap \"Carla Dias Rocha\"");
                 await AppStartTests.waitFor(app, "12/01/2026");
                 await app.Run("tap 12/01/2026");
-                // The day's clock punches above her two added ones, each row with its own.
-                Assert.Matches(@"Carla Dias Rocha\nMarcações do dia:\n08:00   12:00\nlist lstBatidas: 2 items\n  1\. .? \| 13:00 \| .?\n  2\. .? \| 17:00 \| ", await AppStartTests.waitFor(app, "lstBatidas: 2 items"));
+                // The day's clock punches above her two added ones, each row with its own time and day.
+                Assert.Matches(@"Carla Dias Rocha\nMarcações do dia:\n08:00   12:00\nlist lstBatidas: 2 items\n  1\. .? \| 13:00 \| .? \| 12/01/2026\n  2\. .? \| 17:00 \| ", await AppStartTests.waitFor(app, "lstBatidas: 2 items"));
                 Assert.Matches(@"1\.\* .? \| 13:00 \| ", await app.Run("tap 1"));
                 await app.Run("tap btnAprove");
                 await app.Run("answer Confirmar");
