@@ -164,11 +164,22 @@ namespace BeldaLor.Server
         }
     }
 
-    // The training grid (a generic grid of one page) and the messages sent on its handle.
-    public class TrainingGrid : ServerClass
+    // The training grid (a ServerGrid) and the messages sent on its handle.
+    public class TrainingGrid : ServerGrid
     {
-        private static readonly (string, int)[] COLUMNS = { ("Id", 3), ("Training", 9), ("Ideal", 12), ("Desired", 12), ("Description", 9), ("Start", 16),
-            ("End", 16), ("Place", 9), ("Duration", 9), ("Subscribed", 12), ("Class", 3), ("Status id", 3), ("Status", 9) };
+        protected override (string name, int type)[] Columns => new[] { ("Id", INT), ("Training", TEXT), ("Ideal", BOOL), ("Desired", BOOL), ("Description", TEXT),
+            ("Start", DATETIME), ("End", DATETIME), ("Place", TEXT), ("Duration", TEXT), ("Subscribed", BOOL), ("Class", INT), ("Status id", INT), ("Status", TEXT) };
+
+        // [i id, s name, b ideal, b desired, s description, dt start, dt end, s place, s hours, b subscribed, i class, i status id, s status]
+        protected override IEnumerable<object[]> Rows()
+        {
+            foreach (ServerTraining training in Data.Onboarding.Trainings)
+            {
+                ServerTrainingSignup signup = Data.Onboarding.Signups.Find(s => s.EmployeeId == Session.User.EmployeeId && s.Training == training.Id);
+                yield return new object[] { training.Id, training.Name, training.Ideal, training.Desired, training.Description, training.Start, training.End,
+                    training.Place, training.Hours.ToString(), signup != null, training.ClassId, signup?.Present == true ? 1 : 0, signup?.Present == true ? "Present" : "" };
+            }
+        }
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
@@ -177,34 +188,8 @@ namespace BeldaLor.Server
             RPCBuffer reply = new RPCBuffer();
             switch (pMsg)
             {
-                case GlobalRPCMessages.UM_GRID_INITIALIZE:
-                    return (GlobalRPCMessages.UM_GRID_INITIALIZED, reply);
-                case GlobalRPCMessages.UM_GRID_GET_LITERALS: // -> R0[i edit object], then [s caption, i size, i type, i decimals, s mask, i key, i bg, i fg, s short, s name] per column
-                    reply.writeIntField(true, 0);
-                    foreach ((string caption, int type) in COLUMNS)
-                    {
-                        reply.writeStringField(true, caption);
-                        reply.writeIntField(false, 10);
-                        reply.writeIntField(false, type);
-                        reply.writeIntField(false, 0);
-                        reply.writeStringField(false, "");
-                        reply.writeIntField(false, 0);
-                        reply.writeIntField(false, 0);
-                        reply.writeIntField(false, 0);
-                        reply.writeStringField(false, caption);
-                        reply.writeStringField(false, caption);
-                    }
-                    return (GlobalRPCMessages.UM_GRID_LITERALS, reply);
-                case GlobalRPCMessages.UM_GRID_GET_RECORDS: // one page: the first holds every row
-                    if (pIn.fieldAsInt[0] != -2)
-                        return (GlobalRPCMessages.UM_GRID_RECORDS_EOF, reply);
-                    writeRows(reply, data, employee);
-                    return (GlobalRPCMessages.UM_GRID_RECORDS, reply);
-                case GlobalRPCMessages.UM_GRID_GET_CURSOR_COUNT:
-                    reply.writeIntField(true, data.Trainings.Count);
-                    return (GlobalRPCMessages.UM_GRID_GET_CURSOR_COUNT_OK, reply);
                 case ApplicationRPCMessages.AM_GET_DATA: // -> the rows
-                    writeRows(reply, data, employee);
+                    WriteRows(reply, Rows());
                     return (pMsg, reply);
                 case ApplicationRPCMessages.AM_AUTOINSCRICAO_SETBLOB: // sign up: [i training, s justification]
                     ServerTraining training = data.Trainings.Find(t => t.Id == pIn.fieldAsInt[0]) ?? throw new ServerError("Unknown training " + pIn.fieldAsInt[0]);
@@ -230,29 +215,7 @@ namespace BeldaLor.Server
                         mine.Present = true;
                     return (pMsg, reply);
             }
-            return Unknown(pMsg);
-        }
-
-        // R*[i id, s name, b ideal, b desired, s description, dt start, dt end, s place, s hours, b subscribed, i class, i status id, s status]
-        private static void writeRows(RPCBuffer pReply, ServerOnboarding pData, int pEmployee)
-        {
-            foreach (ServerTraining training in pData.Trainings)
-            {
-                ServerTrainingSignup signup = pData.Signups.Find(s => s.EmployeeId == pEmployee && s.Training == training.Id);
-                pReply.writeIntField(true, training.Id);
-                pReply.writeStringField(false, training.Name);
-                pReply.writeBoolField(false, training.Ideal);
-                pReply.writeBoolField(false, training.Desired);
-                pReply.writeStringField(false, training.Description);
-                pReply.writeDateTimeField(false, training.Start);
-                pReply.writeDateTimeField(false, training.End);
-                pReply.writeStringField(false, training.Place);
-                pReply.writeStringField(false, training.Hours.ToString());
-                pReply.writeBoolField(false, signup != null);
-                pReply.writeIntField(false, training.ClassId);
-                pReply.writeIntField(false, signup?.Present == true ? 1 : 0);
-                pReply.writeStringField(false, signup?.Present == true ? "Present" : "");
-            }
+            return base.Exec(pMsg, pIn);
         }
     }
 }

@@ -13,7 +13,7 @@ namespace BeldaLor.Server
     public abstract class ServerGrid : ServerClass
     {
         // Tallario types of the columns.
-        protected const int INT = 3, TEXT = 9, BLOB = 13, DATETIME = 16;
+        protected const int INT = 3, TEXT = 9, BOOL = 12, BLOB = 13, DATETIME = 16;
         private int _page = 10, _next;
         private List<object[]> _rows;
         private readonly List<(int kind, int number, string text)> _filter = new List<(int, int, string)>();
@@ -23,7 +23,7 @@ namespace BeldaLor.Server
 
         protected abstract (string name, int type)[] Columns { get; }
 
-        // One object per column: int, string, DateTime, or null for a blob with no value.
+        // One object per column: int, bool, string, DateTime, or null for a blob with no value.
         protected abstract IEnumerable<object[]> Rows();
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
@@ -123,10 +123,21 @@ namespace BeldaLor.Server
                 case DateTime d:
                     pOut.writeDateTimeField(pNewRecord, d);
                     break;
+                case bool b:
+                    pOut.writeBoolField(pNewRecord, b);
+                    break;
                 default: // a string, or "null": a blob with no value
                     pOut.writeStringField(pNewRecord, (string)pValue ?? "null");
                     break;
             }
+        }
+
+        // The rows, a record each, as the pages write them (for a message that answers them all).
+        protected static void WriteRows(RPCBuffer pOut, IEnumerable<object[]> pRows)
+        {
+            foreach (object[] row in pRows)
+                for (int i = 0; i < row.Length; i++)
+                    write(pOut, i == 0, row[i]);
         }
 
         protected string JobTitle(int pEmployee)

@@ -89,16 +89,13 @@ namespace BeldaLor.Server
         }
     }
 
-    // The requests waiting for the session's user, a page at a time (PROTOCOL.md §4.1), newest first.
-    public class PendingWorkflowGrid : ServerClass
+    // The requests waiting for the session's user, a page at a time (PROTOCOL.md §4.1, ServerGrid), newest first.
+    public class PendingWorkflowGrid : ServerGrid
     {
-        private int _pageSize = 30;
-        private int _position;
-
-        private static readonly (string name, int type)[] Columns =
+        protected override (string name, int type)[] Columns => new[]
         {
-            (WorkflowData.ENTRY, 1), ("FWF_CdiFormularioWF", 1), ("FWF_D1SFORMULARIOWF", 9),
-            ("LWF_DssReferencia", 9), ("LWF_DtdEtapaWorkflow", 10)
+            (WorkflowData.ENTRY, INT), ("FWF_CdiFormularioWF", INT), ("FWF_D1SFORMULARIOWF", TEXT),
+            ("LWF_DssReferencia", TEXT), ("LWF_DtdEtapaWorkflow", DATETIME)
         };
 
         private WorkflowData Workflow => Data.Workflow;
@@ -108,70 +105,31 @@ namespace BeldaLor.Server
 
         private string reference(Dictionary<string, object> pRow) => Data.Users.Find(u => Equals(u.EmployeeId, pRow.GetValueOrDefault("requester")))?.FullName ?? "";
 
-        private List<(WorkflowForm form, Dictionary<string, object> row)> rows() =>
+        private IEnumerable<(WorkflowForm form, Dictionary<string, object> row)> entries() =>
             Workflow.Entries().Where(e => Equals(e.row.GetValueOrDefault("status"), WorkflowData.PENDING)
-                && Workflow.Approver(e.row.GetValueOrDefault("requester")) == Session.User.EmployeeId
-                && new[] { e.form.Caption, reference(e.row), Convert.ToString(e.row[WorkflowData.ENTRY]) }.Any(t => t.StartsWith(_filter, StringComparison.CurrentCultureIgnoreCase)))
-                .OrderByDescending(e => Convert.ToInt32(e.row[WorkflowData.ENTRY])).ToList();
+                && Workflow.Approver(e.row.GetValueOrDefault("requester")) == Session.User.EmployeeId)
+                .OrderByDescending(e => Convert.ToInt32(e.row[WorkflowData.ENTRY]));
+
+        protected override IEnumerable<object[]> Rows()
+        {
+            return entries().Where(e => new[] { e.form.Caption, reference(e.row), Convert.ToString(e.row[WorkflowData.ENTRY]) }.Any(t => t.StartsWith(_filter, StringComparison.CurrentCultureIgnoreCase)))
+                .Select(e => new object[] { Convert.ToInt32(e.row[WorkflowData.ENTRY]), e.form.Id, e.form.Caption, reference(e.row),
+                    DateTime.Parse(Convert.ToString(e.row["LWF_DtdEtapaWorkflow"]), CultureInfo.InvariantCulture) });
+        }
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
             RPCBuffer answer = new RPCBuffer();
             switch (pMsg)
             {
-                case 0x70002001: // UM_GRID_INITIALIZE [i maxPage, s ""], or [] before a transaction
-                    if (pIn.fieldCount > 0)
-                        _pageSize = pIn.fieldAsInt[0] > 0 ? pIn.fieldAsInt[0] : int.MaxValue;
+                case 0x70002001 when pIn.fieldCount == 0: // UM_GRID_INITIALIZE [] before a transaction: the grid stays as it is
                     return (0x70002002, answer);
-                case 0x70002004: // the columns
-                    answer.writeIntField(true, 0);
-                    foreach ((string name, int type) in Columns)
-                    {
-                        answer.writeStringField(true, name);
-                        answer.writeIntField(false, 10);
-                        answer.writeIntField(false, type);
-                        answer.writeIntField(false, 0);
-                        answer.writeStringField(false, "");
-                        answer.writeIntField(false, name == WorkflowData.ENTRY ? 0 : -1);
-                        answer.writeIntField(false, 0);
-                        answer.writeIntField(false, 0);
-                        answer.writeStringField(false, name);
-                        answer.writeStringField(false, name);
-                    }
-                    return (0x70002006, answer);
-                case 0x70002028: // the row count
-                    answer.writeIntField(true, rows().Count);
-                    return (0x70002029, answer);
-                case 0x7000200E: // requery from the start
-                    _position = 0;
-                    return (0x7000200F, answer);
-                case 0x70002007: // [i dir]: -2 first page, 1 next
-                {
-                    var all = rows();
-                    int dir = pIn.fieldAsInt[0];
-                    if (dir == -2)
-                        _position = 0;
-                    else if (dir != 1)
-                        return Unknown(pMsg);
-                    if (_position >= all.Count)
-                        return (0x7000201D, answer);
-                    foreach ((WorkflowForm form, Dictionary<string, object> row) in all.Skip(_position).Take(_pageSize))
-                    {
-                        answer.writeIntField(true, Convert.ToInt32(row[WorkflowData.ENTRY]));
-                        answer.writeIntField(false, form.Id);
-                        answer.writeStringField(false, form.Caption);
-                        answer.writeStringField(false, reference(row));
-                        answer.writeDateField(false, DateTime.Parse(Convert.ToString(row["LWF_DtdEtapaWorkflow"]), CultureInfo.InvariantCulture));
-                    }
-                    _position += Math.Min(_pageSize, all.Count - _position);
-                    return (0x70002012, answer);
-                }
                 case 0x7000203F: // filter: records [i tag, value], tag 2 the value searched for (PendingRequests.searchTextTyped); none: no filter
                     _filter = "";
                     for (pIn.first(); !pIn.eof; pIn.next())
                         if (pIn.fieldCount > 1 && pIn.fieldAsInt[0] == 2 && _filter.Length == 0)
                             _filter = pIn.fieldAsString[1].TrimEnd('*');
-                    return (0x70002015, answer);
+                    return base.Exec(pMsg, new RPCBuffer()); // ServerGrid's own filter stays empty
                 case 0x70001020: // [i entry] -> 0x70001021 R*[i trxId, s caption, b noRemarks, -, b remarksRequired, i type]
                     pending(pIn.fieldAsInt[0]);
                     foreach (WorkflowTransaction t in Workflow.Transactions)
@@ -199,13 +157,13 @@ namespace BeldaLor.Server
                     return (pMsg, answer);
                 }
             }
-            return Unknown(pMsg);
+            return base.Exec(pMsg, pIn);
         }
 
         // A request waiting for the session's user.
         private Dictionary<string, object> pending(int pEntry)
         {
-            var entry = rows().Find(e => Convert.ToInt32(e.row[WorkflowData.ENTRY]) == pEntry);
+            var entry = entries().FirstOrDefault(e => Convert.ToInt32(e.row[WorkflowData.ENTRY]) == pEntry);
             return entry.row ?? throw new ServerError("Request " + pEntry + " is not waiting for you.");
         }
     }
