@@ -74,92 +74,34 @@ namespace BeldaLor.Server
         public List<ServerOmbudsmanMessage> OmbudsmanMessages { get; set; } = new List<ServerOmbudsmanMessage>();
     }
 
-    // The generic grid (§4.1) over employees: columns, pages of rows, their pictures, parameters.
-    public abstract class PeopleGrid : ServerClass
+    // The generic grid (ServerGrid) over employees, with their pictures and the details query.
+    public abstract class PeopleGrid : ServerGrid
     {
-        private int _pageSize = 10;
-        private int _position;
-        // The rows sent since the first page, as the app numbers them for their pictures.
-        private readonly List<ServerPerson> _sent = new List<ServerPerson>();
-
         protected PeopleData People => Data.People;
-        protected abstract List<ServerQueryColumn> Columns { get; }
-        protected abstract List<ServerPerson> Rows();
+        protected abstract List<ServerQueryColumn> QueryColumns { get; }
+        protected abstract List<ServerPerson> Persons();
 
         protected ServerPerson Person(int pId) => People.Employees.Find(p => p.Id == pId) ?? throw new ServerError("No employee " + pId);
 
+        protected override (string name, int type)[] Columns => QueryColumns.Select(c => (c.Field, c.Type)).ToArray();
+
+        protected override string Caption(int pColumn, bool pShort) => pShort ? QueryColumns[pColumn].ShortCaption ?? QueryColumns[pColumn].Caption : QueryColumns[pColumn].Caption;
+
+        protected override IEnumerable<object[]> Rows() => Persons().Select(p => QueryColumns.Select(c => cell(p, c)).ToArray());
+
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
-            RPCBuffer answer = new RPCBuffer();
             switch (pMsg)
             {
-                case GlobalRPCMessages.UM_GRID_INITIALIZE: // [i maxPage, s ""] ...
-                    if (pIn.recordCount > 0 && pIn.fieldCount > 0)
-                        _pageSize = Math.Max(1, pIn.fieldAsInt[0]);
-                    return Initialize(pIn);
-                case GlobalRPCMessages.UM_GRID_GET_LITERALS: // -> [i editObject], then per column [s caption, i size, i type, i decimals, s mask, i key, i bg, i fg, s short, s field]
-                    answer.writeIntField(true, 0);
-                    foreach (ServerQueryColumn c in Columns)
-                    {
-                        answer.writeStringField(true, c.Caption);
-                        answer.writeIntField(false, 20);
-                        answer.writeIntField(false, c.Type);
-                        answer.writeIntField(false, 0);
-                        answer.writeStringField(false, "");
-                        answer.writeIntField(false, c == Columns[0] ? 0 : -1);
-                        answer.writeIntField(false, 0);
-                        answer.writeIntField(false, 0);
-                        answer.writeStringField(false, c.ShortCaption ?? c.Caption);
-                        answer.writeStringField(false, c.Field);
-                    }
-                    return (GlobalRPCMessages.UM_GRID_LITERALS, answer);
-                case GlobalRPCMessages.UM_GRID_GET_CURSOR_COUNT:
-                    answer.writeIntField(true, Rows().Count);
-                    return (GlobalRPCMessages.UM_GRID_GET_CURSOR_COUNT_OK, answer);
-                case GlobalRPCMessages.UM_GRID_REFRESH: // [i 0]: from the start
-                    _position = 0;
-                    return (GlobalRPCMessages.UM_GRID_REFRESH_OK, answer);
-                case GlobalRPCMessages.UM_GRID_GET_RECORDS: // [i dir]: -2 first page, 1 next
-                {
-                    List<ServerPerson> rows = Rows();
-                    int dir = pIn.fieldAsInt[0];
-                    if (dir == -2)
-                        _position = 0;
-                    else if (dir != 1)
-                        return Unknown(pMsg);
-                    if (_position == 0)
-                        _sent.Clear();
-                    if (_position >= rows.Count)
-                        return (GlobalRPCMessages.UM_GRID_RECORDS_EOF, answer);
-                    foreach (ServerPerson p in rows.Skip(_position).Take(_pageSize))
-                    {
-                        answer.appendRecord();
-                        foreach (ServerQueryColumn c in Columns)
-                            write(answer, c.Type, Value(p, c.Source ?? c.Field));
-                        _sent.Add(p);
-                    }
-                    _position += _pageSize;
-                    return (GlobalRPCMessages.UM_GRID_RECORDS, answer);
-                }
-                case GlobalRPCMessages.UM_GRID_GET_BLOB_FIELD: // [i column, i row, b isFile, (i thumbnail)] -> [B picture]
-                    return (GlobalRPCMessages.UM_GRID_BLOB_FIELD_OK, picture(pIn.fieldAsInt[1]));
                 case ApplicationRPCMessages.AM_MOBILE_FULLRES_EMPLOYEE_PICTURE: // [i column, i row] -> [B picture]
-                    return (pMsg, picture(pIn.fieldAsInt[1]));
-                case GlobalRPCMessages.UM_GRID_SET_PARAMS: // the init buffer, then the caller's records
-                    SetParams(pIn);
-                    return (GlobalRPCMessages.UM_GRID_SET_PARAMS_OK, answer);
+                    return (pMsg, Blob(pIn));
                 case ApplicationRPCMessages.AM_GET_EMPLOYEE_DETAILS_QUERY_ID: // -> [i queryId]
+                    RPCBuffer answer = new RPCBuffer();
                     answer.writeIntField(true, People.DetailsQueryId);
                     return (pMsg, answer);
             }
-            return Other(pMsg, pIn);
+            return base.Exec(pMsg, pIn);
         }
-
-        protected virtual (uint, RPCBuffer) Initialize(RPCBuffer pIn) => (GlobalRPCMessages.UM_GRID_INITIALIZED, new RPCBuffer());
-
-        protected virtual void SetParams(RPCBuffer pIn) => Unknown(GlobalRPCMessages.UM_GRID_SET_PARAMS);
-
-        protected virtual (uint, RPCBuffer) Other(uint pMsg, RPCBuffer pIn) => Unknown(pMsg);
 
         protected virtual object Value(ServerPerson pPerson, string pSource)
         {
@@ -171,26 +113,18 @@ namespace BeldaLor.Server
             }
         }
 
-        private RPCBuffer picture(int pRow)
+        // The column's value, of its type.
+        private object cell(ServerPerson pPerson, ServerQueryColumn pColumn)
         {
-            RPCBuffer answer = new RPCBuffer();
-            if (pRow < 0 || pRow >= _sent.Count)
-                throw new ServerError("No row " + pRow);
-            if (_sent[pRow].Photo?.Length > 0)
-                answer.writeByteArrayField(true, _sent[pRow].Photo);
-            return answer;
-        }
-
-        private static void write(RPCBuffer pOut, int pType, object pValue)
-        {
-            string text = pValue?.ToString() ?? "";
-            switch (pType)
+            object value = Value(pPerson, pColumn.Source ?? pColumn.Field);
+            string text = value?.ToString() ?? "";
+            switch (pColumn.Type)
             {
-                case 1: case 2: case 3: pOut.writeIntField(false, text.Length == 0 ? 0 : int.Parse(text, CultureInfo.InvariantCulture)); break;
-                case 10: pOut.writeDateField(false, text.Length == 0 ? DateTime.MinValue : DateTime.Parse(text, CultureInfo.InvariantCulture)); break;
-                case 12: pOut.writeBoolField(false, pValue is bool b ? b : text == "true"); break;
-                case 14: pOut.writeStringField(false, ""); break; // a picture is fetched by itself
-                default: pOut.writeStringField(false, text); break;
+                case 1: case 2: case 3: return text.Length == 0 ? 0 : int.Parse(text, CultureInfo.InvariantCulture);
+                case 10: return text.Length == 0 ? DateTime.MinValue : DateTime.Parse(text, CultureInfo.InvariantCulture);
+                case 12: return value is bool b ? b : text == "true";
+                case 14: return pPerson.Photo ?? new byte[0]; // a picture is fetched by itself
+                default: return text;
             }
         }
     }
@@ -202,13 +136,13 @@ namespace BeldaLor.Server
         private ServerQuery _query;
         private ServerPerson _person;
 
-        protected override List<ServerQueryColumn> Columns => _query?.Columns ?? throw new ServerError("No query chosen");
-        protected override List<ServerPerson> Rows() => _person == null ? new List<ServerPerson>() : new List<ServerPerson> { _person };
+        protected override List<ServerQueryColumn> QueryColumns => _query?.Columns ?? throw new ServerError("No query chosen");
+        protected override List<ServerPerson> Persons() => _person == null ? new List<ServerPerson>() : new List<ServerPerson> { _person };
 
         // R0[i maxPage, s ""] R1[i queryId], then the parameters [s name, value, i type, i origin, s caption, b hasValue].
         protected override (uint, RPCBuffer) Initialize(RPCBuffer pIn)
         {
-            for (pIn.next(); !pIn.eof; pIn.next())
+            for (; !pIn.eof; pIn.next())
                 if (pIn.fieldCount == 1)
                     _query = People.Queries.Find(q => q.Id == pIn.fieldAsInt[0]) ?? throw new ServerError("No query " + pIn.fieldAsInt[0]);
                 else if (pIn.fieldCount >= 6 && pIn.fieldAsBool[5])
@@ -227,10 +161,10 @@ namespace BeldaLor.Server
             return (GlobalRPCMessages.UM_WIZARD_REPORT_GET_PARAMS, parameters);
         }
 
-        protected override (uint, RPCBuffer) Other(uint pMsg, RPCBuffer pIn)
+        public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
             if (pMsg != ApplicationRPCMessages.AM_GET_FORMEDIT_WF) // [s user, s pushId] -> [i formId]
-                return Unknown(pMsg);
+                return base.Exec(pMsg, pIn);
             RPCBuffer answer = new RPCBuffer();
             answer.writeIntField(true, People.ChangeFormId);
             return (pMsg, answer);
@@ -246,13 +180,10 @@ namespace BeldaLor.Server
             new ServerQueryColumn("CON_DsbFoto", 14), new ServerQueryColumn("CCU_D1sCentroCusto", 9),
             new ServerQueryColumn("AVQ_OplExibeCargoContato", 12), new ServerQueryColumn("AVQ_OplExibeCCustoContato", 12)
         };
-        // Terms (joined to the ones before by AND or OR): column, operator, value.
-        private List<(int join, int column, int op, string value)> _filter = new List<(int, int, int, string)>();
-        private const int EQUAL = 8, AND = 10, OR = 11, LIKE = 12;
 
-        protected override List<ServerQueryColumn> Columns => DirectoryColumns;
+        protected override List<ServerQueryColumn> QueryColumns => DirectoryColumns;
 
-        protected override List<ServerPerson> Rows() => People.Employees.Where(matches).OrderBy(p => p.Fields.GetValueOrDefault("CON_DssNome"), StringComparer.CurrentCultureIgnoreCase).ToList();
+        protected override List<ServerPerson> Persons() => People.Employees.OrderBy(p => p.Fields.GetValueOrDefault("CON_DssNome"), StringComparer.CurrentCultureIgnoreCase).ToList();
 
         protected override object Value(ServerPerson pPerson, string pSource)
         {
@@ -264,43 +195,8 @@ namespace BeldaLor.Server
             }
         }
 
-        // Records [i 0, i column], [i 1, y operator], [i 2, s value], [i 1, y AND/OR]...; none: no filter.
-        protected override (uint, RPCBuffer) Other(uint pMsg, RPCBuffer pIn)
-        {
-            if (pMsg != GlobalRPCMessages.UM_GRID_SET_OR_CLEAR_FILTER)
-                return Unknown(pMsg);
-            List<(int, int, int, string)> filter = new List<(int, int, int, string)>();
-            int join = AND, column = -1, op = -1;
-            for (pIn.first(); pIn.recordCount > 0 && !pIn.eof; pIn.next())
-                switch (pIn.fieldAsInt[0])
-                {
-                    case 0: column = pIn.fieldAsInt[1]; break;
-                    case 1: if (column >= 0) op = pIn.fieldAsInt[1]; else join = pIn.fieldAsInt[1]; break;
-                    case 2:
-                        if (column < 0 || column >= Columns.Count || (op != LIKE && op != EQUAL) || (join != AND && join != OR))
-                            throw new ServerError("Invalid filter");
-                        filter.Add((join, column, op, pIn.fieldAsString[1]));
-                        column = op = -1;
-                        break;
-                }
-            _filter = filter;
-            return (filter.Count > 0 ? GlobalRPCMessages.UM_GRID_SET_FILTER_OK : GlobalRPCMessages.UM_GRID_FILTER_CLEARED, new RPCBuffer());
-        }
-
-        private bool matches(ServerPerson pPerson)
-        {
-            bool result = true;
-            for (int i = 0; i < _filter.Count; i++)
-            {
-                (int join, int column, int op, string value) = _filter[i];
-                // A * stands for any text; LIKE finds the value anywhere, = the whole text.
-                string pattern = Regex.Escape(value).Replace("\\*", ".*");
-                string text = Value(pPerson, Columns[column].Source ?? Columns[column].Field)?.ToString() ?? "";
-                bool term = Regex.IsMatch(text, op == LIKE ? pattern : "^" + pattern + "$", RegexOptions.IgnoreCase);
-                result = i == 0 ? term : join == OR ? result || term : result && term;
-            }
-            return result;
-        }
+        // A * stands for any text; otLike finds the value anywhere (otEqual: the whole text).
+        protected override string Pattern(int pOperator, string pValue) => pOperator == 12 ? Regex.Escape(pValue).Replace(@"\*", ".*") : base.Pattern(pOperator, pValue);
     }
 
     // The chart around one employee (first the logged-in one): the managers above, the employee
@@ -314,9 +210,9 @@ namespace BeldaLor.Server
         };
         private int _focus;
 
-        protected override List<ServerQueryColumn> Columns => ChartColumns;
+        protected override List<ServerQueryColumn> QueryColumns => ChartColumns;
 
-        protected override List<ServerPerson> Rows()
+        protected override List<ServerPerson> Persons()
         {
             ServerPerson focus = Person(_focus == 0 ? Session.User.EmployeeId : _focus);
             List<ServerPerson> managers = new List<ServerPerson>();
@@ -328,11 +224,14 @@ namespace BeldaLor.Server
 
         private IEnumerable<ServerPerson> reports(int pManager) => People.Employees.Where(p => p.ParentId == pManager).OrderBy(p => p.Fields.GetValueOrDefault("CON_DssNome"));
 
-        // [i employee]: the one to center on.
-        protected override void SetParams(RPCBuffer pIn)
+        // The init buffer, then [i employee]: the one to center on.
+        public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
+            if (pMsg != GlobalRPCMessages.UM_GRID_SET_PARAMS)
+                return base.Exec(pMsg, pIn);
             pIn.last();
             _focus = Person(pIn.fieldAsInt[0]).Id;
+            return (GlobalRPCMessages.UM_GRID_SET_PARAMS_OK, new RPCBuffer());
         }
     }
 

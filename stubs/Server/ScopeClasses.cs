@@ -1,7 +1,7 @@
 // Stand-in for the HR server's grids (not to be had): the generic grid that ApBaseGridRemote and
-// DalriNexRemote page through (columns, rows by page, count, filter), and the manager's scope grid
-// FocusEmployeeByIDMobileGrid (Scopes/Focused: the team whose page the manager opens), over the
-// employees of data.json's "timesheet" whose managerId is the user's employee id.
+// DalriNexRemote page through (columns, rows by page, count, filter, blobs), and the manager's
+// scope grid FocusEmployeeByIDMobileGrid (Scopes/Focused: the team whose page the manager opens),
+// over the employees of data.json's "timesheet" whose managerId is the user's employee id.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +13,7 @@ namespace BeldaLor.Server
     public abstract class ServerGrid : ServerClass
     {
         // Tallario types of the columns.
-        protected const int INT = 3, TEXT = 9, BLOB = 13, DATETIME = 16;
+        protected const int INT = 3, TEXT = 9, DATE = 10, TIME = 11, BLOB = 13, DATETIME = 16;
         private int _page = 10, _next;
         private List<object[]> _rows;
         private readonly List<(int kind, int number, string text)> _filter = new List<(int, int, string)>();
@@ -23,25 +23,43 @@ namespace BeldaLor.Server
 
         protected abstract (string name, int type)[] Columns { get; }
 
-        // One object per column: int, string, DateTime, or null for a blob with no value.
+        // One object per column: int, bool, string, DateTime, byte[] (a picture), or null for a blob
+        // with no value; a BLOB column's text is its content.
         protected abstract IEnumerable<object[]> Rows();
+
+        // A column's caption (pShort: its short caption): by default its name.
+        protected virtual string Caption(int pColumn, bool pShort) => Columns[pColumn].name;
+
+        // The rows of a page, for the maxPage the app gave.
+        protected virtual int PageSize(int pMaxPage) => Math.Max(pMaxPage, 1);
+
+        // The regular expression of a filter's value: otLike without a wildcard: the start matches;
+        // otEqual: the whole value.
+        protected virtual string Pattern(int pOperator, string pValue) => "^" + Regex.Escape(pValue + (pOperator == 12 && !pValue.Contains('*') ? "*" : "")).Replace(@"\*", ".*") + "$";
+
+        // The records after [i maxPage, s ""] (the page's own parameters): the first, read as integers.
+        protected virtual (uint, RPCBuffer) Initialize(RPCBuffer pIn)
+        {
+            if (!pIn.eof)
+                Params = Enumerable.Range(0, pIn.fieldCount).Select(i => pIn.fieldAsInt[i]).ToArray();
+            return (0x70002002, new RPCBuffer());
+        }
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
             RPCBuffer reply = new RPCBuffer();
             switch (pMsg)
             {
-                case 0x70002001: // UM_GRID_INITIALIZE [i maxPage, s ""] [params]
-                    _page = pIn.fieldAsInt[0];
+                case 0x70002001: // UM_GRID_INITIALIZE [i maxPage, s ""] [params]; ApBaseGridRemote sends no record
+                    if (pIn.hasData)
+                        _page = pIn.fieldAsInt[0];
                     pIn.next();
-                    if (!pIn.eof)
-                        Params = Enumerable.Range(0, pIn.fieldCount).Select(i => pIn.fieldAsInt[i]).ToArray();
-                    return (0x70002002, reply);
+                    return Initialize(pIn);
                 case 0x70002004: // the columns: [i edit object], then [s caption, i size, i type, i decimals, s mask, i key, i bg, i fg, s short, s name]
                     reply.writeIntField(true, 0);
                     for (int i = 0; i < Columns.Length; i++)
                     {
-                        reply.writeStringField(true, Columns[i].name);
+                        reply.writeStringField(true, Caption(i, false));
                         reply.writeIntField(false, 40);
                         reply.writeIntField(false, Columns[i].type);
                         reply.writeIntField(false, 0);
@@ -49,7 +67,7 @@ namespace BeldaLor.Server
                         reply.writeIntField(false, i == 0 ? 0 : -1);
                         reply.writeIntField(false, 0);
                         reply.writeIntField(false, 0);
-                        reply.writeStringField(false, Columns[i].name);
+                        reply.writeStringField(false, Caption(i, true));
                         reply.writeStringField(false, Columns[i].name);
                     }
                     return (0x70002006, reply);
@@ -66,10 +84,11 @@ namespace BeldaLor.Server
                     List<object[]> all = rows();
                     if (_next >= all.Count)
                         return (0x7000201D, reply);
-                    foreach (object[] row in all.Skip(_next).Take(Math.Max(_page, 1)))
+                    (string name, int type)[] columns = Columns;
+                    foreach (object[] row in all.Skip(_next).Take(PageSize(_page)))
                         for (int i = 0; i < row.Length; i++)
-                            write(reply, i == 0, row[i]);
-                    _next += Math.Max(_page, 1);
+                            write(reply, i == 0, columns[i].type, row[i]);
+                    _next += PageSize(_page);
                     return (0x70002012, reply);
                 }
                 case 0x7000203F: // filter: [i 0, i column] [i 1, op] [i 2, s value], joined by [i 1, and|or]
@@ -79,6 +98,8 @@ namespace BeldaLor.Server
                             _filter.Add(pIn.fieldType[1] == RPCFieldType.dtString ? (pIn.fieldAsInt[0], 0, pIn.fieldAsString[1]) : (pIn.fieldAsInt[0], pIn.fieldAsInt[1], null));
                     (_rows, _next) = (null, 0);
                     return (0x70002015, reply);
+                case 0x7000202A: // a blob: [i column, i row, b isFile, (i thumbnail)] -> [value]
+                    return (0x7000202B, Blob(pIn));
             }
             return Unknown(pMsg);
         }
@@ -103,9 +124,7 @@ namespace BeldaLor.Server
                     op = number;
                 else
                 {
-                    // otLike without a wildcard: the start matches; otEqual: the whole value.
-                    string pattern = text + (op == 12 && !text.Contains('*') ? "*" : "");
-                    bool condition = Regex.IsMatch(Convert.ToString(pRow[column]) ?? "", "^" + Regex.Escape(pattern).Replace(@"\*", ".*") + "$", RegexOptions.IgnoreCase);
+                    bool condition = Regex.IsMatch(Convert.ToString(pRow[column]) ?? "", Pattern(op, text), RegexOptions.IgnoreCase);
                     result = result == null ? condition : join == 11 ? result.Value || condition : result.Value && condition;
                 }
                 last = kind;
@@ -113,18 +132,42 @@ namespace BeldaLor.Server
             return result ?? true;
         }
 
-        private static void write(RPCBuffer pOut, bool pNewRecord, object pValue)
+        // [i column, i row] of the rows sent: a blob's content, bytes (none when empty) or text.
+        protected RPCBuffer Blob(RPCBuffer pIn)
+        {
+            RPCBuffer reply = new RPCBuffer();
+            object value = rows()[pIn.fieldAsInt[1]][pIn.fieldAsInt[0]];
+            if (value is not byte[] bytes)
+                reply.writeStringField(true, Convert.ToString(value));
+            else if (bytes.Length > 0)
+                reply.writeByteArrayField(true, bytes);
+            return reply;
+        }
+
+        private static void write(RPCBuffer pOut, bool pNewRecord, int pType, object pValue)
         {
             switch (pValue)
             {
                 case int i:
                     pOut.writeIntField(pNewRecord, i);
                     break;
+                case bool b:
+                    pOut.writeBoolField(pNewRecord, b);
+                    break;
+                case DateTime d when pType == DATE:
+                    pOut.writeDateField(pNewRecord, d);
+                    break;
+                case DateTime d when pType == TIME:
+                    pOut.writeTimeField(pNewRecord, d);
+                    break;
                 case DateTime d:
                     pOut.writeDateTimeField(pNewRecord, d);
                     break;
-                default: // a string, or "null": a blob with no value
-                    pOut.writeStringField(pNewRecord, (string)pValue ?? "null");
+                case byte[]: // a picture, fetched by itself
+                    pOut.writeStringField(pNewRecord, "");
+                    break;
+                default: // a string, or "null": a blob with no value; a BLOB's text is fetched by itself
+                    pOut.writeStringField(pNewRecord, pType != BLOB ? (string)pValue ?? "null" : string.IsNullOrEmpty((string)pValue) ? "null" : "blob_");
                     break;
             }
         }

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PelneRix.Buffer;
 using PelneRix.RemoteComponents;
 using PelneRix.RPCMessages;
@@ -173,134 +174,25 @@ namespace BeldaLor.Server
         }
     }
 
-    // The generic grid protocol (PROTOCOL.md §4.1) over the rows a derived class gives; a blob
-    // column's row value is its content, sent as the marker "blob_" (or "null" when empty) and
-    // fetched on request.
-    public abstract class GridClass : ServerClass
+    // The generic grid (ServerGrid) over GridColumns, with their captions; a maxPage of 0 sends all
+    // the rows at once, and a filter finds its text anywhere in the column.
+    public abstract class GridClass : ServerGrid
     {
-        private int _maxPage;
-        private int _position;
-        private string _filterText;
-        private int _filterColumn = -1;
-        private List<object[]> _rows;
+        protected abstract List<GridColumn> GridColumns { get; }
 
-        protected abstract List<GridColumn> Columns { get; }
+        protected override (string name, int type)[] Columns => GridColumns.Select(c => (c.Name, c.Type)).ToArray();
 
-        protected abstract List<object[]> Rows();
+        protected override string Caption(int pColumn, bool pShort) => GridColumns[pColumn].Caption;
 
-        // The records after the fixed first one in the init buffer (the caller's parameters).
-        protected virtual void Parameters(RPCBuffer pIn) { }
+        protected override int PageSize(int pMaxPage) => pMaxPage <= 0 ? int.MaxValue : pMaxPage;
 
-        private List<object[]> shown()
-        {
-            if (_rows == null)
-                _rows = Rows();
-            return _filterColumn < 0 ? _rows : _rows.Where(r => Convert.ToString(r[_filterColumn]).Contains(_filterText, StringComparison.OrdinalIgnoreCase)).ToList();
-        }
+        protected override string Pattern(int pOperator, string pValue) => Regex.Escape(pValue);
 
         public override (uint, RPCBuffer) Exec(uint pMsg, RPCBuffer pIn)
         {
-            RPCBuffer reply = new RPCBuffer();
-            switch (pMsg)
-            {
-                case GlobalRPCMessages.UM_RPC_INITIALIZE:
-                case GlobalRPCMessages.UM_TABLE_HEADER_LITERALS_ERROR: // the menu's probe (MainMenuRepository.existsServerClass)
-                    return (pMsg, reply);
-                case GlobalRPCMessages.UM_GRID_INITIALIZE: // [i maxPage, s ""], then the caller's records
-                    _maxPage = pIn.fieldAsInt[0];
-                    pIn.next();
-                    Parameters(pIn);
-                    return (GlobalRPCMessages.UM_GRID_INITIALIZED, reply);
-                case GlobalRPCMessages.UM_GRID_GET_LITERALS: // -> [i edit object], then a record per column
-                    reply.writeIntField(true, 0);
-                    foreach (GridColumn column in Columns)
-                    {
-                        reply.writeStringField(true, column.Caption);
-                        reply.writeIntField(false, 20);
-                        reply.writeIntField(false, column.Type);
-                        reply.writeIntField(false, 0);
-                        reply.writeStringField(false, "");
-                        reply.writeIntField(false, -1);
-                        reply.writeIntField(false, 0);
-                        reply.writeIntField(false, 0);
-                        reply.writeStringField(false, column.Caption);
-                        reply.writeStringField(false, column.Name);
-                    }
-                    return (GlobalRPCMessages.UM_GRID_LITERALS, reply);
-                case GlobalRPCMessages.UM_GRID_REFRESH: // [i 0]: read the rows again
-                    _rows = null;
-                    return (GlobalRPCMessages.UM_GRID_REFRESH_OK, reply);
-                case GlobalRPCMessages.UM_GRID_GET_RECORDS: // [i -2 first, -1 prior, 1 next, 2 last]
-                    return page(pIn.fieldAsInt[0], reply);
-                case GlobalRPCMessages.UM_GRID_GET_CURSOR_COUNT:
-                    reply.writeIntField(true, shown().Count);
-                    return (GlobalRPCMessages.UM_GRID_GET_CURSOR_COUNT_OK, reply);
-                case GlobalRPCMessages.UM_GRID_GET_BLOB_FIELD: // [i column, i row, b isFile, (i thumbnail)] -> [value]
-                    object blob = shown()[pIn.fieldAsInt[1]][pIn.fieldAsInt[0]];
-                    if (blob is byte[] bytes)
-                        reply.writeByteArrayField(true, bytes);
-                    else
-                        reply.writeStringField(true, Convert.ToString(blob));
-                    return (GlobalRPCMessages.UM_GRID_BLOB_FIELD_OK, reply);
-                case GlobalRPCMessages.UM_GRID_SET_OR_CLEAR_FILTER: // [i 0, i column] [i 1, y operator] [i 2, value]; none: no filter
-                    if (!pIn.hasData || pIn.recordCount < 3)
-                        _filterColumn = -1;
-                    else
-                    {
-                        int column = pIn.fieldAsInt[1];
-                        pIn.next();
-                        if (pIn.fieldAsInt[1] != 12) // otLike
-                            return (GlobalRPCMessages.UM_GRID_SET_FILTER_ERROR, error("Unsupported filter operator " + pIn.fieldAsInt[1]));
-                        pIn.next();
-                        _filterColumn = column;
-                        _filterText = pIn.fieldAsString[1];
-                    }
-                    _position = 0;
-                    return (GlobalRPCMessages.UM_GRID_SET_FILTER_OK, reply);
-            }
-            return Unknown(pMsg);
-        }
-
-        private (uint, RPCBuffer) page(int pDirection, RPCBuffer pReply)
-        {
-            List<object[]> rows = shown();
-            int size = _maxPage <= 0 ? Math.Max(rows.Count, 1) : _maxPage;
-            if (pDirection == -2)
-                _position = 0;
-            else if (pDirection == 2)
-                _position = Math.Max(0, rows.Count - size);
-            else if (pDirection == -1)
-                _position = Math.Max(0, _position - 2 * size);
-            if (_position >= rows.Count)
-                return (GlobalRPCMessages.UM_GRID_RECORDS_EOF, pReply);
-            foreach (object[] row in rows.Skip(_position).Take(size))
-            {
-                pReply.appendRecord();
-                for (int i = 0; i < Columns.Count; i++)
-                    write(pReply, Columns[i].Type, row[i]);
-            }
-            _position += size;
-            return (GlobalRPCMessages.UM_GRID_RECORDS, pReply);
-        }
-
-        private static void write(RPCBuffer pBuffer, int pType, object pValue)
-        {
-            switch (pType)
-            {
-                case 1: pBuffer.writeIntField(false, (int)pValue); break;
-                case 10: pBuffer.writeDateField(false, (DateTime)pValue); break;
-                case 11: pBuffer.writeTimeField(false, (DateTime)pValue); break;
-                case 12: pBuffer.writeBoolField(false, (bool)pValue); break;
-                case 13: pBuffer.writeStringField(false, pValue == null || "".Equals(pValue) ? "null" : "blob_"); break;
-                default: pBuffer.writeStringField(false, Convert.ToString(pValue)); break;
-            }
-        }
-
-        protected static RPCBuffer error(string pMessage)
-        {
-            RPCBuffer buffer = new RPCBuffer();
-            buffer.writeStringField(true, pMessage);
-            return buffer;
+            if (pMsg == GlobalRPCMessages.UM_RPC_INITIALIZE || pMsg == GlobalRPCMessages.UM_TABLE_HEADER_LITERALS_ERROR) // the menu's probe (MainMenuRepository.existsServerClass)
+                return (pMsg, new RPCBuffer());
+            return base.Exec(pMsg, pIn);
         }
     }
 
@@ -310,7 +202,7 @@ namespace BeldaLor.Server
     {
         private ServerElection _election;
 
-        protected override List<GridColumn> Columns { get; } = new List<GridColumn>
+        protected override List<GridColumn> GridColumns { get; } = new List<GridColumn>
         {
             new GridColumn("Employee", 1, "CON_CdiContratado"),
             new GridColumn("Name", 9, "CON_DssNome"),
@@ -321,14 +213,15 @@ namespace BeldaLor.Server
             new GridColumn("Photo", 13, "CON_DsbFoto"),
         };
 
-        protected override void Parameters(RPCBuffer pIn)
+        protected override (uint, RPCBuffer) Initialize(RPCBuffer pIn)
         {
             for (; !pIn.eof; pIn.next())
                 if (pIn.fieldCount > 1 && pIn.fieldAsString[0] == "OBJ_ID")
                     _election = Data.Elections.Find(e => e.Id == pIn.fieldAsInt[1]);
+            return base.Initialize(pIn);
         }
 
-        protected override List<object[]> Rows()
+        protected override IEnumerable<object[]> Rows()
         {
             if (_election == null)
                 throw new ServerError("Unknown election.");
@@ -374,7 +267,7 @@ namespace BeldaLor.Server
 
         protected abstract object[] Row(ServerQuestionary pQuestionary, int pStatus, string pPercent);
 
-        protected override List<object[]> Rows()
+        protected override IEnumerable<object[]> Rows()
         {
             List<object[]> rows = new List<object[]>();
             foreach (ServerQuestionary questionary in Questionaries.Where(q => q.Employees.Contains(Session.User.EmployeeId)))
@@ -391,7 +284,7 @@ namespace BeldaLor.Server
     {
         protected override List<ServerQuestionary> Questionaries => Data.Surveys;
 
-        protected override List<GridColumn> Columns { get; } = new List<GridColumn>
+        protected override List<GridColumn> GridColumns { get; } = new List<GridColumn>
         {
             new GridColumn("Interview", 1, "PEN_CdiConEntrevista"),
             new GridColumn("Survey", 9, "PCA_D1SPESQUISACLIMA"),
@@ -415,7 +308,7 @@ namespace BeldaLor.Server
     {
         protected override List<ServerQuestionary> Questionaries => Data.Assessments;
 
-        protected override List<GridColumn> Columns { get; } = new List<GridColumn>
+        protected override List<GridColumn> GridColumns { get; } = new List<GridColumn>
         {
             new GridColumn("Assessment", 1, "PAV_CdiConAvaliacao"),
             new GridColumn("Form", 9, "FAV_D1SFORMULARIOAVAL"),
