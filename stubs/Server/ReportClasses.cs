@@ -300,9 +300,10 @@ namespace BeldaLor.Server
             return Results.Bytes(bytes, file.IsPdf ? "application/pdf" : "text/plain");
         }
 
-        // A plain PDF: Helvetica, LINES_PER_PAGE lines a page.
-        public static byte[] Pdf(List<string> pLines)
+        // A plain PDF: Helvetica, LINES_PER_PAGE lines a page, with its title when one is given.
+        public static byte[] Pdf(List<string> pLines, string pTitle = null)
         {
+            string literal(string s) => "(" + s.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ")";
             List<List<string>> pages = new List<List<string>>();
             for (int i = 0; i < Math.Max(1, pLines.Count); i += LINES_PER_PAGE)
                 pages.Add(pLines.Skip(i).Take(LINES_PER_PAGE).ToList());
@@ -314,10 +315,12 @@ namespace BeldaLor.Server
             };
             for (int i = 0; i < pages.Count; i++)
             {
-                string text = "BT /F1 11 Tf 14 TL 50 800 Td " + string.Concat(pages[i].Select(l => "(" + l.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ") ' ")) + "ET";
+                string text = "BT /F1 11 Tf 14 TL 50 800 Td " + string.Concat(pages[i].Select(l => literal(l) + " ' ")) + "ET";
                 objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (5 + 2 * i) + " 0 R >>");
                 objects.Add("<< /Length " + Encoding.Latin1.GetByteCount(text) + " >>\nstream\n" + text + "\nendstream");
             }
+            if (pTitle != null)
+                objects.Add("<< /Title " + literal(pTitle) + " >>");
             MemoryStream pdf = new MemoryStream();
             List<long> offsets = new List<long>();
             void write(string s) { byte[] b = Encoding.Latin1.GetBytes(s); pdf.Write(b, 0, b.Length); }
@@ -329,7 +332,7 @@ namespace BeldaLor.Server
             }
             long xref = pdf.Length;
             write("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
-            write("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R >>\nstartxref\n" + xref + "\n%%EOF\n");
+            write("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R" + (pTitle != null ? " /Info " + objects.Count + " 0 R" : "") + " >>\nstartxref\n" + xref + "\n%%EOF\n");
             return pdf.ToArray();
         }
     }

@@ -8,13 +8,10 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
-using PdfSharpCore.Drawing;
-using PdfSharpCore.Pdf;
 using PelneRix.Buffer;
 
 namespace BeldaLor.Server
@@ -63,7 +60,7 @@ namespace BeldaLor.Server
             Approvers.TryGetValue(Convert.ToString(pRequester, CultureInfo.InvariantCulture), out int a) ? a : 0;
     }
 
-    // A file attached to a request: a PDF page holding its lines.
+    // A file attached to a request: a PDF of its lines, titled with its description.
     public class WorkflowAttachment
     {
         public int Entry { get; set; }
@@ -74,19 +71,6 @@ namespace BeldaLor.Server
         public DateTime Date { get; set; }
         public string DocType { get; set; }
         public List<string> Lines { get; set; } = new List<string>();
-
-        public byte[] Pdf()
-        {
-            PdfDocument document = new PdfDocument();
-            document.Info.Title = Description;
-            XGraphics gfx = XGraphics.FromPdfPage(document.AddPage());
-            XFont font = new XFont("DejaVu Sans", 10);
-            for (int i = 0; i < Lines.Count; i++)
-                gfx.DrawString(Lines[i], font, XBrushes.Black, new XPoint(50, 50 + 16 * i));
-            MemoryStream stream = new MemoryStream();
-            document.Save(stream, false);
-            return stream.ToArray();
-        }
     }
 
     // The requests waiting for the session's user, a page at a time (PROTOCOL.md §4.1, ServerGrid), newest first.
@@ -290,7 +274,7 @@ namespace BeldaLor.Server
                         if (file == null)
                             return Results.Text("No attachment " + input["pk"] + " on request " + inspector.Entry, statusCode: 404);
                         string key = Guid.NewGuid().ToString("N");
-                        session.TmpFiles[key] = file.Pdf();
+                        session.TmpFiles[key] = ReportFiles.Pdf(file.Lines, file.Description);
                         return Results.Json(new { file = "GetTmpFile?f=" + key + "&fn=" + Uri.EscapeDataString(file.Name) });
                 }
                 return Results.Text("Unknown operation " + input["operation"], statusCode: 400);

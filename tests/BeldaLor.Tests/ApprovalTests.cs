@@ -33,6 +33,17 @@ namespace BeldaLor.Tests
             return await AppStartTests.waitFor(app, "02/12");
         }
 
+        // The manual punches of December 2026: the people who added some.
+        private static async Task<string> december(HostSession app)
+        {
+            await app.Run("tap Year");
+            await app.Run("tap 2026");
+            await app.Run("tap Month");
+            await app.Run("tap December");
+            await app.Run("tap Next");
+            return await AppStartTests.waitFor(app, "Carla");
+        }
+
         [Fact]
         public async Task BrunoRefusesAnasJustifiedDelayAndApprovesHerExcusedAbsence()
         {
@@ -67,12 +78,7 @@ namespace BeldaLor.Tests
             (WebApplication server, HostSession app, TimesheetData data) = await open("Manual entry approval");
             await using (server)
             {
-                await app.Run("tap Year");
-                await app.Run("tap 2026");
-                await app.Run("tap Month");
-                await app.Run("tap December");
-                await app.Run("tap Next");
-                string people = await AppStartTests.waitFor(app, "Carla");
+                string people = await december(app);
                 Assert.Matches(@"1\. .? \| Ana Paula Souza", people);
                 Assert.Matches(@"2\. .? \| Carla Dias Rocha", people);
                 // Nothing chosen: the server asks for a choice.
@@ -106,12 +112,7 @@ namespace BeldaLor.Tests
             (WebApplication server, HostSession app, TimesheetData data) = await open("Manual entry approval");
             await using (server)
             {
-                await app.Run("tap Year");
-                await app.Run("tap 2026");
-                await app.Run("tap Month");
-                await app.Run("tap December");
-                await app.Run("tap Next");
-                await AppStartTests.waitFor(app, "Carla");
+                await december(app);
                 await app.Run("tap \"Carla Dias Rocha\"");
                 await AppStartTests.waitFor(app, "12/01/2026");
                 await app.Run("tap 12/01/2026");
