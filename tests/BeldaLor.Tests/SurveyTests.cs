@@ -21,6 +21,8 @@ namespace BeldaLor.Tests
                 await AppStartTests.openFromMenu(app, "Surveys and votes", "Available questionnaires");
                 string screen = await AppStartTests.waitFor(app, "Return to the office");
                 Assert.Contains("1. Workplace climate 2026 | Created on | 12/01/2026 | Completion | 0%", screen);
+                // The survey opens on its explanation, then its questions.
+                Assert.Contains(climate.Explanation, await app.Run("tap Start"));
                 await app.Run("tap Start");
                 screen = await AppStartTests.waitFor(app, "QUESTION 1 OF 7");
                 Assert.Contains("How do you rate your workplace overall?", screen);
@@ -49,7 +51,9 @@ namespace BeldaLor.Tests
                 Assert.Contains("QUESTION 7 OF 7", await app.Run("tap btNext"));
                 await app.Run("pick SfComboBox 3");
                 Assert.Contains("Do you want to submit your answers?", await app.Run("tap btNext"));
-                await app.Run("answer Submit");
+                // Its closing page shows the final message.
+                Assert.Contains("Thank you for answering the climate survey.", await app.Run("answer Submit"));
+                await app.Run("tap Close");
                 screen = await AppStartTests.waitFor(app, "list lstWizards: 1 items");
                 Assert.DoesNotContain("Workplace climate 2026", screen);
                 Assert.Contains("1. Return to the office", screen);

@@ -32,7 +32,7 @@ namespace BeldaLor.Pages.MyScheduledAssessments
         /// mount the ApSurveyPageViewModel for request a response of the system
         /// </summary>
         /// <returns></returns>
-        public override Questionary GetQuestionary()
+        public override async Task<Questionary> GetQuestionary()
         {
             // No time limit is computed here, so timeForConclusion is always 0.
             int timeForConclusion = 0;
@@ -61,9 +61,7 @@ namespace BeldaLor.Pages.MyScheduledAssessments
                 {
                     cts.SetResult(f.asString);
                 });
-                Task.Run(async () => {
-                    msgHeader = await cts.Task;
-                });
+                msgHeader = await cts.Task;
                 
                 // Dropping carriage returns turns Windows line breaks into plain newlines, so
                 // "a\r\nb" is shown as "a\nb".

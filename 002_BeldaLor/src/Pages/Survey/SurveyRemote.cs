@@ -23,7 +23,7 @@ namespace BeldaLor.Pages.Survey
         /// Builds the questionnaire from the grid's current record, including intro and closing
         /// messages.
         /// </summary>
-        public override Questionary GetQuestionary()
+        public override async Task<Questionary> GetQuestionary()
         {
             // Duration is stored as a time of day: 01:30 gives 1 * 60 + 30 = 90 minutes.
             var durationInMinutes = _grid.recordsData.fieldAsDateTime["ENT_HrdHorasMinutos"].Hour * 60 + _grid.recordsData.fieldAsDateTime["ENT_HrdHorasMinutos"].Minute;
@@ -59,11 +59,7 @@ namespace BeldaLor.Pages.Survey
                 {
                     tcsMsg.SetResult(f.asString);
                 });
-                Task.Run(async () =>
-                {
-                    var returnValue = await tcsMsg.Task;
-                    msg = returnValue;
-                });
+                msg = await tcsMsg.Task;
 
                 // Carriage returns are removed so only line feeds remain; an empty message hides
                 // the intro page.
@@ -86,13 +82,7 @@ namespace BeldaLor.Pages.Survey
                 {
                     tcsMsg.SetResult(f.asString);
                 });
-                // Reset so the intro message is not carried over to the closing page.
-                msg = "";
-                Task.Run(async () =>
-                {
-                    var returnValue = await tcsMsg.Task;
-                    msg = returnValue;
-                });
+                msg = await tcsMsg.Task;
 
                 // An empty closing message hides the finalization page.
                 msg = msg.Replace("\r", "");

@@ -114,7 +114,7 @@ namespace BeldaLor.Pages.WizardBase
                 _grid.recordsData.first();
                 while (!_grid.recordsData.eof)
                 {
-                    Questionary pQuestionary = GetQuestionary();
+                    Questionary pQuestionary = await GetQuestionary();
                     questionaries.Add(pQuestionary);
                     _grid.recordsData.next();
                 }
@@ -603,7 +603,7 @@ namespace BeldaLor.Pages.WizardBase
         /// <summary>
         /// Subclasses must build a questionary from the grid's current record.
         /// </summary>
-        public virtual Questionary GetQuestionary()
+        public virtual Task<Questionary> GetQuestionary()
         {
             throw new NotSupportedException();
         }
