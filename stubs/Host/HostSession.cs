@@ -4,7 +4,7 @@
 // Open alerts, action sheets and prompts wait for `answer`. Pages get IsPlatformEnabled and
 // Appearing/Disappearing as the phone shows and hides them, as Android's renderers do.
 //   screen | type TARGET TEXT | tap TARGET | pick TARGET N | swipe LIST N | toggle TARGET | slide TARGET N | date TARGET yyyy-mm-dd
-//   time TARGET hh:mm | answer TEXT | back | file PATH | network on|off | quit
+//   time TARGET hh:mm | answer TEXT | back | file PATH | network on|off | turn | quit
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +24,7 @@ namespace BeldaLor.Host
         readonly UiThread ui;
         readonly List<string> notes = new List<string>();
         List<Page> shown = new List<Page>();
+        Size screen = Device.Info.ScaledScreenSize;
         public Application App { get; private set; }
         public bool Ended { get; private set; }
 
@@ -106,6 +107,7 @@ namespace BeldaLor.Host
             if (lVerb == "answer") return Answer(Unquote(lArgs));
             if (lVerb == "back") return Back();
             if (lVerb == "network") { DeviceStandIn.Online = lArgs.Trim().ToLowerInvariant() != "off"; return DeviceStandIn.Online ? "the phone is online" : "the phone is offline"; }
+            if (lVerb == "turn") return Turn();
             if (lVerb == "file") { DeviceStandIn.NextFile = Path.GetFullPath(Unquote(lArgs)); return "the next picture or file is " + DeviceStandIn.NextFile; }
             if (!new[] { "tap", "type", "pick", "swipe", "toggle", "slide", "date", "time" }.Contains(lVerb)) return $"unknown command {lVerb}";
             if (dialogs.Count > 0) return "an alert is open: answer it first";
@@ -251,6 +253,14 @@ namespace BeldaLor.Host
                 case PromptArguments r: dialogs.Remove(r); r.SetResult(Is(r.Cancel) ? null : text); return null;
             }
             return $"the alert has no button \"{text}\"";
+        }
+
+        // The phone turned a quarter: the pages shown take the screen's new size, and their SizeAllocated fires.
+        string Turn()
+        {
+            screen = new Size(screen.Height, screen.Width);
+            foreach (Page p in ScreenText.Displayed(App)) p.Layout(new Rectangle(Point.Zero, screen));
+            return screen.Width > screen.Height ? "the phone is in landscape" : "the phone is upright";
         }
 
         // Android's back key: it closes the alert, then the modal page, the open menu, then the page.

@@ -184,7 +184,7 @@ namespace BeldaLor.Host
                 case DatePicker d: return $"date{lName}: {d.Date:yyyy-MM-dd}" + lOff;
                 case TimePicker t: return $"time{lName}: {t.Time:hh\\:mm}" + lOff;
                 case ActivityIndicator a: return a.IsRunning ? "(busy)" : null;
-                case WebView w: return $"web{lName}: " + ((w.Source as UrlWebViewSource)?.Url ?? $"{(w.Source as HtmlWebViewSource)?.Html?.Length ?? 0} characters of HTML") + WebViewHost.Describe(w);
+                case WebView w: return $"web{lName}: " + ((w.Source as UrlWebViewSource)?.Url ?? Flat((w.Source as HtmlWebViewSource)?.Html)) + WebViewHost.Describe(w);
                 case SfListView l: return $"list{lName}: {l.DataSource.DisplayItems.Count} items";
                 case View w when (Tappable(w) || HoldsOneTappable(w)) && n != null: return $"[{n}]" + lOff;
             }

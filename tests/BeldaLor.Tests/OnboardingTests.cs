@@ -46,7 +46,15 @@ namespace BeldaLor.Tests
 
                 // Every item read, the home board's onboarding tile goes at the next login.
                 await app.Run("back");
-                await app.Run("tap \"Our values\"");
+                // Our values' video: its web view shows the video's HTML, full screen while the phone is turned.
+                string video = "web videoWv: <video controls width=\"100%\" src=\"our-values.mp4\"></video>";
+                Assert.Contains(video, await app.Run("tap \"Our values\""));
+                screen = await app.Run("turn");
+                Assert.Contains("== OnBoardingWebviewLandscape", screen);
+                Assert.Contains(video, screen);
+                screen = await app.Run("turn");
+                Assert.Contains("== Informations", screen);
+                Assert.Contains(video, screen);
                 await app.Run("back");
                 await app.Run("back");
                 await app.Run("tap \"Your first week\"");

@@ -1,4 +1,5 @@
 using PelneRix.Models;
+using Xamarin.Forms;
 
 namespace PelneRix.RemoteComponents.OnBoarding
 {
@@ -41,6 +42,7 @@ namespace PelneRix.RemoteComponents.OnBoarding
     public OnBoardingInfoDetailsType infoDetailsType { get; set; }
     public string text { get; set; }
     public int idInformationDetail { get; set; }
+    public HtmlWebViewSource webViewSource { get; set; }
   }
 
   public class InformationFile

@@ -168,7 +168,9 @@ namespace PelneRix.RemoteComponents.OnBoarding
                     {
                         infoDetailsType = (OnBoardingInfoDetailsType)record[0].asInteger,
                         text = record[1].asString,
-                        idInformationDetail = record[2].asInteger
+                        idInformationDetail = record[2].asInteger,
+                        // A video detail's text is the video's HTML, which its web view shows.
+                        webViewSource = new Xamarin.Forms.HtmlWebViewSource() { Html = record[1].asString }
                     });
                 }
 

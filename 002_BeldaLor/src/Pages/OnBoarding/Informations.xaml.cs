@@ -121,6 +121,17 @@ namespace BeldaLor.Pages.OnBoarding
             }
         }
 
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+
+            // Turned to landscape while an item's video is shown: the video opens full screen
+            // (OnBoardingWebviewLandscape pops itself when the phone is turned upright again).
+            if (width > height && lstDetails.IsVisible && App.getNavigationPage()?.CurrentPage == this
+                && (lstDetails.ItemsSource as List<InformationDetail>)?.Find(d => d.infoDetailsType == OnBoardingInfoDetailsType.oddVideo) is InformationDetail video)
+                App.pushPage(new OnBoardingWebviewLandscape("", video.webViewSource));
+        }
+
         protected override bool OnBackButtonPressed()
         {
             if (!lstDetails.IsVisible)
