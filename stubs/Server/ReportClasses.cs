@@ -11,6 +11,8 @@ using System.Net;
 using System.Text;
 using System.Threading;
 using Microsoft.AspNetCore.Http;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
 using PelneRix.Buffer;
 using PelneRix.RemoteComponents;
 using PelneRix.RPCMessages;
@@ -300,40 +302,23 @@ namespace BeldaLor.Server
             return Results.Bytes(bytes, file.IsPdf ? "application/pdf" : "text/plain");
         }
 
-        // A plain PDF: Helvetica, LINES_PER_PAGE lines a page, with its title when one is given.
+        // A plain PDF (PdfSharpCore): LINES_PER_PAGE lines a page, with its title when one is given.
         public static byte[] Pdf(List<string> pLines, string pTitle = null)
         {
-            string literal(string s) => "(" + s.Replace("\\", "\\\\").Replace("(", "\\(").Replace(")", "\\)") + ")";
-            List<List<string>> pages = new List<List<string>>();
+            PdfDocument document = new PdfDocument();
+            document.Info.Title = pTitle ?? "";
+            // Unpacked and in WinAnsi, a line stands in the file as the text it reads.
+            document.Options.CompressContentStreams = false;
+            XFont font = new XFont("DejaVu Sans", 10, XFontStyle.Regular, new XPdfFontOptions(PdfFontEncoding.WinAnsi));
             for (int i = 0; i < Math.Max(1, pLines.Count); i += LINES_PER_PAGE)
-                pages.Add(pLines.Skip(i).Take(LINES_PER_PAGE).ToList());
-            List<string> objects = new List<string>
             {
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [" + string.Join(" ", pages.Select((p, i) => (4 + 2 * i) + " 0 R")) + "] /Count " + pages.Count + " >>",
-                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>"
-            };
-            for (int i = 0; i < pages.Count; i++)
-            {
-                string text = "BT /F1 11 Tf 14 TL 50 800 Td " + string.Concat(pages[i].Select(l => literal(l) + " ' ")) + "ET";
-                objects.Add("<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 3 0 R >> >> /Contents " + (5 + 2 * i) + " 0 R >>");
-                objects.Add("<< /Length " + Encoding.Latin1.GetByteCount(text) + " >>\nstream\n" + text + "\nendstream");
+                XGraphics gfx = XGraphics.FromPdfPage(document.AddPage());
+                for (int j = i; j < Math.Min(pLines.Count, i + LINES_PER_PAGE); j++)
+                    gfx.DrawString(pLines[j], font, XBrushes.Black, new XPoint(50, 50 + 14 * (j - i)));
             }
-            if (pTitle != null)
-                objects.Add("<< /Title " + literal(pTitle) + " >>");
-            MemoryStream pdf = new MemoryStream();
-            List<long> offsets = new List<long>();
-            void write(string s) { byte[] b = Encoding.Latin1.GetBytes(s); pdf.Write(b, 0, b.Length); }
-            write("%PDF-1.4\n");
-            for (int i = 0; i < objects.Count; i++)
-            {
-                offsets.Add(pdf.Length);
-                write((i + 1) + " 0 obj\n" + objects[i] + "\nendobj\n");
-            }
-            long xref = pdf.Length;
-            write("xref\n0 " + (objects.Count + 1) + "\n0000000000 65535 f \n" + string.Concat(offsets.Select(o => o.ToString("D10") + " 00000 n \n")));
-            write("trailer\n<< /Size " + (objects.Count + 1) + " /Root 1 0 R" + (pTitle != null ? " /Info " + objects.Count + " 0 R" : "") + " >>\nstartxref\n" + xref + "\n%%EOF\n");
-            return pdf.ToArray();
+            MemoryStream stream = new MemoryStream();
+            document.Save(stream, false);
+            return stream.ToArray();
         }
     }
 }
