@@ -234,7 +234,7 @@ public class RPCBuffer : IEnumerable<RPCRecord>, IDisposable, IEquatable<RPCBuff
         get => _records.count > 0;
         set
         {
-            if (value)
+            if (!value)
             {
                 clear();
             }
@@ -747,7 +747,7 @@ public class RPCBuffer : IEnumerable<RPCRecord>, IDisposable, IEquatable<RPCBuff
             {
                 if (fi.Value.index == pIndex)
                 {
-                    oldInfo = fi.Value;
+                    oldInfo = new RPCFieldNameInfo(pName.Trim(), pIndex, fi.Value.fieldType, fi.Value.extraInfo);
                     replaced = true;
                     fieldNames.Remove(fi.Key);
                     break;
