@@ -1137,7 +1137,7 @@ namespace PelneRix.Buffer {
 			case RPCFieldType.dtDateTime:
 			case RPCFieldType.dtTime:
 			case RPCFieldType.dtDate:
-				return System.Runtime.InteropServices.Marshal.SizeOf<DateTime>();
+				return 8;
 			case RPCFieldType.dtBoolean:
 				return 1;
 			case RPCFieldType.dtExtended:
