@@ -250,7 +250,7 @@ namespace PelneRix.Buffer
 
         public void appendMissingFields()
         {
-            if (this.buffer.fieldNames != null)
+            if (this.buffer.fieldNames != null && this.buffer.fieldNames.Count > 0)
             {
                 var allFields = new System.Collections.Generic.List<RPCFieldNameInfo>(this.buffer.fieldNames.Values);
                 // Names are sorted by their buffer index so positions can be matched in a single
