@@ -191,14 +191,10 @@ namespace BeldaLor.Tests
                 await app.Run("tap btnForgotPassword");
                 await app.Run("type 1.editor recife");
                 await app.Run("type 2.editor Santos");
-                Assert.Contains("Change password", await app.Run("tap BtProsseguir"));
-                await app.Run("type newPassword eva456");
-                await app.Run("type newPasswordConfirmation eva456");
-                Assert.Contains("Invalid user name or password.", await app.Run("tap OK"));
+                Assert.Contains("The answers are wrong.", await app.Run("tap BtProsseguir"));
                 await app.Run("answer OK");
                 Assert.Equal("eva123", eva.Password);
 
-                await app.Run("tap CANCEL");
                 await app.Run("tap btnForgotPassword");
                 await app.Run("type 1.editor recife");
                 await app.Run("type 2.editor Sport");

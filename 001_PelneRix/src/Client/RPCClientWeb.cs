@@ -1400,7 +1400,7 @@ namespace PelneRix.Client
             }
             catch (Exception)
             {
-                return;
+                throw;
             }
             finally
             {
