@@ -583,6 +583,7 @@ namespace PelneRix.RemoteComponents.ApProvider
         private void buildHeadersData(RPCBuffer pBuffType, RPCBuffer pBuffLit) {
             headersData.rewrite();
             _groupList.Clear();
+            LookupParametrosDictionary.Clear();
 
             pBuffType.first();
             pBuffLit.first();
