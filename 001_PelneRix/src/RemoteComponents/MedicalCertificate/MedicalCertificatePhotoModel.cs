@@ -50,7 +50,7 @@ namespace PelneRix.RemoteComponents.MedicalCertificate
 
                 // Each time the image is loaded it gets a fresh copy of the bytes, so a reader
                 // closing or moving the stream does not affect _streamImage.
-                imageCertificate = ImageSource.FromStream(() => { return new MemoryStream(_streamImage.ToArray()); }); ;
+                imageCertificate = value == null ? null : ImageSource.FromStream(() => { return new MemoryStream(value.ToArray()); }); ;
             }
         }
         public bool hasImage
