@@ -15,7 +15,11 @@ namespace PelneRix.RemoteComponents.Process
     public class ProcessMonitorRemote : RemoteBaseComponent, IProcessMonitorService
     {
         public int fetchInterval { get; }
-        public IReadOnlyCollection<ProcessInformation> processes => _processes;
+        public IReadOnlyCollection<ProcessInformation> processes
+        {
+            get { lock (_processesLock) return _processes.ToArray(); }
+        }
+        private readonly object _processesLock = new object();
         private readonly List<ProcessInformation> _processes = new List<ProcessInformation>();
         /// <summary>
         /// The cache mirrors _processes keyed by handle, and both must be added to and removed from
@@ -63,8 +67,11 @@ namespace PelneRix.RemoteComponents.Process
         protected override void afterTerminate()
         {
             _subscribers.Clear();
-            _processes.Clear();
-            _processesCache.Clear();
+            lock (_processesLock)
+            {
+                _processes.Clear();
+                _processesCache.Clear();
+            }
             base.afterTerminate();
         }
 
@@ -74,8 +81,9 @@ namespace PelneRix.RemoteComponents.Process
         /// </summary>
         private void startFetch()
         {
-            if (_fetchTask == null)
+            if (_fetchTask == null || _fetchTask.IsCompleted)
             {
+                _fetchCancel?.Dispose();
                 _fetchCancel = new CancellationTokenSource();
                 _fetchTask = Task.Run(fetchCurrentProcesses, _fetchCancel.Token);
             }
@@ -126,8 +134,11 @@ namespace PelneRix.RemoteComponents.Process
 
         public ProcessInformation getProcessInformation(uint pHandle)
         {
-            if (_processesCache.TryGetValue(pHandle, out ProcessInformation process))
-                return process;
+            lock (_processesLock)
+            {
+                if (_processesCache.TryGetValue(pHandle, out ProcessInformation process))
+                    return process;
+            }
             return null;
         }
 
@@ -153,36 +164,39 @@ namespace PelneRix.RemoteComponents.Process
                             // The sort by handle (field 8) is needed so intFindKey below can look
                             // records up by key.
                             result.buffer.sort("handle", new int[] { 8 });
-                            foreach (var item in result.buffer)
-                            {
-                                var handle = item[8].asCardinal;
-                                if (_processesCache.TryGetValue(handle, out ProcessInformation process))
-                                {
-                                    process.loadFromBuffer(item);
-                                }
-                                else
-                                {
-                                    process = new ProcessInformation();
-                                    process.loadFromBuffer(item);
-                                    _processes.Add(process);
-                                    _processesCache.Add(handle, process);
-                                }
-                            }
                             bool isProcessListChanged = false;
-                            for (int i = _processes.Count - 1; i >= 0; i--)
+                            lock (_processesLock)
                             {
-                                var item = _processes[i];
-                                // The handle is cast to int for the lookup, so handles above
-                                // int.MaxValue are compared as negative values.
-                                if (!result.buffer.intFindKey("handle", (int)item.handle))
+                                foreach (var item in result.buffer)
                                 {
-                                    // A process missing from this fetch is dropped only if it has
-                                    // not been updated for more than 1 s.
-                                    if ((DateTime.Now - item.lastUpdated).TotalSeconds > 1)
+                                    var handle = item[8].asCardinal;
+                                    if (_processesCache.TryGetValue(handle, out ProcessInformation process))
                                     {
-                                        _processesCache.Remove(item.handle);
-                                        _processes.RemoveAt(i);
-                                        isProcessListChanged = true;
+                                        process.loadFromBuffer(item);
+                                    }
+                                    else
+                                    {
+                                        process = new ProcessInformation();
+                                        process.loadFromBuffer(item);
+                                        _processes.Add(process);
+                                        _processesCache.Add(handle, process);
+                                    }
+                                }
+                                for (int i = _processes.Count - 1; i >= 0; i--)
+                                {
+                                    var item = _processes[i];
+                                    // The handle is cast to int for the lookup, so handles above
+                                    // int.MaxValue are compared as negative values.
+                                    if (!result.buffer.intFindKey("handle", (int)item.handle))
+                                    {
+                                        // A process missing from this fetch is dropped only if it has
+                                        // not been updated for more than 1 s.
+                                        if ((DateTime.Now - item.lastUpdated).TotalSeconds > 1)
+                                        {
+                                            _processesCache.Remove(item.handle);
+                                            _processes.RemoveAt(i);
+                                            isProcessListChanged = true;
+                                        }
                                     }
                                 }
                             }
@@ -212,9 +226,10 @@ namespace PelneRix.RemoteComponents.Process
                                     }
                                     else {
                                         // A subscription to a handle the server no longer reports
-                                        // is removed, which can stop polling from inside this
-                                        // loop.
-                                        unsubscribe(observer, handle);
+                                        // is removed. After the last one the loop is only told
+                                        // to end, since stopFetch would wait on the loop itself.
+                                        if (_subscribers.TryRemove(subscriber, out uint dummy) && _subscribers.Count == 0)
+                                            _fetchCancel.Cancel();
                                     }
                                 }
                             }
