@@ -7,7 +7,7 @@ namespace PelneRix.RemoteComponents.QuestionsWizard.Model
     /// </summary>
     public enum statusEval
     {
-        seOpen = 2,
+        seOpen = 0,
         seInProgress = 1,
         seFinalized = 2,
     }
