@@ -484,9 +484,12 @@ namespace PelneRix.RemoteComponents
                     }
                     catch
                     {
-                        // A failed batch is dropped and the loop goes on; those entries stay in
-                        // the cache as not done and are not queued again by fetchBlob, because it
-                        // only enqueues fields missing from the cache.
+                        // A failed batch is dropped and the loop goes on; its entries leave the
+                        // cache, so a later fetchBlob for those fields asks for them again.
+                        foreach (var blob in requestList)
+                        {
+                            _blobCached.TryRemove(blob.fetchData.field, out _);
+                        }
                         continue;
                     }
                 }
@@ -508,8 +511,8 @@ namespace PelneRix.RemoteComponents
             if (pContext == null)
             {
                 // With no context given, the caller's current one is captured so the callback
-                // comes back on its thread. If there is none the callback never runs, because
-                // executeOnContext posts only through a non-null context.
+                // comes back on its thread. If there is none, executeOnContext posts to the
+                // thread pool.
                 pContext = SynchronizationContext.Current;
             }
             var cacheField = blobCacheFieldInstance(pField);
@@ -574,9 +577,9 @@ namespace PelneRix.RemoteComponents
                 {
                     return;
                 }
-                // Field updates and the callback always run on the captured context, never on the
-                // fetch loop's thread.
-                context?.Post(d =>
+                // Field updates and the callback run on the captured context, or on the thread
+                // pool when there is none, never on the fetch loop's thread.
+                (context ?? new SynchronizationContext()).Post(d =>
                 {
                     var _this = (BlobFetchData)d;
                     if (_this.field.buffer == null)
