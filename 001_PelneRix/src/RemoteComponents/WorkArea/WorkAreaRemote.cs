@@ -46,7 +46,7 @@ namespace PelneRix.RemoteComponents.WorkArea
                 return (false, Translation.getValueFromResource("RemoteObjectNotInitialized", GetType().Name));
 
             // Without children there is nothing to request, and an empty request list is not sent.
-            if (workArea.children.Count == 0)
+            if (workArea == null || workArea.children.Count == 0)
                 return (false, "WorkArea has no child");
 
             var requests = new List<RequestPair>();
