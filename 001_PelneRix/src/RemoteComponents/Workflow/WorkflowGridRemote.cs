@@ -43,9 +43,9 @@ namespace PelneRix.RemoteComponents.Workflow
               };
             RequestPair requestResult = await this.client.transactionExecute(this.remoteHandle, 1879052320U, input, RPC_RESPONSE_MESSAGES, -1);
             bool isDone = requestResult.message == 1879052321U;
-            // The buffer is cached even when the reply message is unexpected, so a later call
-            // finds it and reports success with that buffer.
-            this._transactionsCache[pWorkflowEntryId] = requestResult.buffer;
+            // Only a buffer from the expected reply message is cached.
+            if (isDone)
+              this._transactionsCache[pWorkflowEntryId] = requestResult.buffer;
             result = (isDone, isDone ? "" : "Invalid message returned while fetching transactions.", isDone ? requestResult.buffer : null);
           }
           catch (Exception ex)
