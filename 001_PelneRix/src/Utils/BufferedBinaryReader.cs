@@ -70,9 +70,9 @@ namespace PelneRix.Utils
             var bytesToRead = bufferSize - buffOffset;
             var rb = await baseStream.ReadAsync(_buffer, buffOffset, bytesToRead).ConfigureAwait(false);
             _streamReadBytes += rb;
-            // Once the bytes read from the stream reach maxStreamSize, further fills are skipped
-            // by the check above, so trailing bytes beyond that limit are never consumed.
-            endOfStream = (_streamReadBytes >= maxStreamSize);
+            // A read of zero bytes is the real end of the stream, even when maxStreamSize has not
+            // been reached.
+            endOfStream = (rb == 0) || (_streamReadBytes >= maxStreamSize);
             _currentBufferSize = buffOffset + rb;
             _buffPosition = 0;
             return rb;
