@@ -34,7 +34,7 @@ namespace BeldaLor.A11YTools
         {
             if (Device.RuntimePlatform != Device.Android)
             {
-                if (bindable is Element element)
+                if (bindable is Element element && element.AutomationId == null)
                 {
                     // Interpolation turns a null value into an empty string rather than null.
                     element.AutomationId = $"{newValue}";
