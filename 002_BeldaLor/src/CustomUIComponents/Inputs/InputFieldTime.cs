@@ -154,8 +154,8 @@ namespace BeldaLor.CustomUIComponents.Inputs
             else
             {
                 // Deletions and replacements are not checked; only length decides validity, so any
-                // five-character text counts as valid.
-                if (e.NewTextValue.Length == 5)
+                // unsigned five-character text counts as valid.
+                if (e.NewTextValue.Length == 5 && e.NewTextValue[0] != '+' && e.NewTextValue[0] != '-')
                     textbox.TimeIsValid = true;
             }
         }
