@@ -16,11 +16,15 @@ namespace BeldaLor.CustomUIComponents.Inputs
     {
         public static readonly BindableProperty titleProperty = BindableProperty.Create(nameof(title), typeof(string), typeof(MonthPicker), "", BindingMode.OneWay);
 
-        public static readonly BindableProperty yearMonthProperty = BindableProperty.Create(nameof(yearMonth), typeof(YearMonth), typeof(MonthPicker), new YearMonth(1, 1), BindingMode.TwoWay);
+        public static readonly BindableProperty yearMonthProperty = BindableProperty.Create(nameof(yearMonth), typeof(YearMonth), typeof(MonthPicker), new YearMonth(1, 1), BindingMode.TwoWay,
+            validateValue: (b, v) => ((MonthPicker)b)._updatingScope || ((MonthPicker)b).validValue((YearMonth)v),
+            propertyChanged: yearMonthPropertyChanged);
 
-        public static readonly BindableProperty scopeListProperty = BindableProperty.Create(nameof(scopeList), typeof(ISet<YearMonth>), typeof(MonthPicker), null, BindingMode.OneWay);
+        public static readonly BindableProperty scopeListProperty = BindableProperty.Create(nameof(scopeList), typeof(ISet<YearMonth>), typeof(MonthPicker), null, BindingMode.OneWay,
+            propertyChanged: (b, o, n) => ((MonthPicker)b).updateScope());
 
-        public static readonly BindableProperty limitScopeProperty = BindableProperty.Create(nameof(limitScope), typeof(bool), typeof(MonthPicker), false, BindingMode.OneWay);
+        public static readonly BindableProperty limitScopeProperty = BindableProperty.Create(nameof(limitScope), typeof(bool), typeof(MonthPicker), false, BindingMode.OneWay,
+            propertyChanged: (b, o, n) => ((MonthPicker)b).updateScope());
 
         /// <summary>
         /// Required. Title that should be show on top of control
@@ -69,11 +73,9 @@ namespace BeldaLor.CustomUIComponents.Inputs
                     // / 1..12 throws.
                     if (!_updatingScope && !validValue(value))
                         throw new ArgumentException(Translation.getValueFromResource("MonthPickerInvalidValue"));
-                    // _showingYear must be set before updateView so it can tell whether the shown
-                    // year changed and the month strip must be rebuilt.
-                    _showingYear = value.year;
+                    // The property-changed callback sets _showingYear and refreshes the view, so
+                    // bound changes take the same path.
                     SetValue(yearMonthProperty, value);
-                    updateView(value, oldValue, true);
                 }
                 else if (_updatingScope)
                     updateView(value, oldValue, true);
@@ -91,7 +93,6 @@ namespace BeldaLor.CustomUIComponents.Inputs
                 {
                     SetValue(scopeListProperty, value);
                     OnPropertyChanged();
-                    updateScope();
                 }
             }
         }
@@ -107,7 +108,6 @@ namespace BeldaLor.CustomUIComponents.Inputs
                 {
                     SetValue(limitScopeProperty, value);
                     OnPropertyChanged();
-                    updateScope();
                 }
             }
         }
@@ -202,6 +202,16 @@ namespace BeldaLor.CustomUIComponents.Inputs
                 result = (Array.BinarySearch(_scope, pValue) >= 0);
             return result && pValue.year >= 1899 && pValue.year <= 9999
                     && pValue.month >= 1 && pValue.month <= 12;
+        }
+
+        private static void yearMonthPropertyChanged(BindableObject pBindable, object pOldValue, object pNewValue)
+        {
+            MonthPicker lPicker = (MonthPicker)pBindable;
+            YearMonth lNewValue = (YearMonth)pNewValue;
+            // _showingYear must be set before updateView so it can tell whether the shown
+            // year changed and the month strip must be rebuilt.
+            lPicker._showingYear = lNewValue.year;
+            lPicker.updateView(lNewValue, (YearMonth)pOldValue, true);
         }
         
         private void updateView(in YearMonth pNewValue, in YearMonth pOldValue, bool pNotify)
