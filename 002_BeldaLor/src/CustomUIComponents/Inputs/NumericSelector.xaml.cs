@@ -9,7 +9,8 @@ namespace BeldaLor.CustomUIComponents.Inputs
     public partial class NumericSelector : ContentView
     {
         public static readonly BindableProperty currentValueProperty =
-            BindableProperty.Create("currentValue", typeof(int), typeof(NumericSelector), 0, BindingMode.TwoWay);
+            BindableProperty.Create("currentValue", typeof(int), typeof(NumericSelector), 0, BindingMode.TwoWay,
+                propertyChanged: (bindable, oldValue, newValue) => ((NumericSelector)bindable).currentValue = (int)newValue);
 
         public int currentValue
         {
@@ -18,7 +19,10 @@ namespace BeldaLor.CustomUIComponents.Inputs
             {
                 // Clamps into [minValue, maxValue]; with 0..10, 12 becomes 10 and -3 becomes 0.
                 var valeurBindes = value > maxValue ? maxValue : value < minValue ? minValue : value;
-                SetValue(currentValueProperty, valeurBindes);
+                // Skipped when the value is already stored (as in the property-changed callback),
+                // since SetValue would drop a one-way binding on this property.
+                if (valeurBindes != currentValue)
+                    SetValue(currentValueProperty, valeurBindes);
                 OnPropertyChanged("currentValue");
                 // The styles are computed, so their bound Style only refreshes when these
                 // notifications are raised.
