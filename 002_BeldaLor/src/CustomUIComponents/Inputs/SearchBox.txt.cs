@@ -160,7 +160,7 @@ namespace BeldaLor.CustomUIComponents.Inputs
                 // Moves the view's background onto the rounded border, scaling components from 0
                 // to 1 up to 0 to 255, then clears the view's own background so only the border
                 // paints it.
-                bdrBorder.BackgroundColor = Color.FromRgba(this.BackgroundColor.R*255, this.BackgroundColor.G*255, this.BackgroundColor.B*255, this.BackgroundColor.A*255);
+                bdrBorder.BackgroundColor = Color.FromRgba((int)Math.Round(this.BackgroundColor.R*255), (int)Math.Round(this.BackgroundColor.G*255), (int)Math.Round(this.BackgroundColor.B*255), (int)Math.Round(this.BackgroundColor.A*255));
                 this.BackgroundColor = Color.Transparent;
 
                 txtSearchTerm.Placeholder = "Search".getDisplayString().ToUpper();
