@@ -88,6 +88,7 @@ namespace BeldaLor.CustomUIComponents.Lookup
         public ApLookupList(Popup pOwner, uint pRemoteHandle, string pServerContext, string pTitle, string pIdField = "", string pDescriptionField = "", int CdiCampo = 0) : this(pOwner, String.Empty, pIdField, pDescriptionField, CdiCampo)
         {
             remoteHandle = pRemoteHandle;
+            serverContext = pServerContext;
         }
 
         /// <summary>
@@ -387,7 +388,7 @@ namespace BeldaLor.CustomUIComponents.Lookup
             ownerPopupLayout?.closePopup();
         }
 
-        public int Count => _grid.recordsData.recordCount;
+        public int Count => (_listValuesBuffer is null ? _grid.recordsData.recordCount : _listValuesBuffer.recordCount);
 
         private bool canLoadMoreItems(object pObj)
         {
