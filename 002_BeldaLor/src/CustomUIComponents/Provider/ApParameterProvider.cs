@@ -92,7 +92,7 @@ namespace BeldaLor.CustomUIComponents.Provider
                     _providerFields.Add(providerField);
                     // The scope field is added to _providerFields before this check, so the
                     // scope-based filter already sees it.
-                    if (_conScopeField == null)
+                    if (_conScopeField == null || !(_conScopeField.fieldValue is int))
                     {
                         if (providerField.isVisible)
                         {
@@ -101,7 +101,7 @@ namespace BeldaLor.CustomUIComponents.Provider
                     }
                     else
                     {
-                        // Once the scope field has been seen, every later parameter rebuilds the
+                        // Once the scope field has been seen with an integer value, every later parameter rebuilds the
                         // visible list from all fields added so far. Fields that come before the
                         // scope field are added by their isVisible flag until then.
                         handleConScopValue(_conScopeField);
