@@ -384,7 +384,8 @@ namespace BeldaLor.CustomUIComponents.Provider
             {
                 // terminate is called only when initialized, so a partly initialized service is
                 // not terminated here.
-                await ((IRemoteBaseComponentService)providerService).terminate();
+                if (providerService is IRemoteBaseComponentService remoteService)
+                    await remoteService.terminate();
                 providerService = null;
             }
         }
