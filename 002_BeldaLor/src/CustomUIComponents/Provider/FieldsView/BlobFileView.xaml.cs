@@ -92,15 +92,17 @@ namespace BeldaLor.CustomUIComponents.Provider.FieldsView
             {
                 if (fieldModel.fieldValue is string)
                 {
-                    // This stored value is passed back into UpdateFile, so any existing prefix
-                    // becomes part of the content and gains a new name prefix on top of it.
+                    // This stored value already carries the name prefix, so it is kept as the
+                    // buffer as it is.
                     var fileContents = System.Convert.FromBase64String(fieldModel.fieldValue as string);
 
-                    UpdateFile(new MemoryStream(fileContents), fieldModel.FileName);
+                    _fileStream?.Dispose();
+                    _fileStream = fileContents.Length > 0 ? new MemoryStream(fileContents) : null;
                 }
                 else
                 {
-                    UpdateFile(fieldModel.fieldValue is byte[] bytes ? new MemoryStream(bytes) : null, fieldModel.FileName);
+                    _fileStream?.Dispose();
+                    _fileStream = fieldModel.fieldValue is byte[] bytes && bytes.Length > 0 ? new MemoryStream(bytes) : null;
                 }
             }
             else
