@@ -535,7 +535,7 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
         private async void downloadFile(object sender)
         {
             var fi = sender as FileItem;
-            var (success, result) = this.WorkflowInspector.DownloadAttachment(fi).Result;
+            var (success, result) = await this.WorkflowInspector.DownloadAttachment(fi);
             if (success)
             {
                 var fs = await DependencyService.Get<ISaveFileService>().save("Tallario_attachments", fi.name, "", result);
