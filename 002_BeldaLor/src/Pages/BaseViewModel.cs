@@ -40,8 +40,8 @@ namespace BeldaLor.Pages
 
         public BaseViewModel()
         {
-            // Handler stays subscribed to the static event, so the instance stays referenced for
-            // the life of the app.
+            // Handler stays subscribed to the static event, so the instance stays referenced until
+            // finalize is called.
             Connectivity.ConnectivityChanged += this.connectivityChanged;
         }
 
@@ -68,6 +68,8 @@ namespace BeldaLor.Pages
         public event EventHandler<Xamarin.Essentials.ConnectivityChangedEventArgs> networkConnectionChanged;
         public virtual Task<bool> initialize()
         {
+            Connectivity.ConnectivityChanged -= this.connectivityChanged;
+            Connectivity.ConnectivityChanged += this.connectivityChanged;
             // Sets the flag on a worker thread, so property-changed handlers run off the UI
             // thread.
             return Task.Run(() => { return this.initialized = true; });
@@ -75,6 +77,7 @@ namespace BeldaLor.Pages
 
         public virtual Task finalize()
         {
+            Connectivity.ConnectivityChanged -= this.connectivityChanged;
             return Task.Run(() => { return this.initialized = false; });
         }
 
