@@ -56,6 +56,10 @@ namespace BeldaLor.Pages.DigitalSignature
             {
                 await _viewModel.initialize();
             }
+            catch (Exception _ex)
+            {
+                ScreenUtils.showException(_ex);
+            }
             finally
             {
                 // Hides the full-page activity indicator whether initialize completes or throws.
@@ -101,12 +105,14 @@ namespace BeldaLor.Pages.DigitalSignature
             });
 
 
-            if (_file != null)
+            if (_file == null)
             {
-                // The rotated stream makes the stored image upright whatever the orientation of
-                // the device when the photo was taken.
-                _viewModel.digitalSignatureInfo.setSignatureImage(_file.GetStreamWithImageRotatedForExternalStorage());
+                _popupDialog.closePopup();
+                return;
             }
+            // The rotated stream makes the stored image upright whatever the orientation of
+            // the device when the photo was taken.
+            _viewModel.digitalSignatureInfo.setSignatureImage(_file.GetStreamWithImageRotatedForExternalStorage());
             (bool _saved, string _errorMessage) = await _viewModel.digitalSignatureInfo.saveStoredSignature();
             // On a failed save the flag is cleared so the page shows the add-signature view again.
             // The pending stream is disposed and dropped.
@@ -342,9 +348,16 @@ namespace BeldaLor.Pages.DigitalSignature
             // signature untouched.
             if (await DisplayAlert(getDisplayString("DeleteSignature"), getDisplayString("DoYouWantDeleteSignature"), getDisplayString("Delete1"), getDisplayString("Cancel")))
             {
-                await _viewModel.deleteStoredSignature();
-                // Reloading after the delete switches the page back to the no-signature view.
-                await _viewModel.initialize();
+                try
+                {
+                    await _viewModel.deleteStoredSignature();
+                    // Reloading after the delete switches the page back to the no-signature view.
+                    await _viewModel.initialize();
+                }
+                catch (Exception _ex)
+                {
+                    ScreenUtils.showException(_ex);
+                }
             }
         }
     }
