@@ -22,6 +22,9 @@ namespace BeldaLor.Pages.Employees
 
         private int _detailsQueryId = 0;
 
+        // The last text typed while the list was busy, applied when the running filter ends.
+        private TextChangedEventArgs _pendingSearchText = null;
+
         public EmployeeList(string pSeverContext)
             : base(pSeverContext)
         {
@@ -84,6 +87,10 @@ namespace BeldaLor.Pages.Employees
                 // already been set to commit the batch and clear IsBusy.
                 await qryResult;
                 _detailsQueryId = qryResult.Result.buffer.fieldAsInt[0];
+            }
+            catch (Exception ex)
+            {
+                ScreenUtils.showException(ex.Message);
             }
             finally
             {
@@ -210,6 +217,10 @@ namespace BeldaLor.Pages.Employees
                         pID, pBadge, pName, photo, _detailsQueryId
                     ), null);
                 }
+                catch (Exception ex)
+                {
+                    ScreenUtils.showException(ex.Message);
+                }
                 finally
                 {
                     // The indicator is hidden only after this delay, even when the push or the
@@ -231,10 +242,13 @@ namespace BeldaLor.Pages.Employees
 
         private async void srcSearch_textTyped(object pSender, TextChangedEventArgs pE)
         {
-            // Typing while a load or another filter is running is dropped, not queued. The text
-            // can then differ from the list shown.
+            // Typing while another filter is running is kept and applied when that filter ends.
             if (!initialized || lstEmployees.IsBusy)
+            {
+                if (initialized)
+                    _pendingSearchText = pE;
                 return;
+            }
 
             lstEmployees.IsBusy = true;
             lstEmployees.BatchBegin();
@@ -307,6 +321,11 @@ namespace BeldaLor.Pages.Employees
 
             if (!result && msgResult != null)
                 ScreenUtils.showException(msgResult);
+
+            var lPending = _pendingSearchText;
+            _pendingSearchText = null;
+            if (lPending != null)
+                srcSearch_textTyped(pSender, lPending);
         }
 
         private async void srcSearch_btnClearTapped(object pSender, EventArgs pE)
