@@ -5,6 +5,7 @@ using PelneRix.Utils;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -153,9 +154,9 @@ namespace BeldaLor.Pages.Login
             {
                 return (double)Application.Current.Resources[pName];
             }
-            // Parsing uses the current culture, so a value like "1.5" may fail on cultures that
-            // use a comma separator.
-            return double.Parse(stringValue);
+            // Parsing uses the invariant culture, so a value like "1.5" is read the same on every
+            // device culture.
+            return double.Parse(stringValue, CultureInfo.InvariantCulture);
         }
         private bool getBool(string pName, Dictionary<string, string> pSource)
         {
