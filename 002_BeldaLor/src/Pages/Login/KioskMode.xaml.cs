@@ -257,8 +257,16 @@ namespace BeldaLor.Pages.Login
 		{
 		}
 
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+			App.OnAppResume -= App_OnAppResume;
+			App.OnAppResume += App_OnAppResume;
+		}
+
 		protected override void OnDisappearing()
 		{
+			App.OnAppResume -= App_OnAppResume;
 			TerminateHwdKiosk();
 			StopTimers();
 			base.OnDisappearing();
@@ -399,7 +407,7 @@ namespace BeldaLor.Pages.Login
 					{
 						var _timeZone = TimeZoneInfo.FindSystemTimeZoneById(GeoTimeZone.TimeZoneLookup.GetTimeZone(this.UserPosition.Latitude, this.UserPosition.Longitude).Result);
 						var regionDateTime = TimeZoneInfo.ConvertTimeFromUtc(dh, _timeZone);
-						this.ClockTime = _timeZone.IsDaylightSavingTime(regionDateTime) ? regionDateTime.AddHours(-1) : regionDateTime;
+						this.ClockTime = regionDateTime;
 					}
 					else
 					{
