@@ -198,9 +198,11 @@ namespace BeldaLor.Pages.Login
                     }
                 }
             }
-            catch
+            catch (Exception lEx)
             {
                 showOrHideFullPageActivityIndicator(false);
+                ScreenUtils.showException(lEx);
+                App.setMainPage(new UserLogin());
             }
         }
 
