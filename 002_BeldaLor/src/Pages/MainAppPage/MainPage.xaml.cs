@@ -193,6 +193,7 @@ namespace BeldaLor.Pages.MainAppPage
 
             try
             {
+                mainMenuPage.listView.ItemTapped -= listView_ItemSelected;
                 mainMenuPage.listView.ItemTapped += listView_ItemSelected;
 
                 clearOldTempFiles();
