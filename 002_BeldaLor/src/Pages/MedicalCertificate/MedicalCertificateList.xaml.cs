@@ -256,10 +256,14 @@ namespace BeldaLor.Pages.MedicalCertificate
         private async void ptrRefreshing(object pSender, EventArgs pE)
         {
             if (lstMedicalCertificate.IsBusy || !initialized)
+            {
+                pullToRefresh.IsRefreshing = false;
                 return;
+            }
 
             lstMedicalCertificate.ResetSwipe();
             await refreshGrid().ConfigureAwait(true);
+            pullToRefresh.IsRefreshing = false;
         } 
         #endregion
     }
