@@ -95,7 +95,7 @@ namespace BeldaLor.Pages.MedicalCertificate
         protected override bool internalInitialize()
         {
             // The page keeps its activity indicator up after initialize returns, because loading
-            // goes on in initializeAsync. On success that method hides it; on failure it only
+            // goes on in initializeAsync. That method hides it on success, and on failure after it
             // shows the error.
             canHideActivityIndicatorAfterInitialize = false;
 
@@ -181,6 +181,7 @@ namespace BeldaLor.Pages.MedicalCertificate
             else
             {
                 ScreenUtils.showException(errorMessage);
+                showOrHideFullPageActivityIndicator(false);
             }
         }
 
