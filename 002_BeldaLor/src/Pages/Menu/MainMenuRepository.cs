@@ -45,6 +45,8 @@ namespace BeldaLor.Pages.Menu
 
         private List<MainMenuItemBase> _menuCategories = new List<MainMenuItemBase>();
 
+        private List<Task> _accessChecks = new List<Task>();
+
         public MainMenuRepository()
         {
         }
@@ -54,6 +56,8 @@ namespace BeldaLor.Pages.Menu
             // Resuming on the captured context keeps feedMenuCollection on the calling thread.
             // That matters because it adds to an ObservableCollection the UI may be bound to.
             await fillCategories(pEmployeeWorkArea, pManagerWorkArea).ConfigureAwait(true);
+            // Visibility of entries with a server class is known only once these checks complete.
+            await Task.WhenAll(_accessChecks).ConfigureAwait(true);
             // This must run after fillCategories completes, so the dashboard entry inserted at the
             // end of that method is already in _menuCategories.
             feedMenuCollection();
@@ -706,11 +710,10 @@ namespace BeldaLor.Pages.Menu
         }
 
         /// <summary>
-        /// This is async void, so callers continue once the first server-class check awaits.
-        /// enabled and serverContext are set synchronously before that point. visible is only set
-        /// later, as each existsServerClass call completes.
+        /// enabled and serverContext are set synchronously. visible is only set later, as each
+        /// server-class check recorded in _accessChecks completes.
         /// </summary>
-        private async void validateObjectsAccess(WorkArea pWorkArea, List<MainMenuItemBase> pMenuItems)
+        private void validateObjectsAccess(WorkArea pWorkArea, List<MainMenuItemBase> pMenuItems)
         {
             if (pWorkArea == null)
             {
@@ -769,9 +772,14 @@ namespace BeldaLor.Pages.Menu
                 {
                     // enabled and visible are separate flags. An enabled entry whose server class
                     // does not exist stays enabled but has visible set to false.
-                    menuItem.visible = await existsServerClass(menuItem.serverClass, pWorkArea.serverContext);
+                    _accessChecks.Add(setVisibility(menuItem, pWorkArea.serverContext));
                 }
             }
+        }
+
+        private async Task setVisibility(MainMenuObject pMenuItem, string pServerContext)
+        {
+            pMenuItem.visible = await existsServerClass(pMenuItem.serverClass, pServerContext);
         }
 
         private bool hasReportsAccess(WorkArea pWorkArea)
