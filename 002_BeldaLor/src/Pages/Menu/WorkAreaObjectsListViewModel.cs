@@ -62,7 +62,7 @@ namespace BeldaLor.Pages.Menu
                         (isMVisible &&
                         (!Preferences.Get("teamMenusByDefault", false) && isEVisible != false)))
                 {
-                    setCurrentList(_menuCategory.employeeObjects);
+                    setCurrentList(_menuCategory.employeeObjects ?? new List<MainMenuItemBase>());
                 }
                 else
                     setCurrentList(_menuCategory.managerObjects);
