@@ -3,6 +3,7 @@ using BeldaLor.Pages.PopUp;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -93,10 +94,10 @@ namespace BeldaLor.Pages.MobileVersion
                     // update is reported.
                     if (TempMobileVersionResponse.Sucess && TempMobileVersionResponse.MinVersion > 0 && TempMobileVersionResponse.CurrentVersion > 0)
                     {
-                        // Swaps '.' for ',' before parsing, so "1.5" becomes "1,5"; this parses as
-                        // 1.5 only under a culture whose decimal separator is a comma. A version
-                        // with more than one dot does not parse and gives no update.
-                        if (float.TryParse(AppInfo.VersionString.Replace('.', ','), out float t))
+                        // Parses with the invariant culture, so "1.5" reads as 1.5 whatever the
+                        // device culture. A version with more than one dot does not parse and
+                        // gives no update.
+                        if (float.TryParse(AppInfo.VersionString, NumberStyles.Float, CultureInfo.InvariantCulture, out float t))
                         {
 
                             // Below the minimum means a mandatory update. This is checked before
