@@ -53,7 +53,7 @@ namespace BeldaLor.Pages.OnBoarding
 
         /// <summary>
         /// async void: internalInitialize returns before the load finishes, and exceptions thrown
-        /// after the first await escape its try/catch.
+        /// after the first await are handled here, not by its try/catch.
         /// </summary>
         private async void initList()
         {
@@ -71,6 +71,10 @@ namespace BeldaLor.Pages.OnBoarding
 
                 _viewModel.membersList = new ObservableCollection<InformationTeamMember>(_onboarding.informationTeamMembersList);
 
+            }
+            catch (Exception ex)
+            {
+                ScreenUtils.showException(ex);
             }
             finally
             {
