@@ -42,6 +42,10 @@ namespace BeldaLor.Pages.OnBoarding
                 _viewModel.infosList = new ObservableCollection<InformationGroup>(_onboarding.informationGroupsList);
                 // --
             }
+            catch (Exception e)
+            {
+                ScreenUtils.showException(e);
+            }
             finally
             {
                 showOrHideFullPageActivityIndicator(false);
