@@ -138,7 +138,18 @@ namespace BeldaLor.Pages.OnBoarding.MarkPresence
                                         return;
                                     }
 
-                                    (bool retcode, string reasoncode) =  await this._remote.doMarkPresence(this._remoteHandle, this._config , true);
+                                    bool retcode;
+                                    string reasoncode;
+                                    try
+                                    {
+                                        (retcode, reasoncode) = await this._remote.doMarkPresence(this._remoteHandle, this._config, true);
+                                    }
+                                    catch (Exception ex)
+                                    {
+                                        ScreenUtils.showException(ex.Message);
+                                        doBackPage();
+                                        return;
+                                    }
 
                                     if (retcode)
                                     {
