@@ -93,6 +93,10 @@ namespace BeldaLor.Tests
                 Assert.Contains("Customer service basics | REGISTERED | \uf017 | 20/01/2027 - 14:00", screen);
                 await app.Run("tap \"Workplace safety\"");
                 Assert.Contains("Do you want to cancel your participation?", await app.Run("tap \"Cancel participation\""));
+                // Dismissing the question is no consent: the participation stays.
+                await app.Run("back");
+                Assert.Contains(data(server).Signups, s => s.EmployeeId == 101 && s.Training == 1);
+                Assert.Contains("Do you want to cancel your participation?", await app.Run("tap \"Cancel participation\""));
                 Assert.Contains("Your participation in Workplace safety was cancelled.", await app.Run("answer Yes"));
                 Assert.DoesNotContain(data(server).Signups, s => s.EmployeeId == 101 && s.Training == 1);
                 Assert.DoesNotContain("Workplace safety", await AppStartTests.waitFor(app, "== TrainingList"));

@@ -184,6 +184,10 @@ namespace BeldaLor.Pages.OnBoarding.Training
                 }
 
             }
+            catch (Exception e)
+            {
+                ScreenUtils.showException(e.Message);
+            }
             finally
             {
                 // Runs on success as well as failure, so the button is enabled again once the call
@@ -198,10 +202,10 @@ namespace BeldaLor.Pages.OnBoarding.Training
         {
             try
             {
-                // The negative answer is passed as the accept button, so a false result means the
+                // The affirmative answer is passed as the accept button, so a true result means the
                 // user chose "Yes" and confirmed the cancellation.
-                bool result = await DisplayAlert(App.shortAppName, PelneRix.Utils.Translation.getValueFromResource("CancelConfirmationMsg"), PelneRix.Utils.Translation.getValueFromResource("No"), PelneRix.Utils.Translation.getValueFromResource("Yes"));
-                if (!result)
+                bool result = await DisplayAlert(App.shortAppName, PelneRix.Utils.Translation.getValueFromResource("CancelConfirmationMsg"), PelneRix.Utils.Translation.getValueFromResource("Yes"), PelneRix.Utils.Translation.getValueFromResource("No"));
+                if (result)
                 {
                     // The details popup is closed before the request so the activity indicator is
                     // not hidden behind it.
@@ -217,6 +221,10 @@ namespace BeldaLor.Pages.OnBoarding.Training
                     else
                         ScreenUtils.showOkToast(operationResult.Item2);
                 }
+            }
+            catch (Exception e)
+            {
+                ScreenUtils.showException(e.Message);
             }
             finally
             {
