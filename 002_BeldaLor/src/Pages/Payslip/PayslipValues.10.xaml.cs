@@ -163,8 +163,8 @@ namespace BeldaLor.Pages.Payslip
                     {
                         IsVisible = false,
                         ShowMajorGridLines = false,
-                        Maximum = 0,
-                        Minimum = 100,
+                        Maximum = 100,
+                        Minimum = 0,
                         ShowMinorGridLines = false
                     },
                     Legend = new ChartLegend
