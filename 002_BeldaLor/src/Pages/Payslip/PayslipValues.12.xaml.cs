@@ -18,8 +18,7 @@ namespace BeldaLor.Pages.Payslip
             internal object LoadDataTemplate()
             {
                 // Null when no PayslipValues is among parentValues; FindResource then skips the
-                // page and reads only application resources, and the context binding has a null
-                // source.
+                // page and reads only application resources.
                 var pagPayslip = parentValues.OfType<PayslipValues>().FirstOrDefault();
 
                 var container = new StackLayout
@@ -41,11 +40,10 @@ namespace BeldaLor.Pages.Payslip
                     gridAccordionoContainer.StyleId = "gridAccordionoContainer";
                 }
 
-                // The row's binding context is the page's PayslipViewModel property, not the list
-                // item, so every binding below ("description", "value", "detailsVisible" and the
-                // rest) resolves against that object; changing this source changes what every row
-                // shows.
-                container.SetBinding(BindableObject.BindingContextProperty, new Binding("PayslipViewModel", source: pagPayslip));
+                // The row's binding context is the list item inherited from the list view, so every
+                // binding below ("description", "value", "detailsVisible" and the rest) resolves
+                // against that item; changing this source changes what every row shows.
+                container.SetBinding(BindableObject.BindingContextProperty, new Binding("."));
                 container.SetBinding(VisualElement.OpacityProperty, new Binding("opacity"));
                 container.SetValue(AutomationProperties.IsInAccessibleTreeProperty, (bool?)true);
                 container.SetBinding(AutomationProperties.NameProperty, new Binding("itemTemplatePayslipValue"));
