@@ -40,6 +40,7 @@ namespace BeldaLor.Pages.Payslip
         //Variables
         private string IdMemberRegistry { get; set; } = string.Empty;
         private string IdLpcProcess { get; set; } = string.Empty;
+        private bool PayslipValuesRequested { get; set; }
 
         public PayslipValues()
         {
@@ -104,8 +105,8 @@ namespace BeldaLor.Pages.Payslip
                 ButtonChanged(0);
 
                 // The cache is checked first, and it calls the online fetch itself when empty. The
-                // online fetch is then called again unconditionally, so with an empty cache it
-                // runs twice.
+                // online fetch is then called again; it runs only once per page, so with an empty
+                // cache the second call returns at once.
                 GetOffLineMonthlyPayslipValues();
                 GetPayslipValueOnline();
             }
@@ -202,9 +203,8 @@ namespace BeldaLor.Pages.Payslip
             {
                 DateTime dateStartYear = new DateTime(selYear.Value, 1, 1);
                 // End month: 12 for a past year; otherwise next month's number (e.g. in May 2024 →
-                // June 1, 2024). In December, AddMonths(1).Month is 1, so the range shrinks to
-                // January only.
-                DateTime dateEndYear = new DateTime(selYear.Value, DateTime.Now.Year > selYear.Value ? 12 : DateTime.Now.AddMonths(1).Month, 1);
+                // June 1, 2024). In December it stays 12, so the whole year is covered.
+                DateTime dateEndYear = new DateTime(selYear.Value, DateTime.Now.Year > selYear.Value || DateTime.Now.Month == 12 ? 12 : DateTime.Now.AddMonths(1).Month, 1);
 
                 List<PayslipValuesOffLine> lstPayslipValues = (App.syncConnection.Table<PayslipValuesOffLine>().Where(m => m.IdMemberRegistry == IdMemberRegistry && m.IdLpcProcess == IdLpcProcess && m.Date >= dateStartYear && m.Date <= dateEndYear).OrderBy(p => p.Date))?.ToList();
                 if (lstPayslipValues == null || lstPayslipValues.Count == 0)
@@ -218,15 +218,19 @@ namespace BeldaLor.Pages.Payslip
 
         async void GetPayslipValueOnline()
         {
+            // The page loads its payslip values once; later calls return at once.
+            if (PayslipValuesRequested)
+                return;
+            PayslipValuesRequested = true;
             try
             {
                 DateTime dateStartYear = new DateTime(selYear.Value, 1, 1);
                 // Same range as the offline query, so the delete and the insert below cover
-                // exactly the rows that the offline read selects. In December the end month wraps
-                // to January.
-                DateTime dateEndYear = new DateTime(selYear.Value, DateTime.Now.Year > selYear.Value ? 12 : DateTime.Now.AddMonths(1).Month, 1);
+                // exactly the rows that the offline read selects. In December the end month stays
+                // 12.
+                DateTime dateEndYear = new DateTime(selYear.Value, DateTime.Now.Year > selYear.Value || DateTime.Now.Month == 12 ? 12 : DateTime.Now.AddMonths(1).Month, 1);
 
-                List<Entities.PayslipValues> lstPayslipValues = await App.apFunctions.GetMonthlyPayslipValues(IdMemberRegistry, IdLpcProcess, dateStartYear, dateEndYear, Settings.IsConnected);
+                List<Entities.PayslipValues> lstPayslipValues = await App.apFunctions.GetMonthlyPayslipValues(IdMemberRegistry, IdLpcProcess, dateStartYear, dateEndYear, Settings.IsConnected) ?? new List<Entities.PayslipValues>();
                 if (lstPayslipValues != null && lstPayslipValues.Count > 0)
                 {
                     // The cached rows for this member, process and range are cleared before the
@@ -267,8 +271,8 @@ namespace BeldaLor.Pages.Payslip
 
                 // This branch is reached on any path where the server call returned an empty list.
                 // With no internet connection it falls to the else branch and shows the cached
-                // table instead of the alert. If GetMonthlyPayslipValues returned null, reading
-                // Count throws, and the catch below runs.
+                // table instead of the alert. A null result from GetMonthlyPayslipValues counts as
+                // an empty list.
                 if (lstPayslipValues.Count == 0 && Settings.IsConnected == NetworkAccess.Internet)
                     await MessagesUtils.DisplayOkAlertAsync(AppResources.MessageAlertTittleInformation, AppResources.LblWithoutPayslipValues);
                 else
@@ -357,7 +361,7 @@ namespace BeldaLor.Pages.Payslip
                 // filtered out above.
                 Settings.WorkingMonthlyPayslipFromAnyoldDate = lstPayslipValues;
                 // This re-reads the cache for the current selYear. If that read finds nothing, it
-                // calls GetPayslipValueOnline again, which can schedule another save cycle.
+                // calls GetPayslipValueOnline, which returns at once because the page has already loaded.
                 GetOffLineMonthlyPayslipValues();
             }
             catch (Exception error)
