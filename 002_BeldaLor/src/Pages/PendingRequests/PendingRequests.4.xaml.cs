@@ -17,6 +17,7 @@ namespace BeldaLor.Pages.PendingRequests
     {
         public PendingRequests(int codDsnDesenho, string dssdesenho) : base()
         {
+            InitializeComponent();
             // IsBusy is set before binding, so the busy state is already in place when the page
             // first binds to the model.
             var pageModel = new GenericWfViewModel(new GenericWfService(), ComponentType.WFPendentesDesenho);
