@@ -298,6 +298,7 @@ namespace BeldaLor.Pages.PendingRequests
         {
             if (lstPendencias.IsBusy || !initialized)
             {
+                pullToRefresh.IsRefreshing = false;
                 return;
             }
 
@@ -413,7 +414,7 @@ namespace BeldaLor.Pages.PendingRequests
                             try
                             {
                                 // executa aprovacao
-                                (success, string? message) = await _grid.executeWorkflowTransaction(info!.transactionId, swipeViewModel.currentEntryId, remarks, "").ConfigureAwait(true);
+                                (success, string? message) = await _grid.executeWorkflowTransaction(info!.transactionId, rec["LWF_CdiLancamentoWF"].asInteger, remarks, "").ConfigureAwait(true);
                                 if (!success)
                                 {
                                     ScreenUtils.showException(message);
