@@ -198,6 +198,7 @@ namespace BeldaLor.Pages.PopUp
         public async void showPopup()
         {   
   			// first of all the pop is showed            
+			_closed = false;
 			await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(this);
 
 			// Runs after PushAsync so the title element is on screen before it is marked as a
@@ -238,9 +239,10 @@ namespace BeldaLor.Pages.PopUp
             // only after RemovePageAsync has finished.
             onPopupClose?.Invoke(this, EventArgs.Empty);
 			
+			EventHandler afterClose = afterPopupClose;
 			await Rg.Plugins.Popup.Services.PopupNavigation.Instance.RemovePageAsync(this);
 
-            afterPopupClose?.Invoke(this, EventArgs.Empty);
+            afterClose?.Invoke(this, EventArgs.Empty);
 
                 // BUG-446511 Cuando se cierra un popup por navegar hacia atrás con el botón de teclado de android
                 // cierra el popup correctamente pero el focus puede quedar en un elemento que no sea del popup,
