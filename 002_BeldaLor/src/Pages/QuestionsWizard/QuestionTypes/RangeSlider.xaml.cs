@@ -75,10 +75,9 @@ namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes
             {
                 if (_question.alternatives[i].isSelected)
                 {
-                    // The slider holds a 1-based position here, while Minimum and Maximum come
-                    // from the alternatives' texts. The two agree only when the alternatives run
-                    // 1..count.
-                    rangeSlider.Value = (i + 1);
+                    // The slider holds the alternative's numeric text here, the same scale that
+                    // Minimum and Maximum come from.
+                    rangeSlider.Value = int.Parse(_question.alternatives[i].text);
                     setLabelText(_question.alternatives[i].alternativeGroupName);
                     break;
                 }
@@ -94,14 +93,14 @@ namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes
                 new Items()
                 {
                     Label = _question.alternatives[0].alternativeGroupName,
-                    Value = 1
+                    Value = min
                 }
             );
             items.Add(
                 new Items()
                 {
                     Label = _question.alternatives[count - 1].alternativeGroupName,
-                    Value = count
+                    Value = max
                 }
             );
             rangeSlider.ShowCustomLabel = true;
@@ -133,7 +132,6 @@ namespace BeldaLor.Pages.QuestionsWizard.QuestionTypes
                 {
                     alt.quantitativeValue = int.Parse(alt.text);
                     setLabelText(alt.alternativeGroupName);
-                    break;
                 }
             }
         }
