@@ -1,4 +1,5 @@
 using PelneRix.RemoteComponents.QuestionsWizard.Service;
+using BeldaLor.Helpers;
 using BeldaLor.Pages.QuestionsWizard.ViewModel;
 using System;
 using System.Collections.Generic;
@@ -45,6 +46,10 @@ namespace BeldaLor.Pages.QuestionsWizard
             {
                 this.showOrHideFullPageActivityIndicator(true);
                 await this._viewModel.initGrid();
+            }
+            catch (Exception ex)
+            {
+                ScreenUtils.showException(ex);
             }
             finally
             { 
