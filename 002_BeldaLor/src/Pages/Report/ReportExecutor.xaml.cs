@@ -41,6 +41,8 @@ namespace BeldaLor.Pages.Report {
 				
 				// set the signal
 				_reportExecutedSignal.SetResult(true);
+			} catch ( Exception ex ) {
+				ScreenUtils.showException(ex.Message);
 			} finally {
 				// close the page
 				await Navigation.PopAsync();
@@ -58,7 +60,7 @@ namespace BeldaLor.Pages.Report {
 			(bool success, string message) = await _reportService.initialize();
 			
 			// if not success exit
-			if ( !success ) { ScreenUtils.showException(message); return; }
+			if ( !success ) { showOrHideFullPageActivityIndicator(false); ScreenUtils.showException(message); return; }
 			
 			// parameters data provider
 			paramsProvider.reportParamsData = _reportService.paramsData;
