@@ -27,7 +27,7 @@ namespace BeldaLor.Pages.Report
             // The navigation or warning happens inside BackButtonPressed. The call is not awaited,
             // so the value returned below is decided before that work completes.
             BackButtonPressed();
-            return base.OnBackButtonPressed();
+            return true;
         }
 
         protected async Task BackButtonPressed()
