@@ -40,16 +40,22 @@ public partial class ReportList : ContentPageBase
    
 
    
-    private void deleteClicked(object s, EventArgs e)
+    private async void deleteClicked(object s, EventArgs e)
     {
 
 
     
         var service = new ReportSignatureService();
-        // Neither call is awaited, so the popup closes at once and the reload can start before the
-        // delete has finished.
-        _ = service.DeleteAsync(_reportId);
-        _ = App.GetServiceInstance().GetNotificationPage().LoadSignatureReports();
+        // The delete completes before the reload starts, and the popup closes after both.
+        try
+        {
+            await service.DeleteAsync(_reportId);
+            await App.GetServiceInstance().GetNotificationPage().LoadSignatureReports();
+        }
+        catch (Exception ex)
+        {
+            ScreenUtils.showException(ex.Message);
+        }
 
         App.GetReportPopup().ClosePopup();
     }
