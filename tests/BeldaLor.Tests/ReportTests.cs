@@ -76,6 +76,23 @@ namespace BeldaLor.Tests
         }
 
         [Fact]
+        public async Task AnaRunsAReportWhoseYearItsMenuEntryFixes()
+        {
+            (WebApplication server, HostSession app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                ServerData data = server.Services.GetRequiredService<ServerHost>().Data;
+                data.WorkAreas.SelectMany(w => w.Children).SelectMany(c => c.Objects).First(o => o.Id == 9001).ExtraParams = "Ano=2025";
+                await AppStartTests.login(app, "ana", "ana123");
+                await AppStartTests.openFromMenu(app, "Reports");
+                await app.Run("tap 1");
+                Assert.DoesNotContain("Year |", await AppStartTests.waitFor(app, "btnExecReport"));
+                await app.Run("tap btnExecReport");
+                Assert.Contains("1. Income statement | PDF | 1 pages", await finished(app));
+            }
+        }
+
+        [Fact]
         public async Task AnaSeesHerDashboardsAndOpensOne()
         {
             (WebApplication server, HostSession app) = await AppStartTests.startWithServer();

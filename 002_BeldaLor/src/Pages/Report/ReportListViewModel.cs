@@ -55,11 +55,11 @@ namespace BeldaLor.Pages.Report
         {
             var lRetVal = new Dictionary<string, string>();
 
-            // A line with no '&' gives an empty dictionary, even when it holds one "key=value"
-            // pair. Every part must contain '='; a repeated key makes Add throw. For example,
+            // A line with no '&' and no '=' gives an empty dictionary. Every part must contain
+            // '='; a repeated key makes Add throw. For example,
             // "a=1&\"b\"=2" gives a → 1 and b → 2.
             var lParams = pParamsLine.Split('&');
-            if (lParams.Length > 1)
+            if (lParams.Length > 1 || lParams[0].Contains("="))
             {
                 foreach (var lParam in lParams)
                 {
@@ -136,6 +136,7 @@ namespace BeldaLor.Pages.Report
 
             notifyPropertyChanged(nameof(spoolManager));
             notifyPropertyChanged("availableReports");
+            await base.finalize();
         }
 
         public ISpoolManagerService spoolManager { get; private set; }
