@@ -33,6 +33,9 @@ namespace BeldaLor.Pages.Scopes
         //ID para consultas de funcionário por ID
         int _detailsQueryId;
 
+        //Última alteração de texto recebida enquanto a lista estava ocupada
+        TextChangedEventArgs _pendingSearchText;
+
         public Focused(string pSeverContext) : base(pSeverContext)
         {
             //Inicializa a instância do comando e aloca o método de carregar mais itens
@@ -102,9 +105,14 @@ namespace BeldaLor.Pages.Scopes
                 var (resultFilter, messageFilter) = await this._grid.filter(filters);
                 if (!resultFilter)
                 {
-                    // An exception here skips binding the list; the finally block still releases
-                    // the indicators.
-                    throw new KeyNotFoundException(messageFilter);
+                    // A failure here shows the error and skips binding the list; the finally block
+                    // still releases the indicators.
+                    ScreenUtils.showException(
+                        (string.IsNullOrEmpty(messageFilter)) ?
+                        "Unidentified error" :
+                        messageFilter
+                    );
+                    return;
                 }
 
                 //Atribui a Bindagem dos dados ao componente de lista de funcionários
@@ -120,7 +128,7 @@ namespace BeldaLor.Pages.Scopes
             finally
             {
                 // The finally also runs on the early return after a failed initialize and on the
-                // thrown filter error, so the page activity indicator and the list busy state are
+                // failed filter, so the page activity indicator and the list busy state are
                 // always cleared.
                 showOrHideFullPageActivityIndicator(false);
                 lstEmployees.BatchCommit();
@@ -359,6 +367,19 @@ namespace BeldaLor.Pages.Scopes
                         message
                     );
                 }
+
+                //Aplica o texto digitado enquanto o filtro anterior era executado
+                var tmpPending = _pendingSearchText;
+                _pendingSearchText = null;
+                if (tmpPending != null)
+                {
+                    srcSearch_textTyped(pSender, tmpPending);
+                }
+            }
+            else if (initialized)
+            {
+                //Guarda o último texto digitado para aplicar quando a lista for liberada
+                _pendingSearchText = pE;
             }
 
 
