@@ -84,36 +84,51 @@ namespace BeldaLor.Pages.Timesheet
                 new PelneRix.Client.RequestPair(GetAnosMesesEvent, PBuffer)
             };
 
-            // Only one request is sent, so the first result record holds the year and month rows.
-            var (lExecutionResult, _, lResultRecords, _) = await App.client.simpleTransactionExecute("ApontamentosPorEventosUtils", this.serverContext, lBuffers, new uint[] { GetAnosMesesEvent });
-            var lRecordBuffers = lResultRecords[0].buffer;
-
-
-            lRecordBuffers.first();
-            // One empty record is appended before the loop, so RecBuf always holds at least one
-            // record and the recordCount check below is always true.
-            RecBuf.appendTypedRecord(null);
-
-            while (!lRecordBuffers.eof)
+            try
             {
-                // Each server row gets a new record and its int and char fields are copied into
-                // it.
+                // Only one request is sent, so the first result record holds the year and month rows.
+                var (lExecutionResult, _, lResultRecords, lErrorMessage) = await App.client.simpleTransactionExecute("ApontamentosPorEventosUtils", this.serverContext, lBuffers, new uint[] { GetAnosMesesEvent });
+                if (lExecutionResult != PelneRix.Client.ExecutionResult.reOK)
+                {
+                    ScreenUtils.showException(lErrorMessage);
+                    return;
+                }
+                var lRecordBuffers = lResultRecords[0].buffer;
+
+
+                lRecordBuffers.first();
+                // One empty record is appended before the loop, so RecBuf always holds at least one
+                // record and the recordCount check below is always true.
                 RecBuf.appendTypedRecord(null);
-                RecBuf.fieldAsInt[0] = lRecordBuffers.fieldAsInt[0];
-                RecBuf.fieldAsString[1] = lRecordBuffers.fieldAsString[1];
-                lRecordBuffers.next();
+
+                while (!lRecordBuffers.eof)
+                {
+                    // Each server row gets a new record and its int and char fields are copied into
+                    // it.
+                    RecBuf.appendTypedRecord(null);
+                    RecBuf.fieldAsInt[0] = lRecordBuffers.fieldAsInt[0];
+                    RecBuf.fieldAsString[1] = lRecordBuffers.fieldAsString[1];
+                    lRecordBuffers.next();
+                }
+                // The lists are cleared only after the reply arrives, so old entries stay visible
+                // while the request is running.
+                _viewModel.lstAnosMeses.Clear();
+                _viewModel.lstEventos.Clear();
+                _viewModel.lstFilterEventos.Clear();
+                if (RecBuf.recordCount > 0) {
+                    CarregaAnos(RecBuf);
+                }
             }
-            // The lists are cleared only after the reply arrives, so old entries stay visible
-            // while the request is running.
-            _viewModel.lstAnosMeses.Clear();
-            _viewModel.lstEventos.Clear();
-            _viewModel.lstFilterEventos.Clear();
-            if (RecBuf.recordCount > 0) {
-                CarregaAnos(RecBuf);
+            catch (Exception ex)
+            {
+                ScreenUtils.showException(ex);
             }
-            // The activity indicator is turned off only when the whole load finishes without an
-            // exception.
-            showOrHideFullPageActivityIndicator(false);
+            finally
+            {
+                // The activity indicator is turned off when the load ends, whether or not it
+                // succeeded.
+                showOrHideFullPageActivityIndicator(false);
+            }
         }
 
         private void CarregaAnos(PelneRix.Buffer.RPCBuffer pBuf)
