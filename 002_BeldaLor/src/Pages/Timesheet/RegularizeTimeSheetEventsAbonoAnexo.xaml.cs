@@ -370,10 +370,10 @@ namespace BeldaLor.Pages.Timesheet
             _viewModel.NomeAnexoAbono = fileName;
 
             // Rewind after the read so the preview reads the image from the start. The factory
-            // below returns this same stream instance every time, so each load starts from
-            // wherever the position was last left.
+            // below returns a new stream over the read bytes every time, so each load starts from
+            // the beginning.
             file.Position = 0;
-            _viewModel.ImagemAnexoAbono = ImageSource.FromStream(() => file);
+            _viewModel.ImagemAnexoAbono = ImageSource.FromStream(() => new MemoryStream(streamBytes));
             // The page keeps its own copy of the image source because the XAML image binds to
             // ImgAA on the page, not to the view model.
             ImgAA = _viewModel.ImagemAnexoAbono;
