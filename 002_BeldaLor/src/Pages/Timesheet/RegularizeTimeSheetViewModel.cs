@@ -122,8 +122,8 @@ namespace BeldaLor.Pages.Timesheet
         }
 
         /// <summary>
-        /// Holds every year and month returned by CarregaMesAno. Unlike the other lists it is never
-        /// cleared, so entries from earlier loads stay in it.
+        /// Holds every year and month returned by CarregaMesAno. Like the month list it is cleared
+        /// on each successful load.
         /// </summary>
         public ISet<YearMonth> lstAnosMeses { get; } = new HashSet<YearMonth>();
         public ObservableCollection<itemLstContratados> lstContratados { get; } = new ObservableCollection<itemLstContratados>();
@@ -369,9 +369,10 @@ namespace BeldaLor.Pages.Timesheet
                 return;
             }
 
-            // Only the month list is cleared here. lstAnosMeses keeps adding to what it already
-            // holds.
+            // The month list and lstAnosMeses are both cleared here, so only the selected
+            // person's months remain.
             lstMesAnoCompetencia.Clear();
+            lstAnosMeses.Clear();
             call_requests[0].buffer.first();
             while (!call_requests[0].buffer.eof)
             {
