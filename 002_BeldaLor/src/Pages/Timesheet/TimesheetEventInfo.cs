@@ -27,9 +27,9 @@ namespace BeldaLor.Pages.Timesheet
                     return new DateTime(Convert.ToInt64(value)).ToString("HH:mm");
                 else
                 {
-                    // Positive event values show only the sign, with no hours after it.
+                    // Positive event values show the plus sign followed by the hours and minutes.
                     if (value > 0)
-                        return "+";
+                        return "+" + TimeSpan.FromHours(value).ToString(@"hh\:mm");
                     else
                         return "-" + TimeSpan.FromHours(value).ToString(@"hh\:mm");
                 }
@@ -85,8 +85,9 @@ namespace BeldaLor.Pages.Timesheet
 				var totalHoras= (int)dayTotal;
                 var     qtdeMinutos = (dayTotal - totalHoras);
                 qtdeMinutos = Math.Round(qtdeMinutos * 60);
+                if (Math.Abs(qtdeMinutos) == 60) { totalHoras += Math.Sign(qtdeMinutos); qtdeMinutos = 0; }
                 // hh and mm print magnitudes only, so the sign comes from horaMinutoSignalChar; a
-                // fraction that rounds to 60 minutes prints as 00.
+                // fraction that rounds to 60 minutes carries into the hours.
                 return horaMinutoSignalChar + TimeSpan.FromHours((double)totalHoras).ToString(@"hh") +  ":" + TimeSpan.FromMinutes(qtdeMinutos).ToString(@"mm");
             }
 		}
