@@ -137,6 +137,8 @@ namespace BeldaLor.Pages.VirtualPunchInPunchOut
                     }
                 
                 }
+                else
+                    return false;
                 
             }
             else
@@ -178,7 +180,7 @@ namespace BeldaLor.Pages.VirtualPunchInPunchOut
                 // The button binding is refreshed now that initialization has finished.
                 OnPropertyChanged("CanPunch");
                 
-                if (UserTemAutorizacaoGpsMobile)
+                if (UserTemAutorizacaoGpsMobile && App.UserPosition != null)
                 {
                     startClockTmz();
                 }
@@ -302,9 +304,9 @@ namespace BeldaLor.Pages.VirtualPunchInPunchOut
             // that call throws for a value whose Kind is Local.
             var mobileDateTimeToUtc = DateTime.SpecifyKind(_virtualClock.lastClockTime, DateTimeKind.Unspecified);
             _horarioReal = TimeZoneInfo.ConvertTimeFromUtc(mobileDateTimeToUtc, tmzInfo);
-            // When the position's time zone is in daylight saving time, one hour is taken off the
-            // converted time before it is shown and sent with the punch.
-            _clockTime = tmzInfo.IsDaylightSavingTime(_horarioReal.DateTime) ? _horarioReal.DateTime.AddHours(-1) : _horarioReal.DateTime;
+            // The converted time already includes any daylight saving offset and is shown and
+            // sent with the punch as is.
+            _clockTime = _horarioReal.DateTime;
 
             lblTime.Text = _clockTime.ToString("HH:mm");
             _isClockCanceled = false;
