@@ -122,6 +122,9 @@ namespace BeldaLor.Pages.VirtualPunchInPunchOut {
             } else {
                 _virtualClock = new VirtualClockInClockOutRemote(App.client, "", App.database, properties);
             }
+            if (_virtualClock == null) {
+                return false;
+            }
             InitVirtualClock();
             return true;
         }
@@ -167,7 +170,7 @@ namespace BeldaLor.Pages.VirtualPunchInPunchOut {
             showOrHideFullPageActivityIndicator(true);
             try {
                 (punchOk, punchMessage) = await (HasConfigPerimeter && UserPosition != null
-                    ? _virtualClock.doPunch(0d, 0d, pPunchPhoto, default(DateTime?), _useSSO)
+                    ? _virtualClock.doPunch(UserPosition.Latitude, UserPosition.Longitude, pPunchPhoto, default(DateTime?), _useSSO)
                     : _virtualClock.doPunch(default(DateTime?), _useSSO));
                 if (punchOk) {
                     (bool historyOk, string historyMessage) = await _virtualClock.getPunchHistory();
