@@ -536,14 +536,9 @@ namespace BeldaLor.Pages.WizardBase
 
         protected async Task finalizeQuestionary()
         {
-            try
-            {
-                // Failures while finalizing are swallowed. Because of that, the save still reports
-                // success.
-                await client.transactionExecute(_wizardHandle, 1895854165, new RPCBuffer(), new uint[] { 1895854168, 1895854166 });
-                await destroyQuestionary();
-            }
-            catch (Exception) { }
+            // Failures while finalizing are passed on to saveQuestionary, which reports them.
+            await client.transactionExecute(_wizardHandle, 1895854165, new RPCBuffer(), new uint[] { 1895854168, 1895854166 });
+            await destroyQuestionary();
         }
 
         public async Task<(bool success, string message)> saveQuestionary(Questionary pQuestionary, 
