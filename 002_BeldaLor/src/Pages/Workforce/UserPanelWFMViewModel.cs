@@ -246,7 +246,7 @@ namespace BeldaLor.Pages.Workforce
                             if (item[33].asInteger >0)
                             {
                                 var ix = 0;
-                                for (var i = 0; i < item[33].asInteger; i++)
+                                for (var i = 0; i < item[33].asInteger; i++, ix += 2)
                                 {                                    
                                     if (item[ix + 37].asInteger > 0)
                                     {
