@@ -25,7 +25,7 @@ namespace BeldaLor.Provider
             MemoryStream newImage = new MemoryStream();
             // Sizing the copy up front avoids regrowth during CopyTo. This needs a stream that
             // reports its Length.
-            newImage.SetLength(pImageStream.Length);
+            newImage.SetLength(pImageStream.Length - pImageStream.Position);
             pImageStream.CopyTo(newImage);
             newImage.Position = 0;
             _Photo.streamImage = newImage;
