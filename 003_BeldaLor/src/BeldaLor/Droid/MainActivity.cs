@@ -27,7 +27,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Exception = System.Exception;
 namespace BeldaLor.Droid {
-    [Activity(Label = "@string/app_name", Icon = "@mipmap/ic_tallario", RoundIcon = "@mipmap/ic_tallario_round", Theme = "@style/MainTheme", MainLauncher = false, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait, Exported = false)]
+    [Activity(Label = "@string/app_name", Icon = "@mipmap/ic_tallario", RoundIcon = "@mipmap/ic_tallario_round", Theme = "@style/MainTheme", MainLauncher = false, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait, Exported = true)]
     [IntentFilter(new[] { Intent.ActionView }, Categories = new[] { Intent.CategoryDefault, Intent.CategoryBrowsable }, DataSchemes = new[] { "http", "https" }, DataHosts = new[] { "*.tallario.com.br", "tallario.com.br" })]
     public class MainActivity : FormsAppCompatActivity {
         protected override void OnCreate(Bundle pSavedInstanceState) {
