@@ -55,9 +55,9 @@ namespace BeldaLor.Droid.PlatformServices
                     case AssemblyTitleAttribute title:
                         info.appName = title.Title;
                         // Strips the product prefix, so "Tallario Ponto" becomes "Ponto".
-                        // Substring(7) keeps the separating space, and a null title would throw.
+                        // A null title would throw.
                         if (info.appName.StartsWith("Tallario ", StringComparison.OrdinalIgnoreCase))
-                            info.appName = info.appName.Substring(7);
+                            info.appName = info.appName.Substring(9);
                         break;
 
                     case AssemblyDescriptionAttribute desc:
