@@ -93,13 +93,13 @@ namespace BeldaLor.Droid.PlatformServices
 
             foreach (var line in cookies)
             {
-                // Splits on every '='. A value that itself contains '=' is cut at the first one,
-                // and a pair without '=' makes data[1] throw.
-                var data = line.Split('=');
+                // Splits on the first '=' only, so a value may itself contain '='; a pair
+                // without '=' has an empty value.
+                var data = line.Split(new[] { '=' }, 2);
 
                 if (data[0].Trim().Equals(pKey))
                 {
-                    return new Cookie(data[0].Trim(), data[1], "/", pUri);
+                    return new Cookie(data[0].Trim(), data.Length > 1 ? data[1] : string.Empty, "/", pUri);
                 }
             }
 
@@ -127,16 +127,17 @@ namespace BeldaLor.Droid.PlatformServices
             {
                 foreach (var line in cookies)
                 {
-                    var data = line.Split('=');
+                    var data = line.Split(new[] { '=' }, 2);
+                    var value = data.Length > 1 ? data[1] : string.Empty;
 
                     // When a name repeats, the later value overwrites the earlier one.
                     if (cookieCollection[data[0].Trim()] == null)
                     {
-                        cookieCollection.Add(new Cookie(data[0].Trim(), data[1], "/", pUri));
+                        cookieCollection.Add(new Cookie(data[0].Trim(), value, "/", pUri));
                     }
                     else
                     {
-                        cookieCollection[data[0].Trim()].Value = data[1];
+                        cookieCollection[data[0].Trim()].Value = value;
                     }
                 }
             }
