@@ -32,7 +32,9 @@ namespace XamarinUtils.Converters
 
         public object ConvertBack(object pValue, Type pTargetType, object pParameter, CultureInfo pCulture)
         {
-            return System.Convert.ToDouble(pValue);
+            if (pValue == null || (pValue is string && string.IsNullOrWhiteSpace((string)pValue)))
+                return null;
+            return System.Convert.ToDouble(pValue, pCulture);
         }
     }
 }
