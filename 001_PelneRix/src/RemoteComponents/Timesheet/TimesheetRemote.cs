@@ -331,6 +331,7 @@ namespace PelneRix.RemoteComponents.Timesheet
                 {
                     var totHour = (int)totalValue;
                     var totMinute = (int)Math.Round((totalValue - totHour) * 60);
+                    if (totMinute == 60) { totHour++; totMinute = 0; }
                     return totHour.ToString("00") + ":" + totMinute.ToString("00");
                 }
                 return "00:00";
