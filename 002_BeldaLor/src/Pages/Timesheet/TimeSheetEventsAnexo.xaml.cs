@@ -301,9 +301,9 @@ namespace BeldaLor.Pages.Timesheet
             // The read above leaves the stream at its end. Rewinding it lets the preview read the
             // same bytes again.
             file.Position = 0;
-            // The factory returns this one stream instead of opening a new one, so the preview
-            // depends on the position that was reset above.
-            _viewModel.ImagemAnexoAbono = ImageSource.FromStream(() => { return file; });
+            // The factory returns a new stream over the read bytes each time, so every load starts
+            // from the beginning.
+            _viewModel.ImagemAnexoAbono = ImageSource.FromStream(() => { return new MemoryStream(bytes); });
 
             // The image and the delete button start hidden in the XAML and are never bound to the
             // attachment, so their visibility has to be changed here by hand.
