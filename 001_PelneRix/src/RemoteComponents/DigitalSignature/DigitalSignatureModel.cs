@@ -82,7 +82,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
                 notifyPropertyChanged(nameof(streamImageSignature));
                 // The image source copies the stream bytes on each load, so later changes to the
                 // stream are not picked up until the stream is reassigned.
-                imageSignature = ImageSource.FromStream(() => { return new MemoryStream(_streamImageSignature.ToArray()); });
+                imageSignature = value == null ? null : ImageSource.FromStream(() => { return new MemoryStream(value.ToArray()); });
             }
         }
         public DateTime storageDate
@@ -194,7 +194,7 @@ namespace PelneRix.RemoteComponents.DigitalSignature
 
             // The source must support Length, so non-seekable streams are not accepted; it is
             // copied from its current position.
-            lStreamImageSignature.SetLength(pImageStream.Length);
+            lStreamImageSignature.SetLength(pImageStream.Length - pImageStream.Position);
             pImageStream.CopyTo(lStreamImageSignature);
             lStreamImageSignature.Position = 0;
             streamImageSignature = lStreamImageSignature;
