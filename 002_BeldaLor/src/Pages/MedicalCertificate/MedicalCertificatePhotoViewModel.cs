@@ -17,7 +17,7 @@ namespace BeldaLor.Pages.MedicalCertificate
         {
             MemoryStream streamImage = new MemoryStream();
             // Requires a seekable source, since Length throws on streams that cannot seek.
-            streamImage.SetLength(pImageStream.Length);
+            streamImage.SetLength(pImageStream.Length - pImageStream.Position);
             pImageStream.CopyTo(streamImage);
             // Rewinds the copy to the start; after CopyTo the position sits at the end, and a
             // consumer reading from here would get no bytes.
