@@ -67,7 +67,7 @@ namespace BeldaLor.Pages.PersonalData
             // closed.
             MemoryStream stream = new MemoryStream();
             // Reading Length needs a seekable source; a non-seekable one throws here.
-            stream.SetLength(pImageStream.Length);
+            stream.SetLength(pImageStream.Length - pImageStream.Position);
             pImageStream.CopyTo(stream);
             // Rewinds so later readers start at the first byte rather than at the end.
             stream.Position = 0;
