@@ -123,8 +123,12 @@ namespace BeldaLor.Pages.MainAppPage
             try
             {
                 // The finally block clears the busy flag on the main thread even if initialize
-                // throws. The exception still escapes this async void method.
+                // throws. The exception is shown rather than left to escape this async void method.
                 await _menuRepository.initialize(App.employeeWorkArea, App.managerWorkArea);
+            }
+            catch (Exception exc)
+            {
+                ScreenUtils.showException(exc);
             }
             finally
             {
