@@ -800,6 +800,7 @@ namespace BeldaLor.Pages.Vacations
             else
             {
                 ScreenUtils.showException(msg);
+                this.showOrHideFullPageActivityIndicator(false);
             }
         }
 
