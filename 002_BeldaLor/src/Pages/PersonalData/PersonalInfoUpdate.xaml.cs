@@ -245,9 +245,10 @@ namespace BeldaLor.Pages.PersonalData
             }
             else
             {
-                // On failure the activity indicator is left visible, because internalInitialize
-                // asked the base class not to hide it.
+                // internalInitialize asked the base class not to hide the activity indicator, so
+                // it is hidden here after the error is shown.
                 ScreenUtils.showException(message);
+                showOrHideFullPageActivityIndicator(false);
             }
         }
 
