@@ -47,7 +47,7 @@ namespace PelneRix.RemoteComponents.Photo
         notifyPropertyChanged("hasImage");
         // The factory copies the bytes into a fresh stream on each call, so the image can be read
         // more than once without rewinding the source.
-        this.imageCertificate = ImageSource.FromStream(() => new MemoryStream(_streamImage?.ToArray()));
+        this.imageCertificate = value == null ? null : ImageSource.FromStream(() => new MemoryStream(value.ToArray()));
       }
     }
 
