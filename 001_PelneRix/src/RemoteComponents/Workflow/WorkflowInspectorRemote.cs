@@ -539,7 +539,8 @@ namespace PelneRix.RemoteComponents.Workflow
 
                 var ok = lRequest.message == MSG_WORKFLOW_TRANSACTIONS_RETURN;
 
-                _transactionsCache[workflowEntryId] = lRequest.buffer;
+                if (ok)
+                    _transactionsCache[workflowEntryId] = lRequest.buffer;
 
                 return (ok, ok ? "" : "Invalid message returned while fetching transactions.", ok ? lRequest.buffer : null);
             }
