@@ -161,6 +161,10 @@ namespace BeldaLor.Pages.Charts
           diagram.BringToView(diagram.Nodes[0]);
         }
       }
+      catch (Exception ex)
+      {
+        ScreenUtils.showException(ex.Message);
+      }
       finally
       {
         this.showOrHideFullPageActivityIndicator(false);
