@@ -69,7 +69,14 @@ namespace BeldaLor.Pages.DigitalSignature
 
         async void initData()
         {
-            await _viewModel.initialize();
+            try
+            {
+                await _viewModel.initialize();
+            }
+            catch (Exception _ex)
+            {
+                ScreenUtils.showException(_ex);
+            }
         }
         /// <summary>
         /// Hides the editor's own toolbar before data loads. initData is async void, so this
