@@ -188,6 +188,7 @@ namespace BeldaLor.Pages.DigitalDocuments
         {
             await _page.grid.terminate();
             notifyPropertyChanged( nameof( _page.grid ) );
+            await base.finalize();
         }
         
         public async Task<( bool hadSuccess, string errorDescription )> getNextRecord()
