@@ -84,6 +84,7 @@ namespace BeldaLor.Pages.DigitalDocuments
             digitalSignatureViewModel = null;
             digitalDocumentInfo = null;
             notifyPropertyChanged("model");
+            await base.finalize();
         }
         private async Task<bool> onSave()
         {
