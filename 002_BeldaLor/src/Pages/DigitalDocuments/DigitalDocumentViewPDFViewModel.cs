@@ -55,6 +55,7 @@ namespace BeldaLor.Pages.DigitalDocuments
             // digitalDocumentInfo is null after finalize; nothing may touch it afterwards.
             digitalDocumentInfo = null;
             notifyPropertyChanged("model");
+            await base.finalize();
         }
     }
 }
