@@ -42,7 +42,7 @@ namespace BeldaLor.Pages.Payslip
         {
             viewModel = new PayslipViewModel();
             InitializeComponent();
-            // The templates built in code (pieces .5, .7-.12) in the places the XAML holds for them.
+            // The templates built in code, in the places the XAML holds for them.
             Resources["dayFirstSelected"] = new DataTemplate(LoadDataTemplate);
             Resources["monthFirst"] = GenerateDataTemplate();
             Resources["monthFirstSelected"] = CreateDateItemTemplate();
