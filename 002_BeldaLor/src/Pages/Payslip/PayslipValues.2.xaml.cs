@@ -1,6 +1,0 @@
-namespace BeldaLor.Pages.Payslip
-{
-    public partial class PayslipValues : ContentPageBase
-    {
-    }
-}
