@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J3 to J6: single sign-on, the second factor, the forced change of password, a forgotten password,
+    // Single sign-on, the second factor, the forced change of password, a forgotten password,
     // the security questions, the privacy term after login.
     [Collection("App")]
     public class AccountTests

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J11: the app's settings (the Settings menu entry).
+    // The app's settings (the Settings menu entry).
     [Collection("App")]
     public class AppSettingsTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J17 and J18: bruno, ana's and carla's manager, decides on what they regularised and on the punches they added.
+    // Bruno, ana's and carla's manager, decides on what they regularised and on the punches they added.
     [Collection("App")]
     public class ApprovalTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J29: find a colleague in the employee list (ContratadosXLocalAlfaMobile) or the org chart
+    // Find a colleague in the employee list (ContratadosXLocalAlfaMobile) or the org chart
     // (NewHierarquiasWebGrid), open their data (PersonalInfo) and call or mail them.
     [Collection("App")]
     public class ColleagueTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J22: read and sign a digital document; J23: store the signature image.
+    // Read and sign a digital document; store the signature image.
     [Collection("App")]
     public class DigitalDocumentTests
     {

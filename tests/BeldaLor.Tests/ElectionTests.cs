@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J35: vote in an election (ListElectionsVotingView → MyPendingElectionView → SelectedCandidateView).
+    // Vote in an election (ListElectionsVotingView → MyPendingElectionView → SelectedCandidateView).
     [Collection("App")]
     public class ElectionTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J12: kiosk mode, a shared device on which employees punch.
+    // Kiosk mode, a shared device on which employees punch.
     [Collection("App")]
     public class KioskModeTests
     {

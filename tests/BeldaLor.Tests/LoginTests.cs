@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J2 and J7: log in, the main menu built from the user's work areas, log out.
+    // Log in, the main menu built from the user's work areas, log out.
     [Collection("App")]
     public class LoginTests
     {

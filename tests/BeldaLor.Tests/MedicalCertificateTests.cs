@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J21: send a medical certificate with its photo; the list then shows it as pending.
+    // Send a medical certificate with its photo; the list then shows it as pending.
     [Collection("App")]
     public class MedicalCertificateTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J8, J9, J10: the home message board, its portlets and settings, the chatbot.
+    // The home message board, its portlets and settings, the chatbot.
     [Collection("App")]
     public class MessageBoardTests
     {

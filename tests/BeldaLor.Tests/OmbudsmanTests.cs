@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J30: a message to the ombudsman (SendMessagePopup from the settings; OuvidoriaScreenServer).
+    // A message to the ombudsman (SendMessagePopup from the settings; OuvidoriaScreenServer).
     [Collection("App")]
     public class OmbudsmanTests
     {

@@ -13,7 +13,7 @@ using ZXing.Rendering;
 
 namespace BeldaLor.Tests
 {
-    // J31 to J33: onboarding content (InformationsGroups, Informations), trainings (TrainingList) and
+    // Onboarding content (InformationsGroups, Informations), trainings (TrainingList) and
     // presence at a training by its QR code (MarkPresence).
     [Collection("App")]
     public class OnboardingTests

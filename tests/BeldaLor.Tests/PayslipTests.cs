@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J19: ana opens her payslips from the menu, sees October's special amounts, picks November,
+    // Ana opens her payslips from the menu, sees October's special amounts, picks November,
     // sees the net pay the server's lines add up to, shares its PDF, finds no payslip of profit sharing
     // and sees each calculation base once, of her 13th salary and of October.
     [Collection("App")]

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J28: my profile (PersonalInfo, from the menu's header) and a change request of my data
+    // My profile (PersonalInfo, from the menu's header) and a change request of my data
     // (PersonalInfoUpdate on the provider AlteraDadosMobile), which waits for approval.
     [Collection("App")]
     public class PersonalDataTests

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J24, J25 walked from the menu: ana runs her income statement without its year (the run ends
+    // Walked from the menu: ana runs her income statement without its year (the run ends
     // as an error), then with one, downloads the PDF made from it and deletes it; she opens a dashboard and sees its figures.
     [Collection("App")]
     public class ReportTests

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J34: book an appointment for a service, professional, day and hour the server offers, then cancel it.
+    // Book an appointment for a service, professional, day and hour the server offers, then cancel it.
     [Collection("App")]
     public class ScheduleTests
     {

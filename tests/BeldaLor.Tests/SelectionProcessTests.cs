@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J37: apply to an internal job opening; a second application to it is refused.
+    // Apply to an internal job opening; a second application to it is refused.
     [Collection("App")]
     public class SelectionProcessTests
     {

@@ -13,7 +13,7 @@ using ZXing.Rendering;
 
 namespace BeldaLor.Tests
 {
-    // J1: the server address, the activation password, the device name and the tenant, by hand or by QR code.
+    // The server address, the activation password, the device name and the tenant, by hand or by QR code.
     [Collection("App")]
     public class ServerConfigTests
     {

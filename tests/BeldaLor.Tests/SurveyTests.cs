@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J36: answer a survey (SurveyControl → WizardGrid → WizardMainPage and its question types).
+    // Answer a survey (SurveyControl → WizardGrid → WizardMainPage and its question types).
     [Collection("App")]
     public class SurveyTests
     {

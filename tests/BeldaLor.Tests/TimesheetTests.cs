@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J14 and J15: ana's time sheet by month, and its regularisation, against data.json's timesheet.
+    // Ana's time sheet by month, and its regularisation, against data.json's timesheet.
     [Collection("App")]
     public class TimesheetTests
     {

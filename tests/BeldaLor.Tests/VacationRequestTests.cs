@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J20: request a vacation (VacationRequest on the generic provider SolicitacaoFeriasProvider).
+    // Request a vacation (VacationRequest on the generic provider SolicitacaoFeriasProvider).
     [Collection("App")]
     public class VacationRequestTests
     {

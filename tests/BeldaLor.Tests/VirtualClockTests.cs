@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J13: clock in and out on the virtual time clock, inside the perimeter of a permitted area, and offline.
+    // Clock in and out on the virtual time clock, inside the perimeter of a permitted area, and offline.
     [Collection("App")]
     public class VirtualClockTests
     {

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J26: act on the workflow requests waiting for the user (PendingRequests); J27: start one (AvailableWizards → WFWizard).
+    // Act on the workflow requests waiting for the user (PendingRequests); start one (AvailableWizards → WFWizard).
     [Collection("App")]
     public class WorkflowTests
     {

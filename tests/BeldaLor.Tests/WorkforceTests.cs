@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BeldaLor.Tests
 {
-    // J16: the work-schedule panel (UserPanelWFM on WorkforceEscalaTrabalho): request a day off, swap one
+    // The work-schedule panel (UserPanelWFM on WorkforceEscalaTrabalho): request a day off, swap one
     // with a colleague who then approves it, cancel a request.
     [Collection("App")]
     public class WorkforceTests
