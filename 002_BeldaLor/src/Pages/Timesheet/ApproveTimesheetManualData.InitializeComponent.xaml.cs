@@ -17,7 +17,7 @@ namespace BeldaLor.Pages.Timesheet
 		private Button btnAprove;
 
 		/// <summary>
-		/// Builds the page in code; ga and gb supply the selected-row and normal-row templates.
+		/// Builds the page in code; SelectedItemTemplateLoader and ItemTemplateLoader supply the selected-row and normal-row templates.
 		/// </summary>
 		private void InitializeComponent()
 		{
@@ -151,7 +151,7 @@ namespace BeldaLor.Pages.Timesheet
 			Grid.SetRow(lstDatas, 1);
 
 			var selectedItemTemplate = new DataTemplate();
-			((IDataTemplate)selectedItemTemplate).LoadTemplate = new ga
+			((IDataTemplate)selectedItemTemplate).LoadTemplate = new SelectedItemTemplateLoader
 			{
 				parentValues = new object[] { selectedItemTemplate, lstDatas, listGrid, contentStack, contentLayout, scrollView, mainGrid, this },
 				root = this
@@ -159,7 +159,7 @@ namespace BeldaLor.Pages.Timesheet
 			lstDatas.SelectedItemTemplate = selectedItemTemplate;
 
 			var itemTemplate = new DataTemplate();
-			((IDataTemplate)itemTemplate).LoadTemplate = new gb
+			((IDataTemplate)itemTemplate).LoadTemplate = new ItemTemplateLoader
 			{
 				parentValues = new object[] { itemTemplate, lstDatas, listGrid, contentStack, contentLayout, scrollView, mainGrid, this },
 				root = this
@@ -229,7 +229,7 @@ namespace BeldaLor.Pages.Timesheet
 		/// <summary>
 		/// Builds a selected row (CreateManualDataItemView, green dot).
 		/// </summary>
-		private sealed class ga
+		private sealed class SelectedItemTemplateLoader
 		{
 			internal object[] parentValues;
 			internal ApproveTimesheetManualData root;
@@ -240,7 +240,7 @@ namespace BeldaLor.Pages.Timesheet
 			}
 		}
 
-		private sealed partial class gb
+		private sealed partial class ItemTemplateLoader
 		{
 			internal object[] parentValues;
 			internal ApproveTimesheetManualData root;

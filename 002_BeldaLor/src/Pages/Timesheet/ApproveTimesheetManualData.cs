@@ -7,7 +7,7 @@ namespace BeldaLor.Pages.Timesheet
 {
 	public partial class ApproveTimesheetManualData : ContentPageBase
 	{
-		private sealed partial class gb
+		private sealed partial class ItemTemplateLoader
 		{
 			/// <summary>
 			/// Builds one list row: a white stack holding a three-column grid (status dot, date,
