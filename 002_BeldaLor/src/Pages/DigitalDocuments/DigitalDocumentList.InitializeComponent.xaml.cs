@@ -20,7 +20,7 @@ namespace BeldaLor.Pages.DigitalDocuments
 			Title = getDisplayString("DigitalDocumentListTitle");
 
 			Resources.Add("pendingDocumentTemplate", new DataTemplate(new ExpanderItemTemplate { root = this }.LoadDataTemplate));
-			Resources.Add("signedDocumentTemplate", new DataTemplate(new yk { root = this }.LoadDataTemplate));
+			Resources.Add("signedDocumentTemplate", new DataTemplate(new SignedExpanderItemTemplate { root = this }.LoadDataTemplate));
 			Resources.Add("unknownDocumentTemplate", createSpacerTemplate());
 
 			lstDigitalDocumentList = new SfListView
@@ -51,7 +51,7 @@ namespace BeldaLor.Pages.DigitalDocuments
 			internal DigitalDocumentList root;
 		}
 
-		private sealed partial class yk
+		private sealed partial class SignedExpanderItemTemplate
 		{
 			internal DigitalDocumentList root;
 		}

@@ -8,7 +8,7 @@ namespace BeldaLor.Pages.DigitalDocuments
 {
     public partial class DigitalDocumentList : ContentPageBase
     {
-        private sealed partial class yk
+        private sealed partial class SignedExpanderItemTemplate
         {
             /// <summary>
             /// A single static colour is shared by every label this template creates.
