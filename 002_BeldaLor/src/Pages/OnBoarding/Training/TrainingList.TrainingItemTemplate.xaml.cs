@@ -11,7 +11,7 @@ namespace BeldaLor.Pages.OnBoarding.Training
 {
     public partial class TrainingList : ContentPageBase
     {
-        private sealed partial class pz
+        private sealed partial class TrainingItemTemplate
         {
             internal object[] parentValues;
 

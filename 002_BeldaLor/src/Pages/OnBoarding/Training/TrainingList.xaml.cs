@@ -30,7 +30,7 @@ namespace BeldaLor.Pages.OnBoarding.Training
             viewModel = new TrainingViewModel();
             this.BindingContext = viewModel;
             InitializeComponent();
-            lstTrainings.ItemTemplate = new DataTemplate(new pz().LoadDataTemplate);
+            lstTrainings.ItemTemplate = new DataTemplate(new TrainingItemTemplate().LoadDataTemplate);
         }
 
         protected override void internalFinalize(List<Task> pEndTasks)
