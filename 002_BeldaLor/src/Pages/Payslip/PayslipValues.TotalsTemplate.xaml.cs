@@ -8,7 +8,7 @@ namespace BeldaLor.Pages.Payslip
     public partial class PayslipValues : ContentPageBase
     {
         #region Payslip values template
-        private sealed partial class oo
+        private sealed partial class TotalsTemplate
         {
             internal object[] parentValues;
             internal PayslipValues root;
@@ -277,7 +277,7 @@ namespace BeldaLor.Pages.Payslip
                     taxBasesList.StyleId = "lstPayslipTaxBases";
                 taxBasesList.SetBinding(Syncfusion.ListView.XForms.SfListView.ItemsSourceProperty, new Binding("payslipTaxBases", BindingMode.OneWay));
 
-                var taxBasisItemTemplate = new op { root = root };
+                var taxBasisItemTemplate = new TaxBasisItemTemplate { root = root };
                 var itemTemplate = new DataTemplate(taxBasisItemTemplate.LoadDataTemplate);
                 // The child template searches its resources starting with the item template, then
                 // the list, then the calculation-bases block, then this layout, and only after
@@ -396,7 +396,7 @@ namespace BeldaLor.Pages.Payslip
             }
         }
 
-        private sealed partial class op
+        private sealed partial class TaxBasisItemTemplate
         {
             internal object[] parentValues;
             internal PayslipValues root;

@@ -51,7 +51,7 @@ namespace BeldaLor.Pages.Payslip
             object[] listParents = { lstPayslipValues, this };
             lstPayslipValues.HeaderTemplate = new DataTemplate(new SalaryCardsTemplate { root = this, parentValues = listParents }.LoadDataTemplate);
             lstPayslipValues.ItemTemplate = new DataTemplate(new PayslipValueItemTemplate { root = this, parentValues = listParents }.LoadDataTemplate);
-            lstPayslipValues.FooterTemplate = new DataTemplate(new oo { root = this, parentValues = listParents }.LoadDataTemplate);
+            lstPayslipValues.FooterTemplate = new DataTemplate(new TotalsTemplate { root = this, parentValues = listParents }.LoadDataTemplate);
             lstMonths.ItemsSource = viewModel.payslipValuesDates;
             lokLpcProcess.apLookupValueChanged += lokLpcProcess_apLookupValueChanged;
             selYear.onUp += selYear_onUpOrDow;
