@@ -47,7 +47,7 @@ namespace BeldaLor.Pages.Report
             }
         }
 
-        private sealed partial class kz
+        private sealed partial class ProcessItemTemplate
         {
             /// <summary>
             /// This builds one list row in code. The header holds the name and start time. Below it
