@@ -8,7 +8,7 @@ namespace BeldaLor.Pages.PendingRequests
 {
     public partial class PendingRequests
     {
-        private sealed partial class nl
+        private sealed partial class HeaderTemplateLoader
         {
             internal object LoadDataTemplate()
             {

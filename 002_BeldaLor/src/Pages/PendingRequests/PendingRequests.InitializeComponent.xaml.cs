@@ -59,7 +59,7 @@ namespace BeldaLor.Pages.PendingRequests
             lstPendencias.SwipeReset += lstPendenciasSwipeReset;
 
             DataTemplate headerTemplate = new DataTemplate();
-            ((IDataTemplate)headerTemplate).LoadTemplate = new nl
+            ((IDataTemplate)headerTemplate).LoadTemplate = new HeaderTemplateLoader
             {
                 parentValues = new object[] { headerTemplate, lstPendencias, pullToRefresh, absoluteLayout, this },
                 root = this
@@ -75,7 +75,7 @@ namespace BeldaLor.Pages.PendingRequests
             SetValue(ContentPage.ContentProperty, absoluteLayout);
         }
 
-        private sealed partial class nl
+        private sealed partial class HeaderTemplateLoader
         {
             /// <summary>
             /// Holds the template, list, pull-to-refresh, root layout and page, in that order, as
