@@ -1230,7 +1230,7 @@ namespace PelneRix.Buffer {
 		}
 
 		public object ToType(Type conversionType, IFormatProvider provider) {
-			return (object)this;
+			return this;
 		}
 
 		public UInt16 ToUInt16(IFormatProvider provider) {

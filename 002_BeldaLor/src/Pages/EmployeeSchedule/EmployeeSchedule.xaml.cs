@@ -35,7 +35,7 @@ namespace BeldaLor.Pages.EmployeeSchedule
                     if (result.message == "object not registered on server")
                     {
                         await DisplayAlert("Warning".getDisplayString(),
-                           (string)"SchedulingNotAvailableInVersion".getDisplayString(),
+                           "SchedulingNotAvailableInVersion".getDisplayString(),
                            "Close".getDisplayString());
                         // Leaves the page instead of showing an empty schedule the server cannot
                         // fill.

@@ -186,8 +186,8 @@ namespace BeldaLor.Pages.MessageBoard {
                 // and lPopup from this tap.
                 lPopup.contentTemplate = new DataTemplate(() => {
                     MessageBoardPopUp lPopupContent = new MessageBoardPopUp(lPopup) {
-                        text = ((object) lMessageInfo["dssHtmlTextMural"]).ToString(),
-                        title = ((object) lMessageInfo["dssMuralAviso"]).ToString(),
+                        text = lMessageInfo["dssHtmlTextMural"].ToString(),
+                        title = lMessageInfo["dssMuralAviso"].ToString(),
                         headerPicture = (byte[]) lMessageInfo["dsbFoto"],
                         showSendReceipt = showSpecialButtonSendReceipt(lMessageInfo),
                         postDate = (DateTime) lMessageInfo["dtdExibicaoInicio"],
@@ -366,7 +366,7 @@ namespace BeldaLor.Pages.MessageBoard {
 
             // The button text is "proceed" for linked object 90, the same id the reports tile
             // opens, or for any non-empty link. Otherwise it offers to send a read receipt.
-            if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90 || ((object) pMessageInfo["dssLink"]).ToString() != "") {
+            if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90 || pMessageInfo["dssLink"].ToString() != "") {
                 return LocalizationExtension.getDisplayString("ProceedTextButton");
             }
 
@@ -380,11 +380,11 @@ namespace BeldaLor.Pages.MessageBoard {
             // a URL opens both.
             if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90) {
                 // cosParametroGenerico must hold an integer report id here, or Convert throws.
-                runReportUsingNoticeBoard(Convert.ToInt32(((object) pMessageInfo["cosParametroGenerico"]).ToString()));
+                runReportUsingNoticeBoard(Convert.ToInt32(pMessageInfo["cosParametroGenerico"].ToString()));
             }
 
-            if (((object) pMessageInfo["dssLink"]).ToString() != "") {
-                runWebsiteUsingNoticeBoard(((object) pMessageInfo["dssLink"]).ToString());
+            if (pMessageInfo["dssLink"].ToString() != "") {
+                runWebsiteUsingNoticeBoard(pMessageInfo["dssLink"].ToString());
             }
         }
 
@@ -395,7 +395,7 @@ namespace BeldaLor.Pages.MessageBoard {
             // with none of these shows no action button.
             return
                 Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90
-                || ((object) pMessageInfo["dssLink"]).ToString() != ""
+                || pMessageInfo["dssLink"].ToString() != ""
                 || (bool) pMessageInfo["oplReciboLeitura"];
         }
 
