@@ -2,6 +2,7 @@ using PelneRix.Buffer;
 using PelneRix.BufferRecord;
 using PelneRix.Client;
 using PelneRix.RemoteComponents.WorkArea;
+using PelneRix.Utils;
 using System;
 using System.Threading.Tasks;
 
@@ -184,7 +185,7 @@ namespace PelneRix.RemoteComponents.MessageBoard
 
                     // The timesheet portlet is loaded only for non-managers whose work area holds
                     // object 3131; otherwise a zero balance of "00:00" is shown.
-                    if (!client.isManager && _workArea != null && _workArea.locateObject(3131) != null)
+                    if (!client.isManager && _workArea != null && _workArea.locateObject(ObjectsConstants.TIMESHEET) != null)
                     {
                         var (resultTimesheet, resultDescriptionTimesheet, bufferTimesheet) = await getTimesheetPortletValue();
 

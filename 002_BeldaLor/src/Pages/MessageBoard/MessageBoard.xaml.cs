@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using PelneRix.BufferRecord;
 using PelneRix.RemoteComponents.MessageBoard;
 using PelneRix.RemoteComponents.WorkArea;
+using PelneRix.Utils;
 using BeldaLor.Helpers;
 using BeldaLor.Pages.ChatBot;
 using BeldaLor.Pages.DigitalDocuments;
@@ -79,7 +80,7 @@ namespace BeldaLor.Pages.MessageBoard {
                 // server-side visibility and App.GetMarcaPonto().
                 _viewModel.hasTimesheeetSummaryPortletAccess =
                     !App.client.isManager &&
-                    App.employeeWorkArea.locateObject(3131) != null &&
+                    App.employeeWorkArea.locateObject(ObjectsConstants.TIMESHEET) != null &&
                     messageBoard.timesheetPortletSummary.fieldAsBool["isVisible"] &&
                     App.GetMarcaPonto();
 
@@ -230,41 +231,41 @@ namespace BeldaLor.Pages.MessageBoard {
             object pSender,
             EventArgs pE
         ) {
-            App.mainApplicationPage.openPage(3179);
+            App.mainApplicationPage.openPage(ObjectsConstants.PENDINGS_REQUESTS);
         }
 
         private void compTimeTapped(
             object pSender,
             EventArgs pE
         ) {
-            App.mainApplicationPage.openPage(3131);
+            App.mainApplicationPage.openPage(ObjectsConstants.TIMESHEET);
         }
         private void virtualClockInOutTapped(
         object pSender,
             EventArgs pE
         ) {
-            App.mainApplicationPage.openPage(3321);
+            App.mainApplicationPage.openPage(ObjectsConstants.VIRTUAL_CLOCK_IN_OUT);
         }
 
         private void reportsTapped(
             object pSender,
             EventArgs pE
         ) {
-            App.mainApplicationPage.openPage(90);
+            App.mainApplicationPage.openPage(ObjectsConstants.REPORT_EXECUTOR);
         }
 
         private void dashboardsTapped(
             object pSender,
             EventArgs pE
         ) {
-            App.mainApplicationPage.openPage(9999999);
+            App.mainApplicationPage.openPage(ObjectsConstants.DASHBOARDS);
         }
 
         private void onboardingTapped(
             object pSender,
             EventArgs pE
         ) {
-            App.mainApplicationPage.openPage(7066);
+            App.mainApplicationPage.openPage(ObjectsConstants.ONBOARDING);
         }
 
         private void signaturesTapped(
@@ -366,7 +367,7 @@ namespace BeldaLor.Pages.MessageBoard {
 
             // The button text is "proceed" for linked object 90, the same id the reports tile
             // opens, or for any non-empty link. Otherwise it offers to send a read receipt.
-            if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90 || pMessageInfo["dssLink"].ToString() != "") {
+            if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == ObjectsConstants.REPORT_EXECUTOR || pMessageInfo["dssLink"].ToString() != "") {
                 return LocalizationExtension.getDisplayString("ProceedTextButton");
             }
 
@@ -378,7 +379,7 @@ namespace BeldaLor.Pages.MessageBoard {
         ) {
             // The report and website checks are independent. A notice with both a report link and
             // a URL opens both.
-            if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90) {
+            if (Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == ObjectsConstants.REPORT_EXECUTOR) {
                 // cosParametroGenerico must hold an integer report id here, or Convert throws.
                 runReportUsingNoticeBoard(Convert.ToInt32(pMessageInfo["cosParametroGenerico"].ToString()));
             }
@@ -394,7 +395,7 @@ namespace BeldaLor.Pages.MessageBoard {
             // The popup button shows for a linked report, a link, or a required receipt. A notice
             // with none of these shows no action button.
             return
-                Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == 90
+                Convert.ToInt32(pMessageInfo["cdiObjetoLinkado"]) == ObjectsConstants.REPORT_EXECUTOR
                 || pMessageInfo["dssLink"].ToString() != ""
                 || (bool) pMessageInfo["oplReciboLeitura"];
         }

@@ -1,4 +1,5 @@
 using PelneRix.RemoteComponents.MessageBoard;
+using PelneRix.Utils;
 using System.Drawing;
 
 namespace BeldaLor.Pages.MessageBoard
@@ -26,7 +27,7 @@ namespace BeldaLor.Pages.MessageBoard
             get
             {
                 // Managers only. If the work-area lookup returns null, the tile is hidden.
-                return App.client.isManager && App.employeeWorkArea.locateObject(3179) != null;
+                return App.client.isManager && App.employeeWorkArea.locateObject(ObjectsConstants.PENDINGS_REQUESTS) != null;
             }
         }
 
@@ -36,7 +37,7 @@ namespace BeldaLor.Pages.MessageBoard
             {
                 // This is the inverse of the pending-requests role check, so a user never gets
                 // both the clock-in tile and the pending-requests tile.
-                return !App.client.isManager && App.employeeWorkArea.locateObject(3321) != null && App.GetMarcaPonto() && App.GetTemAcessoDispositivo();
+                return !App.client.isManager && App.employeeWorkArea.locateObject(ObjectsConstants.VIRTUAL_CLOCK_IN_OUT) != null && App.GetMarcaPonto() && App.GetTemAcessoDispositivo();
             }
         }
 
@@ -46,7 +47,7 @@ namespace BeldaLor.Pages.MessageBoard
             {
                 // The report tile yields to the dashboard tile. A manager with at least one
                 // dashboard sees only the dashboard tile.
-                return !hasDashboardPortletAccess && App.client.isManager && App.employeeWorkArea.locateObject(90) != null;
+                return !hasDashboardPortletAccess && App.client.isManager && App.employeeWorkArea.locateObject(ObjectsConstants.REPORT_EXECUTOR) != null;
             }
         }
 
@@ -62,7 +63,7 @@ namespace BeldaLor.Pages.MessageBoard
         {
             get
             {
-                return onboardingQty > 0 && App.employeeWorkArea.locateObject(7066) != null;
+                return onboardingQty > 0 && App.employeeWorkArea.locateObject(ObjectsConstants.ONBOARDING) != null;
             }
         }
         
