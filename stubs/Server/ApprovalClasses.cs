@@ -162,14 +162,14 @@ namespace BeldaLor.Server
     {
         protected override (string name, int type)[] Columns => new[] { ("BTI_CdiConBatidaRealClassifIt", INT), ("CON_CdiContratado", INT), ("CON_DssNome", TEXT),
             ("BTI_DtdData", DATETIME), ("BTI_HrdBatidaHoraMinuto", TEXT), ("STATUS", TEXT), ("OCO_CdiOcorrencia", INT), ("OCO_D1sOcorrencia", TEXT),
-            ("BTI_CdiStatus", INT), ("BTC_CdiDia", INT), ("BTI_OplManual", INT), ("BTI_DssObservacao", TEXT), ("JEI_D1sStatusMarcacao", DATETIME) };
+            ("BTI_CdiStatus", INT), ("BTC_CdiDia", INT), ("BTI_OplManual", INT), ("BTI_DssObservacao", TEXT) };
 
         protected override IEnumerable<object[]> Rows()
         {
             string[] status = { "", "Pending", "Approved", "Refused" };
             return Approvals.Punches(Team, Params[0], Params[1], Params[2]).Where(x => x.day.Id == Params[3])
                 .Select(x => new object[] { x.punch.Id, x.employee.EmployeeId, x.employee.Name, x.day.Date, x.punch.Time, status[x.punch.Approval], x.punch.Occurrence,
-                    Data.Timesheet.Occurrences.FirstOrDefault(o => o.Id == x.punch.Occurrence)?.Name ?? "", x.punch.Approval, x.day.Id, 1, x.punch.Remarks, x.day.Date });
+                    Data.Timesheet.Occurrences.FirstOrDefault(o => o.Id == x.punch.Occurrence)?.Name ?? "", x.punch.Approval, x.day.Id, 1, x.punch.Remarks });
         }
     }
 

@@ -43,15 +43,24 @@ namespace BeldaLor.Tests
                 await app.Run("tap Vote");
                 Assert.Contains("You have already voted in this election.", await app.Run("tap btnConfirmVote"));
                 Assert.Equal(202, Assert.Single(cipa.Votes, v => v.EmployeeId == 101).CandidateId);
-                await app.Run("answer OK");
-                await app.Run("answer Done");
+                // Refused, the vote is not told as sent.
+                Assert.DoesNotContain("Your vote was sent successfully.", await app.Run("answer OK"));
                 await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
                 await AppStartTests.waitFor(app, "Staff council");
                 await app.Run("tap 1");
                 await AppStartTests.waitFor(app, "Fabio Nunes");
                 Assert.Contains("Do you want to undo your vote?", await app.Run("tap \"Cancel vote\""));
-                await app.Run("answer Undo");
+                Assert.Contains("Your vote was sent successfully.", await app.Run("answer Undo"));
                 Assert.DoesNotContain(cipa.Votes, v => v.EmployeeId == 101);
+                await app.Run("answer Done");
+                // With no vote left, a second undo is refused and not told as done.
+                await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
+                await AppStartTests.waitFor(app, "Staff council");
+                await app.Run("tap 1");
+                await AppStartTests.waitFor(app, "Fabio Nunes");
+                await app.Run("tap \"Cancel vote\"");
+                Assert.Contains("You have not voted in this election.", await app.Run("answer Undo"));
+                Assert.DoesNotContain("Your vote was sent successfully.", await app.Run("answer OK"));
             }
         }
     }

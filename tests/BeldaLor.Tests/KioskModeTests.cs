@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -5,7 +6,9 @@ using BeldaLor.Host;
 using BeldaLor.Server;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using PelneRix.Database.Models;
 using PelneRix.Database.SqLite;
+using PelneRix.RemoteComponents.VirtualClockInClockOut;
 using Xamarin.Essentials;
 using Xunit;
 
@@ -100,6 +103,8 @@ namespace BeldaLor.Tests
                 await app.Run("answer OK");
                 Assert.Contains("saved on this device", await punch(app, "ana", "ana123"));
                 Assert.Single(await new TimesheetEntrySqLite(App.database).getAll());
+                // Its password is not in the database file.
+                Assert.Null(await App.database.connection.ExecuteScalarAsync<string>("select userPassword from TimesheetEntries"));
 
                 // The server is back: the kiosk logs in again within its 10 seconds and sends the punch.
                 server = ServerHost.Build(new[] { "--Logging:LogLevel:Default=Warning" }, ServerHost.DefaultDataPath);
@@ -118,6 +123,24 @@ namespace BeldaLor.Tests
             {
                 DeviceStandIn.Location = null;
                 await server.DisposeAsync();
+            }
+        }
+
+        // A queued punch the server refuses (a password mistyped while offline) stays on the phone,
+        // and the send stops instead of offering the same batch again and again.
+        [Fact]
+        public async Task AnOfflinePunchTheServerRefusesIsKeptAndTheSendStops()
+        {
+            var (server, app) = await AppStartTests.startWithServer();
+            await using (server)
+            {
+                await AppStartTests.login(app, "ana", "ana123");
+                var storage = new TimesheetEntrySqLite(App.database);
+                await storage.insert(new TimesheetEntryModel { deviceId = 21, userName = "ana", userPassword = "ana12", entryDateTime = DateTime.Now, badge = "", picture = new byte[0] });
+                Task<bool> send = new OfflineClockInOutHandler(App.client, App.database).sendEntrys(false, false);
+                Assert.Same(send, await Task.WhenAny(send, Task.Delay(15000)));
+                Assert.False(await send);
+                Assert.Equal("ana12", Assert.Single(await storage.getAll()).userPassword);
             }
         }
     }

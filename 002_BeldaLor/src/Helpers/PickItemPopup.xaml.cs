@@ -106,15 +106,15 @@ namespace BeldaLor.Helpers
         }
 
         /// <summary>
-        /// Only Record rows select; header, footer and group rows are ignored. A second tap on a
-        /// record calls SetResult again, which throws once the task is completed.
+        /// Only Record rows select; header, footer and group rows are ignored. A second tap before
+        /// the popup closes changes the selection but leaves the completed task as it is.
         /// </summary>
         private void lvItemTapped(object pSender, ItemTappedEventArgs pE)
         {
             if (pE.ItemType == ItemType.Record)
             {
                 itemSelected = pE.ItemData;
-                this.tsc.SetResult(true);
+                this.tsc.TrySetResult(true);
             }
         }
 

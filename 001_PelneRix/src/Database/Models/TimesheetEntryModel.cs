@@ -23,7 +23,8 @@ namespace PelneRix.Database.Models
         [Column("userName")]
         public string userName { get; set; }
         /// <summary>
-        /// Stored alongside the entry so it can be submitted later without asking the user again.
+        /// Kept in SecureStorage under the entry's id (TimesheetEntrySqLite), so it can be submitted
+        /// later without asking the user again; the column stays empty.
         /// </summary>
         [Column("userPassword")]
         public string userPassword { get; set; }

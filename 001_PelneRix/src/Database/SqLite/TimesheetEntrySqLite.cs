@@ -6,6 +6,8 @@ using PelneRix.Database.Services;
 
 using SQLite;
 
+using Xamarin.Essentials;
+
 namespace PelneRix.Database.SqLite
 {
     public class TimesheetEntrySqLite : BaseSqLiteStorage<TimesheetEntryModel>, ITimesheetEntryStorage
@@ -17,15 +19,27 @@ namespace PelneRix.Database.SqLite
             if (!await initializeDatabase())
                 return null;
 
-            return await internalGetAll();
+            var lEntries = await internalGetAll();
+            // The password of each entry is kept in SecureStorage, not in the database file; an
+            // entry stored before that still holds its own.
+            foreach (var item in lEntries)
+                item.userPassword = await SecureStorage.GetAsync(passwordKey(item.id)) ?? item.userPassword;
+
+            return lEntries;
         }
+
+        private static string passwordKey(int? pEntryId) => "timesheetEntryPassword" + pEntryId;
 
         public async Task insert(TimesheetEntryModel pEntry)
         {
             if (!await initializeDatabase())
                 return;
 
+            var lPassword = pEntry.userPassword;
+            pEntry.userPassword = null;
             await internalInsertOrUpdate(pEntry);
+            pEntry.userPassword = lPassword;
+            await SecureStorage.SetAsync(passwordKey(pEntry.id), lPassword ?? "");
         }
 
         public async Task<int> update(TimesheetEntryModel pEntry)
@@ -33,7 +47,12 @@ namespace PelneRix.Database.SqLite
             if (!await initializeDatabase())
                 return 0;
 
-            return await internalUpdate(pEntry);
+            var lPassword = pEntry.userPassword;
+            pEntry.userPassword = null;
+            var lCount = await internalUpdate(pEntry);
+            pEntry.userPassword = lPassword;
+            await SecureStorage.SetAsync(passwordKey(pEntry.id), lPassword ?? "");
+            return lCount;
         }
 
         public async Task<int> delete(int pEntryId)
@@ -54,7 +73,10 @@ namespace PelneRix.Database.SqLite
 
             var lTasks = new List<Task<int>>();
             foreach (var item in pEntries)
+            {
                 lTasks.Add(internalDelete(item.id));
+                SecureStorage.Remove(passwordKey(item.id));
+            }
 
             await Task.WhenAll(lTasks);
 

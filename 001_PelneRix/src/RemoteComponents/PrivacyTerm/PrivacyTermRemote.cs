@@ -65,10 +65,11 @@ namespace PelneRix.RemoteComponents.PrivacyTerm
         remoteHandle = pHandle;
         // The authorize request carries only the user id, not employeeId.
         lBuffer.writeIntField(true, _userId);
-        await client.transactionExecute(remoteHandle, (uint)ValidOperation.opAuthorize, lBuffer, new[] { (uint)ValidOperation.opAuthorize }, -1);
+        var lReply = await client.transactionExecute(remoteHandle, (uint)ValidOperation.opAuthorize, lBuffer, new[] { (uint)ValidOperation.opAuthorize }, -1);
 
-        // Success is reported whenever transactionExecute does not throw; its result is not
-        // inspected.
+        // The terms count as accepted only when the server answers with opAuthorize.
+        if (lReply.message != (uint)ValidOperation.opAuthorize)
+          return (false, lReply.buffer.hasData ? lReply.buffer.fieldAsString[0] : String.Format("Unknown message ({0}).", lReply.message));
         return (true, "");
       }
       catch (Exception ex)

@@ -82,8 +82,8 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
         }
 
         /// <summary>
-        /// Returns false only when nothing was stored; otherwise true, even if a batch was refused
-        /// and sending stopped.
+        /// Returns false when nothing was stored or a batch was refused and sending stopped;
+        /// otherwise true.
         /// </summary>
         public async Task<bool> sendEntrys(bool IsRemote, bool IsKiosk)
         {
@@ -111,7 +111,7 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
                         // A refused remote send stops the loop and keeps the entries for a later
                         // attempt.
                         if (!res.fieldAsBool[0])
-                            break;
+                            return false;
 
                         await _entryStorage.deleteList(LstEntry);
                     }
@@ -124,8 +124,12 @@ namespace PelneRix.RemoteComponents.VirtualClockInClockOut
                                                                                                 new uint[] { 1896050954u },
                                                                                                 -1);
 
-                        if (execResult == ExecutionResult.reOK)
-                            await _entryStorage.deleteList(LstEntry);
+                        // A refused batch stops the loop and keeps the entries for a later
+                        // attempt, as on the remote path.
+                        if (execResult != ExecutionResult.reOK)
+                            return false;
+
+                        await _entryStorage.deleteList(LstEntry);
                     }
                 }
                 finally

@@ -458,13 +458,15 @@ namespace PelneRix.RemoteComponents.Workflow
                 {
                     // Field 4 is read both as a boolean, which hides the header, and as an
                     // integer, the conditioning field. A header with a relation is never shown.
-                    // Records with 3 or fewer fields also hide it.
+                    // Records with 4 or fewer fields, which have no field 4, also hide it and
+                    // leave the conditioning field as it was.
                     headersData.fieldAsBool["providerHeaderVisible"] = buffer.fieldAsBool[0] && !headersData.fieldAsBool["providerHeaderHasRelation"]
-                        && buffer.fieldCount > 3 && !buffer.fieldAsBool[4];
+                        && buffer.fieldCount > 4 && !buffer.fieldAsBool[4];
 
                     headersData.fieldAsBool["providerHeaderReadOnly"] = buffer.fieldAsBool[1];
                     headersData.fieldAsBool["providerHeaderIsConditioner"] = buffer.fieldAsBool[2];
-                    headersData.fieldAsInt["providerHeaderConditionedBy"] = buffer.fieldAsInt[4];
+                    if (buffer.fieldCount > 4)
+                        headersData.fieldAsInt["providerHeaderConditionedBy"] = buffer.fieldAsInt[4];
                 }
 
                 buffer.next();
@@ -589,7 +591,8 @@ namespace PelneRix.RemoteComponents.Workflow
 
         public Task<(bool success, string error)> executeWorkflowTransaction(int pTransactionId, string pRemarks, string pSignature)
         {
-            return ownerGrid?.executeWorkflowTransaction(pTransactionId, workflowEntryId, pRemarks, pSignature);
+            return ownerGrid?.executeWorkflowTransaction(pTransactionId, workflowEntryId, pRemarks, pSignature)
+                ?? Task.FromResult((false, "No workflow grid to run the transaction."));
         }
 
         public async Task<(bool ok, List<FileItem> attachments)> GetCountAttachments()

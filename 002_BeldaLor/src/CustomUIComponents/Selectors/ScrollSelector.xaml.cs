@@ -15,9 +15,9 @@ namespace BeldaLor.CustomUIComponents.Selectors
             InitializeComponent();
 
             // Replaces the ItemTemplate declared in XAML, so unselected dates render from the
-            // code-built template below. Because this assignment runs after InitializeComponent,
-            // the XAML two-label day/month layout for unselected items is never used;
-            // SelectedItemTemplate is untouched.
+            // code-built template below, which shows the day alone. Because this assignment runs
+            // after InitializeComponent, the XAML two-label day/month layout for unselected items is
+            // never used; SelectedItemTemplate is untouched.
             lstSelector.ItemTemplate = getItemTemplate();
         }
 
@@ -41,8 +41,8 @@ namespace BeldaLor.CustomUIComponents.Selectors
         {
             return new DataTemplate( () =>
                                      {
-                                        // The label gets no Text binding, so unselected items show
-                                        // an empty label sized by FontSize 16.
+                                        // The label shows the item's day, as the XAML template's
+                                        // first label does.
                                         Label lblContent = new Label()
                                                            {
                                                                VerticalOptions   = LayoutOptions.Start,
@@ -50,6 +50,7 @@ namespace BeldaLor.CustomUIComponents.Selectors
                                                                TextColor         = Color.Black,
                                                                FontSize          = 16
                                                            };
+                                        lblContent.SetBinding( Label.TextProperty, new Binding( "date", converter: (IValueConverter)Application.Current.Resources["dateConverter"], converterParameter: "day" ) );
                                      
                                         StackLayout grdListView = new StackLayout()
                                                                   {

@@ -432,19 +432,19 @@ namespace BeldaLor.FileGenerators.Payslip
             table.TableFormat.Borders.Horizontal.LineWidth = 0;
             table.TableFormat.Borders.Horizontal.Color = Syncfusion.Drawing.Color.Transparent;
             int numRows = 1;
-            // When there are more than four bases there is one row per full group of four, so 9
-            // bases give 2 rows. Four or fewer give 1 row.
+            // When there are more than four bases there is one row per group of four, the last
+            // one partly filled, so 9 bases give 3 rows. Four or fewer give 1 row.
             if (payslipInfo.basis.Count > 4)
             {
-                numRows = payslipInfo.basis.Count / 4;
+                numRows = (payslipInfo.basis.Count + 3) / 4;
             }
             table.ResetCells(numRows, 4);
             return table;
         }
 
         /// <summary>
-        /// Nothing is drawn when there are no bases. Only Rows[0] is written: its four cells each
-        /// get a description paragraph followed by a value paragraph.
+        /// Nothing is drawn when there are no bases. Each basis fills one cell, four to a row, with
+        /// a description paragraph followed by a value paragraph.
         /// </summary>
         private void writeBasesTable(IWSection pSection)
         {
@@ -463,6 +463,9 @@ namespace BeldaLor.FileGenerators.Payslip
                 idxValue.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
                 idxValue.AppendText(payslipInfo.basis[0].value.ToString("N2"));
 
+                if (payslipInfo.basis.Count <= 1)
+                    return;
+
                 cell = getTableValueCellParagraph(row, 1);
                 cell.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
                 cell.AppendText(payslipInfo.basis[1].description);
@@ -470,6 +473,9 @@ namespace BeldaLor.FileGenerators.Payslip
                 idxValue = getTableValueCellParagraph(row, 1);
                 idxValue.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
                 idxValue.AppendText(payslipInfo.basis[1].value.ToString("N2"));
+
+                if (payslipInfo.basis.Count <= 2)
+                    return;
 
                 cell = getTableValueCellParagraph(row, 2);
                 cell.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
@@ -479,6 +485,9 @@ namespace BeldaLor.FileGenerators.Payslip
                 idxValue.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
                 idxValue.AppendText(payslipInfo.basis[2].value.ToString("N2"));
 
+                if (payslipInfo.basis.Count <= 3)
+                    return;
+
                 cell = getTableValueCellParagraph(row, 3);
                 cell.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
                 cell.AppendText(payslipInfo.basis[3].description);
@@ -486,6 +495,19 @@ namespace BeldaLor.FileGenerators.Payslip
                 idxValue = getTableValueCellParagraph(row, 3);
                 idxValue.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
                 idxValue.AppendText(payslipInfo.basis[3].value.ToString("N2"));
+
+                for (int i = 4; i < payslipInfo.basis.Count; i++)
+                {
+                    row = table.Rows[i / 4];
+
+                    cell = getTableValueCellParagraph(row, i % 4);
+                    cell.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                    cell.AppendText(payslipInfo.basis[i].description);
+
+                    idxValue = getTableValueCellParagraph(row, i % 4);
+                    idxValue.ParagraphFormat.HorizontalAlignment = HorizontalAlignment.Center;
+                    idxValue.AppendText(payslipInfo.basis[i].value.ToString("N2"));
+                }
             }
         }
     }

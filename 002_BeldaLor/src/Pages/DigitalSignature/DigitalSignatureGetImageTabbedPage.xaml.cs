@@ -39,7 +39,7 @@ namespace BeldaLor.Pages.DigitalSignature
 
             if (_viewModel == null)
             {
-                _viewModel = new DigitalSignatureGetImageViewModel(_viewModel.digitalSignatureInfo);
+                _viewModel = new DigitalSignatureGetImageViewModel();
             }
 
             this.BindingContext = _viewModel;

@@ -403,12 +403,9 @@ namespace BeldaLor.Pages.MedicalCertificate
         {
             var (success, failureMessage) = await _medicalCertificate.saveStoredPhoto(_viewModel.medicalCertificatePhoto);
 
-            // On a failed save the local image stream is disposed and cleared, so the page drops
-            // the unsaved image.
+            // On a failed save the page keeps the picked image, so the next Next sends it again.
             if (!success)
             {
-                _viewModel.medicalCertificatePhoto.streamImage?.Dispose();
-                _viewModel.medicalCertificatePhoto.streamImage = null;
                 ScreenUtils.showException(failureMessage);
                 return (success, failureMessage);
             }

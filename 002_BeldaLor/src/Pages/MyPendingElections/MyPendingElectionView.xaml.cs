@@ -376,10 +376,10 @@ namespace BeldaLor.Pages.MyPendingElections
 			try
 			{
 				// The vote is undone only if the user picks the undo option; the back option
-				// leaves everything as it was.
-				if (await DisplayAlert(null, "UndoVote".getDisplayString(), "UndoOption".getDisplayString(), "BackOption".getDisplayString()))
+				// leaves everything as it was. Success is told only once the server undid it.
+				if (await DisplayAlert(null, "UndoVote".getDisplayString(), "UndoOption".getDisplayString(), "BackOption".getDisplayString())
+					&& await _viewModel.ExecuteUndoVoteCommand())
 				{
-					_viewModel.UndoVoteCommand.Execute(null);
 					await DisplayAlert("ComputedVote".getDisplayString(), "ConfirmVoteSendSuccess".getDisplayString(), "Complete".getDisplayString());
 					await App.getNavigationPage().PopToRootAsync();
 					

@@ -56,10 +56,13 @@ namespace BeldaLor.Pages.MyPendingElections
             VoteCommand = new Command(async () => await Task.Delay(1), () => _btnVoteIsEnabled);
         }
 
-        private async Task ExecuteConfirmVoteCommand()
+        /// <summary>
+        /// True only when the server took the vote; a refusal is shown here.
+        /// </summary>
+        internal async Task<bool> ExecuteConfirmVoteCommand()
         {
             // Shared isBusy flag stops confirm and undo from running at once or twice.
-            if (isBusy) { return; }
+            if (isBusy) { return false; }
             isBusy = true;
 
             try
@@ -70,10 +73,12 @@ namespace BeldaLor.Pages.MyPendingElections
                 {
                     ScreenUtils.showException(errorMsg);
                 }
+                return resultQuery;
             }
             catch (Exception ex)
             {
                 ScreenUtils.showException(ex);
+                return false;
             }
             finally
             {
@@ -81,9 +86,12 @@ namespace BeldaLor.Pages.MyPendingElections
             }
         }
 
-        async private Task ExecuteUndoVoteCommand()
+        /// <summary>
+        /// True only when the server undid the vote; a refusal is shown here.
+        /// </summary>
+        async internal Task<bool> ExecuteUndoVoteCommand()
         {
-            if (isBusy) { return; }
+            if (isBusy) { return false; }
             isBusy = true;
             try
             {
@@ -92,10 +100,12 @@ namespace BeldaLor.Pages.MyPendingElections
                 {
                     ScreenUtils.showException(errorMsg);
                 }
+                return resultQuery;
             }
             catch (Exception ex)
             {
                 ScreenUtils.showException(ex);
+                return false;
             }
             finally
             {

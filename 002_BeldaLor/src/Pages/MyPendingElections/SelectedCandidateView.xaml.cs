@@ -11,7 +11,7 @@ namespace BeldaLor.Pages.MyPendingElections
     {
         /// <summary>
         /// Shared with the page that opened this one; this page reads its MyPendingElectionsList
-        /// and runs its ConfirmVoteCommand, so the list shown is whatever that view model holds.
+        /// and confirms the vote through it, so the list shown is whatever that view model holds.
         /// </summary>
         private readonly MyPendingElectionsViewModel _viewModel;
 
@@ -67,14 +67,13 @@ namespace BeldaLor.Pages.MyPendingElections
             this.lstSelectedCandidate.ItemsSource = null;
         }
 
-        private void btnConfirmVote_Clicked(object sender, EventArgs e)
+        private async void btnConfirmVote_Clicked(object sender, EventArgs e)
         {
             try
             {
-                _viewModel.ConfirmVoteCommand.Execute(null);
-                // Runs right after the command returns, so the success alert does not wait for any
-                // asynchronous work the command starts.
-                OnActionSheeetConfirmVote(this, null);
+                // The success alert waits for the vote, and shows only if the server took it.
+                if (await _viewModel.ExecuteConfirmVoteCommand())
+                    OnActionSheeetConfirmVote(this, null);
             }
             catch (Exception ex)
             {

@@ -334,13 +334,13 @@ namespace BeldaLor.Pages.QuestionsWizard
                     (bool, string) lResult = checkObrigatoryAnswer(popUpContent);
                     if (lResult.Item1)
                     {
-                        // Assumes the validated question has a selected alternative; with none,
-                        // FirstOrDefault gives null and the next line throws.
+                        // A question answered without choices (free text, numeric) has no
+                        // selected alternative, and so no follow-ups of its own.
                         Alternative alternative = pQuestion[idxQuestion].alternatives.FirstOrDefault(w => w.isSelected == true);
                         int newIndex = idxQuestion + 1;
                         // Order of preference: go deeper into this answer's follow-ups, then the
                         // next sibling in the same list, then climb back up.
-                        if (alternative.conditionalQuestion != null &&
+                        if (alternative?.conditionalQuestion != null &&
                                alternative.conditionalQuestion.Count > 0)
                         {
                             callConditionalPopup(alternative.conditionalQuestion, 0);

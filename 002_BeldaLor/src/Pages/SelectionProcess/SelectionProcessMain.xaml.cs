@@ -59,13 +59,14 @@ namespace BeldaLor.Pages.SelectionProcess
             // ObservableCollection.
             var (result, _, pairsReturns, _) = await App.client.simpleTransactionExecute("Web2Candidato2TiposVagas", serverContext, pairs, new uint[] { 1896051821u }, -1);
             lstType.Clear();
-            // first() is called once before the loop to move onto the first record; the loop stops
-            // when eof is set.
-            pairsReturns[0].buffer.first();
             // Rows are only read when the transaction finished as Done and returned at least one
-            // record; otherwise the list stays empty.
-            if (pairsReturns[0].buffer?.recordCount > 0 && result == ExecutionResult.reOK)
+            // record; otherwise the list stays empty. A failed one returns no reply at all, so the
+            // result is checked first.
+            if (result == ExecutionResult.reOK && pairsReturns[0].buffer?.recordCount > 0)
             {
+                // first() is called once before the loop to move onto the first record; the loop
+                // stops when eof is set.
+                pairsReturns[0].buffer.first();
                 while (!pairsReturns[0].buffer.eof)
                 {
                     string qtd;

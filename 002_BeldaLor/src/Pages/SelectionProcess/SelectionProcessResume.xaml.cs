@@ -103,16 +103,16 @@ namespace BeldaLor.Pages.SelectionProcess
 
             var (status, requestsSaida) = (statusRetorno, ded);
 
-            // Moves the cursor onto the first record before the count check and the loop; each row
-            // is read only after `first()` has positioned it.
-            requestsSaida[0].buffer.first();
-
             // Empties the shared collection before refilling, so switching tabs never mixes the
-            // two lists. A failed call or an empty result leaves the list empty.
+            // two lists. A failed call (which returns no reply at all) or an empty result leaves
+            // the list empty.
             lstJobsResume.Clear();
             //Verifica se é EOF
-            if (requestsSaida[0].buffer?.recordCount > 0 && status == ExecutionResult.reOK)
+            if (status == ExecutionResult.reOK && requestsSaida[0].buffer?.recordCount > 0)
             {
+                // Moves the cursor onto the first record before the loop; each row is read only
+                // after `first()` has positioned it.
+                requestsSaida[0].buffer.first();
                 //Percorre todos eles
                 while (!requestsSaida[0].buffer.eof)
                 {
@@ -190,16 +190,16 @@ namespace BeldaLor.Pages.SelectionProcess
 
             var (status, requestsSaida) = (statusRetorno, ded);
 
-            // Moves the cursor onto the first record before the count check and the loop; each row
-            // is read only after `first()` has positioned it.
-            requestsSaida[0].buffer.first();
-
             // Empties the shared collection before refilling, so switching tabs never mixes the
-            // two lists. A failed call or an empty result leaves the list empty.
+            // two lists. A failed call (which returns no reply at all) or an empty result leaves
+            // the list empty.
             lstJobsResume.Clear();
             //Verifica se é EOF
-            if (requestsSaida[0].buffer?.recordCount > 0 && status == ExecutionResult.reOK)
+            if (status == ExecutionResult.reOK && requestsSaida[0].buffer?.recordCount > 0)
             {
+                // Moves the cursor onto the first record before the loop; each row is read only
+                // after `first()` has positioned it.
+                requestsSaida[0].buffer.first();
                 //Percorre todos eles
                 while (!requestsSaida[0].buffer.eof)
                 {

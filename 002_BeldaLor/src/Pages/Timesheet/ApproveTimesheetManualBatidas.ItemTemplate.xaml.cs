@@ -114,7 +114,7 @@ namespace BeldaLor.Pages.Timesheet
 			Grid.SetColumn(arg7, 0);
 			// The date label sits inside an inner grid with a single fixed 500-unit column, so
 			// long dates are not squeezed by the outer star column.
-			arg7.SetBinding(Label.TextProperty, new Binding("[JEI_D1sStatusMarcacao]", converter : (IValueConverter)Application.Current.Resources["dateConverter"], converterParameter : "date"));
+			arg7.SetBinding(Label.TextProperty, new Binding("[BTI_DtdData]", converter : (IValueConverter)Application.Current.Resources["dateConverter"], converterParameter : "date"));
 			arg10.Children.Add(arg7);
 			arg6.Children.Add(arg10);
 			cdi.Children.Add(arg6);

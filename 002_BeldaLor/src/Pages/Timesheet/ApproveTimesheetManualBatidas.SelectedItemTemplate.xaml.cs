@@ -143,7 +143,7 @@ namespace BeldaLor.Pages.Timesheet
             };
             // The date goes through the "dateConverter" resource with the parameter "date". The
             // cast means that resource must implement IValueConverter or building the row throws.
-            dateLabel.SetBinding(Label.TextProperty, new Binding("[JEI_D1sStatusMarcacao]",
+            dateLabel.SetBinding(Label.TextProperty, new Binding("[BTI_DtdData]",
                 converter: (IValueConverter)FindStaticResource("dateConverter"),
                 converterParameter: "date"));
             Grid.SetColumn(dateLabel, 0);

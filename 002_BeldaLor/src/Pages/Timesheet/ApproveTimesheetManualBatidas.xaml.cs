@@ -271,7 +271,7 @@ namespace BeldaLor.Pages.Timesheet
         private async void AproveReprove(RPCBuffer buf, int tipo)
         {
             // The same request id goes in the request pair and in the list of expected responses.
-            var (whyFail, serverErrorNumber, _, errorMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", "", new RequestPair[] { new RequestPair(1896153353u, buf) }, new uint[] { 1896153353u });
+            var (whyFail, serverErrorNumber, _, errorMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", serverContext, new RequestPair[] { new RequestPair(1896153353u, buf) }, new uint[] { 1896153353u });
 
             if (whyFail == ExecutionResult.reOK)
             {
@@ -395,10 +395,10 @@ namespace BeldaLor.Pages.Timesheet
 
 
 
-            // The response record count and the result are both checked before reading punches. A
-            // failed call or an empty day falls through to the fixed message instead of leaving
-            // the previous text in place.
-            if (responsePairs[0].buffer?.recordCount > 0 && success == PelneRix.Client.ExecutionResult.reOK)
+            // The result, then the response record count, are checked before reading punches. A
+            // failed call (which returns no response) or an empty day falls through to the fixed
+            // message instead of leaving the previous text in place.
+            if (success == PelneRix.Client.ExecutionResult.reOK && responsePairs[0].buffer?.recordCount > 0)
             {
 
                 // j counts punches from 1. Only the first six are joined into HoraBatidaReal1 and

@@ -154,7 +154,7 @@ namespace BeldaLor.Pages.Timesheet
             RequestPair[] requestBufs = new RequestPair[]{
                 new RequestPair(1896153353u,buf)
             };
-            (ExecutionResult result, uint _, RequestPair[] _, string exceptionMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", "", requestBufs, new uint[] { 1896153353u });
+            (ExecutionResult result, uint _, RequestPair[] _, string exceptionMessage) = await App.client.simpleTransactionExecute("AprovacaoMarcacoesManuais", _serverContext, requestBufs, new uint[] { 1896153353u });
             // Only SUCCESS closes the modal. On any other result the popup stays open with the
             // error shown, so the manager can retry.
             if (result == ExecutionResult.reOK)

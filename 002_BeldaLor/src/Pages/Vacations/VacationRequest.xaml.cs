@@ -476,10 +476,11 @@ namespace BeldaLor.Pages.Vacations
 
                         if (changedField != null && changedField.dataType != RPCFieldType.dtObject)
                         {
-                            StatusPeriod sp = this.vacationRequestService.statusPeriods[changedField.groupId];
+                            // A group with no status entry has no status that locks it.
+                            StatusPeriod sp = changedField.groupId < this.vacationRequestService.statusPeriods.Count ? this.vacationRequestService.statusPeriods[changedField.groupId] : null;
 
-                            if (sp.status != VacationPeriodStatus.vpsWaitingApproval &&
-                                sp.status != VacationPeriodStatus.vpsTaken)
+                            if (sp == null || (sp.status != VacationPeriodStatus.vpsWaitingApproval &&
+                                sp.status != VacationPeriodStatus.vpsTaken))
                             {
                                 sendRequestEnabled = true;
                             }

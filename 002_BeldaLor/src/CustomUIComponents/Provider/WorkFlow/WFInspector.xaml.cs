@@ -676,13 +676,18 @@ namespace BeldaLor.CustomUIComponents.Provider.WorkFlow
 
         private void lstChildFormsItemTapped(object pSender, ItemTappedEventArgs pE)
         {
-            if (pE.ItemType == ItemType.Record && pE.ItemData is ChildWorkflowForm)
+            if (pE.ItemType == ItemType.Record && pE.ItemData is ChildWorkflowForm form)
             {
                 var childFormPage = new ContentPage();
                 var stackLayout = new StackLayout();
                 var childForm = new WFInspector();
+                // The child form runs in its own inspector, under this entry as its parent.
+                childForm.WorkflowInspector = new WorkflowInspectorRemote(App.client, this.serverContext, this.ownerGrid, 0, form.workflowFormId, this.workflowEntryId);
+                childForm.WorkflowFormCaption = form.workflowFormCaption;
+                childForm.initialize();
 
                 stackLayout.Children.Add(childForm);
+                childFormPage.Content = stackLayout;
                 openOrCloseChildForm();
                 App.pushPage(childFormPage);
             }
