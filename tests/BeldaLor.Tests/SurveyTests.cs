@@ -36,6 +36,9 @@ namespace BeldaLor.Tests
                 // "Good" opens its follow-up: a rule from 1 to 5.
                 Assert.Contains("How likely are you to recommend us as an employer?", await app.Run("tap btNext"));
                 await app.Run("tap 4");
+                // Then its second follow-up, a number answered with 0: no alternative is picked.
+                Assert.Contains("How many times did you recommend us this year?", await app.Run("tap Next"));
+                await app.Run("type numericTextBox 0");
                 Assert.Contains("QUESTION 2 OF 7", await app.Run("tap Next"));
                 await app.Run("tap \"Meal voucher\"");
                 await app.Run("tap \"Health plan\"");

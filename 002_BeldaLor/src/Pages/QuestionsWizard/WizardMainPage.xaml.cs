@@ -427,15 +427,15 @@ namespace BeldaLor.Pages.QuestionsWizard
         /// <summary>
         /// Scans the open pop-ups from newest to oldest and returns the first whose selected
         /// alternative lists pAtual among its follow-ups. The loop stops before index 0, so the
-        /// first open pop-up is never returned. Every scanned question needs a selected
-        /// alternative.
+        /// first open pop-up is never returned. A question with no selected alternative (free
+        /// text, numeric) has no follow-ups, so it is passed over.
         /// </summary>
         private Question GetParent(List<Question> pPopupAbertos, Question pAtual)
         {
             for (int i = pPopupAbertos.Count() - 1; i > 0; i--)
             {
                 var item = pPopupAbertos[i];
-                if (item.alternatives.FirstOrDefault(w => w.isSelected == true).conditionalQuestion.IndexOf(pAtual) >= 0)
+                if (item.alternatives.FirstOrDefault(w => w.isSelected == true)?.conditionalQuestion.IndexOf(pAtual) >= 0)
                 {
                     return item;
                 }
