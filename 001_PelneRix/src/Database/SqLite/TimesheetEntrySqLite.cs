@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -30,16 +31,26 @@ namespace PelneRix.Database.SqLite
 
         private static string passwordKey(int? pEntryId) => "timesheetEntryPassword" + pEntryId;
 
+        /// <summary>
+        /// Writes the row with an empty password column, then keeps the password in SecureStorage
+        /// under the id the row has after the write.
+        /// </summary>
+        private static async Task<int> writeWithoutPassword(TimesheetEntryModel pEntry, Func<TimesheetEntryModel, Task<int>> pWrite)
+        {
+            var lPassword = pEntry.userPassword;
+            pEntry.userPassword = null;
+            var lCount = await pWrite(pEntry);
+            pEntry.userPassword = lPassword;
+            await SecureStorage.SetAsync(passwordKey(pEntry.id), lPassword ?? "");
+            return lCount;
+        }
+
         public async Task insert(TimesheetEntryModel pEntry)
         {
             if (!await initializeDatabase())
                 return;
 
-            var lPassword = pEntry.userPassword;
-            pEntry.userPassword = null;
-            await internalInsertOrUpdate(pEntry);
-            pEntry.userPassword = lPassword;
-            await SecureStorage.SetAsync(passwordKey(pEntry.id), lPassword ?? "");
+            await writeWithoutPassword(pEntry, internalInsertOrUpdate);
         }
 
         public async Task<int> update(TimesheetEntryModel pEntry)
@@ -47,12 +58,7 @@ namespace PelneRix.Database.SqLite
             if (!await initializeDatabase())
                 return 0;
 
-            var lPassword = pEntry.userPassword;
-            pEntry.userPassword = null;
-            var lCount = await internalUpdate(pEntry);
-            pEntry.userPassword = lPassword;
-            await SecureStorage.SetAsync(passwordKey(pEntry.id), lPassword ?? "");
-            return lCount;
+            return await writeWithoutPassword(pEntry, internalUpdate);
         }
 
         public async Task<int> delete(int pEntryId)
