@@ -18,6 +18,14 @@ namespace BeldaLor.Tests
             {
                 ServerElection cipa = server.Services.GetRequiredService<ServerHost>().Data.Elections.Find(e => e.Id == 11);
                 await AppStartTests.login(app, "ana", "ana123");
+                // Reopens the CIPA election (the first in the list) from the menu.
+                async Task openCipa()
+                {
+                    await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
+                    await AppStartTests.waitFor(app, "Staff council");
+                    await app.Run("tap 1");
+                    await AppStartTests.waitFor(app, "Fabio Nunes");
+                }
 
                 string screen = await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
                 screen = await AppStartTests.waitFor(app, "Staff council");
@@ -35,29 +43,20 @@ namespace BeldaLor.Tests
                 Assert.Equal(202, Assert.Single(cipa.Votes, v => v.EmployeeId == 101).CandidateId);
 
                 // A second vote in the same election is refused; undone, the vote is gone.
-                await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
-                await AppStartTests.waitFor(app, "Staff council");
-                await app.Run("tap 1");
-                await AppStartTests.waitFor(app, "Fabio Nunes");
+                await openCipa();
                 await app.Run("tap 3");
                 await app.Run("tap Vote");
                 Assert.Contains("You have already voted in this election.", await app.Run("tap btnConfirmVote"));
                 Assert.Equal(202, Assert.Single(cipa.Votes, v => v.EmployeeId == 101).CandidateId);
                 // Refused, the vote is not told as sent.
                 Assert.DoesNotContain("Your vote was sent successfully.", await app.Run("answer OK"));
-                await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
-                await AppStartTests.waitFor(app, "Staff council");
-                await app.Run("tap 1");
-                await AppStartTests.waitFor(app, "Fabio Nunes");
+                await openCipa();
                 Assert.Contains("Do you want to undo your vote?", await app.Run("tap \"Cancel vote\""));
                 Assert.Contains("Your vote was sent successfully.", await app.Run("answer Undo"));
                 Assert.DoesNotContain(cipa.Votes, v => v.EmployeeId == 101);
                 await app.Run("answer Done");
                 // With no vote left, a second undo is refused and not told as done.
-                await AppStartTests.openFromMenu(app, "Surveys and votes", "Elections");
-                await AppStartTests.waitFor(app, "Staff council");
-                await app.Run("tap 1");
-                await AppStartTests.waitFor(app, "Fabio Nunes");
+                await openCipa();
                 await app.Run("tap \"Cancel vote\"");
                 Assert.Contains("You have not voted in this election.", await app.Run("answer Undo"));
                 Assert.DoesNotContain("Your vote was sent successfully.", await app.Run("answer OK"));
