@@ -36,7 +36,12 @@ namespace BeldaLor.Tests
                 // "Good" opens its follow-up: a rule from 1 to 5.
                 Assert.Contains("How likely are you to recommend us as an employer?", await app.Run("tap btNext"));
                 await app.Run("tap 4");
-                // Then its second follow-up, a number answered with 0: no alternative is picked.
+                // "4" opens its own two follow-ups; when they are done, "Good"'s second follow-up
+                // comes: a number answered with 0, so no alternative is picked.
+                Assert.Contains("What keeps you from giving a 5?", await app.Run("tap Next"));
+                await app.Run("type editor \"More remote days.\"");
+                Assert.Contains("How many friends did you tell about our openings?", await app.Run("tap Next"));
+                await app.Run("type numericTextBox 2");
                 Assert.Contains("How many times did you recommend us this year?", await app.Run("tap Next"));
                 await app.Run("type numericTextBox 0");
                 Assert.Contains("QUESTION 2 OF 7", await app.Run("tap Next"));
@@ -66,6 +71,7 @@ namespace BeldaLor.Tests
                 ServerAnswer answer(int q) => sheet.Answers.Find(a => a.QuestionId == q);
                 Assert.Equal(new[] { 101 }, answer(1).Alternatives);
                 Assert.Equal(4.0, answer(8).Value);
+                Assert.Equal(("More remote days.", 2.0), (answer(10).Text, answer(11).Value));
                 Assert.Equal(new[] { 201, 202 }, answer(2).Alternatives);
                 Assert.Equal(12.0, answer(3).Value);
                 Assert.Equal("Shorter meetings.", answer(4).Text);

@@ -237,6 +237,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                         // Starts a new pop-up chain for this step; only the first selected
                         // alternative that has follow-ups is used.
                         _ListSubQuestion.Clear();
+                        _ListPopUpAbertos.Clear();
                         callConditionalPopup(item.conditionalQuestion, 0);
                         return;
                     }
@@ -257,6 +258,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                 item?.closePopup();
             }
             _ListSubQuestion.Clear();
+            _ListPopUpAbertos.Clear();
         }
 
         private async void verifyAndShowMessageIfLastQuestion()
@@ -363,7 +365,7 @@ namespace BeldaLor.Pages.QuestionsWizard
                                 var lastQuestion = _ListPopUpAbertos[lastIndex];
                                 var lastQuestionParent = GetParent(_ListPopUpAbertos, lastQuestion);
 
-                                for (; lastIndex > 0; lastIndex--, lastQuestionParent = GetParent(_ListPopUpAbertos, lastQuestionParent))
+                                for (; lastIndex >= 0; lastIndex--, lastQuestionParent = GetParent(_ListPopUpAbertos, lastQuestionParent))
                                 {
                                     if (lastQuestionParent != null)
                                     {
@@ -379,10 +381,6 @@ namespace BeldaLor.Pages.QuestionsWizard
                                                 callConditionalPopup(selectedConditionalAlternative.conditionalQuestion, lastQuestionIndex + 1);
                                                 break;
                                             }
-                                            // continue skips the reassignment below, so
-                                            // lastQuestion stays the same while the parent moves
-                                            // up.
-                                            continue;
                                         }
                                     }
                                     else
@@ -426,13 +424,13 @@ namespace BeldaLor.Pages.QuestionsWizard
 
         /// <summary>
         /// Scans the open pop-ups from newest to oldest and returns the first whose selected
-        /// alternative lists pAtual among its follow-ups. The loop stops before index 0, so the
-        /// first open pop-up is never returned. A question with no selected alternative (free
+        /// alternative lists pAtual among its follow-ups, else the question of the step on
+        /// screen, which opened the first pop-up. A question with no selected alternative (free
         /// text, numeric) has no follow-ups, so it is passed over.
         /// </summary>
         private Question GetParent(List<Question> pPopupAbertos, Question pAtual)
         {
-            for (int i = pPopupAbertos.Count() - 1; i > 0; i--)
+            for (int i = pPopupAbertos.Count() - 1; i >= 0; i--)
             {
                 var item = pPopupAbertos[i];
                 if (item.alternatives.FirstOrDefault(w => w.isSelected == true)?.conditionalQuestion.IndexOf(pAtual) >= 0)
@@ -440,7 +438,8 @@ namespace BeldaLor.Pages.QuestionsWizard
                     return item;
                 }
             }
-            return null;
+            Question step = _questionary.questions[this.tabViewItems.SelectedIndex];
+            return step.alternatives.FirstOrDefault(w => w.isSelected == true)?.conditionalQuestion.IndexOf(pAtual) >= 0 ? step : null;
         }
 
         /// <summary>
