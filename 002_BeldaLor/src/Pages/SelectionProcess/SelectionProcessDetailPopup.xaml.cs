@@ -106,7 +106,7 @@ namespace BeldaLor.Pages.SelectionProcess {
                 uint[] listOfReplies = new uint[] { 1896050751 };
                 string exceptionRequested = null;
 
-                (resultCode, _, _, exceptionRequested) = await App.client.simpleTransactionExecute("ProcessosSelecoesNewWebCon", "", rqp, listOfReplies, -1);
+                (resultCode, _, _, exceptionRequested) = await App.client.simpleTransactionExecute("ProcessosSelecoesNewWebCon", _serverContext, rqp, listOfReplies, -1);
                 if (resultCode == ExecutionResult.reOK) {
                     Helpers.ScreenUtils.showOkToast("Inscrição realizada com sucesso", 5000);
                     await Navigation.PopModalAsync();

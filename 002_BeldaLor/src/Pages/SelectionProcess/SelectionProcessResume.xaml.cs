@@ -39,6 +39,8 @@ namespace BeldaLor.Pages.SelectionProcess
             // Set before BindingContext so the page Title binding picks up titutipolovaga.
             _viewModel.cdiTipovaga = pcdiTipoVaga;
             _viewModel.titutipolovaga = pTituloVaga;
+            // The detail popup takes the page's context from the view model.
+            _viewModel.serverContext = pSeverContext;
             this.BindingContext = _viewModel;
             _serverContext = pSeverContext;
             //Carrega os componentes de tela
