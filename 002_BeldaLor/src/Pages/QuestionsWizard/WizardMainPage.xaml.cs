@@ -430,16 +430,18 @@ namespace BeldaLor.Pages.QuestionsWizard
         /// </summary>
         private Question GetParent(List<Question> pPopupAbertos, Question pAtual)
         {
+            bool isParent(Question pQuestion) => pQuestion.alternatives.FirstOrDefault(w => w.isSelected == true)?.conditionalQuestion.IndexOf(pAtual) >= 0;
+
             for (int i = pPopupAbertos.Count() - 1; i >= 0; i--)
             {
                 var item = pPopupAbertos[i];
-                if (item.alternatives.FirstOrDefault(w => w.isSelected == true)?.conditionalQuestion.IndexOf(pAtual) >= 0)
+                if (isParent(item))
                 {
                     return item;
                 }
             }
             Question step = _questionary.questions[this.tabViewItems.SelectedIndex];
-            return step.alternatives.FirstOrDefault(w => w.isSelected == true)?.conditionalQuestion.IndexOf(pAtual) >= 0 ? step : null;
+            return isParent(step) ? step : null;
         }
 
         /// <summary>
